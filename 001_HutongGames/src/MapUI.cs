@@ -1,0 +1,29 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+/// <summary>
+/// Create is the only way in from outside because the constructor is protected; each call replaces
+/// Instance.
+/// </summary>
+public class MapUI {
+
+    public static MapUI Instance;
+
+    protected MapUI() {
+        Instance = this;
+    }
+
+    public static MapUI Create() {
+
+
+        MapUI newmap = new MapUI();
+
+        return newmap;
+    }
+
+    public void ShowMapStory() {
+    }
+
+
+}

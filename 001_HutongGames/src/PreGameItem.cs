@@ -1,0 +1,123 @@
+using UnityEngine;
+
+/// <summary>
+/// Tracks the pre-level boosters the player picked, indexed in the order of Items, and applies them
+/// to the board once.
+/// </summary>
+public class PreGameItem: SingletonClass<PreGameItem>{
+	public readonly PurchasedItem[] Items = new PurchasedItem[]{
+		PurchasedItem.ItemPreGame_AddBomb,
+		PurchasedItem.ItemPreGame_AddEatColor,
+		PurchasedItem.ItemPreGame_ExtraScore
+	};
+
+	private bool[] useList;
+	
+	// 已处理
+	private bool isClear = true;
+
+	public PreGameItem() {
+		Clear();
+	}
+
+	public void Clear() {
+		useList = new bool[Items.Length];
+		isClear = true;
+	}
+
+	/// <summary>
+	/// index follows the order of Items.
+	/// </summary>
+	public void SetUse(int index, bool b) {
+		useList[index] = b;
+		isClear = false;
+	}
+
+	/// <summary>
+	/// An id that is not in Items is ignored.
+	/// </summary>
+	public void SetUse(PurchasedItem id) {
+		for (int i=0;i<Items.Length;i++) {
+			if (Items[i] == id) {
+				useList[i] = true;
+				isClear = false;
+				break;
+			}
+		}
+	}
+	
+	public bool IsUse(int index) {
+		return useList[index];
+	}
+
+	public void CheckPreGameItem() {
+		// Nothing happens unless a pick was set since the last Clear, so boosters are spent and
+		// placed at most once per selection.
+		if (isClear) {
+			return;
+		}
+		for (int i=0;i<useList.Length;i++) {
+			if (useList[i]) {
+				// One of each picked item is consumed before the boosters are placed.
+				GameUserItemManager.Instance.UseItem(Items[i], 1);
+			}
+		} 
+		UseGameEndItem();
+		isClear = true;
+	}
+
+	/// <summary>
+	/// Places each picked booster on random cells, then clears the picks so they do not carry into
+	/// the next level.
+	/// </summary>
+	public void UseGameEndItem() {
+		CapBlock[,] blocks = GameLogic.Singleton.GetBlocks();
+
+		Transform root = null;
+		if (useList.Length>0) {
+			root = GameState.Instance.GameArea.transform.FindChild("CapsPool/GameEffectPool");
+		}
+
+		BlockAreaGame bag = GameLogic.Singleton;
+		for (int i=0;i<useList.Length;i++) {
+			if (!useList[i]) {
+				continue;
+			}
+			switch (Items[i]) {
+			case PurchasedItem.ItemPreGame_AddBomb:
+				// Add-bomb places two Bomb2 blocks, each on its own random cell.
+				for (int j=0;j<2;j++) {
+					Position pos = GameLogic.Singleton.FindPregameItemRandPos();
+					if (pos.IsAvailable()) {
+						blocks[pos.x, pos.y].ChangeColor(TBlockColor.Bomb2);
+					}
+					FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos.x), bag.GetYPos(pos.x,pos.y), root, 0, 1, Vector3.one);
+				}
+				break;
+			case PurchasedItem.ItemPreGame_AddEatColor:
+				Position pos2 = GameLogic.Singleton.FindPregameItemRandPos();
+				if (pos2.IsAvailable()) {
+					blocks[pos2.x, pos2.y].ChangeColor(TBlockColor.EatAColor);
+				}
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos2.x), bag.GetYPos(pos2.x,pos2.y), root, 0, 1, Vector3.one);
+				break;
+			// Extra score places one Bomb3 and one EatAColor, each on its own random cell.
+			case PurchasedItem.ItemPreGame_ExtraScore:
+				Position pos3 = GameLogic.Singleton.FindPregameItemRandPos();
+				if (pos3.IsAvailable()) {
+					blocks[pos3.x, pos3.y].ChangeColor(TBlockColor.Bomb3);
+				}
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos3.x), bag.GetYPos(pos3.x,pos3.y), root, 0, 1, Vector3.one);
+
+				pos3 = GameLogic.Singleton.FindPregameItemRandPos();
+				if (pos3.IsAvailable()) {
+					blocks[pos3.x, pos3.y].ChangeColor(TBlockColor.EatAColor);
+				}
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos3.x), bag.GetYPos(pos3.x,pos3.y), root, 0, 1, Vector3.one);
+				break;
+			}
+		}
+		
+		Clear();
+	}
+}

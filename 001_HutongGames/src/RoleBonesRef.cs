@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[AddComponentMenu("Game/RoleBonesRef")]
+public class RoleBonesRef : MonoBehaviour
+{
+    public Transform[] bonesRef;
+}

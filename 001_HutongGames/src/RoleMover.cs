@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Moves a RoleController straight toward a target, or along a path found on the map grid, one
+/// segment at a time.
+/// </summary>
+[AddComponentMenu("Game/RoleMover")]
+public class RoleMover : MonoBehaviour
+{
+	public float SPEED = 1.0f;
+	public Vector2 target = new Vector2();
+	public List<Position> routing = new List<Position>();
+    public Vector2 directTarget = new Vector2();
+
+    public bool isRouting = false;
+    public bool signalStartMove = false;
+
+    public System.Action moveEndCallback = null;
+
+    protected bool m_isMoving = false;
+
+    protected Vector2 m_movingSpeed;
+
+    private float m_moveTotalTime;
+
+    private float m_moveTime;
+
+    protected RoleController lr = null;
+
+    public int routingIndex = 0;
+
+	protected void Start () {
+        lr = GetComponent<RoleController>();
+	}
+
+	protected void Update () {
+        // Setting signalStartMove from outside starts the move on the next frame, reading target
+        // and isRouting at that point.
+        if (signalStartMove)
+        {
+            StartMove();
+        }
+        if (m_isMoving)
+        {
+            lr.pos += m_movingSpeed * Time.deltaTime;
+
+            m_moveTime += Time.deltaTime;
+            // On overshoot the position snaps to the segment end, so rounding never carries over
+            // into the next segment.
+            if (m_moveTime > m_moveTotalTime)
+            {
+                lr.pos = directTarget;
+                if (routingIndex + 1 < routing.Count)
+                {
+                    routingIndex ++;
+                    directTarget = new Vector2(routing[routingIndex].x, routing[routingIndex].y);
+                    _StartDirectMove();
+                }
+                else
+                {
+                    m_isMoving = false;
+
+                    if (moveEndCallback != null)
+                    {
+						SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "routing finished");
+                        moveEndCallback();
+                        moveEndCallback = null;
+                    }
+                }
+            }
+        }
+    }
+
+    private void StartMove()
+    {
+        if (isRouting)
+        {
+            // Positions are truncated to whole tiles before routing.
+            Position p1 = new Position((int)lr.pos.x, (int)lr.pos.y);
+            Position p2 = new Position((int)target.x, (int)target.y);
+            MapRouting r = new MapRouting();
+            List<Position> p = r.Routing(MapGlobal.MainMap, GetRouting(), p1, p2);
+
+            SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, string.Format("role routing({0},{1}),({2},{3}) count = {4}", p1.x, p1.y, p2.x, p2.y, p.Count));
+
+            routing = new List<Position>();
+            for(int i = 0; i < p.Count; i ++)
+            {
+                // The path comes back in grid indices and is moved to centre-relative coordinates,
+                // the same ones lr.pos uses.
+                routing.Add(new Position(p[i].x - MapGlobal.MainMap.centerX, p[i].y - MapGlobal.MainMap.centerY));
+            }
+            // An empty path ends at once: the callback fires and the role does not move.
+            if (routing.Count == 0)
+            {
+                // 如果寻到路线长度为0
+                if (moveEndCallback != null)
+                {
+					SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "routing finished");
+                    moveEndCallback();
+                    moveEndCallback = null;
+                }
+                signalStartMove = false;
+                return;
+            }
+            directTarget = new Vector2(routing[0].x, routing[0].y);
+            routingIndex = 0;
+            _StartDirectMove();
+        }
+        else
+        {
+		    directTarget = target;
+            _StartDirectMove();
+        }
+    }
+
+     protected void _StartDirectMove()
+    {
+        // SPEED must be nonzero; a zero-length segment gives a zero total time and finishes on the
+        // next frame.
+        signalStartMove = false;
+        m_isMoving = true;
+        m_moveTime = 0;
+        Vector2 minus = directTarget - lr.pos;
+        m_movingSpeed = minus.normalized * SPEED;
+        m_moveTotalTime = minus.magnitude / SPEED;
+        lr.LookAt(minus);
+    }
+
+    public bool IsMoving()
+    {
+        return m_isMoving;
+    }
+
+    /// <summary>
+    /// Stops at once without calling the callback, leaving the role where it stands.
+    /// </summary>
+    public void StopFast()
+    {
+        routing.Clear();
+        m_isMoving = false;
+        signalStartMove = false;
+        isRouting = false;
+        moveEndCallback = null;
+		SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "role stop fast");
+    }
+
+    public void Stop()
+    {
+        // Keeps routing only up to the current segment, so the role finishes the step it is on and
+        // then ends normally.
+        for(int i = routing.Count - 1; i > routingIndex; i --)
+        {
+            routing.RemoveAt(i);
+        }
+    }
+
+    protected virtual bool[,] GetRouting()
+    {
+        return MapGlobal.MainMap.routing;
+    }
+}

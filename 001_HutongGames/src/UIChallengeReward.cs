@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A window with no behaviour beyond UIWindow.
+/// </summary>
+public class UIChallengeReward : UIWindow
+{
+
+}
