@@ -265,7 +265,7 @@ public class BlockArea
         PowerDownEnum powerdown = PlayingStageData.GetPowerDown(pos.x, pos.y);
         // On a normal cell only fruit resists the hammer. An empty normal cell, or any power-down
         // not listed below, returns false.
-        if (powerdown == PowerDownEnum.Normal && m_blocks[pos.x, pos.y] != null)
+        if (powerdown == PowerDownEnum.None && m_blocks[pos.x, pos.y] != null)
         {
             if (m_blocks[pos.x, pos.y].color == TBlockColor.Fruit)
                 return false;
@@ -317,7 +317,7 @@ public class BlockArea
         // than fruit, a nut or a step block.
         if (GameUtil.CheckPosAvailable(p) == false) return false;
         if (PlayingStageData.IsLocked(p.x, p.y)) return false;
-        if (PlayingStageData.GetPowerDown(p.x, p.y) != PowerDownEnum.Normal) return false;
+        if (PlayingStageData.GetPowerDown(p.x, p.y) != PowerDownEnum.None) return false;
 
         LogicBlock block = m_blocks[p.x, p.y];
         if (block == null) return false;
@@ -413,7 +413,7 @@ public class BlockArea
         // never matches and the method returns false.
         if (GameLogic.Singleton.PlayingStageData.PowerDownData[position.x, position.y] != (int)PowerDownEnum.Special_ChameleonCover)
         {
-            if (blockColor > TBlockColor.Color6 || blockColor == TBlockColor.None)
+            if (blockColor > TBlockColor.Block6 || blockColor == TBlockColor.None)
             {
                 return false;
             }
@@ -600,7 +600,7 @@ public class BlockArea
         {
             // Hiding or showing the piece is followed by a resync of its locked state from the
             // stage data.
-            m_blocks[x, y].gameObject.SetActive(b);
+            m_blocks[x, y].transform.gameObject.SetActive(b);
             RefreshBlockLockedState(x, y);
         }
     }
@@ -635,7 +635,7 @@ public class BlockArea
     public bool CanRainbowEat(int x, int y)
     {
         PowerDownEnum powerdown = PlayingStageData.GetPowerDown(x, y);
-        if (powerdown != PowerDownEnum.Normal
+        if (powerdown != PowerDownEnum.None
             || PlayingStageData.BoxMap[x, y] > 0
             || PlayingStageData.CreamMap[x, y] > 0)
         {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
-using Blast.UI;
-using Setting;
 
 public class BlockAreaGame : BlockArea, IBlockAreaGame{
 

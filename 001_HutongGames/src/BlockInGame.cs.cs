@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Assets.CustomType;
 
 
 /// <summary>
@@ -250,7 +249,7 @@ public class BlockInGame : LogicBlock
             m_cageIce2Sprite.spriteName = "CageIce2";
         }
         // Sand sprite names carry the numeric sand level, e.g. a level of 2 gives "Sand2".
-        if (sand > TSand.Normal)
+        if (sand > TSand.None)
         {
             CheckSandSprite();
             m_sandSprite.spriteName = "Sand" + (int)sand;
@@ -377,7 +376,7 @@ public class BlockInGame : LogicBlock
         {
             return false;
         }
-        if (this.cageIce != TCageIce.Normal)
+        if (this.cageIce != TCageIce.None)
         {
             return false;
         }
@@ -497,7 +496,7 @@ public class BlockInGame : LogicBlock
         {
             // Maps the color onto a particle color counted from MilkBad1, e.g. MilkBad1 itself
             // gives value 1.
-            GameUtil.SetParticleColor(particle.transform, (TBlockColor)((int)color - (int)TBlockColor.MilkBad1 + 1));
+            GameUtil.SetParticleColor(particle.transform, (TBlockColor)((int)color - (int)TBlockColor.Nest1 + 1));
         }
     }
 

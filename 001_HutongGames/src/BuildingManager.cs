@@ -47,7 +47,7 @@ public class BuildingManager : SingletonClass<BuildingManager>
 	{
 		// A value of -1 means no building is selected in that group; saved selections overwrite
 		// this by position.
-		GroupSelect = new int[(int)EBuildingGroup.MAX];
+		GroupSelect = new int[(int)EBuildingGroup.Max];
 		for (int i = 0; i < GroupSelect.Length; ++i)
 		{
 			GroupSelect[i] = -1;
@@ -99,7 +99,7 @@ public class BuildingManager : SingletonClass<BuildingManager>
 	public void ClearData()
 	{
 		DB.DeleteKey("BuildingGroupSelect");
-		GroupSelect = DB.GetIntArray("BuildingGroupSelect", -1, (int)EBuildingGroup.MAX);
+		GroupSelect = DB.GetIntArray("BuildingGroupSelect", -1, (int)EBuildingGroup.Max);
 
 		m_unlockedBuildingGroups.Clear();
 		DB.DeleteKey("BuildingGroupUnlock");
@@ -257,7 +257,7 @@ public class BuildingManager : SingletonClass<BuildingManager>
 
 	public bool UnlockBuildingGroup(int group)
 	{
-		if (group < 0 || group >= (int)EBuildingGroup.MAX)
+		if (group < 0 || group >= (int)EBuildingGroup.Max)
 		{
 			return false;
 		}

@@ -1,4 +1,3 @@
-using Assets.CustomType;
 using UnityEngine;
 
 /// <summary>

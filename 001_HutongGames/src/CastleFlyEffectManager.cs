@@ -206,7 +206,7 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
             m_freeParticleMap[data.partileName].Add(data.particle);
             data.particle = null;
         } else if(data.sprite != null ) {
-            if (data.effectCase == EffectSprite.UI) {
+            if (data.effectCase == EffectSprite.GameElemSprite) {
                 data.sprite.gameObject.SetActive(false);
                 m_freeSpriteEffectList.Add(data);
             } else {
@@ -347,7 +347,7 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
                 data.partileName = name;
                 return data;
             }
-        } else if(flyCase == EffectSprite.UI) {
+        } else if(flyCase == EffectSprite.GameElemSprite) {
             if (m_freeSpriteEffectList.Count > 0) {
                 FlyEffectData data = m_freeSpriteEffectList[0];
                 data.action = null;
@@ -366,7 +366,7 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
             GameObject newObj;
             // UI sprites are cloned from the game-element template under the fly panel. Other
             // kinds are cloned from the single-sprite template under the overlay window.
-            if (flyCase == EffectSprite.UI) {
+            if (flyCase == EffectSprite.GameElemSprite) {
                 newObj = UnityEngine.Object.Instantiate(m_gameElemSprite.gameObject);
                 newObj.transform.parent = m_flyPanel;
                 

@@ -126,11 +126,11 @@ public class GameEffect
 			for (int j = 0; j < GameUtil.BlockCountY; j++)
 			{
 				PowerDownEnum powerDown = playStage.GetPowerDown(i,j);
-                if (powerDown >= PowerDownEnum.Block1HasEgg && powerDown <= PowerDownEnum.Block6HasEgg)
+                if (powerDown >= PowerDownEnum.Nest1 && powerDown <= PowerDownEnum.Nest6)
 				{
-					// The egg enum values must be consecutive from Block1HasEgg, so the difference
+					// The egg enum values must be consecutive from Nest1, so the difference
 					// is an index from 0 to 5 into isEgg.
-					int blockType = powerDown - PowerDownEnum.Block1HasEgg;
+					int blockType = powerDown - PowerDownEnum.Nest1;
 					isEgg[blockType] = true;
 				}
 			}
@@ -165,7 +165,7 @@ public class GameEffect
 		{
 			// Both limits apply, so a colorCount above NumberOfColors is capped and a colorCount
 			// of 0 gives an empty list.
-			for (int i = (int)TBlockColor.Color1; i < (int)TBlockColor.NumberOfColors && i < colorCount; i++)
+			for (int i = (int)TBlockColor.Block1; i < (int)TBlockColor.MaxColor && i < colorCount; i++)
 			{
 				colors.Add(i);
 			}
@@ -224,7 +224,7 @@ public class GameEffect
     {
         // Maps an egg enum to a block colour by offset, so egg and colour enums must keep the same
         // order.
-        TBlockColor color = TBlockColor.Color1 + (pd - PowerDownEnum.Block1HasEgg);
+        TBlockColor color = TBlockColor.Block1 + (pd - PowerDownEnum.Nest1);
         string effectName = color + "EggCrust";
 
 		FlyEffectManager.Singleton.AddPartileWithScale(effectName, null, m_blockArea.GetXPos(pos.x), m_blockArea.GetYPos(pos.x, pos.y), m_effectsPool, 0f, 1, Vector3.one);
@@ -266,7 +266,7 @@ public class GameEffect
         {
             // A colour-clear with an Empty colour gets a stronger focus effect (0.4 against 0.3);
             // the camera shake is the same for both.
-            if (colorToBomb == TBlockColor.Empty)
+            if (colorToBomb == TBlockColor.None)
             {
                 CameraEffectManager.Singleton.AddForcusEffect(m_blockArea.GetXPos(pos),
                                                               m_blockArea.GetYPos(pos),
@@ -306,7 +306,7 @@ public class GameEffect
 
     public void EatBlockEffect(CapBlock block, int i, int j)
     {
-        if (block.special == TSpecialType.Normal && block.color > TBlockColor.Empty && block.color < TBlockColor.NumberOfColors)
+        if (block.special == TSpecialBlock.Normal && block.color > TBlockColor.None && block.color < TBlockColor.MaxColor)
         {
 			if(!block.Exploded)
 			{

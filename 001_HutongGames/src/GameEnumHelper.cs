@@ -6,20 +6,20 @@ public class GameEnumHelper
 {
     private static GameEnumHelper instance;
 
-    string[] m_blockAnimStateStrs = new string[(int)BlockAnimState.Count];
-    string[] m_blockColorsStrs = new string[(int)TBlockColor.Count];
+    string[] m_blockAnimStateStrs = new string[(int)BlockAnimState.Max];
+    string[] m_blockColorsStrs = new string[(int)TBlockColor.MaxCount];
 
 
     string[] m_bombStrs = new string[7];
 
     private GameEnumHelper()
     {
-        for (BlockAnimState blockAnimState = BlockAnimState.None; blockAnimState < BlockAnimState.Count; blockAnimState++)
+        for (BlockAnimState blockAnimState = BlockAnimState.None; blockAnimState < BlockAnimState.Max; blockAnimState++)
         {
             m_blockAnimStateStrs[(int)blockAnimState] = blockAnimState.ToString();
         }
 
-        for (TBlockColor color = TBlockColor.None; color < TBlockColor.Count; color++)
+        for (TBlockColor color = TBlockColor.None; color < TBlockColor.MaxCount; color++)
         {
             // Colour names are stored in lower case.
             m_blockColorsStrs[(int)color] = color.ToString().ToLower();

@@ -213,6 +213,7 @@ public enum CurveFlyCase
 {
     Straight,
     XY,
+    Arc,
 }
 
 public enum DialogType
@@ -318,6 +319,7 @@ public enum EMainRoleAnimation
     mini_piano,
     look_screen,
     greeting_look_screen,
+    stop_watch_grass,
 }
 
 /// <summary>
@@ -517,6 +519,7 @@ public enum KiiLoginState
     Logining,
     LoginSuccess,
     OffLine,
+    LogOut,
 }
 
 public enum KiiMsgType
@@ -553,6 +556,7 @@ public enum Language
     Japanese,
     Korean,
     ChineseTraditional,
+    Turkish,
 }
 
 internal enum LoadingProgress
@@ -701,6 +705,41 @@ public enum PowerDownEnum
     RoundStone1 = 51,
     RoundStone2 = 52,
     Max = 53,
+    // Codes the board rules test for, after Max so the stored level codes above keep their numbers.
+    Color1,
+    Color2,
+    Color3,
+    Color4,
+    Color5,
+    Color6,
+    CoverPower1,
+    CoverPower2,
+    CoverPower3,
+    CoverPower4,
+    CoverPower5,
+    CoverPower6,
+    WildBeastStrong1,
+    WildBeastStrong2,
+    Special_ChameleonCover,
+    Lock1,
+    Lock2,
+    Lock3,
+    Lock4,
+    Lock5,
+    Lock6,
+    Super1,
+    Super2,
+    Super3,
+    Super4,
+    Super5,
+    Super6,
+    Start,
+    Mouse,
+    MouseMulti,
+    Portal_Out,
+    Portal_In,
+    Transporter_Out,
+    Transporter_In,
 }
 
 public enum PurchaseMethod
@@ -754,6 +793,7 @@ public enum PurchasedItem
     ItemPhoneFare,
     ItemDrawChance,
     Item_InfiniteHeart,
+    ItemAfterGame_PlusColorbombNum,
     None,
 }
 
@@ -873,6 +913,7 @@ public enum StageType
 {
     Normal,
     Boss,
+    Collecting,
 }
 
 public enum StarterStep
@@ -912,6 +953,9 @@ public enum TAppFlow
     GameMode_Riddle,
     RiddleScreen,
     TreeScreen,
+    GameMenu,
+    MainMenu,
+    None,
 }
 
 /// <summary>

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
-using Match3.Util;
-using EasyMobile;
-using Match3.Scripts.Util.Bi;
 
 public class GameStateImpl : GameState {
     /// <summary>

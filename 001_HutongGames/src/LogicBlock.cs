@@ -261,7 +261,7 @@ public class LogicBlock
 	/// </summary>
 	public bool IsBomb()
 	{
-		return (((int)color >= (int)TBlockColor.SpecialColorStart) && ((int)color <= (int)TBlockColor.SpecialColorEnd));
+		return (((int)color >= (int)TBlockColor.Bomb1) && ((int)color <= (int)TBlockColor.Bomb4));
 	}
 
 	public bool IsBombOrRainbow()
@@ -272,7 +272,7 @@ public class LogicBlock
 	public bool IsNest()
 	{
 		// A holder-range colour counts as a nest only when no cage ice or sand covers it.
-		return !HasSpecialLayer() && ((int)color >= (int)TBlockColor.HolderStart) && ((int)color <= (int)TBlockColor.HolderEnd);
+		return !HasSpecialLayer() && ((int)color >= (int)TBlockColor.Nest1) && ((int)color <= (int)TBlockColor.Nest6);
 	}
 
 	public bool IsNormalBlock()
@@ -422,7 +422,7 @@ public class LogicBlock
 				IsCollectBlock = true;
 				return;
 			}
-			else if (collect.BlockColor >= TBlockColor.Rune1 && collect.BlockColor <= TBlockColor.Rune1_SpecialBlock && special == TSpecialBlock.Rune)
+			else if (collect.BlockColor >= TBlockColor.Rune1 && collect.BlockColor <= TBlockColor.Rune6 && special == TSpecialBlock.Rune)
 			{
 				IsCollectBlock = true;
 				return;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Match3.Scripts.Game;
 using System;
 
 /// <summary>

@@ -271,11 +271,11 @@ public class StageData
 					SetPowerDown(i, j, PowerDownEnum.None);
 				}
 
-				if (type >= PowerDownEnum.BoxOld && type <= PowerDownEnum.BoxTimeBombOld)
+				if (type >= PowerDownEnum.Box1 && type <= PowerDownEnum.Box5)
 				{
-					// Old box codes map to box hp in declaration order: BoxOld gives 1, the next
-					// value gives 2, up to BoxTimeBombOld.
-					AddBox(new Position(i, j), (int)type - (int)PowerDownEnum.BoxOld + 1);
+					// Old box codes map to box hp in declaration order: Box1 gives 1, the next
+					// value gives 2, up to Box5.
+					AddBox(new Position(i, j), (int)type - (int)PowerDownEnum.Box1 + 1);
 					SetPowerDown(i, j, PowerDownEnum.None);
 				}
 			}
@@ -459,11 +459,11 @@ public class StageData
 			{
 				 
 				PowerDownEnum powerDown = GetPowerDown(i, j);
-				if (powerDown >= PowerDownEnum.Stone && powerDown <= PowerDownEnum.CharacterCube)
+				if (powerDown >= PowerDownEnum.Stone1 && powerDown <= PowerDownEnum.Stone6)
 				{
-					// Stone-range power-downs count by their offset from Stone plus one, so Stone
+					// Stone-range power-downs count by their offset from Stone1 plus one, so Stone1
 					// adds 1 and the next value adds 2; MultiColor adds a fixed 3.
-					StoneCount += (int)powerDown - (int)PowerDownEnum.Stone + 1;
+					StoneCount += (int)powerDown - (int)PowerDownEnum.Stone1 + 1;
 				}
 
 				if (powerDown == PowerDownEnum.MultiColor)
@@ -485,7 +485,7 @@ public class StageData
 			{
 				 
 				PowerDownEnum powerDown = GetPowerDown(i, j);
-				if (powerDown == PowerDownEnum.Flower || (powerDown >= PowerDownEnum.Nest_Yellow && powerDown <= PowerDownEnum.NestAnyColor))
+				if (powerDown == PowerDownEnum.Flower || (powerDown >= PowerDownEnum.Nest1 && powerDown <= PowerDownEnum.Nest6))
 				{
 					SeedAndNestCount++;
 				}
@@ -735,7 +735,7 @@ public class StageData
 		if (CapsConfig.Instance.HardScoresMap.Count > 0)
 		{
 			LevelMapItem item = null;
-			if (LocalUser.Current.GetHardLevel() == EHardLevel.Easy)
+			if (LocalUser.Current.GetHardLevel() == HardLevel.Easy)
 			{
 				if (CapsConfig.Instance.LevelMap.TryGetValue(levelNum.ToString() + "E", out item))
 				{
@@ -743,7 +743,7 @@ public class StageData
 					filename = item.fileName;
 				}
 			}
-			else if (LocalUser.Current.GetHardLevel() >= EHardLevel.Hard)
+			else if (LocalUser.Current.GetHardLevel() >= HardLevel.Hard)
 			{
 				if (CapsConfig.Instance.LevelMap.TryGetValue(levelNum.ToString() + "H", out item))
 				{

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Spine.Unity;
 
 /// <summary>
 /// Plays the failure animation on the girl skeleton, then after one second switches to a looping

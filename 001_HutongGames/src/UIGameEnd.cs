@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameAnalyticsSDK;
 using GameAnalyticsSDK.Wrapper;
-using UI;
 
 /// <summary>
 /// Failure popup that offers to continue the level for coins or with an owned plus-step item, and

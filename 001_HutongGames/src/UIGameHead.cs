@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SmartLocalization;
-using GameData;
-using Assets.Script.Common;
-using GameResources;
-using UI;
-using CapsConst;
 
 /// <summary>
 /// In-game header: collect targets, moves left with a warning animation, energy ring, hammer

@@ -1,7 +1,5 @@
-using AssemblyCSharp;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UICommon;
 public class UIGameMenu : UIWindow
 {
 	UIButton m_musicBtn;

@@ -1,8 +1,6 @@
-using AssemblyCSharp;
 using UnityEngine;
 using System;
 using UnityEngine.SceneManagement;
-using UICommon;
 
 /*
 当我们获得一个collection时弹出的窗口

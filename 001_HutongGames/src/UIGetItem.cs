@@ -1,6 +1,4 @@
-using AssemblyCSharp;
 using System;
-using UICommon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using UnityEngine;
 public class UIGetReward : UIWindow
 {

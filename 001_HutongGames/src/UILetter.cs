@@ -1,5 +1,4 @@
 using System;
-using UICommon;
 using UnityEngine;
 
 public class UILetter : UIDialogScale

@@ -1,5 +1,4 @@
 using System;
-using UICommon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 public class UILoadingGame : UIWindow

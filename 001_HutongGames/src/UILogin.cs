@@ -1,8 +1,6 @@
 using System;
-using AssemblyCSharp;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UICommon;
 
 public class UILogin : UIWindow
 {

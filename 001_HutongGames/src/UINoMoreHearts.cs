@@ -45,7 +45,7 @@ public class UINoMoreHearts : UIWindow
         base.OnShow();
 
         CameraEffectManager.Singleton.BlurGameArea(true, false, true);
-        MapGlobal.Blur();
+        MapGlobal.Blur(true);
 
         // The refill price is read from game item index 10; the purchase handler charges the same
         // entry, so label and charge stay in step.

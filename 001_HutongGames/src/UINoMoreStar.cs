@@ -22,7 +22,7 @@ public class UINoMoreStar : UIWindow
     public override void OnShow()
     {
         base.OnShow();
-        MapGlobal.Blur();
+        MapGlobal.Blur(true);
     }
 
     public override void OnHide()

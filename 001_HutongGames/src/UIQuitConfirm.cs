@@ -40,7 +40,7 @@ public class UIQuitConfirm : UIWindow
     public override void OnShow()
     {
         base.OnShow();
-        MapGlobal.Blur();
+        MapGlobal.Blur(true);
     }
 
     public override void OnHide()

@@ -154,7 +154,7 @@ public class UISetting : UIWindow
             m_soundBtn.normalSprite = "SwitchOff";
         }
 
-        MapGlobal.Blur();
+        MapGlobal.Blur(true);
 
         // The null check covers only the refresh; the logged-in check below uses the instance
         // without one.

@@ -1,4 +1,3 @@
-using PaymentSystem;
 using UnityEngine;
 
 public class UIStore : UIWindow
@@ -142,7 +141,7 @@ public class UIStore : UIWindow
             // app to resume first.
             Timer.AddDelayFunc(5f, () =>
             {
-                GlobalVars.Ads.SetResumeAdOff();
+                GlobalVars.Ads.SetResumeAdOff(false);
             });
 
             SingletonClass<UserData>.Singleton.UploadUserData();

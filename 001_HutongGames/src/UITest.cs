@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Capstones.UnityEngineEx;
 
 using UnityEngine;
 
@@ -166,7 +165,7 @@ public class UITest : UINarrowWindow
 	{
 		int index = int.Parse(m_buildingInput.value);
 		// Indexes outside the building-group enum range are ignored silently.
-		if (index >=0 && index < (int)EBuildingGroup.MAX)
+		if (index >=0 && index < (int)EBuildingGroup.Max)
 		{
 			EBuildingGroup group = (EBuildingGroup)index;
 			bool notEnoughCoin = false;
@@ -226,6 +225,6 @@ public class UITest : UINarrowWindow
 	void OnGetCollectionBtn()
 	{
 		HideWindow();
-		UIGetCollection.Show(int.Parse(m_collectionInput.value));
+		UIGetCollection.Show(int.Parse(m_collectionInput.value), null);
 	}
 }

@@ -1,0 +1,18 @@
+// The build's settings: analytics keys, modes and links. No real keys or store link ship here.
+public class GameEnviroment
+{
+    public static GameEnviroment Instance { get; } = new GameEnviroment();
+
+    public int clientVersionNumber;
+    public bool EnableGA = true;
+    public string GA_GameKey = "";
+    public string GA_SecretKey = "";
+    public string AdjustId = "";
+    public string RateUrl = "";
+    public bool OffLineMode;
+
+    public bool OpenDevModeOnMobile { get; set; }
+    public bool UseShaderEffects { get; set; } = true;
+    public Language CurLanguage { get; set; }
+    public string LanguageStr { get; set; }
+}

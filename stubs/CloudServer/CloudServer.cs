@@ -1,0 +1,260 @@
+// Stand-in for the game's cloud save server (a Kii-style REST back end): answers on 127.0.0.1 the requests of the game's CloudObject and CloudServerCodeEntry, keeping everything in memory.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace StandIn.Cloud
+{
+    public static class CloudServer
+    {
+        private static HttpListener m_listener;
+        // Keyed by bucket path + "/" + object id; user buckets are "users/{userId}/{bucket}".
+        private static Dictionary<string, JObject> m_objects;
+        private static Dictionary<string, byte[]> m_bodies;
+        private static Dictionary<string, string> m_bodyTypes;
+        private static Dictionary<string, string> m_tokenUsers;
+        private static Dictionary<string, string> m_socialUsers;
+
+        /// <summary>
+        /// Starts an empty server on http://127.0.0.1:port/; requests are answered one at a time on
+        /// a thread of its own.
+        /// </summary>
+        public static void Start(int port)
+        {
+            m_objects = new Dictionary<string, JObject>();
+            m_bodies = new Dictionary<string, byte[]>();
+            m_bodyTypes = new Dictionary<string, string>();
+            m_tokenUsers = new Dictionary<string, string>();
+            m_socialUsers = new Dictionary<string, string>();
+            m_listener = new HttpListener();
+            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            m_listener.Start();
+            HttpListener listener = m_listener;
+            Task.Run(() => Serve(listener));
+        }
+
+        public static void Stop()
+        {
+            m_listener.Close();
+            m_listener = null;
+        }
+
+        private static void Serve(HttpListener listener)
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    // Stopped.
+                    return;
+                }
+                try
+                {
+                    Answer(context);
+                }
+                catch (Exception e)
+                {
+                    Reply(context, 500, Error(e.Message));
+                }
+            }
+        }
+
+        // Paths: /api/apps/{app}/server-code/versions/current/{point},
+        // /api/apps/{app}/[users/me/]buckets/{bucket}/objects[/{id}[/body[/publish]]]
+        private static void Answer(HttpListenerContext context)
+        {
+            HttpListenerRequest request = context.Request;
+            string[] parts = request.Url.AbsolutePath.Trim('/').Split('/');
+            string method = request.Headers["X-HTTP-Method-Override"] ?? request.HttpMethod;
+            string user = UserOf(request);
+            MemoryStream input = new MemoryStream();
+            request.InputStream.CopyTo(input);
+            byte[] data = input.ToArray();
+
+            int i = 3;
+            string bucket;
+            if (parts[i] == "server-code")
+            {
+                ServerCode(context, parts[i + 3], user, data);
+                return;
+            }
+            if (parts[i] == "users" && parts[i + 1] == "me")
+            {
+                if (user == null)
+                {
+                    Reply(context, 401, Error("UNAUTHORIZED"));
+                    return;
+                }
+                bucket = "users/" + user + "/" + parts[i + 3];
+                i += 4;
+            }
+            else if (parts[i] == "buckets")
+            {
+                bucket = parts[i + 1];
+                i += 2;
+            }
+            else
+            {
+                Reply(context, 404, Error("NOT_FOUND"));
+                return;
+            }
+
+            // parts[i] is "objects".
+            if (parts.Length == i + 1 && method == "POST")
+            {
+                // Create; "coverid" asks for the signed-in user's id as the object id.
+                JObject fields = Parse(data);
+                string id = fields.Remove("coverid") ? user : Guid.NewGuid().ToString("N");
+                JObject created = Save(bucket + "/" + id, id, user, fields);
+                Reply(context, 201, new JObject { ["objectID"] = id, ["createdAt"] = created["_created"], ["modifiedAt"] = created["_modified"] });
+                return;
+            }
+            string key = bucket + "/" + parts[i + 1];
+            JObject stored;
+            m_objects.TryGetValue(key, out stored);
+            if (stored == null)
+            {
+                Reply(context, 404, Error("OBJECT_NOT_FOUND"));
+                return;
+            }
+            if (parts.Length == i + 2)
+            {
+                switch (method)
+                {
+                    case "GET":
+                        Reply(context, 200, stored);
+                        return;
+                    case "PATCH":
+                        Save(key, null, user, Parse(data));
+                        Reply(context, 200, new JObject { ["_modified"] = stored["_modified"], ["_version"] = stored["_version"] });
+                        return;
+                    case "DELETE":
+                        m_objects.Remove(key);
+                        m_bodies.Remove(key);
+                        Reply(context, 204, null);
+                        return;
+                }
+            }
+            else if (parts.Length == i + 3 && method == "PUT")
+            {
+                m_bodies[key] = data;
+                m_bodyTypes[key] = request.ContentType ?? "application/octet-stream";
+                Reply(context, 200, new JObject { ["modifiedAt"] = Now() });
+                return;
+            }
+            else if (m_bodies.ContainsKey(key))
+            {
+                if (parts.Length == i + 3 && method == "GET")
+                {
+                    Reply(context, 200, m_bodies[key], m_bodyTypes[key]);
+                    return;
+                }
+                if (parts.Length == i + 4 && method == "POST")
+                {
+                    // The published URL is the body's own address.
+                    string url = request.Url.GetLeftPart(UriPartial.Path);
+                    Reply(context, 200, new JObject { ["url"] = url.Substring(0, url.Length - "/publish".Length) });
+                    return;
+                }
+            }
+            Reply(context, 404, Error("NOT_FOUND"));
+        }
+
+        /// <summary>
+        /// "login": the player named by the request's token, the one bound to paras.socialId
+        /// (binding it on first use), or a new player; answers a fresh token and the user id.
+        /// </summary>
+        private static void ServerCode(HttpListenerContext context, string point, string user, byte[] data)
+        {
+            if (point != "login")
+            {
+                Reply(context, 404, Error("ENDPOINT_NOT_FOUND"));
+                return;
+            }
+            string socialId = (string)Parse(data)["socialId"];
+            string bound;
+            if (socialId != null && m_socialUsers.TryGetValue(socialId, out bound))
+            {
+                user = bound;
+            }
+            if (user == null)
+            {
+                user = Guid.NewGuid().ToString("N");
+            }
+            if (socialId != null)
+            {
+                m_socialUsers[socialId] = user;
+            }
+            string token = Guid.NewGuid().ToString("N");
+            m_tokenUsers[token] = user;
+            Reply(context, 200, new JObject { ["userId"] = user, ["token"] = token });
+        }
+
+        // Creates the object when missing, then merges the fields in and stamps it.
+        private static JObject Save(string key, string id, string owner, JObject fields)
+        {
+            JObject stored;
+            if (!m_objects.TryGetValue(key, out stored))
+            {
+                stored = new JObject { ["_id"] = id, ["_owner"] = owner, ["_created"] = Now(), ["_version"] = 0 };
+                m_objects[key] = stored;
+            }
+            foreach (KeyValuePair<string, JToken> field in fields)
+            {
+                stored[field.Key] = field.Value;
+            }
+            stored["_modified"] = Now();
+            stored["_version"] = (int)stored["_version"] + 1;
+            return stored;
+        }
+
+        private static string UserOf(HttpListenerRequest request)
+        {
+            string auth = request.Headers["Authorization"];
+            string user = null;
+            if (auth != null && auth.StartsWith("Bearer "))
+            {
+                m_tokenUsers.TryGetValue(auth.Substring("Bearer ".Length), out user);
+            }
+            return user;
+        }
+
+        private static JObject Parse(byte[] data)
+        {
+            return data.Length == 0 ? new JObject() : JObject.Parse(Encoding.UTF8.GetString(data));
+        }
+
+        private static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        private static JObject Error(string code)
+        {
+            return new JObject { ["errorCode"] = code };
+        }
+
+        private static void Reply(HttpListenerContext context, int status, JObject json)
+        {
+            Reply(context, status, json == null ? new byte[0] : Encoding.UTF8.GetBytes(json.ToString()), "application/json");
+        }
+
+        private static void Reply(HttpListenerContext context, int status, byte[] data, string contentType)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
+            context.Response.ContentLength64 = data.Length;
+            context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for PlayMaker's PlayMakerFSM: the component that owns an Fsm and runs it each frame.
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+public class PlayMakerFSM : MonoBehaviour
+{
+    // An FSM authored in a prefab is engine art: a placeholder FSM has no states and does nothing.
+    public Fsm Fsm { get; } = new Fsm();
+
+    public FsmVariables FsmVariables
+    {
+        get { return Fsm.Variables; }
+    }
+
+    public void SendEvent(string eventName)
+    {
+        Fsm.Event(eventName);
+    }
+
+    private void Start()
+    {
+        Fsm.Owner = gameObject;
+        Fsm.Start();
+    }
+
+    private void Update()
+    {
+        Fsm.Update();
+    }
+}

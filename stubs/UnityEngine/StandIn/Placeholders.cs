@@ -1,0 +1,123 @@
+// Stand-in for Unity's asset data: blank placeholder objects whose serialized references are filled with blanks on demand.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.StandIn
+{
+    internal static class Placeholders
+    {
+        const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const int MaxDepth = 3;
+        static int s_Depth;
+
+        // Unity's rule: public fields, or private ones marked [SerializeField]; never static, readonly, const or [NonSerialized].
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute), false)
+                && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+        }
+
+        // A blank asset as Resources.Load gives it for a path without a text file.
+        internal static Object Asset(Type type, string name)
+        {
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                return new GameObject(name, true, true);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return new GameObject(name, true, true).GetComponent(type);
+            }
+            if (type.IsAbstract)
+            {
+                return null;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                ScriptableObject so = ScriptableObject.CreateInstance(type);
+                so.name = name;
+                Fill(so, null);
+                return so;
+            }
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = name;
+            return blank;
+        }
+
+        internal static void FillReferences(Component c)
+        {
+            Fill(c, c.gameObject);
+        }
+
+        static void Fill(object target, GameObject owner)
+        {
+            if (s_Depth >= MaxDepth)
+            {
+                return;
+            }
+            s_Depth++;
+            try
+            {
+                for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
+                {
+                    foreach (FieldInfo f in t.GetFields(Flags))
+                    {
+                        if (IsSerialized(f) && IsEmpty(f.GetValue(target)))
+                        {
+                            object blank = Blank(f.FieldType, f.Name, owner);
+                            if (blank != null)
+                            {
+                                f.SetValue(target, blank);
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                s_Depth--;
+            }
+        }
+
+        static bool IsEmpty(object value)
+        {
+            return value == null || (value is Object o && o.m_Destroyed);
+        }
+
+        static object Blank(Type type, string name, GameObject owner)
+        {
+            if (type == typeof(string))
+            {
+                return "";
+            }
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (!typeof(Object).IsAssignableFrom(type))
+            {
+                return null;
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                if (owner == null)
+                {
+                    return Asset(type, name);
+                }
+                GameObject child = owner.transform.Find(name, true).gameObject;
+                if (type == typeof(GameObject))
+                {
+                    return child;
+                }
+                return type.IsAbstract ? child.FindComponent(type) : child.GetComponent(type);
+            }
+            return Asset(type, name);
+        }
+    }
+}
