@@ -2,10 +2,23 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using StandIn.Cloud;
 
-static class Program
+public static class Program
 {
+    // Unity's part of the scenes, whose files are not here: the first scene holds the device settings
+    // and the launcher, and the map scene starts MapGlobal on its MapRoot.
+    public static void StartGame()
+    {
+        SceneManager.AddScene("Map", "MapRoot", typeof(MapGlobal));
+        GameObject launcher = new GameObject("Launcher");
+        launcher.AddComponent<CastleEnviroment>();
+        launcher.AddComponent<CastleAppLauncher>();
+    }
+
+
     static void Main(string[] args)
     {
         string data = "data";
@@ -22,11 +35,13 @@ static class Program
             }
         }
         Player.Setup(data, (SystemLanguage)Enum.Parse(typeof(SystemLanguage), lang, true));
-        // The first scene: an empty placeholder scene with the launcher.
-        // new GameObject("Launcher").AddComponent<CastleAppLauncher>();
+        // The cloud save server stand-in, at the address of the CloudUrl setting.
+        CloudServer.Start(8765);
+        StartGame();
         using (TextReader commands = script != null ? File.OpenText(script) : Console.In)
         {
             Player.Run(commands, Console.Out);
         }
+        CloudServer.Stop();
     }
 }

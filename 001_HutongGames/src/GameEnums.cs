@@ -375,6 +375,9 @@ public enum FtueType
 {
     Game,
     Map,
+    // Window hint phases: when the window opens (0) and after it hides (1).
+    MsgBox_Open = 0,
+    MsgBox_Close = 1,
 }
 
 public enum FullScreenADPos

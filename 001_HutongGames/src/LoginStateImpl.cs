@@ -88,7 +88,7 @@ public class LoginStateImpl : LoginState
             {
                 if (FtueManager.Instance != null && FtueManager.Instance.HasFtue())
                 {
-                    List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(tmpwindow.prefabName, 1);
+                    List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(tmpwindow.prefabName, FtueType.MsgBox_Close);
                     if (ftueitems.Count > 0)
                     {
                         FtueManager.Instance.ChangeUIParent(true);

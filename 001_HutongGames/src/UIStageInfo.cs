@@ -25,8 +25,7 @@ public class UIStageInfo : UIWindow
     public override void OnShow()
     {
         base.OnShow();
-        MapGlobal.Blur(true);
-        GetChildComponent<UILabel>("StageNum").text = string.Format(Localization.Get("UILevel"), GlobalVars.CurStageNum);
+        GetChildComponent<UILabel>("StageNum").text = GlobalVars.CurStageNum.ToString();
         List<CollectData> targets = StageData.LoadStageTarget(GlobalVars.CurStageNum);
         for (int i = 0; i < MaxTargets; i++)
         {
@@ -39,12 +38,6 @@ public class UIStageInfo : UIWindow
         }
         SingletonClass<PreGameItem>.Singleton.Clear();
         RefreshPreGameItems();
-    }
-
-    public override void OnHide()
-    {
-        base.OnHide();
-        MapGlobal.Blur(false);
     }
 
     // Closing the retry window gives the level up and goes back to the map.

@@ -38,6 +38,11 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
+            // A placeholder makes the blank children that a lookup by index asks for.
+            while (gameObject.IsPlaceholder && index >= m_Children.Count)
+            {
+                new GameObject("Child" + m_Children.Count, true).transform.SetParent(this, false);
+            }
             return m_Children[index];
         }
 

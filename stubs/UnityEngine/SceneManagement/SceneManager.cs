@@ -1,4 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are placeholders; loads and unloads complete at the end of the frame.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
@@ -9,7 +12,17 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        // Nothing is made: the scene's objects appear on demand through placeholder lookups.
+        // The scene files are not here: a scene is a placeholder whose objects appear on demand through
+        // placeholder lookups. The host names the scripts a scene starts (AddScene): loading the scene puts
+        // them on its tagged root, unloading it destroys that root.
+        private static readonly Dictionary<string, KeyValuePair<string, Type[]>> s_scenes = new Dictionary<string, KeyValuePair<string, Type[]>>();
+        private static readonly Dictionary<string, GameObject> s_roots = new Dictionary<string, GameObject>();
+
+        public static void AddScene(string sceneName, string rootTag, params Type[] scripts)
+        {
+            s_scenes[sceneName] = new KeyValuePair<string, Type[]>(rootTag, scripts);
+        }
+
         public static void LoadScene(string sceneName)
         {
             LoadSceneAsync(sceneName, LoadSceneMode.Single);
@@ -28,13 +41,30 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            op.FinishAtEndOfFrame();
+            StandIn.World.AtEndOfFrame(() =>
+            {
+                if (s_scenes.TryGetValue(sceneName, out KeyValuePair<string, Type[]> scene))
+                {
+                    GameObject root = GameObject.FindGameObjectWithTag(scene.Key);
+                    s_roots[sceneName] = root;
+                    foreach (Type script in scene.Value)
+                    {
+                        root.AddComponent(script);
+                    }
+                }
+                op.Finish();
+            });
             return op;
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
+            if (s_roots.TryGetValue(sceneName, out GameObject root))
+            {
+                s_roots.Remove(sceneName);
+                Object.Destroy(root);
+            }
             op.FinishAtEndOfFrame();
             return op;
         }

@@ -92,7 +92,7 @@ namespace UnityEngine.StandIn
             {
                 return "";
             }
-            if (type.IsArray)
+            if (type.IsArray && type.GetArrayRank() == 1)
             {
                 return Array.CreateInstance(type.GetElementType(), 0);
             }
