@@ -17,9 +17,11 @@ namespace UnityEngine
 
         public float normalizedTime { get; internal set; }
 
+        // The controller is an engine asset that is not here, so it holds no states: until the game
+        // plays a state by name, the animator counts as being in whichever state is asked for.
         public bool IsName(string name)
         {
-            return m_Name != null && (m_Name == name || name.EndsWith("." + m_Name));
+            return m_Name == null || m_Name == name || name.EndsWith("." + m_Name);
         }
     }
 
