@@ -42,6 +42,8 @@ public abstract class Match3Application : BaseApplication
         new RiddleManager();
         LocalUser.Current.InitStatisticsData(DB.GetString("GameStatistics"));
         LocalUser.Current.GameStatistics.Init();
+        // The cloud sign-in starts with the game: the manager signs in on its first frame.
+        CloudLoginManager cloud = CloudLoginManager.Instance;
     }
 
     // Reads back what the game saves but never loads itself.

@@ -17,11 +17,6 @@ namespace HutongGames.PlayMaker
 
         public FsmState ActiveState { get; private set; }
 
-        public IList<FsmState> States
-        {
-            get { return m_states; }
-        }
-
         // The first state added is the start state.
         public FsmState AddState(string name, params FsmStateAction[] actions)
         {
@@ -31,7 +26,7 @@ namespace HutongGames.PlayMaker
             return state;
         }
 
-        public FsmState GetState(string name)
+        private FsmState GetState(string name)
         {
             return m_states.Find(s => s.Name == name);
         }
@@ -100,12 +95,9 @@ namespace HutongGames.PlayMaker
         {
             FsmState state = ActiveState;
             ActiveState = null;
-            if (state != null)
+            foreach (FsmStateAction action in state.Actions)
             {
-                foreach (FsmStateAction action in state.Actions)
-                {
-                    action.OnExit();
-                }
+                action.OnExit();
             }
         }
 

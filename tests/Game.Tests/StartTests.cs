@@ -1,0 +1,26 @@
+using Xunit;
+
+// J1-J3: the launcher loads the game, the title window's LoginBtn leads to the map with the HUD.
+public class StartTests
+{
+    [Fact]
+    public void LoginLeadsToTheMapWithTheHud()
+    {
+        PlayerRun run = PlayerRun.Start(@"frames 10
+show NGUIRootUI/CenterAnchor/UILogin
+click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
+frames 60
+show
+");
+        Assert.Contains("LoginBtn", run.ShownAfter("frames 10"));
+        string map = run.ShownAfter("frames 60");
+        Assert.DoesNotContain("UILogin", map);
+        Assert.Contains("MapRoot [MapGlobal]", map);
+        Assert.Contains("StarNum [UILabel text=\"0\"]", map);
+        Assert.Contains("CoinNum [UILabel text=\"0\"]", map);
+        Assert.Contains("StageNum [UILabel text=\"1\"]", map);
+        Assert.Contains("HeartNum [UILabel text=\"5\"]", map);
+        // Signed in to the cloud save at start: the session token is kept.
+        Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
+    }
+}
