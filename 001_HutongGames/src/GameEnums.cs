@@ -916,7 +916,6 @@ public enum StageType
 {
     Normal,
     Boss,
-    Collecting,
 }
 
 public enum StarterStep

@@ -12,7 +12,8 @@ public class GameEnviroment
     public bool OffLineMode;
 
     public bool OpenDevModeOnMobile { get; set; }
-    public bool UseShaderEffects { get; set; } = true;
+    // Off until the settings switch turns it on (DB "MoreEffect", read by UISetting).
+    public bool UseShaderEffects { get; set; }
     public Language CurLanguage { get; set; }
     public string LanguageStr { get; set; }
 }

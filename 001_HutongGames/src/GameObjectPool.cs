@@ -13,17 +13,17 @@ public class GameObjectPool
         Cache5min,
     }
 
-    private static GameObjectPool s_instance;
+    private static GameObjectPool m_instance;
 
     public static GameObjectPool Instance
     {
         get
         {
-            if (s_instance == null)
+            if (m_instance == null)
             {
-                s_instance = new GameObjectPool();
+                m_instance = new GameObjectPool();
             }
-            return s_instance;
+            return m_instance;
         }
     }
 

@@ -1,13 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// Respawn of special layers (box, cage, cream) on one board. Init empties the pool at the start of
-/// a level; the shipped levels respawn no layers.
+/// Respawn of special layers (box, cage, cream) on one board. The shipped levels respawn no layers,
+/// so a new level has nothing to reset.
 /// </summary>
 public class GameSpecialLayerPool
 {
     private BlockArea m_blockArea;
-    private List<Position> m_respawnPositions = new List<Position>();
 
     public GameSpecialLayerPool(BlockArea blockArea)
     {
@@ -16,6 +13,5 @@ public class GameSpecialLayerPool
 
     public void Init()
     {
-        m_respawnPositions.Clear();
     }
 }

@@ -265,8 +265,7 @@ public class HudManager : SingletonClass<HudManager> {
     /// <summary>
     /// Spawns num particles from the source to the play button. Sources right of screen centre (10
     /// px margin) launch leftward and faster upward. Each later particle starts 50 px/s faster
-    /// horizontally so they spread out. endCb is passed to every particle, so it runs once per
-    /// particle, not once in all.
+    /// horizontally so they spread out. endCb runs once, when the last particle lands.
     /// </summary>
     public void FlyItem(PurchasedItem item, Transform from, int num, System.Action endCb) {
         Camera popupcam = LoginState.Instance.GetPopUpWindow().CurCamera;
@@ -279,6 +278,7 @@ public class HudManager : SingletonClass<HudManager> {
             speedy = 300f;
             dir = -1f;
         }
+        int landed = 0;
         for (int i = 0; i < num; i++) {
             var attr = new FlyAttractor();
             attr.attractor = topos;
@@ -288,7 +288,7 @@ public class HudManager : SingletonClass<HudManager> {
             attr.startAttractWaitTime = UnityEngine.Random.Range(0.2f, 0.4f);
             attr.startSpeed = new Vector2((200 + (50 * i)) * dir, speedy);
             FlyEffectManager.Singleton.AddFlyEffectWithAttractorOnUIReverse(attr, item.ToString(), frompos, () =>{
-                if (endCb != null) endCb();
+                if (++landed == num && endCb != null) endCb();
             });
         }
     }

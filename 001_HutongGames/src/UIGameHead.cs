@@ -252,7 +252,7 @@ public class UIGameHead : UIWindow
         // target2 and the trimmed targets list are local and are not used after this method
         // returns.
         List<CollectData> target2 = new List<CollectData>();
-        if (GameLogic.Singleton.PlayingStageData.GetStageType() == StageType.Collecting)
+        if (GameLogic.Singleton.PlayingStageData.GetStageType() == StageType.Normal)
         {
             for (int i = 0; i < targets.Count; i++)
             {
@@ -330,7 +330,7 @@ public class UIGameHead : UIWindow
 
         // Counts are only shown for collecting stages; other stage types leave the labels
         // unchanged.
-        if(stageType == StageType.Collecting)
+        if(stageType == StageType.Normal)
         {
             for(int i = 0; i < m_curTargets.Length; i++)
             {

@@ -1,7 +1,7 @@
 using System;
 
 // A message pop-up with an OK button (JustOK) or two buttons (LeftOk_RightCancle).
-// Every button closes the box first, then runs its action.
+// A button with an action runs it (the callers' actions close the box); one without closes the box.
 public class UIMessageBox : UIWindow
 {
     public enum ButtonMode
@@ -22,13 +22,13 @@ public class UIMessageBox : UIWindow
     public override void OnCreate()
     {
         base.OnCreate();
-        AddChildComponentMouseClick("OKBtn", () => Close(m_onOk));
-        AddChildComponentMouseClick("LeftBtn", () => Close(m_onLeft));
-        AddChildComponentMouseClick("RightBtn", () => Close(m_onRight));
-        AddChildComponentMouseClick("CloseBtn", () => Close(null));
+        AddChildComponentMouseClick("OKBtn", () => Press(m_onOk));
+        AddChildComponentMouseClick("LeftBtn", () => Press(m_onLeft));
+        AddChildComponentMouseClick("RightBtn", () => Press(m_onRight));
+        AddChildComponentMouseClick("CloseBtn", () => Press(null));
     }
 
-    // The OK button of the next box also runs this.
+    // The OK button of the next box also runs this, before its own action or the close.
     public static void SetMidButtonAction(Action action)
     {
         s_midAction = action;
@@ -45,10 +45,7 @@ public class UIMessageBox : UIWindow
             {
                 midAction();
             }
-            if (onOk != null)
-            {
-                onOk();
-            }
+            box.Press(onOk);
         };
         BaseApplication.BaseSingleton.mCurGameState.PopUpWindow(box);
     }
@@ -79,16 +76,17 @@ public class UIMessageBox : UIWindow
         return box;
     }
 
-    private void Close(Action action)
+    private void Press(Action action)
     {
+        if (action != null)
+        {
+            action();
+            return;
+        }
         State state = BaseApplication.BaseSingleton.mCurGameState;
         if (state.GetPopUpWindow() == this)
         {
             state.ClosePopUpWindow();
-        }
-        if (action != null)
-        {
-            action();
         }
     }
 }

@@ -179,7 +179,8 @@ public static class Util
     }
 
     /// <summary>
-    /// Asks for confirmation, then overwrites the player's server copy with a blank profile.
+    /// Asks for confirmation, then overwrites the player's server copy with a blank profile; the
+    /// local profile stays.
     /// </summary>
     public static void ClearServerDataAlert()
     {
@@ -187,8 +188,11 @@ public static class Util
         UIMessageBox.ShowConfirm("Clear the server data?", true, () =>
         {
             CastleApplication.Singleton.mCurGameState.ClosePopUpWindow();
+            LocalUser local = LocalUser.Current;
+            // The upload reads its values from LocalUser.Current at the call.
             LocalUser.Current = new LocalUser();
             CloudLoginManager.Instance.UploadUserData(null, null);
+            LocalUser.Current = local;
         }, () =>
         {
             CastleApplication.Singleton.mCurGameState.ClosePopUpWindow();

@@ -19,12 +19,26 @@ namespace UnityEngine.StandIn
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
+        // Children of prefabs that the game counts (childCount) instead of looking up, as the asset files have them.
+        static readonly Dictionary<string, string[]> s_CountedChildren = new Dictionary<string, string[]>
+        {
+            { "UIMission", new[] { "Tab/Child0", "Tab/Child1", "Tab/Child2" } },
+        };
+
         // A blank asset as Resources.Load gives it for a path without a text file.
         internal static Object Asset(Type type, string name)
         {
             if (type == typeof(GameObject) || type == typeof(Object))
             {
-                return new GameObject(name, true, true);
+                var go = new GameObject(name, true, true);
+                if (s_CountedChildren.TryGetValue(name, out string[] paths))
+                {
+                    foreach (string path in paths)
+                    {
+                        go.transform.Find(path, true);
+                    }
+                }
+                return go;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {

@@ -62,6 +62,12 @@ namespace UnityEngine.StandIn
         static GameObject Lookup(string path)
         {
             GameObject go = World.FindPath(path, false);
+            if (go == null || !go.activeInHierarchy)
+            {
+                // As a tap, which reaches only what is shown: a shown object of the same path (a row cloned from a hidden template) wins.
+                string[] parts = path.TrimStart('/').Split('/');
+                go = World.Roots.Select(r => FindShown(r.transform, parts, 0)).FirstOrDefault(g => g != null) ?? go;
+            }
             if (go == null)
             {
                 throw new InvalidOperationException("no object at " + path);
@@ -71,6 +77,19 @@ namespace UnityEngine.StandIn
                 throw new InvalidOperationException(path + " is inactive");
             }
             return go;
+        }
+
+        static GameObject FindShown(Transform t, string[] parts, int i)
+        {
+            if (t.gameObject.name != parts[i] || !t.gameObject.activeInHierarchy)
+            {
+                return null;
+            }
+            if (i == parts.Length - 1)
+            {
+                return t.gameObject;
+            }
+            return t.m_Children.Select(c => FindShown(c, parts, i + 1)).FirstOrDefault(g => g != null);
         }
 
         // As NGUI's UICamera: the OnClick message to the object's components, then one frame.

@@ -1,0 +1,245 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// J16-J18, J30, J31, J34: daily reward, settings, language, back key, app pause, developer panel.
+public class AppTests
+{
+    private const string ToMap = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
+
+    // A data folder whose PlayerPrefs.json holds the given JSON object.
+    private static string Seeded(string prefsJson)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefsJson);
+        return dir;
+    }
+
+    private static int YyMmDd(DateTime day)
+    {
+        return day.Year % 100 * 10000 + day.Month * 100 + day.Day;
+    }
+
+    private static int Count(string text, string part)
+    {
+        return Regex.Matches(text, Regex.Escape(part)).Count;
+    }
+
+    // J16: from stage 2 the calendar pops on the map; OK flies day 1's coins to the HUD and stores the day.
+    [Fact]
+    public void DailyRewardOnTheFirstDayGivesDayOneCoins()
+    {
+        PlayerRun run = PlayerRun.Start(ToMap + @"wait 1.5
+show NGUIRootUI/CenterAnchor/UIDailyRewards
+click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
+wait 4
+show NGUIRootUI/CenterAnchor
+", Seeded("{\"StageAvailableCount\": 2}"));
+        string calendar = run.ShownAfter("wait 1.5");
+        Assert.Contains("BoardImg [UISprite spriteName=\"DailyRewardDay1\"]", calendar);
+        Assert.DoesNotContain("CountLabel", calendar);
+        string map = run.ShownAfter("wait 4");
+        Assert.DoesNotContain("UIDailyRewards", map);
+        Assert.Contains("CoinNum [UILabel text=\"100\"]", map);
+        Assert.Equal(100, (int)run.Prefs["Coins"]);
+        // A new streak is counted from 7, so tomorrow is day 2.
+        Assert.Equal(7, (int)run.Prefs["DailyRewardedDay"]);
+        Assert.Equal(YyMmDd(DateTime.Now), (int)run.Prefs["DailyGetRewardDay"]);
+    }
+
+    // J16: claimed yesterday for day 6 -> the six past days show their rewards, day 7 gives coins and two hammers, the window closes once.
+    [Fact]
+    public void DailyRewardStreakContinuesToTheSeventhDay()
+    {
+        string seed = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 12, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now.AddDays(-1)) + "}";
+        PlayerRun run = PlayerRun.Start(ToMap + @"wait 1.5
+show NGUIRootUI/CenterAnchor/UIDailyRewards
+click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
+wait 4
+show NGUIRootUI/CenterAnchor
+", Seeded(seed));
+        string calendar = run.ShownAfter("wait 1.5");
+        Assert.Contains("CountLabel [UILabel text=\"500\"]", calendar);
+        Assert.Contains("RewardIcon [UISprite spriteName=\"ItemInGame_Hammer\"]", calendar);
+        Assert.Contains("BoardImg [UISprite spriteName=\"DailyRewardDay7\"]", calendar);
+        string map = run.ShownAfter("wait 4");
+        Assert.DoesNotContain("UIDailyRewards", map);
+        Assert.Contains("CoinNum [UILabel text=\"1000\"]", map);
+        Assert.Equal("2", ((string)run.Prefs["FreeItems"]).Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
+        Assert.Equal(13, (int)run.Prefs["DailyRewardedDay"]);
+        Assert.Equal(1, Count(run.Output, "Audio: play 27UIOut"));
+    }
+
+    // J16: no calendar when today's reward is taken, nor before stage 2 is open.
+    [Fact]
+    public void NoDailyRewardWhenClaimedTodayOrBeforeStageTwo()
+    {
+        string script = ToMap + "wait 2\nshow NGUIRootUI/CenterAnchor\n";
+        string today = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 8, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now) + "}";
+        Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script, Seeded(today)).ShownAfter("wait 2"));
+        Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script).ShownAfter("wait 2"));
+    }
+
+    // The daily streak rule: the day after a claim continues it, a gap starts the next week, the same day gives nothing.
+    [Fact]
+    public void DailyRewardStreakRule()
+    {
+        LocalUser user = new LocalUser();
+        GameEnviroment.Instance.OffLineMode = false;
+        int index;
+        user.DailyRewardedDay = 10;
+        user.DailyGetRewardDay = YyMmDd(DateTime.Now.AddDays(-1));
+        Assert.True(user.CanGetDailyReward(out index));
+        Assert.Equal(11, index);
+        user.DailyGetRewardDay = YyMmDd(DateTime.Now.AddDays(-3));
+        Assert.True(user.CanGetDailyReward(out index));
+        Assert.Equal(14, index);
+        user.DailyGetRewardDay = YyMmDd(DateTime.Now);
+        Assert.False(user.CanGetDailyReward(out index));
+    }
+
+    // J17: music, sound and effects switches flip their sprites, are saved, and come back after a restart.
+    [Fact]
+    public void SettingsSwitchesAreSavedAndShownAfterARestart()
+    {
+        const string open = "click NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 2\nshow NGUIRootUI/CenterAnchor/UISetting\n";
+        PlayerRun first = PlayerRun.Start(ToMap + open + @"click NGUIRootUI/CenterAnchor/UISetting/Body/Music/MusicBtn
+click NGUIRootUI/CenterAnchor/UISetting/Body/Sound/SoundBtn
+click NGUIRootUI/CenterAnchor/UISetting/Body/AdvanceEffect/AdvanceEffectBtn
+click NGUIRootUI/CenterAnchor/UISetting/RateBtn
+click NGUIRootUI/CenterAnchor/UISetting/CloseBtn
+frames 2
+show NGUIRootUI/CenterAnchor
+");
+        string shown = first.ShownAfter("frames 2");
+        Assert.Contains("AdvanceEffectBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", shown);
+        Assert.Contains("MusicBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOn\"]", shown);
+        Assert.Contains("Audio: stop music MapMusic", first.Output);
+        Assert.Contains("OpenURL:", first.Output);
+        Assert.DoesNotContain("UISetting", first.ShownAfter("click NGUIRootUI/CenterAnchor/UISetting/CloseBtn"));
+        Assert.Equal(0, (int)first.Prefs["Music"]);
+        Assert.Equal(0, (int)first.Prefs["SFX"]);
+        Assert.Equal(1, (int)first.Prefs["MoreEffect"]);
+
+        PlayerRun second = PlayerRun.Start(ToMap + open, first.DataDir);
+        string again = second.ShownAfter("frames 2");
+        Assert.Contains("AdvanceEffectBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOn\"]", again);
+        Assert.Contains("MusicBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
+        Assert.Contains("SoundBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
+        Assert.DoesNotContain("Audio:", second.Output);
+    }
+
+    // J18: the language window (from settings) switches to French, closes, and the choice is used at the next start.
+    [Fact]
+    public void ChangedLanguageIsUsedAtTheNextStart()
+    {
+        PlayerRun first = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+frames 2
+click NGUIRootUI/CenterAnchor/UISetting/LanguageBtn
+click NGUIRootUI/CenterAnchor/UIChangeLanguage/EnglishBtn
+show NGUIRootUI/CenterAnchor
+click NGUIRootUI/CenterAnchor/UIChangeLanguage/FrenchBtn
+frames 3
+show NGUIRootUI/CenterAnchor
+");
+        string picker = first.ShownAfter("click NGUIRootUI/CenterAnchor/UIChangeLanguage/EnglishBtn");
+        Assert.Contains("FrenchBtn", picker);
+        Assert.DoesNotContain("UISetting", picker);
+        string map = first.ShownAfter("frames 3");
+        Assert.DoesNotContain("UIChangeLanguage", map);
+        Assert.Contains("SettingBtn", map);
+        Assert.Equal("French", (string)first.Prefs["MultiLanguageConfig"]);
+
+        PlayerRun second = PlayerRun.Start("frames 10\n", first.DataDir);
+        Assert.Contains("set systemLanguge French", second.Output);
+    }
+
+    // J30: back on the title and with no pop-up hands exit to the ad SDK; with a pop-up it only closes it.
+    [Fact]
+    public void BackKeyClosesThePopUpElseHandsExitToTheAdSdk()
+    {
+        PlayerRun run = PlayerRun.Start(@"frames 10
+back
+click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
+frames 60
+click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+frames 2
+back
+show NGUIRootUI/CenterAnchor
+back
+");
+        Assert.Equal(2, Count(run.Output, "SDKExit()"));
+        Assert.Equal(1, Count(run.Output, "Starter_002_ClickBack"));
+        int closed = run.Output.IndexOf("> show", StringComparison.Ordinal);
+        Assert.Equal(1, Count(run.Output.Substring(0, closed), "SDKExit()"));
+        Assert.DoesNotContain("UISetting", run.ShownAfter("frames 2"));
+    }
+
+    // J31: pause stops the music, resume brings back the map's or the level's; ignored while loading, silent with music off.
+    [Fact]
+    public void PauseStopsTheMusicAndResumeBringsItBack()
+    {
+        PlayerRun run = PlayerRun.Start(@"frames 2
+pause
+resume
+frames 8
+click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
+frames 60
+pause
+resume
+click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+frames 2
+click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
+frames 60
+pause
+resume
+");
+        Assert.Equal(2, Count(run.Output, "Adjust.onPause()"));
+        Assert.Equal(2, Count(run.Output, "Adjust.onResume()"));
+        string[] map = run.Output.Split("> pause");
+        Assert.Contains("Audio: stop music MapMusic", map[2]);
+        Assert.Contains("Audio: music MapMusic", map[2]);
+        Assert.Contains("Audio: stop music match", map[3]);
+        Assert.Contains("> resume\nAudio: music match", map[3]);
+
+        PlayerRun silent = PlayerRun.Start(ToMap + "pause\nresume\n", Seeded("{\"Music\": 0}"));
+        Assert.DoesNotContain("Audio: music", silent.Output);
+        Assert.Contains("Adjust.onResume()", silent.Output);
+    }
+
+    // J34: the developer name opens the test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
+    [Fact]
+    public void DeveloperPanelChangesProgressAndClearsTheSave()
+    {
+        PlayerRun run = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+frames 2
+click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
+frames 2
+type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt ZytShAcK_10_3614
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+click NGUIRootUI/CenterAnchor/UIHud/TestBtn
+type NGUIRootUI/CenterAnchor/UITest/LevelInput 2
+click NGUIRootUI/CenterAnchor/UITest/TestJumpBtn
+click NGUIRootUI/CenterAnchor/UITest/TestAddStar10Btn
+click NGUIRootUI/CenterAnchor/UITest/TestAddStarBtn
+click NGUIRootUI/CenterAnchor/UITest/TestAddCoinBtn
+click NGUIRootUI/CenterAnchor/UITest/CancelBtn
+frames 200
+show NGUIRootUI/CenterAnchor
+click NGUIRootUI/CenterAnchor/UIHud/TestBtn
+click NGUIRootUI/CenterAnchor/UITest/TestClearLocalDataBtn
+click NGUIRootUI/CenterAnchor/UITest/TestPlayBtn
+frames 10
+");
+        string hud = run.ShownAfter("frames 200");
+        Assert.DoesNotContain("UITest", hud);
+        Assert.Contains("StageNum [UILabel text=\"2\"]", hud);
+        Assert.Contains("StarNum [UILabel text=\"11\"]", hud);
+        // 2000 coins for naming the new player, 10000 from the panel.
+        Assert.Contains("CoinNum [UILabel text=\"12000\"]", hud);
+        Assert.Contains("GA: progression Start Stage2", run.Output);
+        Assert.False(run.Prefs.ContainsKey("StageAvailableCount"));
+    }
+}
