@@ -36,7 +36,7 @@ public class AndroidAdapter : IAdsAdapter
 			// saved flag.
 			if (value && !m_hasRemoveAd) {
 				m_hasRemoveAd = true;
-				DB.SetInt ("RemoveAD", 1);
+				DB.SetInt ("AdsRemoved", 1);
 				// erase banner ads right after user bought remove ads item.
 				GlobalVars.Ads.HideBanner ();
 

@@ -413,8 +413,7 @@ public class BuildingManager : SingletonClass<BuildingManager>
 				GroupSelect[item.Key] = 0;
 				BuildingGroups[item.Key].buidingComponent.Unlock();
 
-				// Removes the key from the unlocked-groups set, not from the unlocking dictionary.
-				m_unlockedBuildingGroups.Remove(item.Key);
+				m_unlockingBuildingGroup.Remove(item.Key);
 				SaveData();
 
 				if (b.buildAnim != null)

@@ -8,7 +8,7 @@ using UnityEngine;
 /// Signs the player in to the cloud save server and moves the [CloudSyncFlag] fields of
 /// LocalUser.Current up and down by their CloudKey. Created on first use on a GameObject of its own,
 /// together with the CloudInitializing whose Url comes from the main config's "CloudUrl"; with no
-/// address there the game stays offline. Signs in by itself on its first frame.
+/// address there the game stays offline. Signs in by itself when loading has finished.
 /// </summary>
 public class CloudLoginManager : MonoBehaviour
 {
@@ -20,6 +20,7 @@ public class CloudLoginManager : MonoBehaviour
         .Where(f => f.GetCustomAttribute<CloudSyncFlagAttribute>() != null).ToArray();
 
     private CloudObject m_publicData;
+    private bool m_autoLoginStarted;
 
     public static CloudLoginManager Instance
     {
@@ -65,8 +66,14 @@ public class CloudLoginManager : MonoBehaviour
         init.Url = config.GetStringValue("CloudUrl");
     }
 
-    private void Start()
+    // Signs in once loading has finished: the windows that hear the result refresh the HUD.
+    private void Update()
     {
+        if (m_autoLoginStarted || !Match3Application.Singleton.LoadingFinished)
+        {
+            return;
+        }
+        m_autoLoginStarted = true;
         // Made first so that its handler hears the result; it shows "connecting" as its reconnect
         // button does, and nothing when offline.
         UICloudConnect connect = UIWindowManager.Singleton.GetUIWindow<UICloudConnect>();
@@ -144,8 +151,12 @@ public class CloudLoginManager : MonoBehaviour
                 }
                 else if (refreshState.ResponseCode == 404)
                 {
-                    // No save yet: the first upload creates it under the user id.
+                    // No save yet: the account starts from the local totals, which the first upload
+                    // stores under the user id.
                     GetNewProgress = false;
+                    LocalUser.Current.Star_Server = UserData.Singleton.Star;
+                    LocalUser.Current.Coins_Server = LocalUser.Current.Coins;
+                    LocalUser.Current.Items_Server = DB.GetString("FreeItems");
                     CloudStore.Instance.CurrentUser = userBucket.NewObject();
                     CloudStore.Instance.CurrentUser.CoverIdWithUserId = true;
                 }

@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// A fly-animation preset, set in the CurvesManager prefab and looked up by lower-case curveName.
+/// A fly-animation preset, set in the CurvesManager prefab and looked up by lower-case curveName;
+/// a blank one is the "default" preset: a plain flight that lands.
 /// </summary>
 public class FlyEffectAnimationParameter : MonoBehaviour
 {
-    public string curveName;
+    public string curveName = "default";
     public string shadowImg;
     public string audioName;
-    public float flyDuration;
+    public float flyDuration = 0.5f;
     public float flyDely;
     public float trailingDuration;
     public float movingScaleDuration;
@@ -27,7 +28,7 @@ public class FlyEffectAnimationParameter : MonoBehaviour
     public float arrivedDuration;
     public float audioTime;
     public float callbackTime;
-    public bool useMoving;
+    public bool useMoving = true;
     public bool withCurveFly;
     public bool useMovingScale;
     public bool useMovingRatation;

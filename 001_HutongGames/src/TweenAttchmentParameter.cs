@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TweenAttchmentParameter : MonoBehaviour
 {
-    public string attachName;
+    public string attachName = "default";
     public bool hideSelfOnPlay;
     public bool useAlpha;
     public bool usePos;

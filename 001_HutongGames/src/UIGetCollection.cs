@@ -70,6 +70,7 @@ public class UIGetCollection : UIWindow
 		m_anim2 [1].enabled = false;
 
 		m_body.gameObject.SetActive (true);
+		m_getBtn.isEnabled = true;
 
 	}
 

@@ -112,6 +112,7 @@ public class UINoMoreHearts : UIWindow
         if (PaymentManager.GetInstance().ConsumeCoins(hearts))
         {
             // 购买成功
+            int bought = HeartManager.MaxHeartCount - HeartManager.HeartCount;
             HeartManager.AddHeart(HeartManager.MaxHeartCount);
             HudManager.Instance.RefreshHeart(false);
             HudManager.Instance.RefreshMenu();
@@ -127,10 +128,8 @@ public class UINoMoreHearts : UIWindow
                 CastleApplication.Singleton.mCurGameState.ClosePopUpWindow();
             }
 
-            // The amount reported is the maximum minus the count after the refill, not the number
-            // of hearts bought.
             if (GameEnviroment.Instance.EnableGA)
-                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Heart", HeartManager.MaxHeartCount - HeartManager.HeartCount, "UseItem", "Add5Heart");
+                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, "Heart", bought, "UseItem", "Add5Heart");
         }
         else
         { 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 
@@ -19,9 +20,18 @@ namespace StandIn.Cloud
         private static Dictionary<string, string> m_tokenUsers;
         private static Dictionary<string, string> m_socialUsers;
 
+        // Test hook: saves the server holds when it starts, by a returning player's key (a stored
+        // token or a social account id): each makes a player known by that key whose "UserData"
+        // record has these fields (JSON text).
+        public static readonly Dictionary<string, string> TestSaves = new Dictionary<string, string>();
+
+        // Test hook: while true, every request is answered 503 (server unavailable).
+        public static bool TestDown;
+
         /// <summary>
-        /// Starts an empty server on http://127.0.0.1:port/; requests are answered one at a time on
-        /// a thread of its own.
+        /// Starts the server, empty but for TestSaves, on http://127.0.0.1:port/; requests are answered
+        /// one at a time on a thread of its own. While another run on the machine holds the port,
+        /// waits for it (up to a minute).
         /// </summary>
         public static void Start(int port)
         {
@@ -30,9 +40,28 @@ namespace StandIn.Cloud
             m_bodyTypes = new Dictionary<string, string>();
             m_tokenUsers = new Dictionary<string, string>();
             m_socialUsers = new Dictionary<string, string>();
-            m_listener = new HttpListener();
-            m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            m_listener.Start();
+            foreach (KeyValuePair<string, string> save in TestSaves)
+            {
+                string user = Guid.NewGuid().ToString("N");
+                m_socialUsers[save.Key] = user;
+                m_tokenUsers[save.Key] = user;
+                Save("users/" + user + "/UserData/" + user, user, user, JObject.Parse(save.Value));
+            }
+            for (int tries = 1; ; tries++)
+            {
+                m_listener = new HttpListener();
+                m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                try
+                {
+                    m_listener.Start();
+                    break;
+                }
+                catch (HttpListenerException) when (tries < 600)
+                {
+                    m_listener.Close();
+                    Thread.Sleep(100);
+                }
+            }
             HttpListener listener = m_listener;
             Task.Run(() => Serve(listener));
         }
@@ -72,6 +101,11 @@ namespace StandIn.Cloud
         // /api/apps/{app}/[users/me/]buckets/{bucket}/objects[/{id}[/body[/publish]]]
         private static void Answer(HttpListenerContext context)
         {
+            if (TestDown)
+            {
+                Reply(context, 503, Error("SERVICE_UNAVAILABLE"));
+                return;
+            }
             HttpListenerRequest request = context.Request;
             string[] parts = request.Url.AbsolutePath.Trim('/').Split('/');
             string method = request.Headers["X-HTTP-Method-Override"] ?? request.HttpMethod;

@@ -1,11 +1,16 @@
-// Stand-in for UnityEngine.AndroidJavaClass/AndroidJavaObject: any class name; calls print one line and return defaults.
+// Stand-in for UnityEngine.AndroidJavaClass/AndroidJavaObject: any class name; calls print one line and return defaults or what a test set.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
+        // Test hook: what a call answers instead of the default, by "class.method" (e.g. the ad SDK's
+        // "com.magicseven.lib.SDKAgent.hasVideo" = true makes a video available).
+        public static readonly Dictionary<string, object> TestAnswers = new Dictionary<string, object>();
+
         readonly string m_ClassName;
 
         public AndroidJavaObject(string className, params object[] args)
@@ -24,6 +29,10 @@ namespace UnityEngine
 
         static T Default<T>(string className)
         {
+            if (TestAnswers.TryGetValue(className, out object answer))
+            {
+                return (T)answer;
+            }
             return typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(className) : default(T);
         }
 

@@ -98,7 +98,14 @@ namespace UnityEngine
                     return text;
                 }
             }
-            return StandIn.Placeholders.Asset(type ?? typeof(GameObject), Path.GetFileName(path));
+            Object asset = StandIn.Placeholders.Asset(type ?? typeof(GameObject), Path.GetFileName(path));
+            // A component asset whose authored values the game computes with: its fields from a JSON text asset at the same path.
+            TextAsset values = asset is Component ? LoadText(path) : null;
+            if (values != null)
+            {
+                Newtonsoft.Json.JsonConvert.PopulateObject(values.text, asset);
+            }
+            return asset;
         }
 
         static TextAsset LoadText(string path)

@@ -31,7 +31,7 @@ namespace UnityEngine.StandIn
             if (type == typeof(GameObject) || type == typeof(Object))
             {
                 var go = new GameObject(name, true, true);
-                if (s_CountedChildren.TryGetValue(name, out string[] paths))
+                if (name != null && s_CountedChildren.TryGetValue(name, out string[] paths))
                 {
                     foreach (string path in paths)
                     {
@@ -78,7 +78,8 @@ namespace UnityEngine.StandIn
                 {
                     foreach (FieldInfo f in t.GetFields(Flags))
                     {
-                        if (IsSerialized(f) && IsEmpty(f.GetValue(target)))
+                        // A field hidden from the inspector cannot have been set on the asset, so it keeps its default.
+                        if (IsSerialized(f) && !f.IsDefined(typeof(HideInInspector), true) && IsEmpty(f.GetValue(target)))
                         {
                             object blank = Blank(f.FieldType, f.Name, owner);
                             if (blank != null)

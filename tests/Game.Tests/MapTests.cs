@@ -1,0 +1,498 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using HedgehogTeam.EasyTouch;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// J4-J7, J35: the castle map, its characters, story scenes, renaming and map visuals.
+public class MapTests
+{
+    // Loads the game, its stand-ins, the player and this class afresh, so the game's statics start as in a new process.
+    private class FreshLoad : AssemblyLoadContext
+    {
+        protected override Assembly Load(AssemblyName name)
+        {
+            bool own = name.Name == "Assembly-CSharp" || name.Name == "Stubs" || name.Name == "Player" || name.Name == "Game.Tests";
+            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+
+    // Runs a static method of this class in a fresh load of the game; as with PlayerRun, nothing may throw.
+    private static void InFreshGame(string method)
+    {
+        Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(MapTests).Assembly.Location);
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            tests.GetType(nameof(MapTests)).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", output.ToString());
+    }
+
+    // A fresh data folder holding a saved player (PlayerPrefs JSON).
+    private static string SavedData(string prefs)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs);
+        return dir;
+    }
+
+    // Starts the game on a saved player and presses the title's LoginBtn, as the player does.
+    private static void Login(string prefs)
+    {
+        Player.Setup(SavedData(prefs), SystemLanguage.English);
+        Program.StartGame();
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
+    }
+
+    private static void EnterMap(string prefs)
+    {
+        Login(prefs);
+        Player.Frames(60);
+    }
+
+    // States of an FSM as the map's prefabs hold them, each leading to the next when its actions are done.
+    private static void AddStates(PlayMakerFSM fsm, params (string, FsmStateAction[])[] states)
+    {
+        for (int i = 0; i < states.Length; i++)
+        {
+            FsmState state = fsm.Fsm.AddState(states[i].Item1, states[i].Item2);
+            if (i + 1 < states.Length)
+            {
+                state.AddTransition(Fsm.FinishedEvent, states[i + 1].Item1);
+            }
+        }
+    }
+
+    private static RoleMove Walk(GameObject role, Vector2 target)
+    {
+        return new RoleMove
+        {
+            target = target,
+            speed = 4,
+            roleObject = new FsmOwnerDefault { OwnerOption = OwnerDefaultOption.UseGameObject, GameObject = role },
+            isRouting = true,
+        };
+    }
+
+    private const string SavedPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\"}";
+
+    // EasyTouch makes pinches from two fingers, which the player cannot give.
+    private static void Pinch(string gesture, float delta)
+    {
+        var handler = (Action<Gesture>)typeof(EasyTouch).GetField(gesture, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        handler(new Gesture { deltaPinch = delta });
+        Player.Frames(1);
+    }
+
+    // J4: a swipe pans the map and it glides on, clamped to the map image; a pinch zooms within 0.55-1.0.
+    [Fact]
+    public void SwipePansAndPinchZoomsTheMap()
+    {
+        InFreshGame(nameof(PanAndZoom));
+    }
+
+    private static void PanAndZoom()
+    {
+        EnterMap(SavedPlayer);
+        Transform terrain = GameObject.Find("MapRoot/MapTerrain").transform;
+        MapDrag drag = terrain.GetComponent<MapDrag>();
+        // The scene's art: the screen-sized map root and a 3000x2000 map image.
+        GameObject.Find("MapRoot").GetComponent<RectTransform>().sizeDelta = new Vector2(1136, 640);
+        MapGlobal.StaticTerrainLayer.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(3000, 2000);
+        drag.UpdateZoom();
+        Player.Frames(1);
+        Vector3 start = terrain.localPosition;
+
+        Player.Drag(600, 300, 450, 300);
+        float afterDrag = terrain.localPosition.x;
+        // The drag itself moves it 150 units (640 UI units on a 640-pixel screen); the glide has begun.
+        Assert.InRange(afterDrag, start.x - 190, start.x - 150);
+        Player.Frames(30);
+        Assert.InRange(terrain.localPosition.x, afterDrag - 100, afterDrag - 30);
+        Assert.Equal(start.y, terrain.localPosition.y, 1);
+
+        // Far past the left edge: held where the image's left border meets the screen's.
+        Player.Drag(100, 300, 1100, 300);
+        Player.Frames(30);
+        Assert.Equal(1500 * drag.zoom - 568, terrain.localPosition.x, 1);
+
+        Pinch("On_PinchIn", 10000);
+        Assert.Equal(0.55f, drag.zoom);
+        Assert.Equal(0.55f, terrain.localScale.x);
+        Assert.Equal(1500 * 0.55f - 568, terrain.localPosition.x, 1);
+        Pinch("On_PinchOut", 10000);
+        Assert.Equal(1f, drag.zoom);
+
+        // While the map is disabled (a pop-up or a story) it neither pans nor zooms.
+        MapGlobal.MapEnable = false;
+        Vector3 held = terrain.localPosition;
+        Player.Drag(600, 300, 500, 300);
+        Pinch("On_PinchIn", 10000);
+        Assert.Equal(held, terrain.localPosition);
+        Assert.Equal(1f, drag.zoom);
+    }
+
+    private const string CatChapterPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"CastleMissionMajorProgress\": 4}";
+
+    // J5: the main role walks on walkable cells around the resting cat, then plays its animation; an unreachable spot ends the walk at once.
+    [Fact]
+    public void MainRoleWalksAroundTheCatAndWalls()
+    {
+        InFreshGame(nameof(WalkAroundTheCat));
+    }
+
+    private static void WalkAroundTheCat()
+    {
+        EnterMap(CatChapterPlayer);
+        MainRoleController role = MapGlobal.MainRole;
+        RoleMover mover = role.GetComponent<RoleMover>();
+        role.pos = new Vector2(0, 0);
+        MapGlobal.Cat.pos = new Vector2(3, 0);
+        // A scene's walls beside the cat.
+        RoutingChange walls = new GameObject("Walls").AddComponent<RoutingChange>();
+        walls.disableRouting = new[] { new Vector2(3, 1), new Vector2(3, -1),
+            // and a walled-in yard around (10, 10)
+            new Vector2(9, 9), new Vector2(9, 10), new Vector2(9, 11), new Vector2(10, 9),
+            new Vector2(10, 11), new Vector2(11, 9), new Vector2(11, 10), new Vector2(11, 11) };
+        PlayMakerFSM fsm = new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>();
+        AddStates(fsm,
+            // No way in: the walk ends where it starts.
+            ("Yard", new FsmStateAction[] { Walk(role.gameObject, new Vector2(10, 10)) }),
+            ("Walk", new FsmStateAction[] { Walk(role.gameObject, new Vector2(6, 0)) }),
+            ("Sit", new FsmStateAction[] { new RoleAnimation { roleObject = role.gameObject, anim = EMainRoleAnimation.sit, waitTime = 3f } }),
+            ("Rest", new FsmStateAction[0]));
+        Player.Frames(5);
+
+        Assert.Equal((int)EMainRoleAnimation.walk, role.CurrentAnimation);
+        Assert.Equal(4f, mover.SPEED);
+        foreach (Position cell in mover.routing)
+        {
+            Assert.False(cell.x == 3 && cell.y >= -1 && cell.y <= 1, "route through " + cell.x + "," + cell.y);
+        }
+        Player.Wait(4);
+        Assert.Equal(new Vector2(6, 0), role.pos);
+        Assert.Equal(1f, mover.SPEED);
+        Assert.Equal("Sit", fsm.Fsm.ActiveState.Name);
+        Assert.Equal((int)EMainRoleAnimation.sit, role.CurrentAnimation);
+        Player.Wait(2);
+        Assert.Equal("Rest", fsm.Fsm.ActiveState.Name);
+    }
+
+    // J5: the cat keeps off the cells the walking main role is about to cross.
+    [Fact]
+    public void CatRoutesAroundTheWalkingRole()
+    {
+        InFreshGame(nameof(CatAvoidsTheRole));
+    }
+
+    private static void CatAvoidsTheRole()
+    {
+        EnterMap(CatChapterPlayer);
+        MapGlobal.MainRole.pos = new Vector2(0, 0);
+        MapGlobal.Cat.pos = new Vector2(3, 3);
+        AddStates(new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>(),
+            ("Walk", new FsmStateAction[] { Walk(MapGlobal.MainRole.gameObject, new Vector2(6, 0)) }));
+        Player.Frames(3);
+        AddStates(new GameObject("FSMCatIdle").AddComponent<PlayMakerFSM>(),
+            ("Walk", new FsmStateAction[] { Walk(MapGlobal.Cat.gameObject, new Vector2(3, -3)) }));
+        Player.Frames(3);
+
+        RoleMover role = MapGlobal.MainRole.GetComponent<RoleMover>();
+        RoleMover cat = MapGlobal.Cat.GetComponent<RoleMover>();
+        Assert.NotEmpty(cat.routing);
+        foreach (Position cell in cat.routing)
+        {
+            Assert.DoesNotContain(cell, role.routing.GetRange(role.routingIndex, role.routing.Count - role.routingIndex));
+        }
+        Player.Wait(6);
+        Assert.Equal(new Vector2(3, -3), MapGlobal.Cat.pos);
+    }
+
+    // J5: from chapter 2's fourth mission the cat lives on the map beside the main role, each with its idle behaviour; the map greets the player once.
+    [Fact]
+    public void MapShowsTheRoleAndTheCatWithTheirIdleBehaviour()
+    {
+        PlayerRun run = PlayerRun.Start(@"frames 10
+click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
+frames 60
+show MapRoot/MapTerrain
+show Login(Clone)
+", SavedData(CatChapterPlayer));
+        string map = run.ShownAfter("frames 60");
+        Assert.Contains("FSMMainRoleIdle(Clone) [PlayMakerFSM]", map);
+        Assert.Contains("Cat(Clone) [CatController, CatMover, Animator]", map);
+        Assert.Contains("FSMCatIdle(Clone) [PlayMakerFSM]", map);
+        // J35: a device with shader level 50 draws the roles' high-quality shadows.
+        Assert.Contains("highPerformanceShadow", map);
+        Assert.DoesNotContain("lowPerformanceShadow", map);
+        Assert.Contains("Login(Clone) [PlayMakerFSM]", run.Output);
+    }
+
+    // J5: a building's reaction waits while another plays, then starts 3 s after it ends, walking to the building's spot.
+    [Fact]
+    public void BuildingReactionWaitsForTheCurrentOne()
+    {
+        InFreshGame(nameof(QueueReaction));
+    }
+
+    private static void QueueReaction()
+    {
+        EnterMap(SavedPlayer);
+        BuildingFeedback tapped = new GameObject("Bakery").AddComponent<BuildingFeedback>();
+        tapped.fsmName = "Bakery";
+        tapped.moveDestination = new Vector2(4, 5);
+        int id = SingletonClass<FeedbackManager>.Singleton.AddFeedback(tapped);
+        Assert.Equal(id, SingletonClass<FeedbackManager>.Singleton.AddFeedback(tapped));
+        tapped.OnFeedback(id);
+        Player.Wait(4);
+        // The login greeting is still playing.
+        Assert.DoesNotContain("Bakery(Clone)", Player.Show());
+
+        UnityEngine.Object.Destroy(GameObject.Find("Login(Clone)"));
+        Player.Wait(2.5f);
+        Assert.DoesNotContain("Bakery(Clone)", Player.Show());
+        Player.Wait(1);
+        PlayMakerFSM reaction = GameObject.Find("Bakery(Clone)").GetComponent<PlayMakerFSM>();
+        Assert.Equal(new Vector2(4, 5), reaction.FsmVariables.FindFsmVector2("Destination").Value);
+    }
+    // J6: a new player's "NewPlayer" story plays (HUD away, camera zoomed, the role walks, talks and acts),
+    // then the HUD and the role's idle behaviour return and the mission window pops.
+    [Fact]
+    public void NewPlayerStoryPlaysAndGivesTheMapBack()
+    {
+        InFreshGame(nameof(PlayNewPlayerStory));
+    }
+
+    private static void PlayNewPlayerStory()
+    {
+        Login("{}");
+        while (SingletonClass<StoryManager>.Singleton.CurrentStory != "NewPlayer")
+        {
+            Player.Frames(1);
+        }
+        GameObject story = GameObject.Find("NewPlayer(Clone)");
+        GameObject role = MapGlobal.MainRole.gameObject;
+        // The role's speech bubble as its prefab holds it: short, middle and long text boxes.
+        GameObject bubble = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/UI/RoleDialog"));
+        MainRoleDialog dialog = bubble.GetComponent<MainRoleDialog>();
+        dialog.roleTransform = role.transform;
+        dialog.labelTypes = new UnityEngine.UI.Text[3];
+        for (int i = 0; i < 3; i++)
+        {
+            dialog.labelTypes[i] = bubble.transform.FindChild("Box" + i + "/Text").GetComponent<UnityEngine.UI.Text>();
+        }
+        MapGlobal.MainRole.dialogTrans = bubble.transform;
+        // The story prefab's FSM.
+        AddStates(story.GetComponent<PlayMakerFSM>(),
+            ("Start", new FsmStateAction[] { new FsmStoryStart { cameraZoom = 0.8f } }),
+            ("Walk", new FsmStateAction[] { Walk(role, new Vector2(2, 30)) }),
+            ("Talk", new FsmStateAction[] { new RoleDialog { roleObject = role, dialog = "Welcome to the castle!" } }),
+            ("Greet", new FsmStateAction[] { new RoleAnimation { roleObject = role, anim = EMainRoleAnimation.greeting, waitTime = 1f } }),
+            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
+        Player.Frames(5);
+
+        Assert.False(MapGlobal.MapEnable);
+        Assert.Equal(0.8f, MapGlobal.MapTerrain.localScale.x);
+        Assert.Equal(AnimationOrTween.Direction.Reverse, GameObject.Find("NGUIRootUI/CenterAnchor/UIHud/TopLeft").GetComponent<TweenPosition>().direction);
+        Assert.Null(MapGlobal.MainRole.idleFsm);
+        Player.Wait(3);
+        Assert.Equal(new Vector2(2, 30), MapGlobal.MainRole.pos);
+        Assert.Equal((int)EMainRoleAnimation.greeting, MapGlobal.MainRole.CurrentAnimation);
+        string said = Player.Show(bubble.name);
+        Assert.Contains("Box2\n    Text [Text text=\"Welcome to the castle!\"]", said);
+        Assert.DoesNotContain("Box0", said);
+        Player.Wait(2);
+
+        string shown = Player.Show();
+        Assert.DoesNotContain("NewPlayer(Clone)", shown);
+        Assert.Equal(AnimationOrTween.Direction.Forward, GameObject.Find("NGUIRootUI/CenterAnchor/UIHud/TopLeft").GetComponent<TweenPosition>().direction);
+        Assert.NotNull(MapGlobal.MainRole.idleFsm);
+        Assert.Equal("", SingletonClass<StoryManager>.Singleton.CurrentStory);
+        Assert.Contains("\n    UIMission", shown);
+    }
+
+    // J6: the story of a chapter's last mission ends with the chapter reward, and its mission callback runs once.
+    [Fact]
+    public void LastMissionStoryEndsWithTheChapterReward()
+    {
+        InFreshGame(nameof(PlayLastMissionStory));
+    }
+
+    private static void PlayLastMissionStory()
+    {
+        EnterMap(SavedPlayer);
+        int called = 0;
+        Assert.True(SingletonClass<StoryManager>.Singleton.StartStory(1, 501, () => called++));
+        AddStates(GameObject.Find("1-5-1(Clone)").GetComponent<PlayMakerFSM>(),
+            ("Start", new FsmStateAction[] { new FsmStoryStart() }),
+            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
+        Player.Frames(10);
+
+        Assert.Equal(1, called);
+        Assert.Equal(-1, SingletonClass<StoryManager>.Singleton.CurrentChapter);
+        string reward = Player.Show("NGUIRootUI/CenterAnchor/UIGetReward");
+        Assert.Contains("Title [UISprite spriteName=\"TheEndOfToday-English\"]", reward);
+        Assert.Contains("Num [UILabel text=\"100\"]", reward);
+    }
+
+    // J6: in fast story mode (the developer panel's switch) role actions end at once instead of waiting for the walk or the animation.
+    [Fact]
+    public void FastStoryDoesNotWaitForRoleActions()
+    {
+        InFreshGame(nameof(PlayFastStory));
+    }
+
+    private static void PlayFastStory()
+    {
+        EnterMap(SavedPlayer);
+        SingletonClass<StoryManager>.Singleton.FastStory = true;
+        int called = 0;
+        GameObject role = MapGlobal.MainRole.gameObject;
+        SingletonClass<StoryManager>.Singleton.StartStory(1, 101, () => called++);
+        AddStates(GameObject.Find("1-1-1(Clone)").GetComponent<PlayMakerFSM>(),
+            ("Walk", new FsmStateAction[] { Walk(role, new Vector2(20, 20)) }),
+            ("Wave", new FsmStateAction[] { new RoleAnimation { roleObject = role, anim = EMainRoleAnimation.greeting, waitTime = 10f } }),
+            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
+        Player.Frames(3);
+
+        Assert.Equal(1, called);
+        Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
+    }
+
+    private const string OpenRename = @"frames 10
+click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
+frames 60
+click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+frames 30
+click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
+frames 30
+";
+
+    // J7: in the new player's first story the player names themself from Settings; the name is kept and coins are topped up to 2000.
+    [Fact]
+    public void NewPlayerNamesThemselfAndGetsStartingCoins()
+    {
+        PlayerRun run = PlayerRun.Start(OpenRename + @"type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Kitty
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+frames 90
+show NGUIRootUI/CenterAnchor
+");
+        string shown = run.ShownAfter("frames 90");
+        Assert.DoesNotContain("UIChangeName", shown);
+        Assert.Contains("CoinNum [UILabel text=\"2000\"]", shown);
+        Assert.Equal("Kitty", (string)run.Prefs["DisplayName"]);
+        Assert.Equal(2000, (int)run.Prefs["Coins"]);
+    }
+
+    // J7: names of 3-16 characters without forbidden words or "user" are taken; outside the first story no coins are added.
+    [Fact]
+    public void RenameRefusesBadNamesAndGivesNoCoinsLater()
+    {
+        PlayerRun run = PlayerRun.Start(OpenRename + @"type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Al
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+show NGUIRootUI/CenterAnchor/UIChangeName/MessageLabel
+type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt BigAdmin
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+show NGUIRootUI/CenterAnchor/UIChangeName/MessageLabel
+type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt user77
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+show NGUIRootUI/CenterAnchor/UIChangeName/MessageLabel
+type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Bobby
+click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
+frames 90
+show NGUIRootUI/CenterAnchor
+", SavedData("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"Coins\": 500}"));
+        Assert.Contains("\"ChangeNameCount\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Al"));
+        Assert.Contains("\"ChangeNameForbid\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt BigAdmin"));
+        Assert.Contains("\"ChangeNameNoDefault\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt user77"));
+        Assert.DoesNotContain("UIChangeName", run.ShownAfter("frames 90"));
+        Assert.Equal("Bobby", (string)run.Prefs["DisplayName"]);
+        Assert.Equal(500, (int)run.Prefs["Coins"]);
+    }
+
+    // J7: the cat is named in a window that cannot be closed without a name; the name is kept.
+    [Fact]
+    public void CatIsNamedBeforeTheWindowCloses()
+    {
+        InFreshGame(nameof(NameTheCat));
+    }
+
+    private static void NameTheCat()
+    {
+        EnterMap(SavedPlayer);
+        int closed = 0;
+        UIChangeName.Show(() => closed++, true);
+        Player.Frames(30);
+        Assert.Contains("RoleTxt [UILabel text=\"Cat\"]", Player.Show("NGUIRootUI/CenterAnchor/UIChangeName"));
+        Player.Back();
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/CloseBtn");
+        Player.Frames(30);
+        Assert.Equal(0, closed);
+        Player.Type("NGUIRootUI/CenterAnchor/UIChangeName/NameTxt", "Tom");
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/OKBtn");
+        Player.Frames(30);
+
+        Assert.Equal(1, closed);
+        Assert.DoesNotContain("UIChangeName", Player.Show("NGUIRootUI/CenterAnchor"));
+        Assert.Equal("Tom", PlayerPrefs.GetString("CatName"));
+        Assert.Equal("Tom", LocalUser.Current.CatName);
+    }
+
+    // J35: the map shows the current chapter's mask, and jungle obstacles keep their shown and cleared state across sessions.
+    [Fact]
+    public void MapShowsChapterMaskAndSavedJungle()
+    {
+        InFreshGame(nameof(ShowMaskAndJungle));
+    }
+
+    private static Jungle SceneJungle(int id)
+    {
+        // A jungle obstacle as the map scene holds it, with its view.
+        GameObject obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/Jungle/Jungle"));
+        obj.transform.parent = MapGlobal.MapTerrain;
+        Jungle jungle = obj.GetComponent<Jungle>();
+        jungle.id = id;
+        return jungle;
+    }
+
+    private static void ShowMaskAndJungle()
+    {
+        EnterMap("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"JungleShow\": \"1|2\", \"JungleClear\": \"2\"}");
+        UnityEngine.UI.RawImage[] masks = new UnityEngine.UI.RawImage[3];
+        for (int i = 0; i < masks.Length; i++)
+        {
+            masks[i] = new GameObject("Mask" + i).AddComponent<UnityEngine.UI.RawImage>();
+        }
+        MapMaskManager.Singleton.SetMask(masks);
+        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(masks, m => m.gameObject.activeSelf));
+
+        Jungle[] jungles = { SceneJungle(1), SceneJungle(2), SceneJungle(3) };
+        Player.Frames(1);
+        Assert.Equal(new[] { true, false, false }, Array.ConvertAll(jungles, j => j.view.activeSelf));
+        JungleManager.Singleton.Clear(1);
+        JungleManager.Singleton.Show(3);
+        JungleManager.Singleton.SaveData();
+        Assert.Equal(new[] { false, false, true }, Array.ConvertAll(jungles, j => j.view.activeSelf));
+        Assert.Equal("2|1", PlayerPrefs.GetString("JungleClear"));
+        Assert.Equal("1|2|3", PlayerPrefs.GetString("JungleShow"));
+    }
+}

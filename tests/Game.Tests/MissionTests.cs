@@ -1,0 +1,473 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using System.Threading;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+// J8, J10-J15: chapter missions, collection album, memory puzzle, selection quiz, buildings, rewards.
+// Stories are placeholders whose FSM never ends; the in-process tests play a story's actions as its FSM would.
+public class MissionTests
+{
+    private const string ToMissions = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n"
+        + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
+    private const string Row = "NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn";
+
+    private static string Seeded(string prefsJson)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefsJson);
+        return dir;
+    }
+
+    // J8: a star mission's stars fly off the HUD, are spent and start its story; the mission window closes.
+    [Fact]
+    public void SpendingStarsOnAMissionStartsItsStory()
+    {
+        PlayerRun run = PlayerRun.Start(ToMissions + "show NGUIRootUI/CenterAnchor/UIMission\nclick " + Row + "\nwait 3\nshow NGUIRootUI/CenterAnchor\n",
+            Seeded("{\"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"CastleMissionFinished\": \"101\"}"));
+        string board = run.ShownAfter("frames 30");
+        Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", board);
+        Assert.Contains("ProgressTxt [UILabel text=\"14%\"]", board);
+        Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-1-2\"]", board);
+        Assert.Contains("TypeIcon [UISprite spriteName=\"Star\"]", board);
+        Assert.Contains("NumTxt [UILabel text=\"1\"]", board);
+        Assert.Contains("Audio: play 30StarFlyEnd", run.Output);
+        Assert.Contains("GA: design Mission:Finish1-102", run.Output);
+        Assert.DoesNotContain("UIMission", run.ShownAfter("wait 3"));
+        Assert.Equal(4, (int)run.Prefs["UserDataStar"]);
+    }
+
+    // J8: with too few stars nothing is spent; the prompt's Play opens the newest stage.
+    [Fact]
+    public void TooFewStarsOffersTheNewestStage()
+    {
+        PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nframes 30\nshow NGUIRootUI/CenterAnchor\n"
+            + "click NGUIRootUI/CenterAnchor/UINoMoreStar/PlayBtn\nframes 30\nshow NGUIRootUI/CenterAnchor\n",
+            Seeded("{\"CastleMissionFinished\": \"101\"}"));
+        Assert.Contains("UINoMoreStar", run.ShownAfter("frames 30"));
+        string stage = run.ShownAfter("click NGUIRootUI/CenterAnchor/UINoMoreStar/PlayBtn");
+        Assert.DoesNotContain("UINoMoreStar", stage);
+        Assert.Contains("UIStageInfo", stage);
+        Assert.DoesNotContain("Mission:Finish", run.Output);
+    }
+
+    // J8: a timed mission counts down after its stars are spent; skipping it costs its coins, or opens the store when short.
+    [Fact]
+    public void TimedMissionIsSkippedForCoinsOrOpensTheStore()
+    {
+        string script = ToMissions + "click " + Row + "\nwait 3\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 31\n"
+            + "show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List\nclick " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor\n";
+        string seed = "{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": COINS, \"UserDataCoin_LocalChange\": COINS}";
+        PlayerRun rich = PlayerRun.Start(script, Seeded(seed.Replace("COINS", "500")));
+        string row = rich.ShownAfter("frames 31");
+        Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", row);
+        Assert.Contains("ActionTxt [UILabel text=\"Finish\"]", row);
+        Assert.Contains("TypeIcon [UISprite spriteName=\"Coin\"]", row);
+        Assert.Contains("NumTxt [UILabel text=\"100\"]", row);
+        Assert.Contains("GA: design Mission:Finish1-401", rich.Output);
+        Assert.Contains("CoinNum [UILabel text=\"400\"]", rich.ShownAfter("frames 32"));
+        Assert.Equal(400, (int)rich.Prefs["Coins"]);
+
+        PlayerRun poor = PlayerRun.Start(script, Seeded(seed.Replace("COINS", "50")));
+        Assert.Contains("UIStore", poor.ShownAfter("frames 32"));
+        Assert.DoesNotContain("Mission:Finish1-401", poor.Output);
+        Assert.Equal(50, (int)poor.Prefs["Coins"]);
+    }
+
+    // J12: a wrong answer costs the mission's stars and stays greyed; the right one finishes the mission.
+    [Fact]
+    public void SelectionQuizWrongAnswerCostsStarsRightAnswerFinishes()
+    {
+        string answer = "NGUIRootUI/CenterAnchor/UIMissionSelect/Answer/3A/Child";
+        PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nframes 31\nshow NGUIRootUI/CenterAnchor\n"
+            + "click " + answer + "0/SelBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n"
+            + "click " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor/UIMissionSelect\nclick " + answer + "1/SelBtn\nframes 30\n",
+            Seeded("{\"CastleMissionMajorProgress\": 2, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}"));
+        string quiz = run.ShownAfter("frames 31");
+        Assert.Contains("Title [UILabel text=\"QA1-2-1Title\"]", quiz);
+        Assert.Contains("QuestionImg [UISprite spriteName=\"QA1-2-1Image\"]", quiz);
+        Assert.Contains("Content [UILabel text=\"QA1-2-1Answer3\"]", quiz);
+        Assert.Contains("DialogTxt [UILabel text=\"QA1-2-1Dialog\"", quiz);
+        Assert.Contains("NameL [UILabel text=\"Rita\"]", quiz);
+        string again = run.ShownAfter("frames 32");
+        Assert.Contains("Child0\n        Content [UILabel text=\"QA1-2-1Answer1\"]\n        WrongBG", again);
+        Assert.Contains("GA: design Mission:Finish1-201", run.Output);
+        Assert.Equal(3, (int)run.Prefs["UserDataStar"]);
+        Assert.False(run.Prefs.ContainsKey("SelectMission"));
+    }
+
+    // J10: the album shows two collectibles a page; the collect popup records a new one and collects again the second time it opens.
+    [Fact]
+    public void CollectionAlbumPagesAndCollectPopup()
+    {
+        string collect = "click NGUIRootUI/CenterAnchor/UIHud/TestBtn\ntype NGUIRootUI/CenterAnchor/UITest/CollectionInput ID\n"
+            + "click NGUIRootUI/CenterAnchor/UITest/GetCollectionBtn\nframes 5\nshow NGUIRootUI/CenterAnchor/UIGetCollection\n"
+            + "click NGUIRootUI/CenterAnchor/UIGetCollection/GetBtn\nwait WAIT\n";
+        PlayerRun run = PlayerRun.Start(ToMissions + "click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1\nshow NGUIRootUI/CenterAnchor/UIMission\n"
+            + "click NGUIRootUI/CenterAnchor/UIMission/CollectionBoard/RightBtn\nshow NGUIRootUI/CenterAnchor/UIMission\n"
+            + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 2\n"
+            + "click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn\nframes 2\ntype NGUIRootUI/CenterAnchor/UIChangeName/NameTxt ZytShAcK_10_3614\n"
+            + "click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn\n" + collect.Replace("ID", "4").Replace("WAIT", "4") + collect.Replace("ID", "2").Replace("WAIT", "5")
+            + "show NGUIRootUI/CenterAnchor\n", Seeded("{\"CollectionCollected\": \"1|2|3\"}"));
+        string page1 = run.ShownAfter("click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1");
+        Assert.Contains("Name [UILabel text=\"CollectionName1\"]", page1);
+        Assert.Contains("CollectionImg [UISprite spriteName=\"Collection2\"]", page1);
+        Assert.DoesNotContain("LeftBtn", page1);
+        Assert.Contains("RightBtn", page1);
+        string page2 = run.ShownAfter("click NGUIRootUI/CenterAnchor/UIMission/CollectionBoard/RightBtn");
+        Assert.Contains("Name [UILabel text=\"CollectionName3\"]", page2);
+        Assert.DoesNotContain("Page2", page2);
+        Assert.DoesNotContain("RightBtn", page2);
+        Assert.Contains("LeftBtn", page2);
+        Assert.Contains("Title [UILabel text=\"CollectionName4\"]", run.ShownAfter("type NGUIRootUI/CenterAnchor/UITest/CollectionInput 4"));
+        Assert.DoesNotContain("UIGetCollection", run.ShownAfter("wait 5"));
+        Assert.Equal("1|2|3|4", (string)run.Prefs["CollectionCollected"]);
+    }
+
+    // Loads the game, its stand-ins, the player and this class afresh, so the game's statics start as in a new process.
+    private class FreshLoad : AssemblyLoadContext
+    {
+        protected override Assembly Load(AssemblyName name)
+        {
+            bool own = name.Name == "Assembly-CSharp" || name.Name == "Stubs" || name.Name == "Player" || name.Name == "Game.Tests";
+            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+
+    private static void InFreshGame(string body)
+    {
+        Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(MissionTests).Assembly.Location);
+        try
+        {
+            tests.GetType(nameof(MissionTests)).GetMethod(nameof(RunBody), BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { body });
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+    }
+
+    private static StringWriter s_log;
+
+    private static void RunBody(string body)
+    {
+        TextWriter console = Console.Out;
+        s_log = new StringWriter();
+        Console.SetOut(s_log);
+        try
+        {
+            typeof(MissionTests).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", s_log.ToString());
+        Assert.DoesNotContain("error:", s_log.ToString());
+    }
+
+    // Starts the game on a saved player and goes to the map, as the player does.
+    private static void StartGame(string prefsJson)
+    {
+        Player.Setup(Seeded(prefsJson), SystemLanguage.English);
+        Program.StartGame();
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
+        Player.Frames(60);
+    }
+
+    // The map scene's building markers, which the placeholder map lacks.
+    private static void PlaceBuildings(params EBuildingGroup[] groups)
+    {
+        foreach (EBuildingGroup group in groups)
+        {
+            var mark = new GameObject(group + "Mark");
+            mark.transform.SetParent(MapGlobal.MapTerrain, false);
+            mark.AddComponent<BuildingMark>().buildingGroup = group;
+        }
+        Player.Frames(2);
+    }
+
+    // Plays the running story as its FSM would: one state a given action, each leading to the next when it finishes.
+    private static void PlayStory(params FsmStateAction[] actions)
+    {
+        var story = (GameObject)typeof(StoryManager).GetField("m_curFsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StoryManager.Singleton);
+        Fsm fsm = story.GetComponent<PlayMakerFSM>().Fsm;
+        for (int i = 0; i < actions.Length; i++)
+        {
+            FsmState state = fsm.AddState("S" + i, actions[i]);
+            if (i + 1 < actions.Length)
+            {
+                state.AddTransition(Fsm.FinishedEvent, "S" + (i + 1));
+            }
+        }
+        fsm.Start();
+        Player.Frames(2);
+    }
+
+    // A click on the index-th shown "Item" row in list (rows are clones of one hidden template), or on its child.
+    private static void ClickRow(string list, int index, string child = "")
+    {
+        int n = 0;
+        foreach (Transform row in GameObject.Find("NGUIRootUI/CenterAnchor/" + list).transform)
+        {
+            if (row.name == "Item" && row.gameObject.activeInHierarchy && n++ == index)
+            {
+                row.Find(child).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                Player.Frames(1);
+                return;
+            }
+        }
+        throw new InvalidOperationException("no row " + index + " in " + list);
+    }
+
+    private static string Center()
+    {
+        return Player.Show("NGUIRootUI/CenterAnchor");
+    }
+
+    // J11, J15: a wrong building on the memory page opens the style chooser; the right style finishes the memory, whose story ends with its reward.
+    [Fact]
+    public void MemoryPuzzleFinishesAfterRestylingAndGivesItsReward()
+    {
+        InFreshGame(nameof(MemoryPuzzle));
+    }
+
+    private static void MemoryPuzzle()
+    {
+        StartGame("{\"CastleMissionMajorProgress\": 3}");
+        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.StreetLight, EBuildingGroup.Chair);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Assert.Contains("ActionTxt2 [UILabel text=\"recall\"]", Center());
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        string page = Center();
+        Assert.Contains("Desc [UILabel text=\"MemoryMissionDesc1\"]", page);
+        Assert.Contains("Item [UIButton, UISprite spriteName=\"StreetLight_0\", UIEventListener]\n          Wrong", page);
+        ClickRow("UIMission/MemoryBoard/ItemList", 1);
+        Player.Frames(30);
+        string chooser = Center();
+        Assert.DoesNotContain("UIMission", chooser);
+        Assert.Contains("Icon [UISprite spriteName=\"StreetLight_3\"]", chooser);
+        ClickRow("UIChangeBuilding", 1);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
+        Player.Frames(30);
+        string finished = Center();
+        Assert.Contains("Desc [UILabel text=\"MemoryMissionDescFinish1\"]", finished);
+        Assert.DoesNotContain("Finger", finished);
+        Assert.Contains("GA: design Mission:Finish1-301", s_log.ToString());
+        Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
+
+        PlayStory(new FsmStoryFinish());
+        string reward = Center();
+        Assert.Contains("Title [UISprite spriteName=\"MemoryPrise-English\"]", reward);
+        Assert.Contains("Num [UILabel text=\"50\"]", reward);
+        Assert.Contains("Icon [UISprite spriteName=\"ItemInGame_Hammer\"]", reward);
+        Assert.Equal("0", PlayerPrefs.GetString("MemoryMissionFinished"));
+        Player.Click("NGUIRootUI/CenterAnchor/UIGetReward/CloseBtn");
+        Player.Wait(20);
+        string back = Center();
+        Assert.DoesNotContain("UIGetReward", back);
+        Assert.Contains("UIMission", back);
+        Assert.Equal(50, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal("1", PlayerPrefs.GetString("FreeItems").Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
+    }
+
+    // J13: a story unlocks a building group with several styles: the player previews them and the chosen one is built and saved.
+    [Fact]
+    public void StoryUnlocksABuildingInTheChosenStyle()
+    {
+        InFreshGame(nameof(UnlockBuilding));
+    }
+
+    private static void UnlockBuilding()
+    {
+        StartGame("{}");
+        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.WellBarrier);
+        Building stage = BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Stage].buidingComponent;
+        Assert.False(stage.gameObject.activeSelf);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        Assert.Equal("1-1-1", StoryManager.Singleton.CurrentStory);
+        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.WellBarrier, delayUnlock = false },
+            new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Stage, delayUnlock = false }, new FsmStoryFinish());
+        Player.Frames(60);
+        Assert.True(BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.WellBarrier].buidingComponent.gameObject.activeSelf);
+        string chooser = Center();
+        Assert.DoesNotContain("CloseBtn", chooser.Substring(chooser.IndexOf("UIChangeBuilding")));
+        Assert.Contains("Icon [UISprite spriteName=\"Stage_3\"]", chooser);
+        ClickRow("UIChangeBuilding", 2);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
+        Player.Frames(30);
+        Building built = BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Stage].buidingComponent;
+        Assert.Equal("Stage_2", built.name);
+        Assert.True(built.gameObject.activeSelf);
+        Assert.False(stage.gameObject.activeSelf);
+        Assert.DoesNotContain("UIChangeBuilding", Center());
+        Assert.StartsWith("2|0|-1|", PlayerPrefs.GetString("BuildingGroupSelect"));
+        Assert.Equal("1|0", PlayerPrefs.GetString("BuildingGroupUnlock"));
+        Assert.Equal("10|2", PlayerPrefs.GetString("BuildingUnlock"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Coins"));
+    }
+
+    // J13, J11: restyling a built group from the memory page charges the style's coins, or opens the store when they are short.
+    [Fact]
+    public void RestylingChargesCoinsOrOpensTheStore()
+    {
+        InFreshGame(nameof(RestyleWithCoins));
+        InFreshGame(nameof(RestyleWithoutCoins));
+    }
+
+    // The memory page's wrong street light opens the chooser on its second style, priced at 300 coins.
+    private static void ChooseSecondStreetLight(int coins)
+    {
+        StartGame("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3\", \"BuildingUnlock\": \"30\", "
+            + "\"BuildingGroupSelect\": \"-1|-1|-1|0\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + "}");
+        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.StreetLight, EBuildingGroup.Chair);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        ClickRow("UIMission/MemoryBoard/ItemList", 1);
+        Player.Frames(30);
+        Assert.Contains("Purchased [UILabel text=\"Purchased\"]", Center());
+        ClickRow("UIChangeBuilding", 1);
+        string price = Center();
+        Assert.Contains("Icon [UISprite spriteName=\"Coin\"]\n      PayNum [UILabel text=\"300\"]", price);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
+        Player.Frames(30);
+    }
+
+    private static void RestyleWithCoins()
+    {
+        ChooseSecondStreetLight(500);
+        Assert.Equal(200, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
+        Assert.Equal("StreetLight_1", BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.StreetLight].buidingComponent.name);
+        Assert.Contains("Desc [UILabel text=\"MemoryMissionDescFinish1\"]", Center());
+    }
+
+    private static void RestyleWithoutCoins()
+    {
+        ChooseSecondStreetLight(100);
+        string store = Center();
+        Assert.Contains("UIStore", store);
+        Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(0, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
+        Assert.DoesNotContain("Mission:Finish1-301", s_log.ToString());
+    }
+
+    // J14: a story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it.
+    [Fact]
+    public void TimedUnlockCountsDownAndSpeedUpBuildsIt()
+    {
+        InFreshGame(nameof(SpeedUpUnlock));
+    }
+
+    private static void SpeedUpUnlock()
+    {
+        StartGame("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500}");
+        PlaceBuildings(EBuildingGroup.Light);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        ClickRow("UIMission/MissionBoard/List", 0, "ActionBtn");
+        Player.Wait(3);
+        Assert.Equal("1-4-1", StoryManager.Singleton.CurrentStory);
+        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
+        string countdown = Center();
+        Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", countdown);
+        Assert.Contains("PlusStepCoinTxt [UILabel text=\"100\"]", countdown);
+        Assert.Contains("SpeedUpTxt", countdown);
+        Assert.DoesNotContain("FreeTxt", countdown);
+        Building light = BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Light].buidingComponent;
+        Assert.False(light.gameObject.activeSelf);
+        Assert.NotNull(light.buildAnim);
+        Assert.StartsWith("18,1,401,", PlayerPrefs.GetString("BuildingUnlockingBuildingGroup"));
+
+        Player.Click("NGUIRootUI/CenterAnchor/UIBuildingUncount/SpeedUpBtn");
+        Player.Frames(30);
+        Assert.DoesNotContain("UIBuildingUncount", Center());
+        Assert.Equal(400, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal("1-4-1F", StoryManager.Singleton.CurrentStory);
+        Assert.True(light.gameObject.activeSelf);
+        Assert.Null(light.buildAnim);
+        Assert.False(BuildingManager.Singleton.IsUnlocking(EBuildingGroup.Light));
+        Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
+    }
+
+    // J14: a timed unlock without a price offers a free speed-up, and the countdown closes itself when the time is up.
+    [Fact]
+    public void FreeTimedUnlockClosesWhenTheTimeIsUp()
+    {
+        InFreshGame(nameof(FreeUnlock));
+    }
+
+    private static void FreeUnlock()
+    {
+        StartGame("{\"CastleMissionMajorProgress\": 4}");
+        PlaceBuildings(EBuildingGroup.Light);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
+        Assert.Equal("1-4-2", StoryManager.Singleton.CurrentStory);
+        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
+        string countdown = Center();
+        Assert.Contains("FreeTxt", countdown);
+        Assert.DoesNotContain("SpeedUpTxt", countdown);
+        Thread.Sleep(2100);
+        Player.Frames(2);
+        Assert.DoesNotContain("UIBuildingUncount", Center());
+
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Assert.Contains("ActionTxt2 [UILabel text=\"Finish\"]", Center());
+        ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
+        Assert.Equal("1-4-2F", StoryManager.Singleton.CurrentStory);
+        Assert.True(BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Light].buidingComponent.gameObject.activeSelf);
+        Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
+    }
+
+    // J15, J8: the chapter's last story ends with the chapter reward; its close flies the coins to the HUD and reopens the finished chapter.
+    [Fact]
+    public void LastMissionOfTheChapterGivesTheChapterReward()
+    {
+        InFreshGame(nameof(ChapterReward));
+    }
+
+    private static void ChapterReward()
+    {
+        StartGame("{\"CastleMissionMajorProgress\": 5, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Assert.Contains("ProgressTxt [UILabel text=\"85%\"]", Center());
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        Player.Wait(3);
+        Assert.Equal("1-5-1", StoryManager.Singleton.CurrentStory);
+        PlayStory(new FsmStoryFinish());
+        string reward = Center();
+        Assert.Contains("Title [UISprite spriteName=\"TheEndOfToday-English\"]", reward);
+        Assert.Contains("Icon [UISprite spriteName=\"ItemCoin\"]\n          Num [UILabel text=\"100\"]", reward);
+        Assert.Equal(2001, PlayerPrefs.GetInt("ServerMissionProgress"));
+        Assert.Equal(3, PlayerPrefs.GetInt("UserDataStar"));
+        Player.Click("NGUIRootUI/CenterAnchor/UIGetReward/CloseBtn");
+        Player.Wait(5);
+        string chapter = Center();
+        Assert.DoesNotContain("UIGetReward", chapter);
+        Assert.Contains("CoinNum [UILabel text=\"100\"]", chapter);
+        Assert.Contains("ProgressTxt [UILabel text=\"100%\"]", chapter);
+        Assert.Contains("Continue", chapter);
+        Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", chapter);
+        Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
+    }
+}
