@@ -8,11 +8,22 @@ using StandIn.Cloud;
 
 public static class Program
 {
-    // Unity's part of the scenes, whose files are not here: the first scene holds the device settings
-    // and the launcher, and the map scene starts MapGlobal on its MapRoot.
+    // Unity's part of the scenes and prefabs, whose files are not here: the first scene holds the device
+    // settings and the launcher, the map scene starts MapGlobal on its MapRoot and holds a building marker
+    // for each building group on its terrain, and the mission window holds the three tab layouts that it counts.
     public static void StartGame()
     {
-        SceneManager.AddScene("Map", "MapRoot", typeof(MapGlobal));
+        SceneManager.AddScene("Map", "MapRoot", root =>
+        {
+            root.AddComponent<MapGlobal>();
+            for (EBuildingGroup group = 0; group < EBuildingGroup.Max; group++)
+            {
+                GameObject mark = new GameObject(group + "Mark");
+                mark.transform.SetParent(root.transform.Find("MapTerrain"), false);
+                mark.AddComponent<BuildingMark>().buildingGroup = group;
+            }
+        });
+        Player.AddPrefabChildren("UIMission", "Tab/Child0", "Tab/Child1", "Tab/Child2");
         GameObject launcher = new GameObject("Launcher");
         launcher.AddComponent<CastleEnviroment>();
         launcher.AddComponent<CastleAppLauncher>();

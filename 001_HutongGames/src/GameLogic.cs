@@ -596,10 +596,8 @@ public class GameLogic : BlockAreaGame
         }
     }
 
-    static string s_dump;
     private void OnBoardSettled()
     {
-        if (m_moveInProgress) { var sb = new System.Text.StringBuilder("BOARD\n"); for (int y = BlockYStart; y <= BlockYEnd; y++) { for (int x = BlockXStart; x <= BlockXEnd; x++) sb.Append(m_blocks[x, y] == null ? "--" : m_blocks[x, y].color.ToString().Replace("Block","B").PadRight(3).Substring(0,3)).Append(' '); sb.Append('\n'); } string d = sb.ToString() + " steps " + PlayingStageData.StepLimit + " c " + string.Join(" ", PlayingStageData.CollectTargets.ConvertAll(t => t.CollectCount)) + " flow " + m_gameFlow; if (d != s_dump) { s_dump = d; Debug.Log(d); } }
         if (m_gameFlow == TGameFlow.EGameState_Playing && m_moveInProgress && m_milkShooting == 0)
         {
             // The belts move once after each move before the move is over.

@@ -46,7 +46,7 @@ public class GridSpriteLayer
     public void SetScale(Vector3 scale)
     {
         if (m_img != null)
-            m_img.transform.localPosition = scale;
+            m_img.transform.localScale = scale;
 
     }
     public void MakePixelPerfect()

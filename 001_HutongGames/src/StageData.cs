@@ -430,6 +430,7 @@ public class StageData
 	public void CalcSelfGrownCount()
 	{
 		CreamCount = 0;
+		MushroomCreatorCount = 0;
 		for (int i = 0; i < GameUtil.BlockCountX; i++)
 		{
 			for (int j = 0; j < GameUtil.BlockCountY; j++)
@@ -442,8 +443,6 @@ public class StageData
 				PowerDownEnum powerDown = GetPowerDown(i, j);
 				if (powerDown == PowerDownEnum.CreamCreator)
 				{
-					// MushroomCreatorCount is never reset here, so repeated calls keep adding to
-					// it.
 					MushroomCreatorCount++;
 				}
 			}

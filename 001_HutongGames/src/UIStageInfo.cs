@@ -110,7 +110,13 @@ public class UIStageInfo : UIWindow
         GlobalVars.CurStageData = StageData.LoadStageData(GlobalVars.CurStageNum);
         if (m_isRetry)
         {
-            UILoadingGame.ShowLoading(() => BaseApplication.BaseSingleton.ChangeState((int)StateEnum.Game));
+            // The level starts afresh in a new game state; the failure animation goes, as on the way back to the map.
+            UILoadingGame.ShowLoading(() =>
+            {
+                if (UIWindowManager.Singleton.IsVisible<UIFailedAnim>())
+                    UIWindowManager.Singleton.GetUIWindow<UIFailedAnim>().HideWindow(true);
+                BaseApplication.BaseSingleton.ChangeState((int)StateEnum.Game);
+            });
         }
         else
         {

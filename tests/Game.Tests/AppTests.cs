@@ -1,22 +1,10 @@
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
 // J16-J18, J30, J31, J34: daily reward, settings, language, back key, app pause, developer panel.
 public class AppTests
 {
-    private const string ToMap = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
-
-    // A data folder whose PlayerPrefs.json holds the given JSON object.
-    private static string Seeded(string prefsJson)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefsJson);
-        return dir;
-    }
-
     private static int YyMmDd(DateTime day)
     {
         return day.Year % 100 * 10000 + day.Month * 100 + day.Day;
@@ -31,12 +19,12 @@ public class AppTests
     [Fact]
     public void DailyRewardOnTheFirstDayGivesDayOneCoins()
     {
-        PlayerRun run = PlayerRun.Start(ToMap + @"wait 1.5
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 1.5
 show NGUIRootUI/CenterAnchor/UIDailyRewards
 click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
 wait 4
 show NGUIRootUI/CenterAnchor
-", Seeded("{\"StageAvailableCount\": 2}"));
+", PlayerRun.Data("{\"StageAvailableCount\": 2}"));
         string calendar = run.ShownAfter("wait 1.5");
         Assert.Contains("BoardImg [UISprite spriteName=\"DailyRewardDay1\"]", calendar);
         Assert.DoesNotContain("CountLabel", calendar);
@@ -54,12 +42,12 @@ show NGUIRootUI/CenterAnchor
     public void DailyRewardStreakContinuesToTheSeventhDay()
     {
         string seed = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 12, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now.AddDays(-1)) + "}";
-        PlayerRun run = PlayerRun.Start(ToMap + @"wait 1.5
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 1.5
 show NGUIRootUI/CenterAnchor/UIDailyRewards
 click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
 wait 4
 show NGUIRootUI/CenterAnchor
-", Seeded(seed));
+", PlayerRun.Data(seed));
         string calendar = run.ShownAfter("wait 1.5");
         Assert.Contains("CountLabel [UILabel text=\"500\"]", calendar);
         Assert.Contains("RewardIcon [UISprite spriteName=\"ItemInGame_Hammer\"]", calendar);
@@ -76,9 +64,9 @@ show NGUIRootUI/CenterAnchor
     [Fact]
     public void NoDailyRewardWhenClaimedTodayOrBeforeStageTwo()
     {
-        string script = ToMap + "wait 2\nshow NGUIRootUI/CenterAnchor\n";
+        string script = PlayerRun.ToMap + "wait 2\nshow NGUIRootUI/CenterAnchor\n";
         string today = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 8, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now) + "}";
-        Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script, Seeded(today)).ShownAfter("wait 2"));
+        Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script, PlayerRun.Data(today)).ShownAfter("wait 2"));
         Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script).ShownAfter("wait 2"));
     }
 
@@ -105,7 +93,7 @@ show NGUIRootUI/CenterAnchor
     public void SettingsSwitchesAreSavedAndShownAfterARestart()
     {
         const string open = "click NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 2\nshow NGUIRootUI/CenterAnchor/UISetting\n";
-        PlayerRun first = PlayerRun.Start(ToMap + open + @"click NGUIRootUI/CenterAnchor/UISetting/Body/Music/MusicBtn
+        PlayerRun first = PlayerRun.Start(PlayerRun.ToMap + open + @"click NGUIRootUI/CenterAnchor/UISetting/Body/Music/MusicBtn
 click NGUIRootUI/CenterAnchor/UISetting/Body/Sound/SoundBtn
 click NGUIRootUI/CenterAnchor/UISetting/Body/AdvanceEffect/AdvanceEffectBtn
 click NGUIRootUI/CenterAnchor/UISetting/RateBtn
@@ -123,7 +111,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Equal(0, (int)first.Prefs["SFX"]);
         Assert.Equal(1, (int)first.Prefs["MoreEffect"]);
 
-        PlayerRun second = PlayerRun.Start(ToMap + open, first.DataDir);
+        PlayerRun second = PlayerRun.Start(PlayerRun.ToMap + open, first.DataDir);
         string again = second.ShownAfter("frames 2");
         Assert.Contains("AdvanceEffectBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOn\"]", again);
         Assert.Contains("MusicBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
@@ -135,7 +123,7 @@ show NGUIRootUI/CenterAnchor
     [Fact]
     public void ChangedLanguageIsUsedAtTheNextStart()
     {
-        PlayerRun first = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+        PlayerRun first = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
 frames 2
 click NGUIRootUI/CenterAnchor/UISetting/LanguageBtn
 click NGUIRootUI/CenterAnchor/UIChangeLanguage/EnglishBtn
@@ -204,7 +192,7 @@ resume
         Assert.Contains("Audio: stop music match", map[3]);
         Assert.Contains("> resume\nAudio: music match", map[3]);
 
-        PlayerRun silent = PlayerRun.Start(ToMap + "pause\nresume\n", Seeded("{\"Music\": 0}"));
+        PlayerRun silent = PlayerRun.Start(PlayerRun.ToMap + "pause\nresume\n", PlayerRun.Data("{\"Music\": 0}"));
         Assert.DoesNotContain("Audio: music", silent.Output);
         Assert.Contains("Adjust.onResume()", silent.Output);
     }
@@ -213,7 +201,7 @@ resume
     [Fact]
     public void DeveloperPanelChangesProgressAndClearsTheSave()
     {
-        PlayerRun run = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
 frames 2
 click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
 frames 2

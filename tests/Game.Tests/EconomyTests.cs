@@ -1,147 +1,16 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
+using StandIn.Billing;
+using StandIn.Cloud;
+using StandIn.Social;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 // Coins, hearts, the shop, ads, rating, analytics, the cloud save and social sign-in.
+// The tests that set stand-ins' test switches run in a FreshGame, where PlayerRun.Start runs the player in process.
 public class EconomyTests
 {
-    private const string ToMap = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
-
-    // The player as PlayerRun runs it, but in this process and in an assembly context of its own (so
-    // the game's statics start afresh), after `hooks` set the stand-ins' test switches there. A script
-    // line "call Type.Member..." reads those properties and calls those methods of the game, for entry
-    // points no click reaches.
-    private static PlayerRun RunWith(string script, Action<Func<string, Type>> hooks, string dataDir = null)
-    {
-        FreshContext context = new FreshContext();
-        Assembly player = context.LoadFromAssemblyPath(typeof(Program).Assembly.Location);
-        Assembly stubs = context.LoadFromAssemblyPath(typeof(UnityEngine.GameObject).Assembly.Location);
-        Assembly game = context.LoadFromAssemblyPath(typeof(LocalUser).Assembly.Location);
-        Func<string, Type> type = name => stubs.GetType(name) ?? game.GetType(name, true);
-        hooks(type);
-        PlayerRun run = new PlayerRun { DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N")) };
-        TextWriter console = Console.Out;
-        TextReader input = Console.In;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        Console.SetIn(new ScriptReader(script, type, output));
-        try
-        {
-            string[] args = { "--data", run.DataDir };
-            player.GetType("Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
-        }
-        finally
-        {
-            Console.SetOut(console);
-            Console.SetIn(input);
-        }
-        run.Output = output.ToString();
-        Assert.DoesNotContain("Exception", run.Output);
-        Assert.DoesNotContain("error:", run.Output);
-        return run;
-    }
-
-    private sealed class FreshContext : AssemblyLoadContext
-    {
-        public FreshContext() : base(true)
-        {
-        }
-
-        protected override Assembly Load(AssemblyName name)
-        {
-            string file = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-            return File.Exists(file) ? LoadFromAssemblyPath(file) : null;
-        }
-    }
-
-    private sealed class ScriptReader : TextReader
-    {
-        private readonly Queue<string> m_lines;
-        private readonly Func<string, Type> m_type;
-        private readonly TextWriter m_output;
-
-        public ScriptReader(string script, Func<string, Type> type, TextWriter output)
-        {
-            m_lines = new Queue<string>(script.Replace("\r", "").Split('\n'));
-            m_type = type;
-            m_output = output;
-        }
-
-        public override string ReadLine()
-        {
-            while (m_lines.Count > 0 && m_lines.Peek().StartsWith("call "))
-            {
-                string line = m_lines.Dequeue();
-                m_output.WriteLine("> " + line);
-                try
-                {
-                    Call(line.Substring(5).Split('.'));
-                }
-                catch (Exception e)
-                {
-                    // As the player reports a failed command.
-                    m_output.WriteLine("error: " + e);
-                }
-            }
-            return m_lines.Count > 0 ? m_lines.Dequeue() : null;
-        }
-
-        // Properties are read, methods (with a type argument as Name<Type>) called without arguments.
-        private void Call(string[] path)
-        {
-            Type type = m_type(path[0]);
-            object target = null;
-            foreach (string member in path.Skip(1))
-            {
-                BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-                PropertyInfo property = type.GetProperty(member, flags);
-                if (property != null)
-                {
-                    target = property.GetValue(target);
-                }
-                else
-                {
-                    string[] generic = member.Split('<', '>');
-                    MethodInfo method = type.GetMethod(generic[0], flags);
-                    if (generic.Length > 1)
-                    {
-                        method = method.MakeGenericMethod(m_type(generic[1]));
-                    }
-                    target = method.Invoke(target, null);
-                }
-                type = target?.GetType();
-            }
-        }
-    }
-
-    // Sets an entry of a stand-in's test hook table (a static dictionary field) in the fresh context.
-    private static void Set(Func<string, Type> type, string typeName, string field, string key, object value)
-    {
-        ((IDictionary)type(typeName).GetField(field).GetValue(null))[key] = value;
-    }
-
-    private static void Paid(Func<string, Type> type)
-    {
-        type("StandIn.Billing.StoreBilling").GetField("TestPaid").SetValue(null, true);
-    }
-
-    private static void VideoReady(Func<string, Type> type)
-    {
-        Set(type, "UnityEngine.AndroidJavaObject", "TestAnswers", "com.magicseven.lib.SDKAgent.hasVideo", true);
-    }
-
-    private static string Seed(string json)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), json);
-        return dir;
-    }
+    private const string VideoReady = "com.magicseven.lib.SDKAgent.hasVideo";
 
     private static long UnixNow
     {
@@ -151,15 +20,18 @@ public class EconomyTests
     // J9: with a video ready the HUD offers it once a day; watching it gives 50 coins and the music
     // comes back when the app resumes.
     [Fact]
-    public void HudVideoGivesCoinsOnceADay()
+    public void HudVideoGivesCoinsOnceADay() => FreshGame.Run(typeof(EconomyTests), nameof(WatchHudVideo));
+
+    private static void WatchHudVideo()
     {
-        PlayerRun run = RunWith(ToMap + @"show NGUIRootUI/CenterAnchor/UIHud
+        AndroidJavaObject.TestAnswers[VideoReady] = true;
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"show NGUIRootUI/CenterAnchor/UIHud
 click NGUIRootUI/CenterAnchor/UIHud/VideoAdsBtn
 wait 2
 show NGUIRootUI/CenterAnchor/UIHud
 pause
 resume
-", VideoReady);
+");
         Assert.Contains("VideoAdsBtn", run.ShownAfter("frames 60"));
         string after = run.ShownAfter("wait 2");
         Assert.DoesNotContain("VideoAdsBtn", after);
@@ -170,11 +42,14 @@ resume
 
     // J9: the mission board's video row allows five videos a day, each followed by a 30-minute wait.
     [Fact]
-    public void MissionBoardVideoLimits()
+    public void MissionBoardVideoLimits() => FreshGame.Run(typeof(EconomyTests), nameof(WatchMissionBoardVideo));
+
+    private static void WatchMissionBoardVideo()
     {
+        AndroidJavaObject.TestAnswers[VideoReady] = true;
         string today = DateTime.Now.ToShortDateString();
-        string data = Seed("{\"CastleMissionMajorProgress\":2,\"WatchVideoDate\":\"" + today + "\",\"WatchVideoCount\":4}");
-        PlayerRun run = RunWith(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/MissionBtn
+        string data = PlayerRun.Data("{\"CastleMissionMajorProgress\":2,\"WatchVideoDate\":\"" + today + "\",\"WatchVideoCount\":4}");
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/MissionBtn
 frames 30
 show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
 click NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/AdItem/WatchBtn
@@ -185,7 +60,7 @@ frames 30
 click NGUIRootUI/CenterAnchor/UIHud/MissionBtn
 frames 30
 show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
-", VideoReady, data);
+", data);
         Assert.Contains("FreeRewadDesc", run.ShownAfter("frames 30"));
         // Watched: the coins come, the row waits.
         Assert.DoesNotContain("FreeRewadDesc", run.ShownAfter("frames 5"));
@@ -199,15 +74,18 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
     // J25: the HUD's coin button opens the shop; a paid pack credits its coins, is uploaded to the
     // cloud save and removes the ads.
     [Fact]
-    public void CoinShopCreditsAPaidPack()
+    public void CoinShopCreditsAPaidPack() => FreshGame.Run(typeof(EconomyTests), nameof(BuyPaidPack));
+
+    private static void BuyPaidPack()
     {
-        PlayerRun run = RunWith(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
+        StoreBilling.TestPaid = true;
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
 show NGUIRootUI/CenterAnchor/UIStore
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
 wait 2
 show NGUIRootUI/CenterAnchor/UIHud
-", Paid);
+");
         string store = run.ShownAfter("frames 10");
         Assert.Contains("CoinNum [UILabel text=\"1000\"]", store);
         Assert.Contains("Price [UILabel text=\"$0.99\"]", store);
@@ -227,7 +105,7 @@ show NGUIRootUI/CenterAnchor/UIHud
     [Fact]
     public void UnpaidPurchaseCreditsNothing()
     {
-        PlayerRun run = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
 wait 2
@@ -245,8 +123,8 @@ show NGUIRootUI/CenterAnchor/UIHud
     [Fact]
     public void OutOfHeartsRefillsForCoins()
     {
-        string data = Seed("{\"HeartCount\":0,\"HeartTime\":" + (UnixNow - 100) + ",\"Coins\":150}");
-        PlayerRun run = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+        string data = PlayerRun.Data("{\"HeartCount\":0,\"HeartTime\":" + (UnixNow - 100) + ",\"Coins\":150}");
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 5
@@ -273,8 +151,8 @@ show NGUIRootUI/CenterAnchor
     public void HeartsRecoverAndRefillNeedsCoins()
     {
         long started = UnixNow - 3700;
-        string data = Seed("{\"HeartCount\":2,\"HeartTime\":" + started + ",\"Coins\":50}");
-        PlayerRun run = PlayerRun.Start(ToMap + @"wait 2
+        string data = PlayerRun.Data("{\"HeartCount\":2,\"HeartTime\":" + started + ",\"Coins\":50}");
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 2
 show NGUIRootUI/CenterAnchor/UIHud/TopLeft
 click NGUIRootUI/CenterAnchor/UIHud/AddHeartBtn
 frames 5
@@ -295,14 +173,14 @@ show NGUIRootUI/CenterAnchor
     [Fact]
     public void PauseShowsAnInterstitialUnlessAdsRemoved()
     {
-        const string pause = ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+        const string pause = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 60
 click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn
 ";
         Assert.Contains("SDKAgent.showInterstitialGift(pause)", PlayerRun.Start(pause).Output);
-        Assert.DoesNotContain("showInterstitialGift", PlayerRun.Start(pause, Seed("{\"AdsRemoved\":1}")).Output);
+        Assert.DoesNotContain("showInterstitialGift", PlayerRun.Start(pause, PlayerRun.Data("{\"AdsRemoved\":1}")).Output);
     }
 
     // J32: counters are kept and saved, and the event for the exact count reached is sent: a third
@@ -311,9 +189,9 @@ click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn
     public void AnalyticsCountsAndSendsEvents()
     {
         DateTime today = DateTime.Now.Date;
-        string data = Seed("{\"AdjustLoginInfo\":\"" + today.AddDays(-2).ToShortDateString() + "|" + today.AddDays(-1).ToShortDateString()
+        string data = PlayerRun.Data("{\"AdjustLoginInfo\":\"" + today.AddDays(-2).ToShortDateString() + "|" + today.AddDays(-1).ToShortDateString()
             + "\",\"AdjustCount\":\"open_shop|4\"}");
-        PlayerRun run = PlayerRun.Start(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStore/CloseBtn
 frames 10
@@ -335,10 +213,14 @@ frames 10
     // wins for stars it disagrees on, coins that only differ by the unsent local change stay, the
     // newer mission progress is taken; a purchase then uploads with the "saving" indicator.
     [Fact]
-    public void CloudSaveMergesAndUploads()
+    public void CloudSaveMergesAndUploads() => FreshGame.Run(typeof(EconomyTests), nameof(MergeAndUpload));
+
+    private static void MergeAndUpload()
     {
-        string data = Seed("{\"kiitoken\":\"t1\",\"UserDataStar\":3,\"Coins\":850,\"UserDataCoin_LocalChange\":50}");
-        PlayerRun run = RunWith(@"frames 10
+        StoreBilling.TestPaid = true;
+        CloudServer.TestSaves["t1"] = ServerSave;
+        string data = PlayerRun.Data("{\"kiitoken\":\"t1\",\"UserDataStar\":3,\"Coins\":850,\"UserDataCoin_LocalChange\":50}");
+        PlayerRun run = PlayerRun.Start(@"frames 10
 show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
@@ -350,11 +232,7 @@ frames 5
 show NGUIRootUI/TopAnchor/UICloudConnect
 wait 3
 show NGUIRootUI/TopAnchor
-", type =>
-        {
-            Paid(type);
-            Set(type, "StandIn.Cloud.CloudServer", "TestSaves", "t1", ServerSave);
-        }, data);
+", data);
         Assert.Contains("Connected", run.ShownAfter("frames 10"));
         string hud = run.ShownAfter("frames 60");
         Assert.Contains("StarNum [UILabel text=\"7\"]", hud);
@@ -370,20 +248,20 @@ show NGUIRootUI/TopAnchor
     // J28: with the server down the indicator offers a reconnect, and a purchase keeps its coins as an
     // unsent change for the next upload.
     [Fact]
-    public void ServerDownKeepsChangesForLater()
+    public void ServerDownKeepsChangesForLater() => FreshGame.Run(typeof(EconomyTests), nameof(BuyWithServerDown));
+
+    private static void BuyWithServerDown()
     {
-        PlayerRun run = RunWith(@"frames 10
+        StoreBilling.TestPaid = true;
+        CloudServer.TestDown = true;
+        PlayerRun run = PlayerRun.Start(@"frames 10
 show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
 click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 11
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
-", type =>
-        {
-            Paid(type);
-            type("StandIn.Cloud.CloudServer").GetField("TestDown").SetValue(null, true);
-        });
+");
         Assert.Contains("ConnectFailedBtn", run.ShownAfter("frames 10"));
         Assert.Equal(1000, (int)run.Prefs["Coins"]);
         Assert.Equal(1000, (int)run.Prefs["UserDataCoin_LocalChange"]);
@@ -392,42 +270,39 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
     // J29: signing in from the settings finds the account's save on the server: the dialog tells of
     // the downloaded progress and OK reloads the map with it; signing out wipes the local progress.
     [Fact]
-    public void SocialSignInDownloadsAndSignOutWipes()
+    public void SocialSignInDownloadsAndSignOutWipes() => FreshGame.Run(typeof(EconomyTests), nameof(SignInAndOut));
+
+    private static void SignInAndOut()
     {
-        string data = Seed("{\"StageAvailableCount\":2,\"FinishedStageCount\":1,\"Coins\":300}");
-        PlayerRun run = RunWith(ToMap + @"back
-frames 10
-click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
-frames 10
-click NGUIRootUI/CenterAnchor/UISetting/FacebookBtn
-frames 11
-show NGUIRootUI/CenterAnchor/UISocialLoginConnect
-click NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn
-frames 61
-show NGUIRootUI/CenterAnchor/UIHud
-call SocialLoginManager.Instance.LogOut
-frames 12
-click NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn
-frames 62
-show NGUIRootUI/CenterAnchor
-", type =>
-        {
-            type("StandIn.Social.SocialSignIn").GetField("TestAccountId").SetValue(null, "fb1");
-            Set(type, "StandIn.Cloud.CloudServer", "TestSaves", "fb1", ServerSave);
-        }, data);
-        string dialog = run.ShownAfter("frames 11");
+        SocialSignIn.TestAccountId = "fb1";
+        CloudServer.TestSaves["fb1"] = ServerSave;
+        FreshGame.Start("{\"StageAvailableCount\":2,\"FinishedStageCount\":1,\"Coins\":300}", cloud: true);
+        Player.Back();
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/SettingBtn");
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UISetting/FacebookBtn");
+        Player.Frames(11);
+        string dialog = Player.Show("NGUIRootUI/CenterAnchor/UISocialLoginConnect");
         Assert.Contains("IntroduceLabel [UILabel text=\"LoginSuccessProgressDownloaded\"]", dialog);
         Assert.Contains("FBState [UISprite spriteName=\"connectFBState1\"]", dialog);
-        string map = run.ShownAfter("frames 61");
+        int ok = FreshGame.Output.Length;
+        Player.Click("NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn");
+        Player.Frames(61);
+        string map = Player.Show("NGUIRootUI/CenterAnchor/UIHud");
         Assert.Contains("CoinNum [UILabel text=\"800\"]", map);
         Assert.Contains("StarNum [UILabel text=\"7\"]", map);
-        Assert.Contains("Audio: music MapMusic", run.Output.Substring(run.Output.IndexOf("OKBtn")));
+        Assert.Contains("Audio: music MapMusic", FreshGame.Output.Substring(ok));
         // Signed out: local progress wiped, shown once OK reloads the map.
-        string wiped = run.ShownAfter("frames 62");
+        SocialLoginManager.Instance.LogOut();
+        Player.Frames(12);
+        Player.Click("NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn");
+        Player.Frames(62);
+        string wiped = Player.Show("NGUIRootUI/CenterAnchor");
         Assert.Contains("CoinNum [UILabel text=\"0\"]", wiped);
         Assert.Contains("StarNum [UILabel text=\"0\"]", wiped);
-        Assert.Equal(0, (int)run.Prefs["StageAvailableCount"]);
-        Assert.Equal(0, (int)run.Prefs["Coins"]);
+        Assert.Equal(0, PlayerPrefs.GetInt("StageAvailableCount", -1));
+        Assert.Equal(0, PlayerPrefs.GetInt("Coins", -1));
     }
 
     // J29: a refused social sign-in ends in the failure dialog and changes nothing.
@@ -448,41 +323,43 @@ show NGUIRootUI/CenterAnchor
     // J27: the rating panel (as a win on a comment stage opens it) enables OK once a star is picked;
     // five stars mark the store review for the next win.
     [Fact]
-    public void FiveStarRatingLeadsToTheStore()
+    public void FiveStarRatingLeadsToTheStore() => FreshGame.Run(typeof(EconomyTests), nameof(RateFiveStars));
+
+    private static void RateFiveStars()
     {
-        PlayerRun run = RunWith(ToMap + @"call UIWindowManager.Singleton.GetUIWindow<UICommentStar>.ShowWindow
-frames 5
-click NGUIRootUI/BottomAnchor/UICommentStar/OKBtn
-show NGUIRootUI/BottomAnchor
-click NGUIRootUI/BottomAnchor/UICommentStar/Star5
-click NGUIRootUI/BottomAnchor/UICommentStar/OKBtn
-frames 6
-show NGUIRootUI/BottomAnchor
-", type => { });
-        Assert.Contains("UICommentStar", run.ShownAfter("frames 5"));
-        Assert.DoesNotContain("UICommentStar", run.ShownAfter("frames 6"));
-        Assert.Contains("GA: design Comment:Star5", run.Output);
-        Assert.Equal(1, (int)run.Prefs["UICommentGoToStore"]);
+        FreshGame.Start("{}", cloud: true);
+        UIWindowManager.Singleton.GetUIWindow<UICommentStar>().ShowWindow();
+        Player.Frames(5);
+        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/OKBtn");
+        Assert.Contains("UICommentStar", Player.Show("NGUIRootUI/BottomAnchor"));
+        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/Star5");
+        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/OKBtn");
+        Player.Frames(6);
+        Assert.DoesNotContain("UICommentStar", Player.Show("NGUIRootUI/BottomAnchor"));
+        Assert.Contains("GA: design Comment:Star5", FreshGame.Output);
+        Assert.Equal(1, PlayerPrefs.GetInt("UICommentGoToStore"));
     }
 
     // J27: after a five-star rating, the next win (UIStageWin as the level's end shows it) asks for a
     // store review instead of an interstitial; yes opens the rate link and is remembered.
     [Fact]
-    public void WinAfterFiveStarsOpensTheStoreReview()
+    public void WinAfterFiveStarsOpensTheStoreReview() => FreshGame.Run(typeof(EconomyTests), nameof(WinAfterFiveStars));
+
+    private static void WinAfterFiveStars()
     {
-        PlayerRun run = RunWith(ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
-frames 10
-click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
-frames 60
-call UIWindowManager.Singleton.GetUIWindow<UIStageWin>.ShowWindow
-frames 5
-show NGUIRootUI/CenterAnchor/UIMessageBoxConfirm
-click NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn
-", type => { }, Seed("{\"UICommentGoToStore\":1}"));
-        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", run.ShownAfter("frames 5"));
-        Assert.Contains("OpenURL: ", run.Output.Substring(run.Output.IndexOf("> click NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn")));
-        Assert.DoesNotContain("showInterstitialGift(success)", run.Output);
-        Assert.Equal(1, (int)run.Prefs["UICommentHasGoToStore"]);
-        Assert.Null(run.Prefs["UICommentGoToStore"]);
+        FreshGame.Start("{\"UICommentGoToStore\":1}", cloud: true);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/PlayBtn");
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn");
+        Player.Frames(60);
+        UIWindowManager.Singleton.GetUIWindow<UIStageWin>().ShowWindow();
+        Player.Frames(5);
+        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", Player.Show("NGUIRootUI/CenterAnchor/UIMessageBoxConfirm"));
+        int yes = FreshGame.Output.Length;
+        Player.Click("NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn");
+        Assert.Contains("OpenURL: ", FreshGame.Output.Substring(yes));
+        Assert.DoesNotContain("showInterstitialGift(success)", FreshGame.Output);
+        Assert.Equal(1, PlayerPrefs.GetInt("UICommentHasGoToStore"));
+        Assert.False(PlayerPrefs.HasKey("UICommentGoToStore"));
     }
 }

@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using HedgehogTeam.EasyTouch;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -13,62 +10,6 @@ using Xunit;
 // J4-J7, J35: the castle map, its characters, story scenes, renaming and map visuals.
 public class MapTests
 {
-    // Loads the game, its stand-ins, the player and this class afresh, so the game's statics start as in a new process.
-    private class FreshLoad : AssemblyLoadContext
-    {
-        protected override Assembly Load(AssemblyName name)
-        {
-            bool own = name.Name == "Assembly-CSharp" || name.Name == "Stubs" || name.Name == "Player" || name.Name == "Game.Tests";
-            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-        }
-    }
-
-    // Runs a static method of this class in a fresh load of the game; as with PlayerRun, nothing may throw.
-    private static void InFreshGame(string method)
-    {
-        Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(MapTests).Assembly.Location);
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            tests.GetType(nameof(MapTests)).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        }
-        catch (TargetInvocationException e)
-        {
-            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.DoesNotContain("Exception", output.ToString());
-    }
-
-    // A fresh data folder holding a saved player (PlayerPrefs JSON).
-    private static string SavedData(string prefs)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs);
-        return dir;
-    }
-
-    // Starts the game on a saved player and presses the title's LoginBtn, as the player does.
-    private static void Login(string prefs)
-    {
-        Player.Setup(SavedData(prefs), SystemLanguage.English);
-        Program.StartGame();
-        Player.Frames(10);
-        Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
-    }
-
-    private static void EnterMap(string prefs)
-    {
-        Login(prefs);
-        Player.Frames(60);
-    }
-
     // States of an FSM as the map's prefabs hold them, each leading to the next when its actions are done.
     private static void AddStates(PlayMakerFSM fsm, params (string, FsmStateAction[])[] states)
     {
@@ -105,14 +46,11 @@ public class MapTests
 
     // J4: a swipe pans the map and it glides on, clamped to the map image; a pinch zooms within 0.55-1.0.
     [Fact]
-    public void SwipePansAndPinchZoomsTheMap()
-    {
-        InFreshGame(nameof(PanAndZoom));
-    }
+    public void SwipePansAndPinchZoomsTheMap() => FreshGame.Run(typeof(MapTests), nameof(PanAndZoom));
 
     private static void PanAndZoom()
     {
-        EnterMap(SavedPlayer);
+        FreshGame.Start(SavedPlayer);
         Transform terrain = GameObject.Find("MapRoot/MapTerrain").transform;
         MapDrag drag = terrain.GetComponent<MapDrag>();
         // The scene's art: the screen-sized map root and a 3000x2000 map image.
@@ -155,14 +93,11 @@ public class MapTests
 
     // J5: the main role walks on walkable cells around the resting cat, then plays its animation; an unreachable spot ends the walk at once.
     [Fact]
-    public void MainRoleWalksAroundTheCatAndWalls()
-    {
-        InFreshGame(nameof(WalkAroundTheCat));
-    }
+    public void MainRoleWalksAroundTheCatAndWalls() => FreshGame.Run(typeof(MapTests), nameof(WalkAroundTheCat));
 
     private static void WalkAroundTheCat()
     {
-        EnterMap(CatChapterPlayer);
+        FreshGame.Start(CatChapterPlayer);
         MainRoleController role = MapGlobal.MainRole;
         RoleMover mover = role.GetComponent<RoleMover>();
         role.pos = new Vector2(0, 0);
@@ -199,14 +134,11 @@ public class MapTests
 
     // J5: the cat keeps off the cells the walking main role is about to cross.
     [Fact]
-    public void CatRoutesAroundTheWalkingRole()
-    {
-        InFreshGame(nameof(CatAvoidsTheRole));
-    }
+    public void CatRoutesAroundTheWalkingRole() => FreshGame.Run(typeof(MapTests), nameof(CatAvoidsTheRole));
 
     private static void CatAvoidsTheRole()
     {
-        EnterMap(CatChapterPlayer);
+        FreshGame.Start(CatChapterPlayer);
         MapGlobal.MainRole.pos = new Vector2(0, 0);
         MapGlobal.Cat.pos = new Vector2(3, 3);
         AddStates(new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>(),
@@ -231,12 +163,9 @@ public class MapTests
     [Fact]
     public void MapShowsTheRoleAndTheCatWithTheirIdleBehaviour()
     {
-        PlayerRun run = PlayerRun.Start(@"frames 10
-click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
-frames 60
-show MapRoot/MapTerrain
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"show MapRoot/MapTerrain
 show Login(Clone)
-", SavedData(CatChapterPlayer));
+", PlayerRun.Data(CatChapterPlayer));
         string map = run.ShownAfter("frames 60");
         Assert.Contains("FSMMainRoleIdle(Clone) [PlayMakerFSM]", map);
         Assert.Contains("Cat(Clone) [CatController, CatMover, Animator]", map);
@@ -249,14 +178,11 @@ show Login(Clone)
 
     // J5: a building's reaction waits while another plays, then starts 3 s after it ends, walking to the building's spot.
     [Fact]
-    public void BuildingReactionWaitsForTheCurrentOne()
-    {
-        InFreshGame(nameof(QueueReaction));
-    }
+    public void BuildingReactionWaitsForTheCurrentOne() => FreshGame.Run(typeof(MapTests), nameof(QueueReaction));
 
     private static void QueueReaction()
     {
-        EnterMap(SavedPlayer);
+        FreshGame.Start(SavedPlayer);
         BuildingFeedback tapped = new GameObject("Bakery").AddComponent<BuildingFeedback>();
         tapped.fsmName = "Bakery";
         tapped.moveDestination = new Vector2(4, 5);
@@ -277,14 +203,11 @@ show Login(Clone)
     // J6: a new player's "NewPlayer" story plays (HUD away, camera zoomed, the role walks, talks and acts),
     // then the HUD and the role's idle behaviour return and the mission window pops.
     [Fact]
-    public void NewPlayerStoryPlaysAndGivesTheMapBack()
-    {
-        InFreshGame(nameof(PlayNewPlayerStory));
-    }
+    public void NewPlayerStoryPlaysAndGivesTheMapBack() => FreshGame.Run(typeof(MapTests), nameof(PlayNewPlayerStory));
 
     private static void PlayNewPlayerStory()
     {
-        Login("{}");
+        FreshGame.Start("{}", frames: 0);
         while (SingletonClass<StoryManager>.Singleton.CurrentStory != "NewPlayer")
         {
             Player.Frames(1);
@@ -332,14 +255,11 @@ show Login(Clone)
 
     // J6: the story of a chapter's last mission ends with the chapter reward, and its mission callback runs once.
     [Fact]
-    public void LastMissionStoryEndsWithTheChapterReward()
-    {
-        InFreshGame(nameof(PlayLastMissionStory));
-    }
+    public void LastMissionStoryEndsWithTheChapterReward() => FreshGame.Run(typeof(MapTests), nameof(PlayLastMissionStory));
 
     private static void PlayLastMissionStory()
     {
-        EnterMap(SavedPlayer);
+        FreshGame.Start(SavedPlayer);
         int called = 0;
         Assert.True(SingletonClass<StoryManager>.Singleton.StartStory(1, 501, () => called++));
         AddStates(GameObject.Find("1-5-1(Clone)").GetComponent<PlayMakerFSM>(),
@@ -356,14 +276,11 @@ show Login(Clone)
 
     // J6: in fast story mode (the developer panel's switch) role actions end at once instead of waiting for the walk or the animation.
     [Fact]
-    public void FastStoryDoesNotWaitForRoleActions()
-    {
-        InFreshGame(nameof(PlayFastStory));
-    }
+    public void FastStoryDoesNotWaitForRoleActions() => FreshGame.Run(typeof(MapTests), nameof(PlayFastStory));
 
     private static void PlayFastStory()
     {
-        EnterMap(SavedPlayer);
+        FreshGame.Start(SavedPlayer);
         SingletonClass<StoryManager>.Singleton.FastStory = true;
         int called = 0;
         GameObject role = MapGlobal.MainRole.gameObject;
@@ -378,10 +295,7 @@ show Login(Clone)
         Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
     }
 
-    private const string OpenRename = @"frames 10
-click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
-frames 60
-click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+    private const string OpenRename = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
 frames 30
 click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
 frames 30
@@ -420,7 +334,7 @@ type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Bobby
 click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
 frames 90
 show NGUIRootUI/CenterAnchor
-", SavedData("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"Coins\": 500}"));
+", PlayerRun.Data("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"Coins\": 500}"));
         Assert.Contains("\"ChangeNameCount\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Al"));
         Assert.Contains("\"ChangeNameForbid\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt BigAdmin"));
         Assert.Contains("\"ChangeNameNoDefault\"", run.ShownAfter("type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt user77"));
@@ -431,14 +345,11 @@ show NGUIRootUI/CenterAnchor
 
     // J7: the cat is named in a window that cannot be closed without a name; the name is kept.
     [Fact]
-    public void CatIsNamedBeforeTheWindowCloses()
-    {
-        InFreshGame(nameof(NameTheCat));
-    }
+    public void CatIsNamedBeforeTheWindowCloses() => FreshGame.Run(typeof(MapTests), nameof(NameTheCat));
 
     private static void NameTheCat()
     {
-        EnterMap(SavedPlayer);
+        FreshGame.Start(SavedPlayer);
         int closed = 0;
         UIChangeName.Show(() => closed++, true);
         Player.Frames(30);
@@ -459,10 +370,7 @@ show NGUIRootUI/CenterAnchor
 
     // J35: the map shows the current chapter's mask, and jungle obstacles keep their shown and cleared state across sessions.
     [Fact]
-    public void MapShowsChapterMaskAndSavedJungle()
-    {
-        InFreshGame(nameof(ShowMaskAndJungle));
-    }
+    public void MapShowsChapterMaskAndSavedJungle() => FreshGame.Run(typeof(MapTests), nameof(ShowMaskAndJungle));
 
     private static Jungle SceneJungle(int id)
     {
@@ -476,7 +384,7 @@ show NGUIRootUI/CenterAnchor
 
     private static void ShowMaskAndJungle()
     {
-        EnterMap("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"JungleShow\": \"1|2\", \"JungleClear\": \"2\"}");
+        FreshGame.Start("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"JungleShow\": \"1|2\", \"JungleClear\": \"2\"}");
         UnityEngine.UI.RawImage[] masks = new UnityEngine.UI.RawImage[3];
         for (int i = 0; i < masks.Length; i++)
         {

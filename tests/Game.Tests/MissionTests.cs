@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Runtime.Loader;
 using System.Threading;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -14,24 +11,15 @@ using Xunit;
 // Stories are placeholders whose FSM never ends; the in-process tests play a story's actions as its FSM would.
 public class MissionTests
 {
-    private const string ToMissions = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n"
-        + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
+    private const string ToMissions = PlayerRun.ToMap + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
     private const string Row = "NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn";
-
-    private static string Seeded(string prefsJson)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefsJson);
-        return dir;
-    }
 
     // J8: a star mission's stars fly off the HUD, are spent and start its story; the mission window closes.
     [Fact]
     public void SpendingStarsOnAMissionStartsItsStory()
     {
         PlayerRun run = PlayerRun.Start(ToMissions + "show NGUIRootUI/CenterAnchor/UIMission\nclick " + Row + "\nwait 3\nshow NGUIRootUI/CenterAnchor\n",
-            Seeded("{\"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"CastleMissionFinished\": \"101\"}"));
+            PlayerRun.Data("{\"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"CastleMissionFinished\": \"101\"}"));
         string board = run.ShownAfter("frames 30");
         Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", board);
         Assert.Contains("ProgressTxt [UILabel text=\"14%\"]", board);
@@ -50,7 +38,7 @@ public class MissionTests
     {
         PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nframes 30\nshow NGUIRootUI/CenterAnchor\n"
             + "click NGUIRootUI/CenterAnchor/UINoMoreStar/PlayBtn\nframes 30\nshow NGUIRootUI/CenterAnchor\n",
-            Seeded("{\"CastleMissionFinished\": \"101\"}"));
+            PlayerRun.Data("{\"CastleMissionFinished\": \"101\"}"));
         Assert.Contains("UINoMoreStar", run.ShownAfter("frames 30"));
         string stage = run.ShownAfter("click NGUIRootUI/CenterAnchor/UINoMoreStar/PlayBtn");
         Assert.DoesNotContain("UINoMoreStar", stage);
@@ -65,7 +53,7 @@ public class MissionTests
         string script = ToMissions + "click " + Row + "\nwait 3\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 31\n"
             + "show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List\nclick " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor\n";
         string seed = "{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": COINS, \"UserDataCoin_LocalChange\": COINS}";
-        PlayerRun rich = PlayerRun.Start(script, Seeded(seed.Replace("COINS", "500")));
+        PlayerRun rich = PlayerRun.Start(script, PlayerRun.Data(seed.Replace("COINS", "500")));
         string row = rich.ShownAfter("frames 31");
         Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", row);
         Assert.Contains("ActionTxt [UILabel text=\"Finish\"]", row);
@@ -75,7 +63,7 @@ public class MissionTests
         Assert.Contains("CoinNum [UILabel text=\"400\"]", rich.ShownAfter("frames 32"));
         Assert.Equal(400, (int)rich.Prefs["Coins"]);
 
-        PlayerRun poor = PlayerRun.Start(script, Seeded(seed.Replace("COINS", "50")));
+        PlayerRun poor = PlayerRun.Start(script, PlayerRun.Data(seed.Replace("COINS", "50")));
         Assert.Contains("UIStore", poor.ShownAfter("frames 32"));
         Assert.DoesNotContain("Mission:Finish1-401", poor.Output);
         Assert.Equal(50, (int)poor.Prefs["Coins"]);
@@ -89,7 +77,7 @@ public class MissionTests
         PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nframes 31\nshow NGUIRootUI/CenterAnchor\n"
             + "click " + answer + "0/SelBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n"
             + "click " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor/UIMissionSelect\nclick " + answer + "1/SelBtn\nframes 30\n",
-            Seeded("{\"CastleMissionMajorProgress\": 2, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}"));
+            PlayerRun.Data("{\"CastleMissionMajorProgress\": 2, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}"));
         string quiz = run.ShownAfter("frames 31");
         Assert.Contains("Title [UILabel text=\"QA1-2-1Title\"]", quiz);
         Assert.Contains("QuestionImg [UISprite spriteName=\"QA1-2-1Image\"]", quiz);
@@ -115,7 +103,7 @@ public class MissionTests
             + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 2\n"
             + "click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn\nframes 2\ntype NGUIRootUI/CenterAnchor/UIChangeName/NameTxt ZytShAcK_10_3614\n"
             + "click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn\n" + collect.Replace("ID", "4").Replace("WAIT", "4") + collect.Replace("ID", "2").Replace("WAIT", "5")
-            + "show NGUIRootUI/CenterAnchor\n", Seeded("{\"CollectionCollected\": \"1|2|3\"}"));
+            + "show NGUIRootUI/CenterAnchor\n", PlayerRun.Data("{\"CollectionCollected\": \"1|2|3\"}"));
         string page1 = run.ShownAfter("click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1");
         Assert.Contains("Name [UILabel text=\"CollectionName1\"]", page1);
         Assert.Contains("CollectionImg [UISprite spriteName=\"Collection2\"]", page1);
@@ -131,73 +119,6 @@ public class MissionTests
         Assert.Equal("1|2|3|4", (string)run.Prefs["CollectionCollected"]);
     }
 
-    // Loads the game, its stand-ins, the player and this class afresh, so the game's statics start as in a new process.
-    private class FreshLoad : AssemblyLoadContext
-    {
-        protected override Assembly Load(AssemblyName name)
-        {
-            bool own = name.Name == "Assembly-CSharp" || name.Name == "Stubs" || name.Name == "Player" || name.Name == "Game.Tests";
-            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
-        }
-    }
-
-    private static void InFreshGame(string body)
-    {
-        Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(MissionTests).Assembly.Location);
-        try
-        {
-            tests.GetType(nameof(MissionTests)).GetMethod(nameof(RunBody), BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { body });
-        }
-        catch (TargetInvocationException e)
-        {
-            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-        }
-    }
-
-    private static StringWriter s_log;
-
-    private static void RunBody(string body)
-    {
-        TextWriter console = Console.Out;
-        s_log = new StringWriter();
-        Console.SetOut(s_log);
-        try
-        {
-            typeof(MissionTests).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        }
-        catch (TargetInvocationException e)
-        {
-            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.DoesNotContain("Exception", s_log.ToString());
-        Assert.DoesNotContain("error:", s_log.ToString());
-    }
-
-    // Starts the game on a saved player and goes to the map, as the player does.
-    private static void StartGame(string prefsJson)
-    {
-        Player.Setup(Seeded(prefsJson), SystemLanguage.English);
-        Program.StartGame();
-        Player.Frames(10);
-        Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
-        Player.Frames(60);
-    }
-
-    // The map scene's building markers, which the placeholder map lacks.
-    private static void PlaceBuildings(params EBuildingGroup[] groups)
-    {
-        foreach (EBuildingGroup group in groups)
-        {
-            var mark = new GameObject(group + "Mark");
-            mark.transform.SetParent(MapGlobal.MapTerrain, false);
-            mark.AddComponent<BuildingMark>().buildingGroup = group;
-        }
-        Player.Frames(2);
-    }
 
     // Plays the running story as its FSM would: one state a given action, each leading to the next when it finishes.
     private static void PlayStory(params FsmStateAction[] actions)
@@ -239,15 +160,11 @@ public class MissionTests
 
     // J11, J15: a wrong building on the memory page opens the style chooser; the right style finishes the memory, whose story ends with its reward.
     [Fact]
-    public void MemoryPuzzleFinishesAfterRestylingAndGivesItsReward()
-    {
-        InFreshGame(nameof(MemoryPuzzle));
-    }
+    public void MemoryPuzzleFinishesAfterRestylingAndGivesItsReward() => FreshGame.Run(typeof(MissionTests), nameof(MemoryPuzzle));
 
     private static void MemoryPuzzle()
     {
-        StartGame("{\"CastleMissionMajorProgress\": 3}");
-        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.StreetLight, EBuildingGroup.Chair);
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 3}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Assert.Contains("ActionTxt2 [UILabel text=\"recall\"]", Center());
@@ -266,7 +183,7 @@ public class MissionTests
         string finished = Center();
         Assert.Contains("Desc [UILabel text=\"MemoryMissionDescFinish1\"]", finished);
         Assert.DoesNotContain("Finger", finished);
-        Assert.Contains("GA: design Mission:Finish1-301", s_log.ToString());
+        Assert.Contains("GA: design Mission:Finish1-301", FreshGame.Output);
         Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
 
         PlayStory(new FsmStoryFinish());
@@ -286,15 +203,11 @@ public class MissionTests
 
     // J13: a story unlocks a building group with several styles: the player previews them and the chosen one is built and saved.
     [Fact]
-    public void StoryUnlocksABuildingInTheChosenStyle()
-    {
-        InFreshGame(nameof(UnlockBuilding));
-    }
+    public void StoryUnlocksABuildingInTheChosenStyle() => FreshGame.Run(typeof(MissionTests), nameof(UnlockBuilding));
 
     private static void UnlockBuilding()
     {
-        StartGame("{}");
-        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.WellBarrier);
+        FreshGame.Start("{}");
         Building stage = BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Stage].buidingComponent;
         Assert.False(stage.gameObject.activeSelf);
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
@@ -326,16 +239,15 @@ public class MissionTests
     [Fact]
     public void RestylingChargesCoinsOrOpensTheStore()
     {
-        InFreshGame(nameof(RestyleWithCoins));
-        InFreshGame(nameof(RestyleWithoutCoins));
+        FreshGame.Run(typeof(MissionTests), nameof(RestyleWithCoins));
+        FreshGame.Run(typeof(MissionTests), nameof(RestyleWithoutCoins));
     }
 
     // The memory page's wrong street light opens the chooser on its second style, priced at 300 coins.
     private static void ChooseSecondStreetLight(int coins)
     {
-        StartGame("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3\", \"BuildingUnlock\": \"30\", "
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3\", \"BuildingUnlock\": \"30\", "
             + "\"BuildingGroupSelect\": \"-1|-1|-1|0\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + "}");
-        PlaceBuildings(EBuildingGroup.Stage, EBuildingGroup.StreetLight, EBuildingGroup.Chair);
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
@@ -365,20 +277,16 @@ public class MissionTests
         Assert.Contains("UIStore", store);
         Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
         Assert.Equal(0, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
-        Assert.DoesNotContain("Mission:Finish1-301", s_log.ToString());
+        Assert.DoesNotContain("Mission:Finish1-301", FreshGame.Output);
     }
 
     // J14: a story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it.
     [Fact]
-    public void TimedUnlockCountsDownAndSpeedUpBuildsIt()
-    {
-        InFreshGame(nameof(SpeedUpUnlock));
-    }
+    public void TimedUnlockCountsDownAndSpeedUpBuildsIt() => FreshGame.Run(typeof(MissionTests), nameof(SpeedUpUnlock));
 
     private static void SpeedUpUnlock()
     {
-        StartGame("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500}");
-        PlaceBuildings(EBuildingGroup.Light);
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         ClickRow("UIMission/MissionBoard/List", 0, "ActionBtn");
@@ -408,15 +316,11 @@ public class MissionTests
 
     // J14: a timed unlock without a price offers a free speed-up, and the countdown closes itself when the time is up.
     [Fact]
-    public void FreeTimedUnlockClosesWhenTheTimeIsUp()
-    {
-        InFreshGame(nameof(FreeUnlock));
-    }
+    public void FreeTimedUnlockClosesWhenTheTimeIsUp() => FreshGame.Run(typeof(MissionTests), nameof(FreeUnlock));
 
     private static void FreeUnlock()
     {
-        StartGame("{\"CastleMissionMajorProgress\": 4}");
-        PlaceBuildings(EBuildingGroup.Light);
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 4}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
@@ -440,14 +344,11 @@ public class MissionTests
 
     // J15, J8: the chapter's last story ends with the chapter reward; its close flies the coins to the HUD and reopens the finished chapter.
     [Fact]
-    public void LastMissionOfTheChapterGivesTheChapterReward()
-    {
-        InFreshGame(nameof(ChapterReward));
-    }
+    public void LastMissionOfTheChapterGivesTheChapterReward() => FreshGame.Run(typeof(MissionTests), nameof(ChapterReward));
 
     private static void ChapterReward()
     {
-        StartGame("{\"CastleMissionMajorProgress\": 5, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 5, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Assert.Contains("ProgressTxt [UILabel text=\"85%\"]", Center());

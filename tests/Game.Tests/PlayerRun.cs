@@ -1,16 +1,26 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using Newtonsoft.Json.Linq;
+using StandIn.Cloud;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
-// The player runs in a process of its own for each script, so every run starts the game afresh.
+// The game's statics live for a whole process (or a FreshGame run), so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Runs the player (player/) on a script in a fresh data folder, as `dotnet run --project player` does,
-// and gives back what it printed and what the game saved.
+// and gives back what it printed and what the game saved. It runs in a process of its own, or, inside
+// FreshGame.Run (fresh statics already), in this one, so that the test can set stand-ins' test switches first.
 internal sealed class PlayerRun
 {
+    // From the title to the map: the LoginBtn, then the map's first second.
+    public const string ToMap = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
+
     public string Output;
     public string DataDir;
 
@@ -23,32 +33,48 @@ internal sealed class PlayerRun
         }
     }
 
+    // A fresh data folder; with prefsJson, holding that saved player (its PlayerPrefs.json).
+    public static string Data(string prefsJson = null)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        if (prefsJson != null)
+        {
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefsJson);
+        }
+        return dir;
+    }
+
     public static PlayerRun Start(string script, string dataDir = null)
     {
-        PlayerRun run = new PlayerRun { DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N")) };
+        PlayerRun run = new PlayerRun { DataDir = dataDir ?? Data() };
         string scriptFile = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(scriptFile, script.Replace("\r", ""));
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        string[] args = { "--data", run.DataDir, "--script", scriptFile };
+        if (FreshGame.Running)
         {
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            UseShellExecute = false,
-        };
-        start.ArgumentList.Add(typeof(Program).Assembly.Location);
-        start.ArgumentList.Add("--data");
-        start.ArgumentList.Add(run.DataDir);
-        start.ArgumentList.Add("--script");
-        start.ArgumentList.Add(scriptFile);
-        using (Process process = Process.Start(start))
+            int from = FreshGame.Output.Length;
+            FreshGame.Call(typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static), new object[] { args });
+            run.Output = FreshGame.Output.Substring(from);
+        }
+        else
         {
-            var error = process.StandardError.ReadToEndAsync();
-            run.Output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            run.Output += error.Result;
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", [typeof(Program).Assembly.Location, .. args])
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            using (Process process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                run.Output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                run.Output += error.Result;
+            }
         }
         File.Delete(scriptFile);
-        Assert.DoesNotContain("Exception", run.Output);
-        Assert.DoesNotContain("error:", run.Output);
+        FreshGame.AssertNoErrors(run.Output);
         return run;
     }
 
@@ -60,5 +86,99 @@ internal sealed class PlayerRun
         int show = Output.IndexOf("> show", at + 1, StringComparison.Ordinal);
         int end = Output.IndexOf("\n> ", show + 1, StringComparison.Ordinal);
         return end < 0 ? Output.Substring(show) : Output.Substring(show, end - show);
+    }
+}
+
+// Runs a test's static method with the game, its stand-ins, the player and the tests loaded afresh,
+// so the game's statics start as in a new process; there the method drives the game with
+// UnityEngine.StandIn.Player (or PlayerRun.Start). As with the player, nothing may fail or print an exception.
+internal static class FreshGame
+{
+    private static StringWriter s_output;
+    private static bool s_cloud;
+
+    public static bool Running
+    {
+        get { return s_output != null; }
+    }
+
+    // What the game printed so far in this run.
+    public static string Output
+    {
+        get { return s_output.ToString(); }
+    }
+
+    public static void Run(Type testClass, string method)
+    {
+        Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(FreshGame).Assembly.Location);
+        Call(tests.GetType(nameof(FreshGame)).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static), testClass.FullName, method);
+    }
+
+    private static void RunHere(string testClass, string method)
+    {
+        TextWriter console = Console.Out;
+        s_output = new StringWriter();
+        Console.SetOut(s_output);
+        try
+        {
+            Call(typeof(FreshGame).Assembly.GetType(testClass).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static));
+        }
+        finally
+        {
+            Console.SetOut(console);
+            if (s_cloud)
+            {
+                CloudServer.Stop();
+            }
+        }
+        AssertNoErrors(Output);
+    }
+
+    // Starts the game on a saved player (with the cloud save server, as the player has it, if asked),
+    // presses the title's LoginBtn and runs the given frames (the map's first second).
+    public static void Start(string prefsJson, int frames = 60, bool cloud = false)
+    {
+        Player.Setup(PlayerRun.Data(prefsJson), SystemLanguage.English);
+        if (cloud)
+        {
+            CloudServer.Start(8765);
+            s_cloud = true;
+        }
+        Program.StartGame();
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
+        Player.Frames(frames);
+    }
+
+    // Invokes a static method; what it throws (an assertion failure) comes out as itself.
+    public static void Call(MethodInfo method, params object[] args)
+    {
+        try
+        {
+            method.Invoke(null, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+    }
+
+    public static void AssertNoErrors(string output)
+    {
+        Assert.DoesNotContain("Exception", output);
+        Assert.DoesNotContain("error:", output);
+    }
+
+    private sealed class FreshLoad : AssemblyLoadContext
+    {
+        public FreshLoad() : base(true)
+        {
+        }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            bool own = name.Name == "Assembly-CSharp" || name.Name == "Stubs" || name.Name == "Player" || name.Name == "Game.Tests";
+            return own ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
     }
 }

@@ -13,14 +13,14 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         // The scene files are not here: a scene is a placeholder whose objects appear on demand through
-        // placeholder lookups. The host names the scripts a scene starts (AddScene): loading the scene puts
-        // them on its tagged root, unloading it destroys that root.
-        private static readonly Dictionary<string, KeyValuePair<string, Type[]>> s_scenes = new Dictionary<string, KeyValuePair<string, Type[]>>();
+        // placeholder lookups. The host puts the scripts a scene starts on its tagged root (AddScene):
+        // loading the scene does that, unloading it destroys that root.
+        private static readonly Dictionary<string, KeyValuePair<string, Action<GameObject>>> s_scenes = new Dictionary<string, KeyValuePair<string, Action<GameObject>>>();
         private static readonly Dictionary<string, GameObject> s_roots = new Dictionary<string, GameObject>();
 
-        public static void AddScene(string sceneName, string rootTag, params Type[] scripts)
+        public static void AddScene(string sceneName, string rootTag, Action<GameObject> scripts)
         {
-            s_scenes[sceneName] = new KeyValuePair<string, Type[]>(rootTag, scripts);
+            s_scenes[sceneName] = new KeyValuePair<string, Action<GameObject>>(rootTag, scripts);
         }
 
         public static void LoadScene(string sceneName)
@@ -43,14 +43,11 @@ namespace UnityEngine.SceneManagement
             var op = new AsyncOperation();
             StandIn.World.AtEndOfFrame(() =>
             {
-                if (s_scenes.TryGetValue(sceneName, out KeyValuePair<string, Type[]> scene))
+                if (s_scenes.TryGetValue(sceneName, out KeyValuePair<string, Action<GameObject>> scene))
                 {
                     GameObject root = GameObject.FindGameObjectWithTag(scene.Key);
                     s_roots[sceneName] = root;
-                    foreach (Type script in scene.Value)
-                    {
-                        root.AddComponent(script);
-                    }
+                    scene.Value(root);
                 }
                 op.Finish();
             });

@@ -19,11 +19,8 @@ namespace UnityEngine.StandIn
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
         }
 
-        // Children of prefabs that the game counts (childCount) instead of looking up, as the asset files have them.
-        static readonly Dictionary<string, string[]> s_CountedChildren = new Dictionary<string, string[]>
-        {
-            { "UIMission", new[] { "Tab/Child0", "Tab/Child1", "Tab/Child2" } },
-        };
+        // Children of prefabs that the game counts (childCount) instead of looking up, as the host names them (Player.AddPrefabChildren).
+        internal static readonly Dictionary<string, string[]> s_CountedChildren = new Dictionary<string, string[]>();
 
         // A blank asset as Resources.Load gives it for a path without a text file.
         internal static Object Asset(Type type, string name)

@@ -32,6 +32,12 @@ namespace UnityEngine.StandIn
             PlayerPrefs.Load();
         }
 
+        // The host's part of a prefab whose asset file is not here: the children the game counts instead of looking up.
+        public static void AddPrefabChildren(string prefabName, params string[] childPaths)
+        {
+            Placeholders.s_CountedChildren[prefabName] = childPaths;
+        }
+
         public static void Frames(int n)
         {
             for (int i = 0; i < n; i++)
