@@ -621,7 +621,7 @@ public class GameLogic : BlockAreaGame
             {
                 Fail(TGameFailReason.StepLimit);
             }
-            else if (!HasPossibleMove())
+            else if (!Help())
             {
                 Resort();
             }
@@ -868,7 +868,8 @@ public class GameLogic : BlockAreaGame
         }
     }
 
-    private bool HasPossibleMove()
+    // Whether the board holds a move: a bomb to set off, or a swap that makes a line.
+    public override bool Help()
     {
         for (int x = BlockXStart; x <= BlockXEnd; x++)
         {
@@ -955,7 +956,7 @@ public class GameLogic : BlockAreaGame
             {
                 blocks[i].ChangeColor(colors[i]);
             }
-            if (!HasLine() && HasPossibleMove())
+            if (!HasLine() && Help())
             {
                 UIStageTarget.Show(UIStageTarget.TargetMode.AutoResort);
                 return;
