@@ -362,9 +362,7 @@ public class UIMissionMissionBoard {
         PaymentManager.GetInstance().AddCoins(CustomConfig.WatchVideoCoin);
         SingletonClass<HudManager>.Instance.RefreshMenu();
         if (GameEnviroment.Instance.EnableGA) {
-            // The analytics event always records 2000 coins, whatever amount
-            // CustomConfig.WatchVideoCoin actually grants.
-            GA_Wrapper.AddResourceEvent(GAResourceFlowType.Source, "Coins", 2000f, "Ads", "WatchVideo");
+            GA_Wrapper.AddResourceEvent(GAResourceFlowType.Source, "Coins", CustomConfig.WatchVideoCoin, "Ads", "WatchVideo");
             GA_Wrapper.AddDesignEvent("Ads:WatchVideo");
         }
     }
@@ -652,6 +650,7 @@ public class UIMissionMissionBoard {
             watchBtn.isEnabled = true;
             if (b) {
                 if ((watchVideoTime - Util.Now()).TotalSeconds > 0) {
+                    time.gameObject.SetActive(true);
                     freeRewardDesc.gameObject.SetActive(false);
                     watchBtn.isEnabled = false;
                     isShowUncount = true;

@@ -71,6 +71,20 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
         Assert.DoesNotContain("AdItem", reopened);
     }
 
+    // J9: within the 30-minute wait after a video the row counts down instead of offering one.
+    [Fact]
+    public void MissionBoardVideoCountsDownTheWait() => FreshGame.Run(typeof(EconomyTests), nameof(WaitForMissionBoardVideo));
+
+    private static void WaitForMissionBoardVideo()
+    {
+        AndroidJavaObject.TestAnswers[VideoReady] = true;
+        string data = PlayerRun.Data("{\"CastleMissionMajorProgress\":2,\"WatchVideoTime\":\"" + DateTime.Now.AddMinutes(10) + "\"}");
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\nshow NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/AdItem\n", data);
+        string row = run.ShownAfter("frames 30");
+        Assert.Matches("Time \\[UILabel text=\"(09|10):[0-5][0-9]\"\\]", row);
+        Assert.DoesNotContain("FreeRewadDesc", row);
+    }
+
     // J25: the HUD's coin button opens the shop; a paid pack credits its coins, is uploaded to the
     // cloud save and removes the ads.
     [Fact]

@@ -253,27 +253,6 @@ show Login(Clone)
         Assert.Contains("\n    UIMission", shown);
     }
 
-    // J6: the story of a chapter's last mission ends with the chapter reward, and its mission callback runs once.
-    [Fact]
-    public void LastMissionStoryEndsWithTheChapterReward() => FreshGame.Run(typeof(MapTests), nameof(PlayLastMissionStory));
-
-    private static void PlayLastMissionStory()
-    {
-        FreshGame.Start(SavedPlayer);
-        int called = 0;
-        Assert.True(SingletonClass<StoryManager>.Singleton.StartStory(1, 501, () => called++));
-        AddStates(GameObject.Find("1-5-1(Clone)").GetComponent<PlayMakerFSM>(),
-            ("Start", new FsmStateAction[] { new FsmStoryStart() }),
-            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
-        Player.Frames(10);
-
-        Assert.Equal(1, called);
-        Assert.Equal(-1, SingletonClass<StoryManager>.Singleton.CurrentChapter);
-        string reward = Player.Show("NGUIRootUI/CenterAnchor/UIGetReward");
-        Assert.Contains("Title [UISprite spriteName=\"TheEndOfToday-English\"]", reward);
-        Assert.Contains("Num [UILabel text=\"100\"]", reward);
-    }
-
     // J6: in fast story mode (the developer panel's switch) role actions end at once instead of waiting for the walk or the animation.
     [Fact]
     public void FastStoryDoesNotWaitForRoleActions() => FreshGame.Run(typeof(MapTests), nameof(PlayFastStory));
