@@ -183,7 +183,8 @@ namespace UnityEngine.StandIn
             {
                 foreach (GameObject root in World.Roots.ToArray())
                 {
-                    if (root.activeSelf)
+                    // As Unity's hierarchy: objects hidden from it (the HTTP pump) are left out.
+                    if (root.activeSelf && (root.hideFlags & HideFlags.HideInHierarchy) == 0)
                     {
                         Show(root, 0, sb);
                     }
