@@ -5,12 +5,14 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using StandIn.Cloud;
+using HutongGames.PlayMaker.Actions;
 
 public static class Program
 {
     // Unity's part of the scenes and prefabs, whose files are not here: the first scene holds the device
     // settings and the launcher, the map scene starts MapGlobal on its MapRoot and holds a building marker
-    // for each building group on its terrain, and the mission window holds the three tab layouts that it counts.
+    // for each building group on its terrain, the mission window holds the three tab layouts that it counts,
+    // and each story is the empty story.
     public static void StartGame()
     {
         SceneManager.AddScene("Map", "MapRoot", root =>
@@ -24,6 +26,8 @@ public static class Program
             }
         });
         Player.AddPrefabChildren("UIMission", "Tab/Child0", "Tab/Child1", "Tab/Child2");
+        // A story's content is not here: each story is the empty story, one state that ends it as the game's own action does.
+        Player.AddPrefabForm("Map/Story/", story => story.GetComponent<PlayMakerFSM>().Fsm.AddState("End", new FsmStoryFinish()));
         GameObject launcher = new GameObject("Launcher");
         launcher.AddComponent<CastleEnviroment>();
         launcher.AddComponent<CastleAppLauncher>();

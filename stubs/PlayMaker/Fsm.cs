@@ -1,10 +1,11 @@
 // Stand-in for PlayMaker's Fsm: a small runner of states, their actions and event transitions.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
-    public class Fsm
+    public class Fsm : ICloneable
     {
         // The event a state sends itself when all its actions have finished.
         public const string FinishedEvent = "FINISHED";
@@ -24,6 +25,21 @@ namespace HutongGames.PlayMaker
             state.Actions.AddRange(actions);
             m_states.Add(state);
             return state;
+        }
+
+        // A copy for an instantiated prefab: the same states and transitions, each with its own actions, nothing running.
+        public object Clone()
+        {
+            Fsm copy = new Fsm();
+            foreach (FsmState state in m_states)
+            {
+                FsmState s = copy.AddState(state.Name, state.Actions.ConvertAll(a => a.Copy()).ToArray());
+                foreach (KeyValuePair<string, string> t in state.Transitions)
+                {
+                    s.AddTransition(t.Key, t.Value);
+                }
+            }
+            return copy;
         }
 
         private FsmState GetState(string name)

@@ -30,6 +30,11 @@ namespace HutongGames.PlayMaker
         {
         }
 
+        internal FsmStateAction Copy()
+        {
+            return (FsmStateAction)MemberwiseClone();
+        }
+
         // Marks the action done; the state moves on once all its actions are done.
         public void Finish()
         {

@@ -4,8 +4,9 @@ using UnityEngine;
 
 public class PlayMakerFSM : MonoBehaviour
 {
-    // An FSM authored in a prefab is engine art: a placeholder FSM has no states and does nothing.
-    public Fsm Fsm { get; } = new Fsm();
+    // An FSM authored in a prefab is engine art: a placeholder FSM has no states and does nothing
+    // (unless the host gives the prefab its plainest form). Instantiate copies it with the prefab.
+    public Fsm Fsm { get; private set; } = new Fsm();
 
     public FsmVariables FsmVariables
     {

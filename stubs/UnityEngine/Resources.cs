@@ -99,6 +99,7 @@ namespace UnityEngine
                 }
             }
             Object asset = StandIn.Placeholders.Asset(type ?? typeof(GameObject), Path.GetFileName(path));
+            StandIn.Placeholders.ApplyForm(path, asset);
             // A component asset whose authored values the game computes with: its fields from a JSON text asset at the same path.
             TextAsset values = asset is Component ? LoadText(path) : null;
             if (values != null)

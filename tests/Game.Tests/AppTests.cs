@@ -19,7 +19,7 @@ public class AppTests
     [Fact]
     public void DailyRewardOnTheFirstDayGivesDayOneCoins()
     {
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 1.5
+        PlayerRun run = PlayerRun.Start(PlayerRun.Login + @"wait 1.5
 show NGUIRootUI/CenterAnchor/UIDailyRewards
 click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
 wait 4
@@ -42,7 +42,7 @@ show NGUIRootUI/CenterAnchor
     public void DailyRewardStreakContinuesToTheSeventhDay()
     {
         string seed = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 12, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now.AddDays(-1)) + "}";
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 1.5
+        PlayerRun run = PlayerRun.Start(PlayerRun.Login + @"wait 1.5
 show NGUIRootUI/CenterAnchor/UIDailyRewards
 click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
 wait 4
@@ -64,7 +64,7 @@ show NGUIRootUI/CenterAnchor
     [Fact]
     public void NoDailyRewardWhenClaimedTodayOrBeforeStageTwo()
     {
-        string script = PlayerRun.ToMap + "wait 2\nshow NGUIRootUI/CenterAnchor\n";
+        string script = PlayerRun.Login + "wait 2\nshow NGUIRootUI/CenterAnchor\n";
         string today = "{\"StageAvailableCount\": 2, \"DailyRewardedDay\": 8, \"DailyGetRewardDay\": " + YyMmDd(DateTime.Now) + "}";
         Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script, PlayerRun.Data(today)).ShownAfter("wait 2"));
         Assert.DoesNotContain("UIDailyRewards", PlayerRun.Start(script).ShownAfter("wait 2"));
@@ -175,6 +175,8 @@ resume
 frames 8
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
+click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+frames 30
 pause
 resume
 click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
@@ -197,17 +199,14 @@ resume
         Assert.Contains("Adjust.onResume()", silent.Output);
     }
 
-    // J34: the developer name opens the test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
+    // J34: in a developer build the HUD holds the test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
     [Fact]
-    public void DeveloperPanelChangesProgressAndClearsTheSave()
+    public void DeveloperPanelChangesProgressAndClearsTheSave() => FreshGame.Run(typeof(AppTests), nameof(UseDeveloperPanel));
+
+    private static void UseDeveloperPanel()
     {
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
-frames 2
-click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
-frames 2
-type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt ZytShAcK_10_3614
-click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
-click NGUIRootUI/CenterAnchor/UIHud/TestBtn
+        GameEnviroment.Instance.OpenDevModeOnMobile = true;
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/TestBtn
 type NGUIRootUI/CenterAnchor/UITest/LevelInput 2
 click NGUIRootUI/CenterAnchor/UITest/TestJumpBtn
 click NGUIRootUI/CenterAnchor/UITest/TestAddStar10Btn
@@ -225,8 +224,7 @@ frames 10
         Assert.DoesNotContain("UITest", hud);
         Assert.Contains("StageNum [UILabel text=\"2\"]", hud);
         Assert.Contains("StarNum [UILabel text=\"11\"]", hud);
-        // 2000 coins for naming the new player, 10000 from the panel.
-        Assert.Contains("CoinNum [UILabel text=\"12000\"]", hud);
+        Assert.Contains("CoinNum [UILabel text=\"10000\"]", hud);
         Assert.Contains("GA: progression Start Stage2", run.Output);
         Assert.False(run.Prefs.ContainsKey("StageAvailableCount"));
     }

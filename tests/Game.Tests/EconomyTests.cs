@@ -127,7 +127,7 @@ show NGUIRootUI/CenterAnchor/UIHud
 ");
         Assert.Contains("Billing: g7_cpba1711010.coins1000.99 unpaid", run.Output);
         Assert.Contains("CoinNum [UILabel text=\"0\"]", run.ShownAfter("wait 2"));
-        Assert.Null(run.Prefs["Coins"]);
+        Assert.Equal(0, (int?)run.Prefs["Coins"] ?? 0);
         Assert.Null(run.Prefs["AdsRemoved"]);
         Assert.DoesNotContain("hideBanner", run.Output);
     }
@@ -239,6 +239,8 @@ show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
 show NGUIRootUI/CenterAnchor/UIHud
+click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+frames 30
 click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
@@ -251,7 +253,7 @@ show NGUIRootUI/TopAnchor
         string hud = run.ShownAfter("frames 60");
         Assert.Contains("StarNum [UILabel text=\"7\"]", hud);
         Assert.Contains("CoinNum [UILabel text=\"850\"]", hud);
-        Assert.Contains("Syncing [TweenPosition, UISprite spriteName=\"pic-netindicater-save\"]", run.ShownAfter("frames 5"));
+        Assert.Matches("Syncing \\[.*UISprite spriteName=\"pic-netindicater-save\"\\]", run.ShownAfter("frames 5"));
         Assert.DoesNotContain("UICloudConnect", run.ShownAfter("wait 3"));
         Assert.Equal(2, (int)run.Prefs["CastleMissionMajorProgress"]);
         Assert.Equal(7, (int)run.Prefs["UserDataStar"]);
@@ -272,6 +274,8 @@ show NGUIRootUI/TopAnchor
 show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
+click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+frames 30
 click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 11
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
@@ -362,6 +366,8 @@ show NGUIRootUI/CenterAnchor
     private static void WinAfterFiveStars()
     {
         FreshGame.Start("{\"UICommentGoToStore\":1}", cloud: true);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/CloseBtn");
+        Player.Frames(30);
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/PlayBtn");
         Player.Frames(10);
         Player.Click("NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn");

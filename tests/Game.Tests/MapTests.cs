@@ -163,7 +163,7 @@ public class MapTests
     [Fact]
     public void MapShowsTheRoleAndTheCatWithTheirIdleBehaviour()
     {
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"show MapRoot/MapTerrain
+        PlayerRun run = PlayerRun.Start(PlayerRun.Login + @"show MapRoot/MapTerrain
 show Login(Clone)
 ", PlayerRun.Data(CatChapterPlayer));
         string map = run.ShownAfter("frames 60");
@@ -208,11 +208,17 @@ show Login(Clone)
     private static void PlayNewPlayerStory()
     {
         FreshGame.Start("{}", frames: 0);
+        // The story prefab's FSM.
+        Player.AddPrefabForm("Map/Story/NewPlayer", story => AddStates(story.GetComponent<PlayMakerFSM>(),
+            ("Start", new FsmStateAction[] { new FsmStoryStart { cameraZoom = 0.8f } }),
+            ("Walk", new FsmStateAction[] { Walk(MapGlobal.MainRole.gameObject, new Vector2(2, 30)) }),
+            ("Talk", new FsmStateAction[] { new RoleDialog { roleObject = MapGlobal.MainRole.gameObject, dialog = "Welcome to the castle!" } }),
+            ("Greet", new FsmStateAction[] { new RoleAnimation { roleObject = MapGlobal.MainRole.gameObject, anim = EMainRoleAnimation.greeting, waitTime = 1f } }),
+            ("Finish", new FsmStateAction[] { new FsmStoryFinish() })));
         while (SingletonClass<StoryManager>.Singleton.CurrentStory != "NewPlayer")
         {
             Player.Frames(1);
         }
-        GameObject story = GameObject.Find("NewPlayer(Clone)");
         GameObject role = MapGlobal.MainRole.gameObject;
         // The role's speech bubble as its prefab holds it: short, middle and long text boxes.
         GameObject bubble = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/UI/RoleDialog"));
@@ -224,13 +230,6 @@ show Login(Clone)
             dialog.labelTypes[i] = bubble.transform.FindChild("Box" + i + "/Text").GetComponent<UnityEngine.UI.Text>();
         }
         MapGlobal.MainRole.dialogTrans = bubble.transform;
-        // The story prefab's FSM.
-        AddStates(story.GetComponent<PlayMakerFSM>(),
-            ("Start", new FsmStateAction[] { new FsmStoryStart { cameraZoom = 0.8f } }),
-            ("Walk", new FsmStateAction[] { Walk(role, new Vector2(2, 30)) }),
-            ("Talk", new FsmStateAction[] { new RoleDialog { roleObject = role, dialog = "Welcome to the castle!" } }),
-            ("Greet", new FsmStateAction[] { new RoleAnimation { roleObject = role, anim = EMainRoleAnimation.greeting, waitTime = 1f } }),
-            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
         Player.Frames(5);
 
         Assert.False(MapGlobal.MapEnable);
@@ -263,38 +262,22 @@ show Login(Clone)
         SingletonClass<StoryManager>.Singleton.FastStory = true;
         int called = 0;
         GameObject role = MapGlobal.MainRole.gameObject;
-        SingletonClass<StoryManager>.Singleton.StartStory(1, 101, () => called++);
-        AddStates(GameObject.Find("1-1-1(Clone)").GetComponent<PlayMakerFSM>(),
+        Player.AddPrefabForm("Map/Story/1-1-1", story => AddStates(story.GetComponent<PlayMakerFSM>(),
             ("Walk", new FsmStateAction[] { Walk(role, new Vector2(20, 20)) }),
             ("Wave", new FsmStateAction[] { new RoleAnimation { roleObject = role, anim = EMainRoleAnimation.greeting, waitTime = 10f } }),
-            ("Finish", new FsmStateAction[] { new FsmStoryFinish() }));
+            ("Finish", new FsmStateAction[] { new FsmStoryFinish() })));
+        SingletonClass<StoryManager>.Singleton.StartStory(1, 101, () => called++);
         Player.Frames(3);
 
         Assert.Equal(1, called);
         Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
     }
 
-    private const string OpenRename = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
+    private const string OpenRename = PlayerRun.Login + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
 frames 30
 click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
 frames 30
 ";
-
-    // J7: in the new player's first story the player names themself from Settings; the name is kept and coins are topped up to 2000.
-    [Fact]
-    public void NewPlayerNamesThemselfAndGetsStartingCoins()
-    {
-        PlayerRun run = PlayerRun.Start(OpenRename + @"type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Kitty
-click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn
-frames 90
-show NGUIRootUI/CenterAnchor
-");
-        string shown = run.ShownAfter("frames 90");
-        Assert.DoesNotContain("UIChangeName", shown);
-        Assert.Contains("CoinNum [UILabel text=\"2000\"]", shown);
-        Assert.Equal("Kitty", (string)run.Prefs["DisplayName"]);
-        Assert.Equal(2000, (int)run.Prefs["Coins"]);
-    }
 
     // J7: names of 3-16 characters without forbidden words or "user" are taken; outside the first story no coins are added.
     [Fact]

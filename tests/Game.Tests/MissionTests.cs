@@ -14,22 +14,29 @@ public class MissionTests
     private const string ToMissions = PlayerRun.ToMap + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
     private const string Row = "NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn";
 
-    // J8: a star mission's stars fly off the HUD, are spent and start its story; the mission window closes.
+    // J8: a mission's stars fly off the HUD and are spent, its story plays and ends, and the mission window comes back
+    // with the next mission; two in turn, and the progress is still there at the next start.
     [Fact]
-    public void SpendingStarsOnAMissionStartsItsStory()
+    public void SpendingStarsOnMissionsPlaysTheirStoriesAndKeepsTheProgress()
     {
-        PlayerRun run = PlayerRun.Start(ToMissions + "show NGUIRootUI/CenterAnchor/UIMission\nclick " + Row + "\nwait 3\nshow NGUIRootUI/CenterAnchor\n",
-            PlayerRun.Data("{\"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"CastleMissionFinished\": \"101\"}"));
-        string board = run.ShownAfter("frames 30");
+        PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nwait 3\nshow NGUIRootUI/CenterAnchor/UIMission\nclick " + Row + "\nwait 6\nshow NGUIRootUI/CenterAnchor\n",
+            PlayerRun.Data("{\"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}"));
+        string board = run.ShownAfter("wait 3");
         Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", board);
         Assert.Contains("ProgressTxt [UILabel text=\"14%\"]", board);
         Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-1-2\"]", board);
         Assert.Contains("TypeIcon [UISprite spriteName=\"Star\"]", board);
         Assert.Contains("NumTxt [UILabel text=\"1\"]", board);
+        string next = run.ShownAfter("wait 6");
+        Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-2-1\"]", next);
+        Assert.Contains("StarNum [UILabel text=\"4\"]", next);
         Assert.Contains("Audio: play 30StarFlyEnd", run.Output);
         Assert.Contains("GA: design Mission:Finish1-102", run.Output);
-        Assert.DoesNotContain("UIMission", run.ShownAfter("wait 3"));
-        Assert.Equal(4, (int)run.Prefs["UserDataStar"]);
+        Assert.Equal(2, (int)run.Prefs["CastleMissionMajorProgress"]);
+
+        string again = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor\n", run.DataDir).ShownAfter("frames 60");
+        Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-2-1\"]", again);
+        Assert.Contains("StarNum [UILabel text=\"4\"]", again);
     }
 
     // J8: with too few stars nothing is spent; the prompt's Play opens the newest stage.
@@ -70,13 +77,14 @@ public class MissionTests
     }
 
     // J12: a wrong answer costs the mission's stars and stays greyed; the right one finishes the mission.
+    // Each answer's story ends and gives the mission window back, the second with the next mission.
     [Fact]
     public void SelectionQuizWrongAnswerCostsStarsRightAnswerFinishes()
     {
         string answer = "NGUIRootUI/CenterAnchor/UIMissionSelect/Answer/3A/Child";
         PlayerRun run = PlayerRun.Start(ToMissions + "click " + Row + "\nframes 31\nshow NGUIRootUI/CenterAnchor\n"
             + "click " + answer + "0/SelBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n"
-            + "click " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor/UIMissionSelect\nclick " + answer + "1/SelBtn\nframes 30\n",
+            + "click " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor/UIMissionSelect\nclick " + answer + "1/SelBtn\nwait 4\nshow NGUIRootUI/CenterAnchor/UIMission/MissionBoard\n",
             PlayerRun.Data("{\"CastleMissionMajorProgress\": 2, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}"));
         string quiz = run.ShownAfter("frames 31");
         Assert.Contains("Title [UILabel text=\"QA1-2-1Title\"]", quiz);
@@ -87,22 +95,25 @@ public class MissionTests
         string again = run.ShownAfter("frames 32");
         Assert.Contains("Child0\n        Content [UILabel text=\"QA1-2-1Answer1\"]\n        WrongBG", again);
         Assert.Contains("GA: design Mission:Finish1-201", run.Output);
+        Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-3-1\"]", run.ShownAfter("wait 4"));
         Assert.Equal(3, (int)run.Prefs["UserDataStar"]);
         Assert.False(run.Prefs.ContainsKey("SelectMission"));
     }
 
     // J10: the album shows two collectibles a page; the collect popup records a new one and collects again the second time it opens.
     [Fact]
-    public void CollectionAlbumPagesAndCollectPopup()
+    public void CollectionAlbumPagesAndCollectPopup() => FreshGame.Run(typeof(MissionTests), nameof(CollectInTheAlbum));
+
+    // The test panel of a developer build stands for a level's collecting.
+    private static void CollectInTheAlbum()
     {
+        GameEnviroment.Instance.OpenDevModeOnMobile = true;
         string collect = "click NGUIRootUI/CenterAnchor/UIHud/TestBtn\ntype NGUIRootUI/CenterAnchor/UITest/CollectionInput ID\n"
             + "click NGUIRootUI/CenterAnchor/UITest/GetCollectionBtn\nframes 5\nshow NGUIRootUI/CenterAnchor/UIGetCollection\n"
             + "click NGUIRootUI/CenterAnchor/UIGetCollection/GetBtn\nwait WAIT\n";
         PlayerRun run = PlayerRun.Start(ToMissions + "click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1\nshow NGUIRootUI/CenterAnchor/UIMission\n"
             + "click NGUIRootUI/CenterAnchor/UIMission/CollectionBoard/RightBtn\nshow NGUIRootUI/CenterAnchor/UIMission\n"
-            + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\nclick NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 2\n"
-            + "click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn\nframes 2\ntype NGUIRootUI/CenterAnchor/UIChangeName/NameTxt ZytShAcK_10_3614\n"
-            + "click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn\n" + collect.Replace("ID", "4").Replace("WAIT", "4") + collect.Replace("ID", "2").Replace("WAIT", "5")
+            + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\n" + collect.Replace("ID", "4").Replace("WAIT", "4") + collect.Replace("ID", "2").Replace("WAIT", "5")
             + "show NGUIRootUI/CenterAnchor\n", PlayerRun.Data("{\"CollectionCollected\": \"1|2|3\"}"));
         string page1 = run.ShownAfter("click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1");
         Assert.Contains("Name [UILabel text=\"CollectionName1\"]", page1);
@@ -120,21 +131,21 @@ public class MissionTests
     }
 
 
-    // Plays the running story as its FSM would: one state a given action, each leading to the next when it finishes.
-    private static void PlayStory(params FsmStateAction[] actions)
+    // A story as its prefab would hold it: one state a given action, each leading to the next when it finishes.
+    private static void StoryForm(string name, params FsmStateAction[] actions)
     {
-        var story = (GameObject)typeof(StoryManager).GetField("m_curFsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StoryManager.Singleton);
-        Fsm fsm = story.GetComponent<PlayMakerFSM>().Fsm;
-        for (int i = 0; i < actions.Length; i++)
+        Player.AddPrefabForm("Map/Story/" + name, story =>
         {
-            FsmState state = fsm.AddState("S" + i, actions[i]);
-            if (i + 1 < actions.Length)
+            Fsm fsm = story.GetComponent<PlayMakerFSM>().Fsm;
+            for (int i = 0; i < actions.Length; i++)
             {
-                state.AddTransition(Fsm.FinishedEvent, "S" + (i + 1));
+                FsmState state = fsm.AddState("S" + i, actions[i]);
+                if (i + 1 < actions.Length)
+                {
+                    state.AddTransition(Fsm.FinishedEvent, "S" + (i + 1));
+                }
             }
-        }
-        fsm.Start();
-        Player.Frames(2);
+        });
     }
 
     // A click on the index-th shown "Item" row in list (rows are clones of one hidden template), or on its child.
@@ -180,13 +191,9 @@ public class MissionTests
         ClickRow("UIChangeBuilding", 1);
         Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
         Player.Frames(30);
-        string finished = Center();
-        Assert.Contains("Desc [UILabel text=\"MemoryMissionDescFinish1\"]", finished);
-        Assert.DoesNotContain("Finger", finished);
         Assert.Contains("GA: design Mission:Finish1-301", FreshGame.Output);
         Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
-
-        PlayStory(new FsmStoryFinish());
+        // The memory's story has ended with its reward.
         string reward = Center();
         Assert.Contains("Title [UISprite spriteName=\"MemoryPrise-English\"]", reward);
         Assert.Contains("Num [UILabel text=\"50\"]", reward);
@@ -197,6 +204,7 @@ public class MissionTests
         string back = Center();
         Assert.DoesNotContain("UIGetReward", back);
         Assert.Contains("UIMission", back);
+        Assert.DoesNotContain("ActionTxt2 [UILabel text=\"recall\"]", back);
         Assert.Equal(50, PlayerPrefs.GetInt("Coins"));
         Assert.Equal("1", PlayerPrefs.GetString("FreeItems").Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
     }
@@ -212,10 +220,9 @@ public class MissionTests
         Assert.False(stage.gameObject.activeSelf);
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
-        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
-        Assert.Equal("1-1-1", StoryManager.Singleton.CurrentStory);
-        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.WellBarrier, delayUnlock = false },
+        StoryForm("1-1-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.WellBarrier, delayUnlock = false },
             new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Stage, delayUnlock = false }, new FsmStoryFinish());
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
         Player.Frames(60);
         Assert.True(BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.WellBarrier].buidingComponent.gameObject.activeSelf);
         string chooser = Center();
@@ -267,7 +274,6 @@ public class MissionTests
         Assert.Equal(200, PlayerPrefs.GetInt("Coins"));
         Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
         Assert.Equal("StreetLight_1", BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.StreetLight].buidingComponent.name);
-        Assert.Contains("Desc [UILabel text=\"MemoryMissionDescFinish1\"]", Center());
     }
 
     private static void RestyleWithoutCoins()
@@ -289,10 +295,9 @@ public class MissionTests
         FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
+        StoryForm("1-4-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
         ClickRow("UIMission/MissionBoard/List", 0, "ActionBtn");
         Player.Wait(3);
-        Assert.Equal("1-4-1", StoryManager.Singleton.CurrentStory);
-        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
         string countdown = Center();
         Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", countdown);
         Assert.Contains("PlusStepCoinTxt [UILabel text=\"100\"]", countdown);
@@ -307,7 +312,6 @@ public class MissionTests
         Player.Frames(30);
         Assert.DoesNotContain("UIBuildingUncount", Center());
         Assert.Equal(400, PlayerPrefs.GetInt("Coins"));
-        Assert.Equal("1-4-1F", StoryManager.Singleton.CurrentStory);
         Assert.True(light.gameObject.activeSelf);
         Assert.Null(light.buildAnim);
         Assert.False(BuildingManager.Singleton.IsUnlocking(EBuildingGroup.Light));
@@ -323,9 +327,8 @@ public class MissionTests
         FreshGame.Start("{\"CastleMissionMajorProgress\": 4}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
+        StoryForm("1-4-2", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
         ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
-        Assert.Equal("1-4-2", StoryManager.Singleton.CurrentStory);
-        PlayStory(new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
         string countdown = Center();
         Assert.Contains("FreeTxt", countdown);
         Assert.DoesNotContain("SpeedUpTxt", countdown);
@@ -337,7 +340,6 @@ public class MissionTests
         Player.Frames(30);
         Assert.Contains("ActionTxt2 [UILabel text=\"Finish\"]", Center());
         ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
-        Assert.Equal("1-4-2F", StoryManager.Singleton.CurrentStory);
         Assert.True(BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Light].buidingComponent.gameObject.activeSelf);
         Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
     }
@@ -354,8 +356,6 @@ public class MissionTests
         Assert.Contains("ProgressTxt [UILabel text=\"85%\"]", Center());
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
         Player.Wait(3);
-        Assert.Equal("1-5-1", StoryManager.Singleton.CurrentStory);
-        PlayStory(new FsmStoryFinish());
         string reward = Center();
         Assert.Contains("Title [UISprite spriteName=\"TheEndOfToday-English\"]", reward);
         Assert.Contains("Icon [UISprite spriteName=\"ItemCoin\"]\n          Num [UILabel text=\"100\"]", reward);

@@ -19,7 +19,10 @@ using Xunit;
 internal sealed class PlayerRun
 {
     // From the title to the map: the LoginBtn, then the map's first second.
-    public const string ToMap = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
+    public const string Login = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
+
+    // A new player's way to the map: the NewPlayer story has ended by then and popped up the mission window, which is closed.
+    public const string ToMap = Login + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\n";
 
     public string Output;
     public string DataDir;

@@ -20,6 +20,9 @@ show
         Assert.Contains("CoinNum [UILabel text=\"0\"]", map);
         Assert.Contains("StageNum [UILabel text=\"1\"]", map);
         Assert.Contains("HeartNum [UILabel text=\"5\"]", map);
+        // A new player's story (here the empty story) has ended and popped up the chapter's mission window.
+        Assert.DoesNotContain("NewPlayer(Clone)", map);
+        Assert.Contains("\n    UIMission\n", map);
         // Signed in to the cloud save at start: the session token is kept.
         Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
     }

@@ -158,6 +158,11 @@ namespace UnityEngine.StandIn
             {
                 return map.TryGetValue(o, out object mapped) ? mapped : o;
             }
+            // A value that copies itself (PlayMaker's FSM) gives its copy.
+            if (value is ICloneable cloneable && !(value is Array))
+            {
+                return cloneable.Clone();
+            }
             if (value is Array array)
             {
                 var copy = (Array)array.Clone();

@@ -22,6 +22,19 @@ namespace UnityEngine.StandIn
         // Children of prefabs that the game counts (childCount) instead of looking up, as the host names them (Player.AddPrefabChildren).
         internal static readonly Dictionary<string, string[]> s_CountedChildren = new Dictionary<string, string[]>();
 
+        // The host's plainest form of prefabs (Player.AddPrefabForm), by path or by folder ("Map/Story/"):
+        // applied to each one Resources.Load makes, the form of its own path before that of its folder.
+        internal static readonly Dictionary<string, Action<GameObject>> s_Forms = new Dictionary<string, Action<GameObject>>();
+
+        internal static void ApplyForm(string path, Object asset)
+        {
+            if (asset is GameObject go && path != null
+                && (s_Forms.TryGetValue(path, out Action<GameObject> form) || s_Forms.TryGetValue(path.Substring(0, path.LastIndexOf('/') + 1), out form)))
+            {
+                form(go);
+            }
+        }
+
         // A blank asset as Resources.Load gives it for a path without a text file.
         internal static Object Asset(Type type, string name)
         {

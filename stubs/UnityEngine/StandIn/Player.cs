@@ -38,6 +38,12 @@ namespace UnityEngine.StandIn
             Placeholders.s_CountedChildren[prefabName] = childPaths;
         }
 
+        // The host's plainest working form of a prefab whose asset file is not here, by its path or its folder's ("Map/Story/").
+        public static void AddPrefabForm(string path, Action<GameObject> form)
+        {
+            Placeholders.s_Forms[path] = form;
+        }
+
         public static void Frames(int n)
         {
             for (int i = 0; i < n; i++)
