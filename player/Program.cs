@@ -17,6 +17,9 @@ public static class Program
     {
         SceneManager.AddScene("Map", "MapRoot", root =>
         {
+            // The scene's art: a screen-sized map root and the map image, 3000x2000 (no game data states its size).
+            root.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+            root.transform.Find("MapTerrain/StaticTerrainLayer").GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(3000, 2000);
             root.AddComponent<MapGlobal>();
             for (EBuildingGroup group = 0; group < EBuildingGroup.Max; group++)
             {
@@ -39,6 +42,7 @@ public static class Program
         string data = "data";
         string lang = "English";
         string script = null;
+        string cloud = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             switch (args[i])
@@ -46,12 +50,16 @@ public static class Program
                 case "--data": data = args[i + 1]; break;
                 case "--lang": lang = args[i + 1]; break;
                 case "--script": script = args[i + 1]; break;
+                case "--cloud": cloud = args[i + 1]; break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return;
             }
         }
         Player.Setup(data, (SystemLanguage)Enum.Parse(typeof(SystemLanguage), lang, true));
-        // The cloud save server stand-in, at the address of the CloudUrl setting.
-        CloudServer.Start(8765);
+        // The cloud save server stand-in, at the address of the CloudUrl setting, keeping its saves in a file
+        // (by default beside the data folder, so that players of other data folders there share it).
+        ConfigOperator config = new ConfigOperator("Config/CustomConfig");
+        config.Read();
+        CloudServer.Start(new Uri(config.GetStringValue("CloudUrl")).Port, cloud ?? Path.GetFullPath(Path.Combine(data, "..", "cloud.json")));
         StartGame();
         using (TextReader commands = script != null ? File.OpenText(script) : Console.In)
         {

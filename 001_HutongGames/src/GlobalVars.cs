@@ -35,20 +35,23 @@ public static class GlobalVars
     public static GameObject cameraMap;
     public static GameObject cameraUI;
 
+    // The clock at the launch; from there the time moves with the engine's (Time.realtimeSinceStartup), as on a device.
+    private static readonly DateTime m_launchTime = DateTime.Now.AddSeconds(-Time.realtimeSinceStartup);
+
     // There is no time server: the device clock stands in for it.
     public static DateTime ServerTime
     {
-        get { return DateTime.Now; }
+        get { return TimeNow; }
     }
 
     public static DateTime TimeNow
     {
-        get { return DateTime.Now; }
+        get { return m_launchTime.AddSeconds(Time.realtimeSinceStartup); }
     }
 
     public static DateTime TimeUtcNow
     {
-        get { return DateTime.UtcNow; }
+        get { return TimeNow.ToUniversalTime(); }
     }
 
     public static void SetPopWindowInMap(UIWindow window)

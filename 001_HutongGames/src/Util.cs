@@ -110,7 +110,7 @@ public static class Util
 
     public static DateTime Now()
     {
-        return DateTime.Now;
+        return GlobalVars.TimeNow;
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the game's cloud save server (a Kii-style REST back end): answers on 127.0.0.1 the requests of the game's CloudObject and CloudServerCodeEntry, keeping everything in memory.
+// Stand-in for the game's cloud save server (a Kii-style REST back end): answers on 127.0.0.1 the requests of the game's CloudObject and CloudServerCodeEntry, keeping its users and objects in a file between runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,10 +15,9 @@ namespace StandIn.Cloud
         private static HttpListener m_listener;
         // Keyed by bucket path + "/" + object id; user buckets are "users/{userId}/{bucket}".
         private static Dictionary<string, JObject> m_objects;
-        private static Dictionary<string, byte[]> m_bodies;
-        private static Dictionary<string, string> m_bodyTypes;
         private static Dictionary<string, string> m_tokenUsers;
         private static Dictionary<string, string> m_socialUsers;
+        private static string m_file;
 
         // Test hook: saves the server holds when it starts, by a returning player's key (a stored
         // token or a social account id): each makes a player known by that key whose "UserData"
@@ -29,17 +28,23 @@ namespace StandIn.Cloud
         public static bool TestDown;
 
         /// <summary>
-        /// Starts the server, empty but for TestSaves, on http://127.0.0.1:port/; requests are answered
-        /// one at a time on a thread of its own. While another run on the machine holds the port,
-        /// waits for it (up to a minute).
+        /// Starts the server on http://127.0.0.1:port/ with the users and objects of earlier runs kept in
+        /// file (none without one), and TestSaves; requests are answered one at a time on a thread of its
+        /// own. While another run on the machine holds the port, waits for it (up to a minute).
         /// </summary>
-        public static void Start(int port)
+        public static void Start(int port, string file = null)
         {
+            m_file = file;
             m_objects = new Dictionary<string, JObject>();
-            m_bodies = new Dictionary<string, byte[]>();
-            m_bodyTypes = new Dictionary<string, string>();
             m_tokenUsers = new Dictionary<string, string>();
             m_socialUsers = new Dictionary<string, string>();
+            if (file != null && File.Exists(file))
+            {
+                JObject kept = JObject.Parse(File.ReadAllText(file));
+                m_objects = kept["objects"].ToObject<Dictionary<string, JObject>>();
+                m_tokenUsers = kept["tokens"].ToObject<Dictionary<string, string>>();
+                m_socialUsers = kept["social"].ToObject<Dictionary<string, string>>();
+            }
             foreach (KeyValuePair<string, string> save in TestSaves)
             {
                 string user = Guid.NewGuid().ToString("N");
@@ -98,7 +103,7 @@ namespace StandIn.Cloud
         }
 
         // Paths: /api/apps/{app}/server-code/versions/current/{point},
-        // /api/apps/{app}/[users/me/]buckets/{bucket}/objects[/{id}[/body[/publish]]]
+        // /api/apps/{app}/[users/me/]buckets/{bucket}/objects[/{id}]
         private static void Answer(HttpListenerContext context)
         {
             if (TestDown)
@@ -171,33 +176,6 @@ namespace StandIn.Cloud
                         Save(key, null, user, Parse(data));
                         Reply(context, 200, new JObject { ["_modified"] = stored["_modified"], ["_version"] = stored["_version"] });
                         return;
-                    case "DELETE":
-                        m_objects.Remove(key);
-                        m_bodies.Remove(key);
-                        Reply(context, 204, null);
-                        return;
-                }
-            }
-            else if (parts.Length == i + 3 && method == "PUT")
-            {
-                m_bodies[key] = data;
-                m_bodyTypes[key] = request.ContentType ?? "application/octet-stream";
-                Reply(context, 200, new JObject { ["modifiedAt"] = Now() });
-                return;
-            }
-            else if (m_bodies.ContainsKey(key))
-            {
-                if (parts.Length == i + 3 && method == "GET")
-                {
-                    Reply(context, 200, m_bodies[key], m_bodyTypes[key]);
-                    return;
-                }
-                if (parts.Length == i + 4 && method == "POST")
-                {
-                    // The published URL is the body's own address.
-                    string url = request.Url.GetLeftPart(UriPartial.Path);
-                    Reply(context, 200, new JObject { ["url"] = url.Substring(0, url.Length - "/publish".Length) });
-                    return;
                 }
             }
             Reply(context, 404, Error("NOT_FOUND"));
@@ -230,6 +208,7 @@ namespace StandIn.Cloud
             }
             string token = Guid.NewGuid().ToString("N");
             m_tokenUsers[token] = user;
+            Keep();
             Reply(context, 200, new JObject { ["userId"] = user, ["token"] = token });
         }
 
@@ -248,7 +227,18 @@ namespace StandIn.Cloud
             }
             stored["_modified"] = Now();
             stored["_version"] = (int)stored["_version"] + 1;
+            Keep();
             return stored;
+        }
+
+        // Writes the users and objects to the file for the next run.
+        private static void Keep()
+        {
+            if (m_file != null)
+            {
+                File.WriteAllText(m_file, new JObject { ["tokens"] = JObject.FromObject(m_tokenUsers), ["social"] = JObject.FromObject(m_socialUsers),
+                    ["objects"] = JObject.FromObject(m_objects) }.ToString());
+            }
         }
 
         private static string UserOf(HttpListenerRequest request)
@@ -279,13 +269,9 @@ namespace StandIn.Cloud
 
         private static void Reply(HttpListenerContext context, int status, JObject json)
         {
-            Reply(context, status, json == null ? new byte[0] : Encoding.UTF8.GetBytes(json.ToString()), "application/json");
-        }
-
-        private static void Reply(HttpListenerContext context, int status, byte[] data, string contentType)
-        {
+            byte[] data = Encoding.UTF8.GetBytes(json.ToString());
             context.Response.StatusCode = status;
-            context.Response.ContentType = contentType;
+            context.Response.ContentType = "application/json";
             context.Response.ContentLength64 = data.Length;
             context.Response.OutputStream.Write(data, 0, data.Length);
             context.Response.Close();

@@ -9,7 +9,6 @@ namespace HedgehogTeam.EasyTouch
         public static event Action<Gesture> On_TouchStart;
         public static event Action<Gesture> On_Swipe;
         public static event Action<Gesture> On_SwipeEnd;
-        // The player has no two-finger input, so the pinch events are never raised.
         public static event Action<Gesture> On_PinchIn;
         public static event Action<Gesture> On_PinchOut;
 
@@ -22,6 +21,14 @@ namespace HedgehogTeam.EasyTouch
             Player.TouchStarted += position => On_TouchStart?.Invoke(new Gesture { position = position });
             Player.Dragging += (position, delta) => On_Swipe?.Invoke(new Gesture { position = position, deltaPosition = delta });
             Player.DragEnded += (position, totalDelta) => On_SwipeEnd?.Invoke(new Gesture { position = position });
+            // Two-finger gestures only while the game has them on: fingers moving apart pinch out, together pinch in.
+            Player.Pinching += delta =>
+            {
+                if (m_enable2FingersGesture)
+                {
+                    (delta > 0 ? On_PinchOut : On_PinchIn)?.Invoke(new Gesture { deltaPinch = Math.Abs(delta) });
+                }
+            };
         }
 
         public static void SetEnableUIDetection(bool enable)

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using StandIn.Billing;
 using StandIn.Cloud;
 using StandIn.Social;
@@ -115,17 +116,22 @@ show NGUIRootUI/CenterAnchor/UIHud
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
-    // J25: an unpaid purchase credits nothing and leaves the ads on.
+    // J25: an unpaid purchase of any of the three packs credits nothing and leaves the ads on.
     [Fact]
     public void UnpaidPurchaseCreditsNothing()
     {
         PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
+frames 10
+click NGUIRootUI/CenterAnchor/UIStore/CoinItem#2/BuyBtn
+frames 10
+click NGUIRootUI/CenterAnchor/UIStore/CoinItem#3/BuyBtn
 wait 2
 show NGUIRootUI/CenterAnchor/UIHud
 ");
         Assert.Contains("Billing: g7_cpba1711010.coins1000.99 unpaid", run.Output);
+        Assert.Equal(3, run.Output.Split(" unpaid").Length - 1);
         Assert.Contains("CoinNum [UILabel text=\"0\"]", run.ShownAfter("wait 2"));
         Assert.Equal(0, (int?)run.Prefs["Coins"] ?? 0);
         Assert.Null(run.Prefs["AdsRemoved"]);
@@ -160,7 +166,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("GA: resource Source Heart 5 UseItem Add5Heart", run.Output);
     }
 
-    // J26: hearts come back one per 30 minutes; short of coins, the refill opens the shop instead.
+    // J26: hearts come back one per 30 minutes of the game's clock; short of coins, the refill opens the shop instead.
     [Fact]
     public void HeartsRecoverAndRefillNeedsCoins()
     {
@@ -173,13 +179,16 @@ frames 5
 click NGUIRootUI/CenterAnchor/UINoMoreHearts/FullHeartBtn
 frames 6
 show NGUIRootUI/CenterAnchor
+wait 1800
+show NGUIRootUI/CenterAnchor/UIHud/TopLeft
 ", data);
         string hud = run.ShownAfter("wait 2");
         Assert.Contains("HeartNum [UILabel text=\"4\"]", hud);
         Assert.Contains("HeartTime [UILabel text=\"28:", hud);
-        Assert.Equal(started + 3600, (long)run.Prefs["HeartTime"]);
         Assert.Contains("UIStore", run.ShownAfter("frames 6"));
-        Assert.Equal(4, (int)run.Prefs["HeartCount"]);
+        Assert.Contains("HeartNum [UILabel text=\"5\"]", run.ShownAfter("wait 1800"));
+        Assert.Equal(started + 5400, (long)run.Prefs["HeartTime"]);
+        Assert.Equal(5, (int)run.Prefs["HeartCount"]);
         Assert.Equal(50, (int)run.Prefs["Coins"]);
     }
 
@@ -259,6 +268,19 @@ show NGUIRootUI/TopAnchor
         Assert.Equal(7, (int)run.Prefs["UserDataStar"]);
         Assert.Equal(1850, (int)run.Prefs["Coins"]);
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
+    }
+
+    // J26: the cloud keeps the save between runs: another device signed in with the same token gets the level won on the first.
+    [Fact]
+    public void ProgressOfOneDeviceIsMergedOnAnother()
+    {
+        PlayerRun first = PlayerRun.Start(PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1)
+            + "frames 400\nclick NGUIRootUI/CenterAnchor/UIStageWin/CloseBtn\nframes 300\n");
+        string cloud = Path.Combine(first.DataDir, "cloud.json");
+        PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
+            PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), cloud);
+        Assert.Contains("StageNum [UILabel text=\"2\"]", second.ShownAfter("frames 60"));
+        Assert.Contains("CoinNum [UILabel text=\"37\"]", second.ShownAfter("frames 60"));
     }
 
     // J28: with the server down the indicator offers a reconnect, and a purchase keeps its coins as an

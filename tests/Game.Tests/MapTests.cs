@@ -36,14 +36,6 @@ public class MapTests
 
     private const string SavedPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\"}";
 
-    // EasyTouch makes pinches from two fingers, which the player cannot give.
-    private static void Pinch(string gesture, float delta)
-    {
-        var handler = (Action<Gesture>)typeof(EasyTouch).GetField(gesture, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        handler(new Gesture { deltaPinch = delta });
-        Player.Frames(1);
-    }
-
     // J4: a swipe pans the map and it glides on, clamped to the map image; a pinch zooms within 0.55-1.0.
     [Fact]
     public void SwipePansAndPinchZoomsTheMap() => FreshGame.Run(typeof(MapTests), nameof(PanAndZoom));
@@ -53,11 +45,6 @@ public class MapTests
         FreshGame.Start(SavedPlayer);
         Transform terrain = GameObject.Find("MapRoot/MapTerrain").transform;
         MapDrag drag = terrain.GetComponent<MapDrag>();
-        // The scene's art: the screen-sized map root and a 3000x2000 map image.
-        GameObject.Find("MapRoot").GetComponent<RectTransform>().sizeDelta = new Vector2(1136, 640);
-        MapGlobal.StaticTerrainLayer.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(3000, 2000);
-        drag.UpdateZoom();
-        Player.Frames(1);
         Vector3 start = terrain.localPosition;
 
         Player.Drag(600, 300, 450, 300);
@@ -72,19 +59,20 @@ public class MapTests
         Player.Drag(100, 300, 1100, 300);
         Player.Frames(30);
         Assert.Equal(1500 * drag.zoom - 568, terrain.localPosition.x, 1);
+        Assert.Contains("MapTerrain [MapDrag] pos=(482, ", Player.Show("MapRoot/MapTerrain"));
 
-        Pinch("On_PinchIn", 10000);
+        Player.Pinch(-10000);
         Assert.Equal(0.55f, drag.zoom);
         Assert.Equal(0.55f, terrain.localScale.x);
         Assert.Equal(1500 * 0.55f - 568, terrain.localPosition.x, 1);
-        Pinch("On_PinchOut", 10000);
+        Player.Pinch(10000);
         Assert.Equal(1f, drag.zoom);
 
         // While the map is disabled (a pop-up or a story) it neither pans nor zooms.
         MapGlobal.MapEnable = false;
         Vector3 held = terrain.localPosition;
         Player.Drag(600, 300, 500, 300);
-        Pinch("On_PinchIn", 10000);
+        Player.Pinch(-10000);
         Assert.Equal(held, terrain.localPosition);
         Assert.Equal(1f, drag.zoom);
     }

@@ -182,7 +182,7 @@ public class MissionTests
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
         string page = Center();
         Assert.Contains("Desc [UILabel text=\"MemoryMissionDesc1\"]", page);
-        Assert.Contains("Item [UIButton, UISprite spriteName=\"StreetLight_0\", UIEventListener]\n          Wrong", page);
+        Assert.Matches("Item \\[UIButton, UISprite spriteName=\"StreetLight_0\", UIEventListener\\][^\n]*\n          Wrong", page);
         ClickRow("UIMission/MemoryBoard/ItemList", 1);
         Player.Frames(30);
         string chooser = Center();

@@ -48,12 +48,13 @@ internal sealed class PlayerRun
         return dir;
     }
 
-    public static PlayerRun Start(string script, string dataDir = null)
+    // The cloud server keeps its saves in cloudFile, by default in the run's own data folder.
+    public static PlayerRun Start(string script, string dataDir = null, string cloudFile = null)
     {
         PlayerRun run = new PlayerRun { DataDir = dataDir ?? Data() };
         string scriptFile = Path.Combine(Path.GetTempPath(), "castle-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(scriptFile, script.Replace("\r", ""));
-        string[] args = { "--data", run.DataDir, "--script", scriptFile };
+        string[] args = { "--data", run.DataDir, "--script", scriptFile, "--cloud", cloudFile ?? Path.Combine(run.DataDir, "cloud.json") };
         if (FreshGame.Running)
         {
             int from = FreshGame.Output.Length;

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // J1-J3: the launcher loads the game, the title window's LoginBtn leads to the map with the HUD.
@@ -11,6 +13,11 @@ show NGUIRootUI/CenterAnchor/UILogin
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
 show
+click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+frames 30
+drag 600 300 450 300
+frames 30
+show MapRoot/MapTerrain
 ");
         Assert.Contains("LoginBtn", run.ShownAfter("frames 10"));
         string map = run.ShownAfter("frames 60");
@@ -23,6 +30,10 @@ show
         // A new player's story (here the empty story) has ended and popped up the chapter's mission window.
         Assert.DoesNotContain("NewPlayer(Clone)", map);
         Assert.Contains("\n    UIMission\n", map);
+        // The map takes touches again: a drag pans it.
+        string before = Regex.Match(map, "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value;
+        string after = Regex.Match(run.ShownAfter("drag 600 300 450 300"), "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value;
+        Assert.True(double.Parse(after, CultureInfo.InvariantCulture) < double.Parse(before, CultureInfo.InvariantCulture) - 100, before + " -> " + after);
         // Signed in to the cloud save at start: the session token is kept.
         Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
     }

@@ -17,6 +17,7 @@ namespace UnityEngine.StandIn
         public static event Action<Vector2> TouchEnded;
         public static event Action<Vector2, Vector2> Dragging;
         public static event Action<Vector2, Vector2> DragEnded;
+        public static event Action<float> Pinching;
 
         public static void Setup(string dataDir, SystemLanguage language, string resourcesDir = null)
         {
@@ -73,12 +74,12 @@ namespace UnityEngine.StandIn
 
         static GameObject Lookup(string path)
         {
-            GameObject go = World.FindPath(path, false);
+            GameObject go = path.Contains('#') ? null : World.FindPath(path, false);
             if (go == null || !go.activeInHierarchy)
             {
                 // As a tap, which reaches only what is shown: a shown object of the same path (a row cloned from a hidden template) wins.
                 string[] parts = path.TrimStart('/').Split('/');
-                go = World.Roots.Select(r => FindShown(r.transform, parts, 0)).FirstOrDefault(g => g != null) ?? go;
+                go = FindShown(World.Roots.Select(r => r.transform), parts, 0).FirstOrDefault() ?? go;
             }
             if (go == null)
             {
@@ -91,17 +92,27 @@ namespace UnityEngine.StandIn
             return go;
         }
 
-        static GameObject FindShown(Transform t, string[] parts, int i)
+        // The shown objects at a path in hierarchy order; a step "Name#N" takes only the N-th shown object of that name (rows of a list).
+        static IEnumerable<GameObject> FindShown(IEnumerable<Transform> level, string[] parts, int i)
         {
-            if (t.gameObject.name != parts[i] || !t.gameObject.activeInHierarchy)
+            string[] step = parts[i].Split('#');
+            int seen = 0;
+            foreach (Transform t in level.ToArray())
             {
-                return null;
+                if (t.gameObject.name != step[0] || !t.gameObject.activeInHierarchy || (step.Length > 1 && ++seen != int.Parse(step[1])))
+                {
+                    continue;
+                }
+                if (i == parts.Length - 1)
+                {
+                    yield return t.gameObject;
+                    continue;
+                }
+                foreach (GameObject g in FindShown(t.m_Children, parts, i + 1))
+                {
+                    yield return g;
+                }
             }
-            if (i == parts.Length - 1)
-            {
-                return t.gameObject;
-            }
-            return t.m_Children.Select(c => FindShown(c, parts, i + 1)).FirstOrDefault(g => g != null);
         }
 
         // As NGUI's UICamera: the OnClick message to the object's components, then one frame.
@@ -166,6 +177,16 @@ namespace UnityEngine.StandIn
             Frame();
         }
 
+        // A two-finger pinch: the fingers' distance changes by delta pixels (positive apart), over a few frames.
+        public static void Pinch(float delta)
+        {
+            for (int i = 0; i < DragFrames; i++)
+            {
+                Pinching?.Invoke(delta / DragFrames);
+                Frame();
+            }
+        }
+
         static void Press(Vector2 p)
         {
             Input.mousePosition = p;
@@ -228,6 +249,14 @@ namespace UnityEngine.StandIn
             {
                 sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
             }
+            if (go.transform.localPosition != Vector3.zero)
+            {
+                sb.Append(" pos=").Append(Format(go.transform.localPosition));
+            }
+            if (go.transform.localScale != Vector3.one)
+            {
+                sb.Append(" scale=").Append(Format(go.transform.localScale));
+            }
             sb.Append('\n');
             foreach (Transform child in go.transform.m_Children)
             {
@@ -236,6 +265,13 @@ namespace UnityEngine.StandIn
                     Show(child.gameObject, depth + 1, sb);
                 }
             }
+        }
+
+        static string Format(Vector3 v)
+        {
+            // Rounded to hundredths; adding 0 turns -0 into 0.
+            Func<float, double> round = f => Math.Round(f, 2) + 0.0;
+            return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", round(v.x), round(v.y), round(v.z));
         }
 
         public static void Pause()
@@ -320,6 +356,9 @@ namespace UnityEngine.StandIn
                     break;
                 case "drag":
                     Drag(num(1), num(2), num(3), num(4));
+                    break;
+                case "pinch":
+                    Pinch(num(1));
                     break;
                 case "show":
                     output.Write(Show(words.Length > 1 ? line.Substring(words[0].Length).Trim() : null));
