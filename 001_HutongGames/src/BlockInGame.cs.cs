@@ -494,7 +494,7 @@ public class BlockInGame : LogicBlock
         GameObject particle = Util.LoadPrefabAtParent("Effects/" + name, m_bodyParticle);
         if (resetParticleColor)
         {
-            // Maps the color onto a particle color counted from MilkBad1, e.g. MilkBad1 itself
+            // Maps the color onto a particle color counted from Nest1, e.g. Nest1 itself
             // gives value 1.
             GameUtil.SetParticleColor(particle.transform, (TBlockColor)((int)color - (int)TBlockColor.Nest1 + 1));
         }

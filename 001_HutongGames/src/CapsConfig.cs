@@ -23,8 +23,9 @@ public class CapsConfig
     public static GameItem[] GameItems = LoadGameItems();
     // Indexed by (int)PurchasedItemPack, None included.
     public static GameItemPack[] GameItemPacks = LoadGameItemPacks();
-    public static List<GiftBag> GiftBags = LoadGiftBags();
-    private static Dictionary<int, HardStage> s_hardStages = LoadHardStages();
+    // No gift bags ship with this build.
+    public static List<GiftBag> GiftBags = new List<GiftBag>();
+    private static Dictionary<int, HardStage> m_hardStages = LoadHardStages();
 
     // Seconds for one heart to come back; VIP players wait VipReduceGetHeartTime less.
     private const int HeartInterval = 1800;
@@ -109,7 +110,7 @@ public class CapsConfig
     public static HardStage GetHardStage(int stageNum)
     {
         HardStage stage;
-        return s_hardStages.TryGetValue(stageNum, out stage) ? stage : null;
+        return m_hardStages.TryGetValue(stageNum, out stage) ? stage : null;
     }
 
     // HardScores: name, val, valWhenRepeat, repeatAble (0/1).
@@ -194,33 +195,6 @@ public class CapsConfig
             packs[(int)(PurchasedItemPack)Enum.Parse(typeof(PurchasedItemPack), values[0])] = pack;
         });
         return packs;
-    }
-
-    // GiftBags: id, pay price, name, type, buy count (-1 unlimited), background image, order,
-    // pay type, price, rewards, pay index, is open (0/1), discounts (comma-separated), show in store (0/1).
-    private static List<GiftBag> LoadGiftBags()
-    {
-        List<GiftBag> gifts = new List<GiftBag>();
-        LoadConfigFile("GiftBags", values =>
-        {
-            GiftBag gift = new GiftBag();
-            gift.Id = int.Parse(values[0]);
-            gift.PayPrice = ParseFloat(values[1]);
-            gift.Name = values[2];
-            gift.type = int.Parse(values[3]);
-            gift.BuyCount = int.Parse(values[4]);
-            gift.ImgBg = values[5];
-            gift.Order = int.Parse(values[6]);
-            gift.PayType = int.Parse(values[7]);
-            gift.Price = ParseFloat(values[8]);
-            gift.Rewards = TranslateStrToRewards(values[9]);
-            gift.PayIndex = int.Parse(values[10]);
-            gift.IsOpen = values[11] == "1";
-            gift.Discount = Array.ConvertAll(values[12].Split(','), ParseFloat);
-            gift.ShowInStore = values[13] == "1";
-            gifts.Add(gift);
-        });
-        return gifts;
     }
 
     // HardStages: stage number, rewards.

@@ -1,23 +1,23 @@
 // Base of the game's managers: Singleton makes the one instance on first read, Instance only returns it.
 public class SingletonClass<T> where T : class, new()
 {
-    private static T s_instance;
+    private static T m_instance;
 
     public static T Singleton
     {
         get
         {
-            if (s_instance == null)
+            if (m_instance == null)
             {
-                s_instance = new T();
+                m_instance = new T();
             }
-            return s_instance;
+            return m_instance;
         }
     }
 
     // Null until Singleton has been read once.
     public static T Instance
     {
-        get { return s_instance; }
+        get { return m_instance; }
     }
 }

@@ -328,7 +328,7 @@ public class UIGameHead : UIWindow
         //StageType
         StageType stageType = GameLogic.Singleton.PlayingStageData.GetStageType();
 
-        // Counts are only shown for collecting stages; other stage types leave the labels
+        // Counts are only shown for normal (collecting) stages; other stage types leave the labels
         // unchanged.
         if(stageType == StageType.Normal)
         {

@@ -13,7 +13,7 @@ public class UIMessageBox : UIWindow
     // The button layout of the next box.
     public static ButtonMode MessageMode;
 
-    private static Action s_midAction;
+    private static Action m_midAction;
 
     private Action m_onOk;
     private Action m_onLeft;
@@ -31,14 +31,14 @@ public class UIMessageBox : UIWindow
     // The OK button of the next box also runs this, before its own action or the close.
     public static void SetMidButtonAction(Action action)
     {
-        s_midAction = action;
+        m_midAction = action;
     }
 
     public static void Show(string msg, bool showCloseBtn, Action onOk, string title)
     {
         UIMessageBox box = Prepare(msg, showCloseBtn, title);
-        Action midAction = s_midAction;
-        s_midAction = null;
+        Action midAction = m_midAction;
+        m_midAction = null;
         box.m_onOk = () =>
         {
             if (midAction != null)

@@ -22,16 +22,6 @@ namespace HutongGames.PlayMaker
             return Find<FsmBool>(name);
         }
 
-        public FsmFloat FindFsmFloat(string name)
-        {
-            return Find<FsmFloat>(name);
-        }
-
-        public FsmString FindFsmString(string name)
-        {
-            return Find<FsmString>(name);
-        }
-
         public FsmVector2 FindFsmVector2(string name)
         {
             return Find<FsmVector2>(name);

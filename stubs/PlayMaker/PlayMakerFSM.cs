@@ -13,11 +13,6 @@ public class PlayMakerFSM : MonoBehaviour
         get { return Fsm.Variables; }
     }
 
-    public void SendEvent(string eventName)
-    {
-        Fsm.Event(eventName);
-    }
-
     private void Start()
     {
         Fsm.Owner = gameObject;

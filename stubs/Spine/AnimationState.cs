@@ -5,39 +5,16 @@ namespace Spine
 {
     public class AnimationState
     {
-        private readonly Dictionary<int, TrackEntry> m_tracks = new Dictionary<int, TrackEntry>();
+        private readonly Dictionary<int, string> m_tracks = new Dictionary<int, string>();
 
-        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        public void SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            TrackEntry entry = new TrackEntry(animationName, loop);
-            m_tracks[trackIndex] = entry;
-            return entry;
+            m_tracks[trackIndex] = animationName;
         }
 
         public void ClearTrack(int trackIndex)
         {
             m_tracks.Remove(trackIndex);
         }
-
-        // The entry playing on the track, or null when the track is empty.
-        public TrackEntry GetCurrent(int trackIndex)
-        {
-            TrackEntry entry;
-            m_tracks.TryGetValue(trackIndex, out entry);
-            return entry;
-        }
-    }
-
-    public class TrackEntry
-    {
-        public TrackEntry(string animationName, bool loop)
-        {
-            AnimationName = animationName;
-            Loop = loop;
-        }
-
-        public string AnimationName { get; }
-
-        public bool Loop { get; }
     }
 }

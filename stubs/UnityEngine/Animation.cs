@@ -33,7 +33,6 @@ namespace UnityEngine
         float m_StateStart;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetBool(string name, bool value) => m_Params[name] = value;
         public bool GetBool(string name) => m_Params.TryGetValue(name, out object v) && v is bool b && b;

@@ -9,9 +9,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath { get; internal set; } = "data";
-        public static string dataPath => AppContext.BaseDirectory;
         public static string version => "1.0";
-        public static bool isEditor => false;
 
         // Set by Quit; the player stops its command loop.
         internal static bool QuitRequested;
@@ -31,7 +29,6 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1136;
         public static int height { get; internal set; } = 640;
-        public static float dpi => 326f;
     }
 
     public static class SystemInfo
@@ -39,19 +36,13 @@ namespace UnityEngine
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.OpenGLES3;
         public static int graphicsShaderLevel => 50;
         public static bool supportsImageEffects => true;
+        public static bool supportsRenderTextures => true;
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
+        Android = 11
     }
 
     public enum NetworkReachability
@@ -66,8 +57,7 @@ namespace UnityEngine
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
         Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
         Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-        Hungarian = Hugarian
+        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
     }
 }
 
@@ -75,15 +65,7 @@ namespace UnityEngine.Rendering
 {
     public enum GraphicsDeviceType
     {
-        OpenGL2 = 0,
-        Direct3D9 = 1,
-        Direct3D11 = 2,
-        Null = 4,
         OpenGLES2 = 8,
-        OpenGLES3 = 11,
-        Metal = 16,
-        OpenGLCore = 17,
-        Direct3D12 = 18,
-        Vulkan = 21
+        OpenGLES3 = 11
     }
 }

@@ -127,11 +127,6 @@ namespace UnityEngine
             StandIn.World.StopCoroutines(this, c => c == routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            StandIn.World.StopCoroutines(this, c => true);
-        }
-
         public void Invoke(string methodName, float time)
         {
             StandIn.World.AddInvoke(this, methodName, time, -1f);

@@ -260,11 +260,6 @@ namespace UnityEngine
             made.tag = tag;
             return made;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
     }
 
     public enum SendMessageOptions

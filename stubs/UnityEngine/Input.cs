@@ -9,7 +9,6 @@ namespace UnityEngine
         internal static bool[] s_Held = new bool[3];
         internal static bool[] s_Up = new bool[3];
         internal static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
 
@@ -18,7 +17,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => s_Up[button];
 
         public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => s_KeysHeld.Contains(key);
 
         internal static void Clear()
         {
@@ -26,7 +24,6 @@ namespace UnityEngine
             s_Held = new bool[3];
             s_Up = new bool[3];
             s_KeysDown.Clear();
-            s_KeysHeld.Clear();
             mousePosition = Vector3.zero;
         }
     }

@@ -41,9 +41,13 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
+
+        // Nothing is drawn.
+        public void Render()
+        {
+        }
 
         float PixelWidth => Screen.width * rect.width;
         float PixelHeight => Screen.height * rect.height;

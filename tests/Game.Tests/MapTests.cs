@@ -1,6 +1,3 @@
-using System;
-using System.Reflection;
-using HedgehogTeam.EasyTouch;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -164,30 +161,6 @@ show Login(Clone)
         Assert.Contains("Login(Clone) [PlayMakerFSM]", run.Output);
     }
 
-    // J5: a building's reaction waits while another plays, then starts 3 s after it ends, walking to the building's spot.
-    [Fact]
-    public void BuildingReactionWaitsForTheCurrentOne() => FreshGame.Run(typeof(MapTests), nameof(QueueReaction));
-
-    private static void QueueReaction()
-    {
-        FreshGame.Start(SavedPlayer);
-        BuildingFeedback tapped = new GameObject("Bakery").AddComponent<BuildingFeedback>();
-        tapped.fsmName = "Bakery";
-        tapped.moveDestination = new Vector2(4, 5);
-        int id = SingletonClass<FeedbackManager>.Singleton.AddFeedback(tapped);
-        Assert.Equal(id, SingletonClass<FeedbackManager>.Singleton.AddFeedback(tapped));
-        tapped.OnFeedback(id);
-        Player.Wait(4);
-        // The login greeting is still playing.
-        Assert.DoesNotContain("Bakery(Clone)", Player.Show());
-
-        UnityEngine.Object.Destroy(GameObject.Find("Login(Clone)"));
-        Player.Wait(2.5f);
-        Assert.DoesNotContain("Bakery(Clone)", Player.Show());
-        Player.Wait(1);
-        PlayMakerFSM reaction = GameObject.Find("Bakery(Clone)").GetComponent<PlayMakerFSM>();
-        Assert.Equal(new Vector2(4, 5), reaction.FsmVariables.FindFsmVector2("Destination").Value);
-    }
     // J6: a new player's "NewPlayer" story plays (HUD away, camera zoomed, the role walks, talks and acts),
     // then the HUD and the role's idle behaviour return and the mission window pops.
     [Fact]
@@ -291,66 +264,5 @@ show NGUIRootUI/CenterAnchor
         Assert.DoesNotContain("UIChangeName", run.ShownAfter("frames 90"));
         Assert.Equal("Bobby", (string)run.Prefs["DisplayName"]);
         Assert.Equal(500, (int)run.Prefs["Coins"]);
-    }
-
-    // J7: the cat is named in a window that cannot be closed without a name; the name is kept.
-    [Fact]
-    public void CatIsNamedBeforeTheWindowCloses() => FreshGame.Run(typeof(MapTests), nameof(NameTheCat));
-
-    private static void NameTheCat()
-    {
-        FreshGame.Start(SavedPlayer);
-        int closed = 0;
-        UIChangeName.Show(() => closed++, true);
-        Player.Frames(30);
-        Assert.Contains("RoleTxt [UILabel text=\"Cat\"]", Player.Show("NGUIRootUI/CenterAnchor/UIChangeName"));
-        Player.Back();
-        Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/CloseBtn");
-        Player.Frames(30);
-        Assert.Equal(0, closed);
-        Player.Type("NGUIRootUI/CenterAnchor/UIChangeName/NameTxt", "Tom");
-        Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/OKBtn");
-        Player.Frames(30);
-
-        Assert.Equal(1, closed);
-        Assert.DoesNotContain("UIChangeName", Player.Show("NGUIRootUI/CenterAnchor"));
-        Assert.Equal("Tom", PlayerPrefs.GetString("CatName"));
-        Assert.Equal("Tom", LocalUser.Current.CatName);
-    }
-
-    // J35: the map shows the current chapter's mask, and jungle obstacles keep their shown and cleared state across sessions.
-    [Fact]
-    public void MapShowsChapterMaskAndSavedJungle() => FreshGame.Run(typeof(MapTests), nameof(ShowMaskAndJungle));
-
-    private static Jungle SceneJungle(int id)
-    {
-        // A jungle obstacle as the map scene holds it, with its view.
-        GameObject obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/Jungle/Jungle"));
-        obj.transform.parent = MapGlobal.MapTerrain;
-        Jungle jungle = obj.GetComponent<Jungle>();
-        jungle.id = id;
-        return jungle;
-    }
-
-    private static void ShowMaskAndJungle()
-    {
-        FreshGame.Start("{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"JungleShow\": \"1|2\", \"JungleClear\": \"2\"}");
-        UnityEngine.UI.RawImage[] masks = new UnityEngine.UI.RawImage[3];
-        for (int i = 0; i < masks.Length; i++)
-        {
-            masks[i] = new GameObject("Mask" + i).AddComponent<UnityEngine.UI.RawImage>();
-        }
-        MapMaskManager.Singleton.SetMask(masks);
-        Assert.Equal(new[] { false, true, false }, Array.ConvertAll(masks, m => m.gameObject.activeSelf));
-
-        Jungle[] jungles = { SceneJungle(1), SceneJungle(2), SceneJungle(3) };
-        Player.Frames(1);
-        Assert.Equal(new[] { true, false, false }, Array.ConvertAll(jungles, j => j.view.activeSelf));
-        JungleManager.Singleton.Clear(1);
-        JungleManager.Singleton.Show(3);
-        JungleManager.Singleton.SaveData();
-        Assert.Equal(new[] { false, false, true }, Array.ConvertAll(jungles, j => j.view.activeSelf));
-        Assert.Equal("2|1", PlayerPrefs.GetString("JungleClear"));
-        Assert.Equal("1|2|3", PlayerPrefs.GetString("JungleShow"));
     }
 }

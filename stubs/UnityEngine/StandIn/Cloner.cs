@@ -12,11 +12,6 @@ namespace UnityEngine.StandIn
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        internal static Transform TransformOf(Object o)
-        {
-            return o is GameObject go ? go.transform : o is Component c ? c.transform : null;
-        }
-
         internal static Object Clone(Object original, Transform parent, bool worldSpace)
         {
             if (original is GameObject go)

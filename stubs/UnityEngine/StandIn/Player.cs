@@ -19,7 +19,7 @@ namespace UnityEngine.StandIn
         public static event Action<Vector2, Vector2> DragEnded;
         public static event Action<float> Pinching;
 
-        public static void Setup(string dataDir, SystemLanguage language, string resourcesDir = null)
+        public static void Setup(string dataDir, SystemLanguage language)
         {
             World.Reset();
             Time.Reset();
@@ -29,7 +29,7 @@ namespace UnityEngine.StandIn
             Directory.CreateDirectory(dataDir);
             Application.persistentDataPath = Path.GetFullPath(dataDir);
             Application.systemLanguage = language;
-            Resources.Folder = resourcesDir ?? Path.Combine(AppContext.BaseDirectory, "Resources");
+            Resources.Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
             PlayerPrefs.Load();
         }
 
@@ -140,9 +140,7 @@ namespace UnityEngine.StandIn
         public static void Back()
         {
             Input.s_KeysDown.Add(KeyCode.Escape);
-            Input.s_KeysHeld.Add(KeyCode.Escape);
             Frame();
-            Input.s_KeysHeld.Remove(KeyCode.Escape);
         }
 
         public static void Touch(float x, float y)

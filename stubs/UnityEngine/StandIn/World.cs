@@ -229,8 +229,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        internal static IEnumerable<MonoBehaviour> Behaviours => s_Behaviours;
-
         // Coroutines
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
