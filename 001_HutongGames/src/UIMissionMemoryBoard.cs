@@ -198,9 +198,11 @@ public class UIMissionMemoryBoard
 
 	void ChangeBuildingFinished(int index, MemoryMission.Data data)
 	{
+		SingletonClass<BuildingManager>.Singleton.SaveData ();
+		SingletonClass<UserData>.Singleton.UploadUserData ();
 		var win = UIWindowManager.Singleton.GetUIWindow<UIMission> ();
 		LoginState.Instance.PopUpWindow (win);
-		win.OpenMemoryBoard (m_missionData);
+		win.OpenMemoryBoard (SingletonClass<CastleMissionManager>.Singleton.GetMission (data.missionChapter, data.missionId));
 		// Checked after reopening so a correct change finishes the mission and shows its rewards.
 		CheckFinish ();
 		if(GameEnviroment.Instance.EnableGA)
