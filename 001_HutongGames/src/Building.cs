@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// One style of a building group placed on the map. The registered building of a group that is not
-/// unlocked yet stays hidden until Unlock; during a timed unlock a construction site stands in its place.
+/// unlocked, and has no style chosen (a finished timed unlock chooses one), stays hidden until Unlock;
+/// during a timed unlock a construction site stands in its place.
 /// </summary>
 [AddComponentMenu("Game/Map/Building")]
 public class Building : MonoBehaviour
@@ -28,7 +29,7 @@ public class Building : MonoBehaviour
         SortImmediately();
         BuildingManager bm = BuildingManager.Singleton;
         // Style previews of the change window are not the registered building and keep their state.
-        if (bm.BuildingGroups[(int)buildingGroup].buidingComponent == this && !bm.IsBuildingGroupUnlock(buildingGroup))
+        if (bm.BuildingGroups[(int)buildingGroup].buidingComponent == this && !bm.IsBuildingGroupUnlock(buildingGroup) && bm.GroupSelect[(int)buildingGroup] < 0)
         {
             SetActive(false);
             if (bm.IsUnlocking(buildingGroup))
