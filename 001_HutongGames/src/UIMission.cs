@@ -46,6 +46,7 @@ public class UIMission : UINarrowWindow
 
         MapGlobal.Blur(true);
         HudManager.Instance.ShowRes();
+        m_closeBtn.isEnabled = true;
         m_missionBoard.Show();
         // Collection paging restarts at the first page and reloads its data each time the window
         // opens.
@@ -195,6 +196,7 @@ public class UIMission : UINarrowWindow
             for (int i = 0; i < 3; i++)
             {
                 m_btns[i].enabled = true;
+                m_btns[i].isEnabled = true;
             }
 
             if(m_id != 1)
