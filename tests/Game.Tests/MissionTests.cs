@@ -242,53 +242,62 @@ public class MissionTests
         Assert.Equal(0, PlayerPrefs.GetInt("Coins"));
     }
 
-    // J13, J11: restyling a built group from the memory page charges the style's coins, or opens the store when they are short.
+    // J13, J11: restyling a built group from the memory page charges the style's coins, or opens the store when they are short;
+    // the paid style still stands at the next start.
     [Fact]
     public void RestylingChargesCoinsOrOpensTheStore()
     {
-        FreshGame.Run(typeof(MissionTests), nameof(RestyleWithCoins));
+        PlayerRun again = PlayerRun.Start(PlayerRun.Login + "show MapRoot\n", FreshGame.Run(typeof(MissionTests), nameof(RestyleWithCoins)));
+        Assert.Contains("Chair_2 [Building]", again.ShownAfter("frames 60"));
+        Assert.Equal(300, (int)again.Prefs["Coins"]);
         FreshGame.Run(typeof(MissionTests), nameof(RestyleWithoutCoins));
     }
 
-    // The memory page's wrong street light opens the chooser on its second style, priced at 300 coins.
-    private static void ChooseSecondStreetLight(int coins)
+    // The memory page, opened from the window's memory tab: its wrong chair (a change that does not finish the memory) opens
+    // the chooser, whose third style is priced at 200 coins.
+    private static void ChooseThirdChair(int coins)
     {
-        FreshGame.Start("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3\", \"BuildingUnlock\": \"30\", "
-            + "\"BuildingGroupSelect\": \"-1|-1|-1|0\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + "}");
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3|5\", \"BuildingUnlock\": \"30|51\", "
+            + "\"BuildingGroupSelect\": \"-1|-1|-1|0|-1|1\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + "}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
-        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
-        ClickRow("UIMission/MemoryBoard/ItemList", 1);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child2");
+        ClickRow("UIMission/MemoryBoard/ItemList", 2);
         Player.Frames(30);
         Assert.Contains("Purchased [UILabel text=\"Purchased\"]", Center());
-        ClickRow("UIChangeBuilding", 1);
+        ClickRow("UIChangeBuilding", 2);
         string price = Center();
-        Assert.Contains("Icon [UISprite spriteName=\"Coin\"]\n      PayNum [UILabel text=\"300\"]", price);
+        Assert.Contains("Icon [UISprite spriteName=\"Coin\"]\n      PayNum [UILabel text=\"200\"]", price);
         Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
         Player.Frames(30);
     }
 
     private static void RestyleWithCoins()
     {
-        ChooseSecondStreetLight(500);
-        Assert.Equal(200, PlayerPrefs.GetInt("Coins"));
-        Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
-        Assert.Equal("StreetLight_1", BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.StreetLight].buidingComponent.name);
+        ChooseThirdChair(500);
+        Assert.Equal(300, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(2, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.Chair]);
+        Assert.Equal("Chair_2", BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Chair].buidingComponent.name);
     }
 
     private static void RestyleWithoutCoins()
     {
-        ChooseSecondStreetLight(100);
+        ChooseThirdChair(100);
         string store = Center();
         Assert.Contains("UIStore", store);
         Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
-        Assert.Equal(0, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.StreetLight]);
-        Assert.DoesNotContain("Mission:Finish1-301", FreshGame.Output);
+        Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.Chair]);
     }
 
-    // J14: a story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it.
+    // J14: a story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it,
+    // which still stands at the next start.
     [Fact]
-    public void TimedUnlockCountsDownAndSpeedUpBuildsIt() => FreshGame.Run(typeof(MissionTests), nameof(SpeedUpUnlock));
+    public void TimedUnlockCountsDownAndSpeedUpBuildsIt()
+    {
+        PlayerRun again = PlayerRun.Start(PlayerRun.Login + "show MapRoot\n", FreshGame.Run(typeof(MissionTests), nameof(SpeedUpUnlock)));
+        Assert.Contains("Light_0 [Building]", again.ShownAfter("frames 60"));
+        Assert.Equal(400, (int)again.Prefs["Coins"]);
+    }
 
     private static void SpeedUpUnlock()
     {

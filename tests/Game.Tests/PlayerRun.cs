@@ -111,13 +111,14 @@ internal static class FreshGame
         get { return s_output.ToString(); }
     }
 
-    public static void Run(Type testClass, string method)
+    // Gives back the run's data folder, so that a test may start the player again on what was saved.
+    public static string Run(Type testClass, string method)
     {
         Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(FreshGame).Assembly.Location);
-        Call(tests.GetType(nameof(FreshGame)).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static), testClass.FullName, method);
+        return (string)Call(tests.GetType(nameof(FreshGame)).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static), testClass.FullName, method);
     }
 
-    private static void RunHere(string testClass, string method)
+    private static string RunHere(string testClass, string method)
     {
         TextWriter console = Console.Out;
         s_output = new StringWriter();
@@ -135,6 +136,7 @@ internal static class FreshGame
             }
         }
         AssertNoErrors(Output);
+        return Application.persistentDataPath;
     }
 
     // Starts the game on a saved player (with the cloud save server, as the player has it, if asked),
@@ -154,15 +156,16 @@ internal static class FreshGame
     }
 
     // Invokes a static method; what it throws (an assertion failure) comes out as itself.
-    public static void Call(MethodInfo method, params object[] args)
+    public static object Call(MethodInfo method, params object[] args)
     {
         try
         {
-            method.Invoke(null, args);
+            return method.Invoke(null, args);
         }
         catch (TargetInvocationException e)
         {
             ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            throw;
         }
     }
 
