@@ -1,5 +1,3 @@
-using System;
-using System.Reflection;
 using System.Threading;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -148,22 +146,6 @@ public class MissionTests
         });
     }
 
-    // A click on the index-th shown "Item" row in list (rows are clones of one hidden template), or on its child.
-    private static void ClickRow(string list, int index, string child = "")
-    {
-        int n = 0;
-        foreach (Transform row in GameObject.Find("NGUIRootUI/CenterAnchor/" + list).transform)
-        {
-            if (row.name == "Item" && row.gameObject.activeInHierarchy && n++ == index)
-            {
-                row.Find(child).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-                Player.Frames(1);
-                return;
-            }
-        }
-        throw new InvalidOperationException("no row " + index + " in " + list);
-    }
-
     private static string Center()
     {
         return Player.Show("NGUIRootUI/CenterAnchor");
@@ -183,12 +165,12 @@ public class MissionTests
         string page = Center();
         Assert.Contains("Desc [UILabel text=\"MemoryMissionDesc1\"]", page);
         Assert.Matches("Item \\[UIButton, UISprite spriteName=\"StreetLight_0\", UIEventListener\\][^\n]*\n          Wrong", page);
-        ClickRow("UIMission/MemoryBoard/ItemList", 1);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MemoryBoard/ItemList/Item#2");
         Player.Frames(30);
         string chooser = Center();
         Assert.DoesNotContain("UIMission", chooser);
         Assert.Contains("Icon [UISprite spriteName=\"StreetLight_3\"]", chooser);
-        ClickRow("UIChangeBuilding", 1);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/Item#2");
         Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
         Player.Frames(30);
         Assert.Contains("GA: design Mission:Finish1-301", FreshGame.Output);
@@ -228,7 +210,7 @@ public class MissionTests
         string chooser = Center();
         Assert.DoesNotContain("CloseBtn", chooser.Substring(chooser.IndexOf("UIChangeBuilding")));
         Assert.Contains("Icon [UISprite spriteName=\"Stage_3\"]", chooser);
-        ClickRow("UIChangeBuilding", 2);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/Item#3");
         Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
         Player.Frames(30);
         Building built = BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Stage].buidingComponent;
@@ -262,10 +244,10 @@ public class MissionTests
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child2");
-        ClickRow("UIMission/MemoryBoard/ItemList", 2);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MemoryBoard/ItemList/Item#3");
         Player.Frames(30);
         Assert.Contains("Purchased [UILabel text=\"Purchased\"]", Center());
-        ClickRow("UIChangeBuilding", 2);
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/Item#3");
         string price = Center();
         Assert.Contains("Icon [UISprite spriteName=\"Coin\"]\n      PayNum [UILabel text=\"200\"]", price);
         Player.Click("NGUIRootUI/CenterAnchor/UIChangeBuilding/ConfirmBtn");
@@ -305,7 +287,7 @@ public class MissionTests
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         StoryForm("1-4-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
-        ClickRow("UIMission/MissionBoard/List", 0, "ActionBtn");
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#1/ActionBtn");
         Player.Wait(3);
         string countdown = Center();
         Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", countdown);
@@ -337,7 +319,7 @@ public class MissionTests
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         StoryForm("1-4-2", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
-        ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#2/ActionBtn");
         string countdown = Center();
         Assert.Contains("FreeTxt", countdown);
         Assert.DoesNotContain("SpeedUpTxt", countdown);
@@ -348,7 +330,7 @@ public class MissionTests
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Assert.Contains("ActionTxt2 [UILabel text=\"Finish\"]", Center());
-        ClickRow("UIMission/MissionBoard/List", 1, "ActionBtn");
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#2/ActionBtn");
         Assert.True(BuildingManager.Singleton.BuildingGroups[(int)EBuildingGroup.Light].buidingComponent.gameObject.activeSelf);
         Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
     }
