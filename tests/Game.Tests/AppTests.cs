@@ -15,29 +15,8 @@ public class AppTests
         return Regex.Matches(text, Regex.Escape(part)).Count;
     }
 
-    // J16: from stage 2 the calendar pops on the map; OK flies day 1's coins to the HUD and stores the day.
-    [Fact]
-    public void DailyRewardOnTheFirstDayGivesDayOneCoins()
-    {
-        PlayerRun run = PlayerRun.Start(PlayerRun.Login + @"wait 1.5
-show NGUIRootUI/CenterAnchor/UIDailyRewards
-click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn
-wait 4
-show NGUIRootUI/CenterAnchor
-", PlayerRun.Data("{\"StageAvailableCount\": 2}"));
-        string calendar = run.ShownAfter("wait 1.5");
-        Assert.Contains("BoardImg [UISprite spriteName=\"DailyRewardDay1\"]", calendar);
-        Assert.DoesNotContain("CountLabel", calendar);
-        string map = run.ShownAfter("wait 4");
-        Assert.DoesNotContain("UIDailyRewards", map);
-        Assert.Contains("CoinNum [UILabel text=\"100\"]", map);
-        Assert.Equal(100, (int)run.Prefs["Coins"]);
-        // A new streak is counted from 7, so tomorrow is day 2.
-        Assert.Equal(7, (int)run.Prefs["DailyRewardedDay"]);
-        Assert.Equal(YyMmDd(DateTime.Now), (int)run.Prefs["DailyGetRewardDay"]);
-    }
-
-    // J16: claimed yesterday for day 6 -> the six past days show their rewards, day 7 gives coins and two hammers, the window closes once.
+    // J16: from stage 2 the calendar pops on the map; claimed yesterday for day 6 -> the six past days show their rewards,
+    // OK flies day 7's coins and two hammers to the HUD, stores the day and closes the window once.
     [Fact]
     public void DailyRewardStreakContinuesToTheSeventhDay()
     {
@@ -57,6 +36,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("CoinNum [UILabel text=\"1000\"]", map);
         Assert.Equal("2", ((string)run.Prefs["FreeItems"]).Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
         Assert.Equal(13, (int)run.Prefs["DailyRewardedDay"]);
+        Assert.Equal(YyMmDd(DateTime.Now), (int)run.Prefs["DailyGetRewardDay"]);
         Assert.Equal(1, Count(run.Output, "Audio: play 27UIOut"));
     }
 

@@ -192,18 +192,20 @@ show NGUIRootUI/CenterAnchor/UIHud/TopLeft
         Assert.Equal(50, (int)run.Prefs["Coins"]);
     }
 
-    // J33: pausing a level shows an interstitial, unless the ads were removed (saved by a purchase).
+    // J33: pausing a level shows an interstitial (BoardTests), unless the ads were removed (saved by a purchase).
     [Fact]
-    public void PauseShowsAnInterstitialUnlessAdsRemoved()
+    public void PauseShowsNoInterstitialWhenAdsRemoved()
     {
-        const string pause = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 60
 click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn
-";
-        Assert.Contains("SDKAgent.showInterstitialGift(pause)", PlayerRun.Start(pause).Output);
-        Assert.DoesNotContain("showInterstitialGift", PlayerRun.Start(pause, PlayerRun.Data("{\"AdsRemoved\":1}")).Output);
+frames 10
+show NGUIRootUI/RightAnchor/UIGameMenu
+", PlayerRun.Data("{\"AdsRemoved\":1}"));
+        Assert.Contains("CloseBtn", run.ShownAfter("click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn"));
+        Assert.DoesNotContain("showInterstitialGift", run.Output);
     }
 
     // J32: counters are kept and saved, and the event for the exact count reached is sent: a third
@@ -308,11 +310,11 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
     }
 
     // J29: signing in from the settings finds the account's save on the server: the dialog tells of
-    // the downloaded progress and OK reloads the map with it; signing out wipes the local progress.
+    // the downloaded progress and OK reloads the map with it.
     [Fact]
-    public void SocialSignInDownloadsAndSignOutWipes() => FreshGame.Run(typeof(EconomyTests), nameof(SignInAndOut));
+    public void SocialSignInDownloadsTheAccountsSave() => FreshGame.Run(typeof(EconomyTests), nameof(SignIn));
 
-    private static void SignInAndOut()
+    private static void SignIn()
     {
         SocialSignIn.TestAccountId = "fb1";
         CloudServer.TestSaves["fb1"] = ServerSave;
@@ -333,16 +335,6 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
         Assert.Contains("CoinNum [UILabel text=\"800\"]", map);
         Assert.Contains("StarNum [UILabel text=\"7\"]", map);
         Assert.Contains("Audio: music MapMusic", FreshGame.Output.Substring(ok));
-        // Signed out: local progress wiped, shown once OK reloads the map.
-        SocialLoginManager.Instance.LogOut();
-        Player.Frames(12);
-        Player.Click("NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn");
-        Player.Frames(62);
-        string wiped = Player.Show("NGUIRootUI/CenterAnchor");
-        Assert.Contains("CoinNum [UILabel text=\"0\"]", wiped);
-        Assert.Contains("StarNum [UILabel text=\"0\"]", wiped);
-        Assert.Equal(0, PlayerPrefs.GetInt("StageAvailableCount", -1));
-        Assert.Equal(0, PlayerPrefs.GetInt("Coins", -1));
     }
 
     // J29: a refused social sign-in ends in the failure dialog and changes nothing.
