@@ -210,6 +210,11 @@ public class CloudLoginManager : MonoBehaviour
                     break;
             }
         }
+        // Kept for a start without the server: Match3Application reads these back from DB.
+        DB.SetInt("StageAvailableCount", LocalUser.Current.StageAvailableCount);
+        DB.SetInt("FinishedStageCount", LocalUser.Current.FinishedStageCount);
+        DB.SetInt("DailyRewardedDay", LocalUser.Current.DailyRewardedDay);
+        DB.SetInt("DailyGetRewardDay", LocalUser.Current.DailyGetRewardDay);
     }
 
     /// <summary>

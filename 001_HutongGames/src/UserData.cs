@@ -88,6 +88,8 @@ public class UserData : SingletonClass<UserData> {
             DB.SetInt("CastleMission_DataErrorBefore1.8",1);
             DB.DeleteKey("CastleMissionFinished");
         }
+        // Checked once: from now on the save counts as this client's.
+        DB.SetInt("ClientVersion",GameEnviroment.Instance.clientVersionNumber);
     }
 
     public void SyncDataFromServer() {

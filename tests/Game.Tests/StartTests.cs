@@ -26,4 +26,22 @@ show
         // Signed in to the cloud save at start: the session token is kept.
         Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
     }
+
+    // J1: an older client's save is upgraded at the first start only, so its stars stay over restarts.
+    [Fact]
+    public void OldSaveKeepsItsStarsOverRestarts()
+    {
+        const string script = PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud/TopRight\n";
+        PlayerRun first = PlayerRun.Start(script, PlayerRun.Data("{\"ClientVersion\": 150000, \"TotalStar\": 12}"));
+        Assert.Contains("StarNum [UILabel text=\"12\"]", first.ShownAfter("frames 60"));
+        Assert.Contains("StarNum [UILabel text=\"12\"]", PlayerRun.Start(script, first.DataDir).ShownAfter("frames 60"));
+    }
+
+    // J3: after the last stage the HUD's play button is hidden, and no other one takes its place.
+    [Fact]
+    public void PlayButtonIsHiddenAfterTheLastStage()
+    {
+        PlayerRun run = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n", PlayerRun.Data("{\"StageAvailableCount\": 3, \"FinishedStageCount\": 2}"));
+        Assert.DoesNotContain("PlayBtn", run.ShownAfter("frames 60"));
+    }
 }
