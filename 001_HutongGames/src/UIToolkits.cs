@@ -2,13 +2,23 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// NGUI helpers: child lookup by path, click handlers, clones and screen positions.
+/// NGUI helpers: child lookup by name and path, click handlers, clones and screen positions.
 /// </summary>
 public static class UIToolkits
 {
-    public static Transform FindChild(Transform trans, string path)
+    /// <summary>
+    /// The first child named name anywhere below trans (depth first); else the child at that path.
+    /// </summary>
+    public static Transform FindChild(Transform trans, string name)
     {
-        return trans.Find(path);
+        foreach (Transform child in trans.GetComponentsInChildren<Transform>(true))
+        {
+            if (child != trans && child.name == name)
+            {
+                return child;
+            }
+        }
+        return trans.Find(name);
     }
 
     /// <summary>

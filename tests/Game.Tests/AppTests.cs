@@ -179,7 +179,7 @@ click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
 frames 30
 pause
 resume
-click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+click NGUIRootUI/CenterAnchor/UIHud/BottomRight/PlayBtn
 frames 2
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 60
