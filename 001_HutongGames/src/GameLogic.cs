@@ -124,6 +124,8 @@ public class GameLogic : BlockAreaGame
         m_gameMenu.ShowWindow();
         UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Reset();
         SingletonClass<PreGameItem>.Singleton.CheckPreGameItem();
+        // Each start counts a try; the win or fail event reports the count (UIStageWin, UIQuitGame).
+        DB.SetInt("StageTryTime", DB.GetInt("StageTryTime") + 1);
         if (GameEnviroment.Instance.EnableGA)
         {
             GameStat.GALevelProgressEvent(GAProgressionStatus.Start);
@@ -395,6 +397,11 @@ public class GameLogic : BlockAreaGame
             if (!GameUtil.CheckPosAvailable(p) || m_blocks[p.x, p.y] == null)
             {
                 m_selected = Position.UnAvailablePos;
+                // A tap off the board puts the hammer away.
+                if (GlobalVars.UsingItem == PurchasedItem.ItemInGame_Hammer)
+                {
+                    m_gameHead.HideUseItemState();
+                }
                 return;
             }
             if (GlobalVars.UsingItem == PurchasedItem.ItemInGame_Hammer)
@@ -402,6 +409,10 @@ public class GameLogic : BlockAreaGame
                 if (CanHammerEat(p))
                 {
                     m_gameHead.SelectTarget(p);
+                }
+                else
+                {
+                    m_gameHead.HideUseItemState();
                 }
                 return;
             }

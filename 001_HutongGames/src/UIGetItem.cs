@@ -124,18 +124,18 @@ public class UIGetItem : UIWindow
             {
                 // add design event
                 String stageName = String.Format("{0}Stage", GlobalVars.CurStageNum);
-                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Item:GameBuy" + GlobalVars.UsingItem.ToString(), itemPrice);
-                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("BuyItemByItem:" + GlobalVars.UsingItem.ToString(), itemPrice);
+                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("Item:GameBuy" + stat_itemBought.ToString(), itemPrice);
+                GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("BuyItemByItem:" + stat_itemBought.ToString(), itemPrice);
                 GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent("BuyItemByStage:" + stageName, itemPrice);
                 GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(
                     GameAnalyticsSDK.GAResourceFlowType.Sink,
                     "Coins",
                     itemPrice,
                     "InGame",
-                    GlobalVars.UsingItem.ToString());
+                    stat_itemBought.ToString());
                 GameAnalyticsSDK.Wrapper.GA_Wrapper.AddResourceEvent(
                     GameAnalyticsSDK.GAResourceFlowType.Source,
-                    GlobalVars.UsingItem.ToString().Replace("_", String.Empty),
+                    stat_itemBought.ToString().Replace("_", String.Empty),
                     1,
                     "Purchase",
                     "GamePurchase");
