@@ -113,16 +113,25 @@ public class PaymentManager
     }
 
     /// <summary>
-    /// Coins are credited and onSuccess runs only when the store answers paid.
+    /// Coins are credited and onSuccess runs only when the store answers paid; the store's receipt
+    /// goes to verification through IAPManager (one without a purchase token fails it).
     /// </summary>
     public void BuyCoins(PayIndex index, PurchaseMethod method, Action onSuccess)
     {
         PaymentSubItem subItem = GetPaymentItemByIndex((int)index).SubItems.Find(s => s.Method == method);
-        StoreBilling.Purchase(subItem.ProductId, paid =>
+        StoreBilling.Purchase(subItem.ProductId, (paid, token, payload) =>
         {
             if (!paid)
             {
                 return;
+            }
+            if (string.IsNullOrEmpty(token))
+            {
+                IAPManager.verifyFailed();
+            }
+            else
+            {
+                IAPManager.verifySuccess(subItem.ProductId, token, payload);
             }
             PurchaseInTotal += subItem.Price;
             AddCoins(subItem.GiveCoins);

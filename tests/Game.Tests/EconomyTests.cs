@@ -85,8 +85,8 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
         Assert.DoesNotContain("FreeRewadDesc", row);
     }
 
-    // J25: the HUD's coin button opens the shop; a paid pack credits its coins, is uploaded to the
-    // cloud save and removes the ads.
+    // J25: the HUD's coin button opens the shop; a paid pack credits its coins, is verified, is uploaded
+    // to the cloud save and removes the ads.
     [Fact]
     public void CoinShopCreditsAPaidPack() => FreshGame.Run(typeof(EconomyTests), nameof(BuyPaidPack));
 
@@ -110,6 +110,7 @@ show NGUIRootUI/CenterAnchor/UIHud
         Assert.Equal(99, (int)run.Prefs["PurchaseInTotal"]);
         Assert.Equal(1, (int)run.Prefs["AdsRemoved"]);
         Assert.Contains("hideBanner", run.Output);
+        Assert.Contains("Adjust Purchase verify start", run.Output);
         // Uploaded: the pending coin change is settled.
         Assert.Contains("Post code:201  http://127.0.0.1:8765/api/apps/castle-app/users/me/buckets/UserData/objects", run.Output);
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
@@ -138,7 +139,7 @@ show NGUIRootUI/CenterAnchor/UIHud
     public void OutOfHeartsRefillsForCoins()
     {
         string data = PlayerRun.Data("{\"HeartCount\":0,\"HeartTime\":" + (UnixNow - 100) + ",\"Coins\":150}");
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/BottomRight/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 5
@@ -187,7 +188,7 @@ show NGUIRootUI/CenterAnchor
     [Fact]
     public void PauseShowsAnInterstitialUnlessAdsRemoved()
     {
-        const string pause = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/PlayBtn
+        const string pause = PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/BottomRight/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 60
@@ -221,11 +222,12 @@ frames 10
         Assert.Equal(today.AddDays(-2).ToShortDateString() + "|" + today.ToShortDateString(), (string)run.Prefs["AdjustLoginInfo"]);
     }
 
-    private const string ServerSave = "{\"Coins_Server\":800,\"Star_Server\":7,\"CastleMissionProgress\":1002}";
+    private const string ServerSave = "{\"Coins_Server\":800,\"Star_Server\":7,\"CastleMissionProgress\":1002,\"FinishedStageCount\":1}";
 
     // J28: at start the game signs in with its stored token and merges the server's save: the server
     // wins for stars it disagrees on, coins that only differ by the unsent local change stay, the
-    // newer mission progress is taken; a purchase then uploads with the "saving" indicator.
+    // newer mission progress and finished stages are taken (the stages saved for a start without the
+    // server); a purchase then uploads with the "saving" indicator.
     [Fact]
     public void CloudSaveMergesAndUploads() => FreshGame.Run(typeof(EconomyTests), nameof(MergeAndUpload));
 
@@ -256,6 +258,7 @@ show NGUIRootUI/TopAnchor
         Assert.Matches("Syncing \\[.*UISprite spriteName=\"pic-netindicater-save\"\\]", run.ShownAfter("frames 5"));
         Assert.DoesNotContain("UICloudConnect", run.ShownAfter("wait 3"));
         Assert.Equal(2, (int)run.Prefs["CastleMissionMajorProgress"]);
+        Assert.Equal(1, (int)run.Prefs["FinishedStageCount"]);
         Assert.Equal(7, (int)run.Prefs["UserDataStar"]);
         Assert.Equal(1850, (int)run.Prefs["Coins"]);
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
@@ -368,7 +371,7 @@ show NGUIRootUI/CenterAnchor
         FreshGame.Start("{\"UICommentGoToStore\":1}", cloud: true);
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/CloseBtn");
         Player.Frames(30);
-        Player.Click("NGUIRootUI/CenterAnchor/UIHud/PlayBtn");
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/BottomRight/PlayBtn");
         Player.Frames(10);
         Player.Click("NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn");
         Player.Frames(60);
