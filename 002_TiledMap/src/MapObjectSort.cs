@@ -4,7 +4,8 @@ using UnityEngine;
 namespace TiledMap
 {
     /// <summary>
-    /// Keeps the map objects in the order the SortedPanel draws them: back to front by map depth.
+    /// Keeps the map objects back to front by map depth and applies that as their child order: among
+    /// siblings the one lower on the map comes later and is drawn in front.
     /// </summary>
     public class MapObjectSort : SingletonClass<MapObjectSort>
     {
@@ -38,6 +39,10 @@ namespace TiledMap
                 i++;
             }
             m_objects.Insert(i, new SortedObject { trans = trans, depth = depth });
+            foreach (SortedObject o in m_objects)
+            {
+                o.trans.SetAsLastSibling();
+            }
         }
 
         public void RemoveObject(GameObject obj)

@@ -51,6 +51,16 @@ namespace UnityEngine
             return m_Children.ToArray().GetEnumerator();
         }
 
+        // Moves this transform to the end of its parent's children (a root stays where it is).
+        public void SetAsLastSibling()
+        {
+            if (m_Parent != null)
+            {
+                m_Parent.m_Children.Remove(this);
+                m_Parent.m_Children.Add(this);
+            }
+        }
+
         public void SetParent(Transform p)
         {
             SetParent(p, true);
