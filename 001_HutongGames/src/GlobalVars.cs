@@ -70,7 +70,7 @@ public static class GlobalVars
         }
     }
 
-    // Interstitials keep a minimum gap: the adapter measures it from LastTime.
+    // Stamps Ads.LastTime with the time an interstitial was shown.
     public static void RefreshADInterval()
     {
         Ads.LastTime = Timer.GetSysTimeSinceStartUp();

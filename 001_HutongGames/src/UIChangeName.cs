@@ -194,7 +194,7 @@ public class UIChangeName : UIWindow
             m_messageLabel.text = Localization.Get("ChangeNameCount");
 			return false;
 		}
-		if (FilterWord.Instance.IsIllegal(m_nameTxt.value))
+		if (!FilterWord.Instance.IsIllegal(m_nameTxt.value))
 		{
             m_nameTxt.value = string.Empty;
             m_messageLabel.text = Localization.Get("ChangeNameForbid");
