@@ -12,7 +12,7 @@ public static class Program
     // Unity's part of the scenes and prefabs, whose files are not here: the first scene holds the device
     // settings and the launcher, the map scene starts MapGlobal on its MapRoot and holds a building marker
     // for each building group on its terrain, the mission window holds the three tab layouts that it counts,
-    // and each story is the empty story.
+    // the energy ring's animator has its two states, and each story is the empty story.
     public static void StartGame()
     {
         SceneManager.AddScene("Map", "MapRoot", root =>
@@ -28,6 +28,14 @@ public static class Program
         Player.AddPrefabChildren("UIMission", "Tab/Child0", "Tab/Child1", "Tab/Child2");
         // A story's content is not here: each story is the empty story, one state that ends it as the game's own action does.
         Player.AddPrefabForm("Map/Story/", story => story.GetComponent<PlayMakerFSM>().Fsm.AddState("End", new FsmStoryFinish()));
+        // The energy ring's controller: "full" takes it to Ready and back to Normal, which the game's own EnergyAnimController hears.
+        Player.AddPrefabForm("UIPrefab/UIGameHead", head =>
+        {
+            Animator ring = head.transform.Find("EnergyItemGroup").GetComponent<Animator>();
+            EnergyAnimController states = ScriptableObject.CreateInstance<EnergyAnimController>();
+            ring.AddState("Ready", "full", true, states);
+            ring.AddState("Normal", "full", false, states);
+        });
         GameObject launcher = new GameObject("Launcher");
         launcher.AddComponent<CastleEnviroment>();
         launcher.AddComponent<CastleAppLauncher>();

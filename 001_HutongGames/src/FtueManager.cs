@@ -1,7 +1,8 @@
+using System;
 using System.Collections.Generic;
 
-// Holds the tutorial of the current stage (GlobalVars.CurStageNum; 10001-10003 are map tutorials).
-// No tutorial data ships with the game, so no stage has one: CurrentFtue stays null and HasFtue false.
+// Holds the tutorial of the current stage (GlobalVars.CurStageNum; 10001-10003 are map tutorials), read from
+// Config/Ftue; a stage without one leaves CurrentFtue null and HasFtue false.
 public class FtueManager
 {
     // One stage's tutorial: the hints shown as given windows open or close.
@@ -30,7 +31,7 @@ public class FtueManager
         Instance = this;
     }
 
-    // Loading waits for the tutorials; there are none to read, so they are ready once the manager exists.
+    // Loading waits for the tutorials; a stage reads its own as it loads it, so they are ready once the manager exists.
     public static bool IsLoadingFinished()
     {
         return Instance != null;
@@ -54,8 +55,16 @@ public class FtueManager
 
     public void LoadStageFtue(FtueType type)
     {
-        // No stage has tutorial data.
-        CurrentFtue = null;
+        StageFtue ftue = new StageFtue();
+        CapsConfig.LoadConfigFile("Ftue", values =>
+        {
+            if (int.Parse(values[0]) == GlobalVars.CurStageNum && (FtueType)Enum.Parse(typeof(FtueType), values[1]) == type)
+            {
+                ftue.ftueType = (TFtueType)Enum.Parse(typeof(TFtueType), values[2]);
+                ftue.Items.Add(new FtueItem { WindowName = values[3], Phase = (FtueType)Enum.Parse(typeof(FtueType), values[4]), Dialog = values[5] });
+            }
+        });
+        CurrentFtue = ftue.Items.Count > 0 ? ftue : null;
     }
 
     public void ClearFtue()

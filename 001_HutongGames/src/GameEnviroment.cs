@@ -1,4 +1,4 @@
-// The build's settings: analytics keys, modes and links. No real keys or store link ship here.
+// The build's settings: analytics keys, modes and links. No real keys ship here; the rate link is the main config's RateUrl.
 public class GameEnviroment
 {
     public static GameEnviroment Instance { get; } = new GameEnviroment();

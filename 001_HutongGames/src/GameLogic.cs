@@ -270,7 +270,13 @@ public class GameLogic : BlockAreaGame
         }
         SetGameFlow(TGameFlow.EGameState_FTUE);
         m_ftue.LoadFtueData(FtueManager.Instance.CurrentFtue.Items);
-        m_ftue.ShowFTUE(() => SetGameFlow(TGameFlow.EGameState_Playing));
+        m_ftue.ShowFTUE(() =>
+        {
+            // Gone through: the stage's tutorial does not show again.
+            LocalUser.Current.StageFTUEFinished = GlobalVars.CurStageNum;
+            DB.SetInt("StageFTUEFinished", GlobalVars.CurStageNum);
+            SetGameFlow(TGameFlow.EGameState_Playing);
+        });
     }
 
     /// <summary>

@@ -36,6 +36,7 @@ public abstract class Match3Application : BaseApplication
         ConfigOperator config = new ConfigOperator("Config/CustomConfig");
         config.Read();
         CustomConfig.Init(config);
+        GameEnviroment.Instance.RateUrl = config.GetStringValue("RateUrl");
         Initor.InitPetScoreColor();
         Initor.InitPayment();
         // StatisticsData.Init sizes its riddle lists from RiddleManager.
@@ -64,6 +65,7 @@ public abstract class Match3Application : BaseApplication
             user.DailyGetRewardDay = DB.GetInt("DailyGetRewardDay");
         }
         user.DailyRewardedDay = DB.GetInt("DailyRewardedDay");
+        user.StageFTUEFinished = DB.GetInt("StageFTUEFinished");
         GlobalVars.UseMusic = !DB.HasKey("Music") || DB.GetInt("Music") == 1;
         GlobalVars.UseSFX = !DB.HasKey("SFX") || DB.GetInt("SFX") == 1;
     }

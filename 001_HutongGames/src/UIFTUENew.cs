@@ -41,6 +41,8 @@ public class UIFTUENew : UIWindow
             return;
         }
         HideWindow();
+        // Gone through: the tutorial ends, and the map's queued windows may pop up again.
+        FtueManager.Instance.ClearFtue();
         if (m_onFinished != null)
         {
             m_onFinished();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator and legacy Animation: they keep parameters, the current state and play times.
+// Stand-in for Unity's Animator and legacy Animation: they keep parameters, the current state and play times; an animator enters the states a host gives it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,13 +35,33 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        public void SetBool(string name, bool value) => m_Params[name] = value;
+        // States that a host gives the controller (its asset is not here): each is entered when its bool parameter takes its value.
+        List<(string Name, string Parameter, bool Value, StateMachineBehaviour Behaviour)> m_States = new List<(string, string, bool, StateMachineBehaviour)>();
+
+        public void SetBool(string name, bool value)
+        {
+            m_Params[name] = value;
+            foreach (var state in m_States)
+            {
+                if (state.Parameter == name && state.Value == value && state.Name != m_State)
+                {
+                    Play(state.Name);
+                    state.Behaviour.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+                }
+            }
+        }
+
         public bool GetBool(string name) => m_Params.TryGetValue(name, out object v) && v is bool b && b;
         public void SetInteger(string name, int value) => m_Params[name] = value;
         public int GetInteger(string name) => m_Params.TryGetValue(name, out object v) && v is int i ? i : 0;
         public void SetFloat(string name, float value) => m_Params[name] = value;
         public void SetTrigger(string name) => m_Triggers.Add(name);
         public void ResetTrigger(string name) => m_Triggers.Remove(name);
+
+        public void AddState(string stateName, string parameter, bool value, StateMachineBehaviour behaviour)
+        {
+            m_States.Add((stateName, parameter, value, behaviour));
+        }
 
         public void Play(string stateName)
         {

@@ -191,6 +191,7 @@ show NGUIRootUI/CenterAnchor
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
 frames 60
+click NGUIRootUI/CenterAnchor/UIFTUENew/NextBtn
 click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn
 ";
         Assert.Contains("SDKAgent.showInterstitialGift(pause)", PlayerRun.Start(pause).Output);
@@ -302,7 +303,7 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
         Player.Click("NGUIRootUI/CenterAnchor/UISetting/FacebookBtn");
         Player.Frames(11);
         string dialog = Player.Show("NGUIRootUI/CenterAnchor/UISocialLoginConnect");
-        Assert.Contains("IntroduceLabel [UILabel text=\"LoginSuccessProgressDownloaded\"]", dialog);
+        Assert.Contains("IntroduceLabel [UILabel text=\"Your progress is back: level 2\"]", dialog);
         Assert.Contains("FBState [UISprite spriteName=\"connectFBState1\"]", dialog);
         int ok = FreshGame.Output.Length;
         Player.Click("NGUIRootUI/CenterAnchor/UISocialLoginConnect/OKBtn");
@@ -338,48 +339,31 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("FacebookBtn", shown);
     }
 
-    // J27: the rating panel (as a win on a comment stage opens it) enables OK once a star is picked;
-    // five stars mark the store review for the next win.
+    // J27: winning a comment stage (level 2) opens the rating panel, whose OK waits for a star; five
+    // stars mark the store review for the next win.
     [Fact]
-    public void FiveStarRatingLeadsToTheStore() => FreshGame.Run(typeof(EconomyTests), nameof(RateFiveStars));
-
-    private static void RateFiveStars()
+    public void FiveStarRatingLeadsToTheStore()
     {
-        FreshGame.Start("{}", cloud: true);
-        UIWindowManager.Singleton.GetUIWindow<UICommentStar>().ShowWindow();
-        Player.Frames(5);
-        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/OKBtn");
-        Assert.Contains("UICommentStar", Player.Show("NGUIRootUI/BottomAnchor"));
-        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/Star5");
-        Player.Click("NGUIRootUI/BottomAnchor/UICommentStar/OKBtn");
-        Player.Frames(6);
-        Assert.DoesNotContain("UICommentStar", Player.Show("NGUIRootUI/BottomAnchor"));
-        Assert.Contains("GA: design Comment:Star5", FreshGame.Output);
-        Assert.Equal(1, PlayerPrefs.GetInt("UICommentGoToStore"));
+        const string rate = "NGUIRootUI/BottomAnchor/UICommentStar";
+        PlayerRun run = BoardTests.StartLevel2(BoardTests.Moves(BoardTests.WinLevel2) + "frames 400\nclick " + rate + "/OKBtn\nshow NGUIRootUI/BottomAnchor\n"
+            + "click " + rate + "/Star5\nclick " + rate + "/OKBtn\nframes 6\nshow NGUIRootUI/BottomAnchor\n");
+        Assert.Contains("UICommentStar", run.ShownAfter("frames 400"));
+        Assert.DoesNotContain("UICommentStar", run.ShownAfter("click " + rate + "/Star5"));
+        Assert.Contains("GA: design Comment:Star5", run.Output);
+        Assert.Equal(1, (int)run.Prefs["UICommentGoToStore"]);
     }
 
-    // J27: after a five-star rating, the next win (UIStageWin as the level's end shows it) asks for a
-    // store review instead of an interstitial; yes opens the rate link and is remembered.
+    // J27: after a five-star rating, the next win asks for a store review instead of an interstitial;
+    // yes opens the RateUrl setting's store page and is remembered.
     [Fact]
-    public void WinAfterFiveStarsOpensTheStoreReview() => FreshGame.Run(typeof(EconomyTests), nameof(WinAfterFiveStars));
-
-    private static void WinAfterFiveStars()
+    public void WinAfterFiveStarsOpensTheStoreReview()
     {
-        FreshGame.Start("{\"UICommentGoToStore\":1}", cloud: true);
-        Player.Click("NGUIRootUI/CenterAnchor/UIMission/CloseBtn");
-        Player.Frames(30);
-        Player.Click("NGUIRootUI/CenterAnchor/UIHud/PlayBtn");
-        Player.Frames(10);
-        Player.Click("NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn");
-        Player.Frames(60);
-        UIWindowManager.Singleton.GetUIWindow<UIStageWin>().ShowWindow();
-        Player.Frames(5);
-        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", Player.Show("NGUIRootUI/CenterAnchor/UIMessageBoxConfirm"));
-        int yes = FreshGame.Output.Length;
-        Player.Click("NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn");
-        Assert.Contains("OpenURL: ", FreshGame.Output.Substring(yes));
-        Assert.DoesNotContain("showInterstitialGift(success)", FreshGame.Output);
-        Assert.Equal(1, PlayerPrefs.GetInt("UICommentHasGoToStore"));
-        Assert.False(PlayerPrefs.HasKey("UICommentGoToStore"));
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1) + "frames 400\n"
+            + "show NGUIRootUI/CenterAnchor/UIMessageBoxConfirm\nclick NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn\n", PlayerRun.Data("{\"UICommentGoToStore\":1}"));
+        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", run.ShownAfter("frames 400"));
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", run.Output);
+        Assert.DoesNotContain("showInterstitialGift(success)", run.Output);
+        Assert.Equal(1, (int)run.Prefs["UICommentHasGoToStore"]);
+        Assert.Null(run.Prefs["UICommentGoToStore"]);
     }
 }
