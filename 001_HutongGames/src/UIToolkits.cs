@@ -30,17 +30,11 @@ public static class UIToolkits
     }
 
     /// <summary>
-    /// Adds every T on trans and below, inactive ones too, to result; a placeholder holding none
-    /// gives the blank one it makes.
+    /// Adds every T on trans and below, inactive ones too, to result.
     /// </summary>
     public static void FindComponents<T>(Transform trans, List<T> result) where T : Component
     {
         result.AddRange(trans.GetComponentsInChildren<T>(true));
-        T blank = result.Count == 0 ? trans.GetComponentInChildren<T>(true) : null;
-        if (blank != null)
-        {
-            result.Add(blank);
-        }
     }
 
     /// <summary>

@@ -179,11 +179,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
             Component[] found = GetComponentsInChildren(type, includeInactive);
-            if (found.Length > 0)
-            {
-                return found[0];
-            }
-            return IsPlaceholder && (includeInactive || activeInHierarchy) ? GetComponent(type) : null;
+            return found.Length > 0 ? found[0] : null;
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -201,6 +197,11 @@ namespace UnityEngine
                     result.AddRange(go.GetComponents(type));
                 }
             });
+            // A placeholder holding none gives the blank one that the lookup makes.
+            if (result.Count == 0 && IsPlaceholder && (includeInactive || activeInHierarchy) && GetComponent(type) is Component blank)
+            {
+                result.Add(blank);
+            }
             return result.ToArray();
         }
 
