@@ -7,10 +7,6 @@ namespace UnityEngine
     {
     }
 
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
     public struct AnimatorStateInfo
     {
         internal string m_Name;
