@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -31,9 +32,10 @@ show MapRoot/MapTerrain
         Assert.DoesNotContain("NewPlayer(Clone)", map);
         Assert.Contains("\n    UIMission\n", map);
         // The map takes touches again: a drag pans it.
-        string before = Regex.Match(map, "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value;
-        string after = Regex.Match(run.ShownAfter("drag 600 300 450 300"), "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value;
-        Assert.True(double.Parse(after, CultureInfo.InvariantCulture) < double.Parse(before, CultureInfo.InvariantCulture) - 100, before + " -> " + after);
+        Func<string, double> terrainX = shown => double.Parse(Regex.Match(shown, "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value, CultureInfo.InvariantCulture);
+        double before = terrainX(map);
+        double after = terrainX(run.ShownAfter("drag 600 300 450 300"));
+        Assert.True(after < before - 100, before + " -> " + after);
         // Signed in to the cloud save at start: the session token is kept.
         Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
     }
