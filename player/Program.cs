@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using StandIn.Cloud;
+using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 
 public static class Program
@@ -12,7 +13,7 @@ public static class Program
     // Unity's part of the scenes and prefabs, whose files are not here: the first scene holds the device
     // settings and the launcher, the map scene starts MapGlobal on its MapRoot and holds a building marker
     // for each building group on its terrain, the mission window holds the three tab layouts that it counts,
-    // the energy ring's animator has its two states, and each story is the empty story.
+    // the energy ring's animator has its two states, and each story is the empty story (NewPlayer's first asks for a name).
     public static void StartGame()
     {
         SceneManager.AddScene("Map", "MapRoot", root =>
@@ -31,6 +32,13 @@ public static class Program
         Player.AddPrefabChildren("UIMission", "Tab/Child0", "Tab/Child1", "Tab/Child2");
         // A story's content is not here: each story is the empty story, one state that ends it as the game's own action does.
         Player.AddPrefabForm("Map/Story/", story => story.GetComponent<PlayMakerFSM>().Fsm.AddState("End", new FsmStoryFinish()));
+        // The NewPlayer story holds the name step: the game's name window, which can't be closed without a name, then the end.
+        Player.AddPrefabForm("Map/Story/NewPlayer", story =>
+        {
+            Fsm fsm = story.GetComponent<PlayMakerFSM>().Fsm;
+            fsm.AddState("Name", new NameStep()).AddTransition(Fsm.FinishedEvent, "End");
+            fsm.AddState("End", new FsmStoryFinish());
+        });
         // The energy ring's controller: "full" takes it to Ready and back to Normal, which the game's own EnergyAnimController hears.
         Player.AddPrefabForm("UIPrefab/UIGameHead", head =>
         {
@@ -74,5 +82,14 @@ public static class Program
             Player.Run(commands, Console.Out);
         }
         CloudServer.Stop();
+    }
+
+    // The story's call to the name window: done when the window hides.
+    private class NameStep : FsmStateAction
+    {
+        public override void OnEnter()
+        {
+            UIChangeName.Show(Finish, false);
+        }
     }
 }

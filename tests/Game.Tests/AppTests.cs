@@ -91,7 +91,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Equal(0, (int)first.Prefs["SFX"]);
         Assert.Equal(1, (int)first.Prefs["MoreEffect"]);
 
-        PlayerRun second = PlayerRun.Start(PlayerRun.ToMap + open, first.DataDir);
+        PlayerRun second = PlayerRun.Start(PlayerRun.Login + open, first.DataDir);
         string again = second.ShownAfter("frames 2");
         Assert.Contains("AdvanceEffectBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOn\"]", again);
         Assert.Contains("MusicBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
@@ -155,7 +155,7 @@ resume
 frames 8
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
-click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+" + PlayerRun.Named + @"click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
 frames 30
 pause
 resume
@@ -179,14 +179,11 @@ resume
         Assert.Contains("Adjust.onResume()", silent.Output);
     }
 
-    // J34: in a developer build the HUD holds the test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
+    // J34: a new player given the developer name gets the HUD's test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
     [Fact]
-    public void DeveloperPanelChangesProgressAndClearsTheSave() => FreshGame.Run(typeof(AppTests), nameof(UseDeveloperPanel));
-
-    private static void UseDeveloperPanel()
+    public void DeveloperPanelChangesProgressAndClearsTheSave()
     {
-        GameEnviroment.Instance.OpenDevModeOnMobile = true;
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/TestBtn
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap.Replace("Kitty", PlayerRun.Developer) + @"click NGUIRootUI/CenterAnchor/UIHud/TestBtn
 type NGUIRootUI/CenterAnchor/UITest/LevelInput 2
 click NGUIRootUI/CenterAnchor/UITest/TestJumpBtn
 click NGUIRootUI/CenterAnchor/UITest/TestAddStar10Btn
@@ -204,7 +201,7 @@ frames 10
         Assert.DoesNotContain("UITest", hud);
         Assert.Contains("StageNum [UILabel text=\"2\"]", hud);
         Assert.Contains("StarNum [UILabel text=\"11\"]", hud);
-        Assert.Contains("CoinNum [UILabel text=\"10000\"]", hud);
+        Assert.Contains("CoinNum [UILabel text=\"12000\"]", hud);
         Assert.Contains("GA: progression Start Stage2", run.Output);
         Assert.False(run.Prefs.ContainsKey("StageAvailableCount"));
     }

@@ -36,8 +36,8 @@ resume
         Assert.Contains("VideoAdsBtn", run.ShownAfter("frames 60"));
         string after = run.ShownAfter("wait 2");
         Assert.DoesNotContain("VideoAdsBtn", after);
-        Assert.Contains("CoinNum [UILabel text=\"50\"]", after);
-        Assert.Equal(50, (int)run.Prefs["Coins"]);
+        Assert.Contains("CoinNum [UILabel text=\"2050\"]", after);
+        Assert.Equal(2050, (int)run.Prefs["Coins"]);
         Assert.Contains("Audio: music MapMusic", run.Output.Substring(run.Output.IndexOf("> resume")));
     }
 
@@ -65,7 +65,7 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
         Assert.Contains("FreeRewadDesc", run.ShownAfter("frames 30"));
         // Watched: the coins come, the row waits.
         Assert.DoesNotContain("FreeRewadDesc", run.ShownAfter("frames 5"));
-        Assert.Equal(50, (int)run.Prefs["Coins"]);
+        Assert.Equal(2050, (int)run.Prefs["Coins"]);
         Assert.Equal(5, (int)run.Prefs["WatchVideoCount"]);
         // The fifth of the day was the last.
         string reopened = run.Output.Substring(run.Output.LastIndexOf("> show"));
@@ -106,8 +106,8 @@ show NGUIRootUI/CenterAnchor/UIHud
         Assert.Contains("Price [UILabel text=\"$0.99\"]", store);
         Assert.Contains("Pic [UISprite spriteName=\"BankGlod-1\"]", store);
         Assert.Contains("Price [UILabel text=\"$9.99\"]", store);
-        Assert.Contains("CoinNum [UILabel text=\"1000\"]", run.ShownAfter("wait 2"));
-        Assert.Equal(1000, (int)run.Prefs["Coins"]);
+        Assert.Contains("CoinNum [UILabel text=\"3000\"]", run.ShownAfter("wait 2"));
+        Assert.Equal(3000, (int)run.Prefs["Coins"]);
         Assert.Equal(99, (int)run.Prefs["PurchaseInTotal"]);
         Assert.Equal(1, (int)run.Prefs["AdsRemoved"]);
         Assert.Contains("hideBanner", run.Output);
@@ -133,8 +133,8 @@ show NGUIRootUI/CenterAnchor/UIHud
 ");
         Assert.Contains("Billing: g7_cpba1711010.coins1000.99 unpaid", run.Output);
         Assert.Equal(3, run.Output.Split(" unpaid").Length - 1);
-        Assert.Contains("CoinNum [UILabel text=\"0\"]", run.ShownAfter("wait 2"));
-        Assert.Equal(0, (int?)run.Prefs["Coins"] ?? 0);
+        Assert.Contains("CoinNum [UILabel text=\"2000\"]", run.ShownAfter("wait 2"));
+        Assert.Equal(2000, (int)run.Prefs["Coins"]);
         Assert.Null(run.Prefs["AdsRemoved"]);
         Assert.DoesNotContain("hideBanner", run.Output);
     }
@@ -144,7 +144,7 @@ show NGUIRootUI/CenterAnchor/UIHud
     [Fact]
     public void OutOfHeartsRefillsForCoins()
     {
-        string data = PlayerRun.Data("{\"HeartCount\":0,\"HeartTime\":" + (UnixNow - 100) + ",\"Coins\":150}");
+        string data = PlayerRun.Data("{\"HeartCount\":0,\"HeartTime\":" + (UnixNow - 100) + ",\"Coins\":150,\"NewPlayerCoin\":1}");
         PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"click NGUIRootUI/CenterAnchor/UIHud/BottomRight/PlayBtn
 frames 10
 click NGUIRootUI/CenterAnchor/UIStageInfo/PlayBtn
@@ -172,7 +172,7 @@ show NGUIRootUI/CenterAnchor
     public void HeartsRecoverAndRefillNeedsCoins()
     {
         long started = UnixNow - 3700;
-        string data = PlayerRun.Data("{\"HeartCount\":2,\"HeartTime\":" + started + ",\"Coins\":50}");
+        string data = PlayerRun.Data("{\"HeartCount\":2,\"HeartTime\":" + started + ",\"Coins\":50,\"NewPlayerCoin\":1}");
         PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + @"wait 2
 show NGUIRootUI/CenterAnchor/UIHud/TopLeft
 click NGUIRootUI/CenterAnchor/UIHud/AddHeartBtn
@@ -247,13 +247,13 @@ frames 10
     {
         StoreBilling.TestPaid = true;
         CloudServer.TestSaves["t1"] = ServerSave;
-        string data = PlayerRun.Data("{\"kiitoken\":\"t1\",\"UserDataStar\":3,\"Coins\":850,\"UserDataCoin_LocalChange\":50}");
+        string data = PlayerRun.Data("{\"kiitoken\":\"t1\",\"UserDataStar\":3,\"Coins\":850,\"UserDataCoin_LocalChange\":50,\"NewPlayerCoin\":1}");
         PlayerRun run = PlayerRun.Start(@"frames 10
 show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
 show NGUIRootUI/CenterAnchor/UIHud
-click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+" + PlayerRun.Named + @"click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
 frames 30
 click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 10
@@ -286,7 +286,7 @@ show NGUIRootUI/TopAnchor
         PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
             PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), cloud);
         Assert.Contains("StageNum [UILabel text=\"2\"]", second.ShownAfter("frames 60"));
-        Assert.Contains("CoinNum [UILabel text=\"37\"]", second.ShownAfter("frames 60"));
+        Assert.Contains("CoinNum [UILabel text=\"2037\"]", second.ShownAfter("frames 60"));
     }
 
     // J28: with the server down the indicator offers a reconnect, and a purchase keeps its coins as an
@@ -302,15 +302,15 @@ show NGUIRootUI/TopAnchor
 show NGUIRootUI/TopAnchor/UICloudConnect
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
-click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
+" + PlayerRun.Named + @"click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
 frames 30
 click NGUIRootUI/CenterAnchor/UIHud/AddCoinBtn
 frames 11
 click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
 ");
         Assert.Contains("ConnectFailedBtn", run.ShownAfter("frames 10"));
-        Assert.Equal(1000, (int)run.Prefs["Coins"]);
-        Assert.Equal(1000, (int)run.Prefs["UserDataCoin_LocalChange"]);
+        Assert.Equal(3000, (int)run.Prefs["Coins"]);
+        Assert.Equal(3000, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
     // J29: signing in from the settings finds the account's save on the server: the dialog tells of

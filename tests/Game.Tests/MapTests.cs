@@ -234,6 +234,27 @@ show Login(Clone)
         Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
     }
 
+    // J7: the new player's story asks for a name and can't be left without one; the name tops the coins up
+    // to 2000, once: the next start asks for none and adds none.
+    [Fact]
+    public void NewPlayerStoryAsksForANameAndGivesStartingCoinsOnce()
+    {
+        const string name = "NGUIRootUI/CenterAnchor/UIChangeName";
+        PlayerRun run = PlayerRun.Start(PlayerRun.Login + "click " + name + "/CloseBtn\nback\nframes 5\n"
+            + "type " + name + "/NameTxt Ki\nclick " + name + "/OKBtn\nshow " + name + "\n" + PlayerRun.Named + "frames 30\nshow NGUIRootUI/CenterAnchor\n");
+        string asked = run.ShownAfter("type " + name + "/NameTxt Ki");
+        Assert.Contains("MessageLabel [UILabel text=\"ChangeNameCount\"]", asked);
+        string named = run.ShownAfter("frames 30");
+        Assert.DoesNotContain("UIChangeName", named);
+        Assert.Contains("UIMission", named);
+        Assert.Contains("CoinNum [UILabel text=\"2000\"]", named);
+        Assert.Equal("Kitty", (string)run.Prefs["DisplayName"]);
+        Assert.Equal(1, (int)run.Prefs["NewPlayerCoin"]);
+        PlayerRun again = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor\n", run.DataDir);
+        Assert.DoesNotContain("UIChangeName", again.ShownAfter("frames 60"));
+        Assert.Equal(2000, (int)again.Prefs["Coins"]);
+    }
+
     private const string OpenRename = PlayerRun.Login + @"click NGUIRootUI/CenterAnchor/UIHud/SettingBtn
 frames 30
 click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn

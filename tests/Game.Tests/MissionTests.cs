@@ -32,7 +32,7 @@ public class MissionTests
         Assert.Contains("GA: design Mission:Finish1-102", run.Output);
         Assert.Equal(2, (int)run.Prefs["CastleMissionMajorProgress"]);
 
-        string again = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor\n", run.DataDir).ShownAfter("frames 60");
+        string again = PlayerRun.Start(PlayerRun.Login + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\nshow NGUIRootUI/CenterAnchor\n", run.DataDir).ShownAfter("frames 30");
         Assert.Contains("DescTxt [UILabel text=\"MissionDesc1-2-1\"]", again);
         Assert.Contains("StarNum [UILabel text=\"4\"]", again);
     }
@@ -57,7 +57,7 @@ public class MissionTests
     {
         string script = ToMissions + "click " + Row + "\nwait 3\nclick NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 31\n"
             + "show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List\nclick " + Row + "\nframes 32\nshow NGUIRootUI/CenterAnchor\n";
-        string seed = "{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": COINS, \"UserDataCoin_LocalChange\": COINS}";
+        string seed = "{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": COINS, \"UserDataCoin_LocalChange\": COINS, \"NewPlayerCoin\": 1}";
         PlayerRun rich = PlayerRun.Start(script, PlayerRun.Data(seed.Replace("COINS", "500")));
         string row = rich.ShownAfter("frames 31");
         Assert.Matches("Time \\[UILabel text=\"00:0(0:59|1:00)\"\\]", row);
@@ -99,17 +99,14 @@ public class MissionTests
     }
 
     // J10: the album shows two collectibles a page; the collect popup records a new one and collects again the second time it opens.
+    // The developer panel (the developer's name) stands for a level's collecting.
     [Fact]
-    public void CollectionAlbumPagesAndCollectPopup() => FreshGame.Run(typeof(MissionTests), nameof(CollectInTheAlbum));
-
-    // The test panel of a developer build stands for a level's collecting.
-    private static void CollectInTheAlbum()
+    public void CollectionAlbumPagesAndCollectPopup()
     {
-        GameEnviroment.Instance.OpenDevModeOnMobile = true;
         string collect = "click NGUIRootUI/CenterAnchor/UIHud/TestBtn\ntype NGUIRootUI/CenterAnchor/UITest/CollectionInput ID\n"
             + "click NGUIRootUI/CenterAnchor/UITest/GetCollectionBtn\nframes 5\nshow NGUIRootUI/CenterAnchor/UIGetCollection\n"
             + "click NGUIRootUI/CenterAnchor/UIGetCollection/GetBtn\nwait WAIT\n";
-        PlayerRun run = PlayerRun.Start(ToMissions + "click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1\nshow NGUIRootUI/CenterAnchor/UIMission\n"
+        PlayerRun run = PlayerRun.Start(ToMissions.Replace("Kitty", PlayerRun.Developer) + "click NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child1\nshow NGUIRootUI/CenterAnchor/UIMission\n"
             + "click NGUIRootUI/CenterAnchor/UIMission/CollectionBoard/RightBtn\nshow NGUIRootUI/CenterAnchor/UIMission\n"
             + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\n" + collect.Replace("ID", "4").Replace("WAIT", "4") + collect.Replace("ID", "2").Replace("WAIT", "5")
             + "show NGUIRootUI/CenterAnchor\n", PlayerRun.Data("{\"CollectionCollected\": \"1|2|3\"}"));
@@ -187,7 +184,7 @@ public class MissionTests
         Assert.DoesNotContain("UIGetReward", back);
         Assert.Contains("UIMission", back);
         Assert.DoesNotContain("ActionTxt2 [UILabel text=\"recall\"]", back);
-        Assert.Equal(50, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(2050, PlayerPrefs.GetInt("Coins"));
         Assert.Equal("1", PlayerPrefs.GetString("FreeItems").Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
     }
 
@@ -221,7 +218,7 @@ public class MissionTests
         Assert.StartsWith("2|0|-1|", PlayerPrefs.GetString("BuildingGroupSelect"));
         Assert.Equal("1|0", PlayerPrefs.GetString("BuildingGroupUnlock"));
         Assert.Equal("10|2", PlayerPrefs.GetString("BuildingUnlock"));
-        Assert.Equal(0, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(2000, PlayerPrefs.GetInt("Coins"));
     }
 
     // J13, J11: restyling a built group from the memory page charges the style's coins, or opens the store when they are short;
@@ -240,7 +237,7 @@ public class MissionTests
     private static void ChooseThirdChair(int coins)
     {
         FreshGame.Start("{\"CastleMissionMajorProgress\": 3, \"FirstMemoryMission\": \"1|1|1\", \"BuildingGroupUnlock\": \"3|5\", \"BuildingUnlock\": \"30|51\", "
-            + "\"BuildingGroupSelect\": \"-1|-1|-1|0|-1|1\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + "}");
+            + "\"BuildingGroupSelect\": \"-1|-1|-1|0|-1|1\", \"Coins\": " + coins + ", \"UserDataCoin_LocalChange\": " + coins + ", \"NewPlayerCoin\": 1}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         Player.Click("NGUIRootUI/CenterAnchor/UIMission/Tab/Child0/Child2");
@@ -283,7 +280,7 @@ public class MissionTests
 
     private static void SpeedUpUnlock()
     {
-        FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500}");
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500, \"NewPlayerCoin\": 1}");
         Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
         Player.Frames(30);
         StoryForm("1-4-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
@@ -356,10 +353,10 @@ public class MissionTests
         Player.Wait(5);
         string chapter = Center();
         Assert.DoesNotContain("UIGetReward", chapter);
-        Assert.Contains("CoinNum [UILabel text=\"100\"]", chapter);
+        Assert.Contains("CoinNum [UILabel text=\"2100\"]", chapter);
         Assert.Contains("ProgressTxt [UILabel text=\"100%\"]", chapter);
         Assert.Contains("Continue", chapter);
         Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", chapter);
-        Assert.Equal(100, PlayerPrefs.GetInt("Coins"));
+        Assert.Equal(2100, PlayerPrefs.GetInt("Coins"));
     }
 }

@@ -21,8 +21,14 @@ internal sealed class PlayerRun
     // From the title to the map: the LoginBtn, then the map's first second.
     public const string Login = "frames 10\nclick NGUIRootUI/CenterAnchor/UILogin/LoginBtn\nframes 60\n";
 
-    // A new player's way to the map: the NewPlayer story has ended by then and popped up the mission window, which is closed.
-    public const string ToMap = Login + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\n";
+    // A new player's NewPlayer story asks for a name; once it is given the story ends and pops up the mission window.
+    public const string Named = "type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Kitty\nclick NGUIRootUI/CenterAnchor/UIChangeName/OKBtn\nframes 30\n";
+
+    // The name that, given in the NewPlayer story, switches on the developer panel.
+    public const string Developer = "ZytShAcK_10_3614";
+
+    // A new player's way to the map: named, then the mission window is closed.
+    public const string ToMap = Login + Named + "click NGUIRootUI/CenterAnchor/UIMission/CloseBtn\nframes 30\n";
 
     public string Output;
     public string DataDir;
@@ -141,7 +147,7 @@ internal static class FreshGame
     }
 
     // Starts the game on a saved player (with the cloud save server, as the player has it, if asked),
-    // presses the title's LoginBtn and runs the given frames (the map's first second).
+    // presses the title's LoginBtn and runs the given frames (the map's first second); a new player gives a name.
     public static void Start(string prefsJson, int frames = 60, bool cloud = false)
     {
         Player.Setup(PlayerRun.Data(prefsJson), SystemLanguage.English);
@@ -154,6 +160,13 @@ internal static class FreshGame
         Player.Frames(10);
         Player.Click("NGUIRootUI/CenterAnchor/UILogin/LoginBtn");
         Player.Frames(frames);
+        // A new player's story asks for a name first.
+        if (StoryManager.Singleton.CurrentStory == "NewPlayer")
+        {
+            Player.Type("NGUIRootUI/CenterAnchor/UIChangeName/NameTxt", "Kitty");
+            Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/OKBtn");
+            Player.Frames(30);
+        }
     }
 
     // Invokes a static method; what it throws (an assertion failure) comes out as itself.

@@ -14,6 +14,7 @@ show NGUIRootUI/CenterAnchor/UILogin
 click NGUIRootUI/CenterAnchor/UILogin/LoginBtn
 frames 60
 show
+" + PlayerRun.Named + @"show
 click NGUIRootUI/CenterAnchor/UIMission/CloseBtn
 frames 30
 drag 600 300 450 300
@@ -28,9 +29,11 @@ show MapRoot/MapTerrain
         Assert.Contains("CoinNum [UILabel text=\"0\"]", map);
         Assert.Contains("StageNum [UILabel text=\"1\"]", map);
         Assert.Contains("HeartNum [UILabel text=\"5\"]", map);
-        // A new player's story (here the empty story) has ended and popped up the chapter's mission window.
-        Assert.DoesNotContain("NewPlayer(Clone)", map);
-        Assert.Contains("\n    UIMission\n", map);
+        // A new player's story asks for a name; then it ends and pops up the chapter's mission window.
+        Assert.Contains("\n    UIChangeName\n", map);
+        string named = run.ShownAfter("click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn");
+        Assert.DoesNotContain("NewPlayer(Clone)", named);
+        Assert.Contains("\n    UIMission\n", named);
         // The map takes touches again: a drag pans it.
         Func<string, double> terrainX = shown => double.Parse(Regex.Match(shown, "MapTerrain \\[MapDrag\\] pos=\\(([^,]+),").Groups[1].Value, CultureInfo.InvariantCulture);
         double before = terrainX(map);
