@@ -99,7 +99,7 @@ show NGUIRootUI/CenterAnchor
         Assert.DoesNotContain("Audio:", second.Output);
     }
 
-    // J18: the language window (from settings) switches to French, closes, and the choice is used at the next start.
+    // J18: the language window (from settings) switches to French, closes, and the choice is used at the next start, numbers kept.
     [Fact]
     public void ChangedLanguageIsUsedAtTheNextStart()
     {
@@ -120,8 +120,9 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("SettingBtn", map);
         Assert.Equal("French", (string)first.Prefs["MultiLanguageConfig"]);
 
-        PlayerRun second = PlayerRun.Start("frames 10\n", first.DataDir);
+        PlayerRun second = PlayerRun.Start(PlayerRun.Login + BoardTests.Play + "show NGUIRootGameArea/LeftAnchor/UIGameHead/LevelTxt\n", first.DataDir);
         Assert.Contains("set systemLanguge French", second.Output);
+        Assert.Contains("LevelTxt [UILabel text=\"Niveau 1\"]", second.Output);
     }
 
     // J30: back on the title and with no pop-up hands exit to the ad SDK; with a pop-up it only closes it.

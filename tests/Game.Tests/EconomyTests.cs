@@ -281,7 +281,7 @@ show NGUIRootUI/TopAnchor
     public void ProgressOfOneDeviceIsMergedOnAnother()
     {
         PlayerRun first = PlayerRun.Start(PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1)
-            + "frames 400\nclick NGUIRootUI/CenterAnchor/UIStageWin/CloseBtn\nframes 300\n");
+            + "frames 400\n" + BoardTests.Rated + "click NGUIRootUI/CenterAnchor/UIStageWin/CloseBtn\nframes 300\n");
         string cloud = Path.Combine(first.DataDir, "cloud.json");
         PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
             PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), cloud);
@@ -356,31 +356,26 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("FacebookBtn", shown);
     }
 
-    // J27: winning a comment stage (level 2) opens the rating panel, whose OK waits for a star; five
-    // stars mark the store review for the next win.
+    // J27: winning a comment stage (level 1) opens the rating panel, whose OK waits for a star; after five stars the next
+    // win asks for a store review instead of an interstitial, and yes opens the RateUrl setting's page. Fewer stars ask for none.
     [Fact]
-    public void FiveStarRatingLeadsToTheStore()
+    public void FiveStarRatingAsksForTheStoreReviewAtTheNextWin()
     {
         const string rate = "NGUIRootUI/BottomAnchor/UICommentStar";
-        PlayerRun run = BoardTests.StartLevel2(BoardTests.Moves(BoardTests.WinLevel2) + "frames 400\nclick " + rate + "/OKBtn\nshow NGUIRootUI/BottomAnchor\n"
-            + "click " + rate + "/Star5\nclick " + rate + "/OKBtn\nframes 6\nshow NGUIRootUI/BottomAnchor\n");
-        Assert.Contains("UICommentStar", run.ShownAfter("frames 400"));
-        Assert.DoesNotContain("UICommentStar", run.ShownAfter("click " + rate + "/Star5"));
-        Assert.Contains("GA: design Comment:Star5", run.Output);
-        Assert.Equal(1, (int)run.Prefs["UICommentGoToStore"]);
-    }
+        string script = PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1) + "frames 400\nclick " + rate + "/OKBtn\nshow NGUIRootUI/BottomAnchor\n"
+            + "click " + rate + "/StarN\nclick " + rate + "/OKBtn\nclick NGUIRootUI/CenterAnchor/UIStageWin/CloseBtn\nframes 300\n"
+            + "click NGUIRootUI/CenterAnchor/UIDailyRewards/OKBtn\nframes 200\n" + BoardTests.Play + BoardTests.Moves(BoardTests.WinLevel2) + "frames 400\nshow NGUIRootUI/CenterAnchor\n";
+        PlayerRun five = PlayerRun.Start(script.Replace("StarN", "Star5") + "click NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn\n");
+        Assert.Contains("UICommentStar", five.ShownAfter("click " + rate + "/OKBtn"));
+        Assert.Contains("GA: design Comment:Star5", five.Output);
+        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", five.Output.Substring(five.Output.LastIndexOf("> show")));
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", five.Output);
+        Assert.DoesNotContain("showInterstitialGift(success)", five.Output);
+        Assert.Equal(1, (int)five.Prefs["UICommentHasGoToStore"]);
+        Assert.Null(five.Prefs["UICommentGoToStore"]);
 
-    // J27: after a five-star rating, the next win asks for a store review instead of an interstitial;
-    // yes opens the RateUrl setting's store page and is remembered.
-    [Fact]
-    public void WinAfterFiveStarsOpensTheStoreReview()
-    {
-        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1) + "frames 400\n"
-            + "show NGUIRootUI/CenterAnchor/UIMessageBoxConfirm\nclick NGUIRootUI/CenterAnchor/UIMessageBoxConfirm/MidBtn\n", PlayerRun.Data("{\"UICommentGoToStore\":1}"));
-        Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", run.ShownAfter("frames 400"));
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", run.Output);
-        Assert.DoesNotContain("showInterstitialGift(success)", run.Output);
-        Assert.Equal(1, (int)run.Prefs["UICommentHasGoToStore"]);
-        Assert.Null(run.Prefs["UICommentGoToStore"]);
+        PlayerRun three = PlayerRun.Start(script.Replace("StarN", "Star3"));
+        Assert.DoesNotContain("GoToCommentText", three.Output);
+        Assert.Contains("showInterstitialGift(success)", three.Output);
     }
 }
