@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // J8, J10-J15: chapter missions, collection album, memory puzzle, selection quiz, buildings, rewards.
-// Stories are placeholders whose FSM never ends; the in-process tests play a story's actions as its FSM would.
+// Stories are the host's empty story; the in-process tests give a story its own actions, which its FSM plays.
 public class MissionTests
 {
     private const string ToMissions = PlayerRun.ToMap + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
