@@ -215,6 +215,7 @@ public class CloudLoginManager : MonoBehaviour
         DB.SetInt("FinishedStageCount", LocalUser.Current.FinishedStageCount);
         DB.SetInt("DailyRewardedDay", LocalUser.Current.DailyRewardedDay);
         DB.SetInt("DailyGetRewardDay", LocalUser.Current.DailyGetRewardDay);
+        DB.SetString("DisplayName", LocalUser.Current.DisplayName);
     }
 
     /// <summary>

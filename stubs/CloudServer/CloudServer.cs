@@ -173,8 +173,8 @@ namespace StandIn.Cloud
                         Reply(context, 200, stored);
                         return;
                     case "PATCH":
-                        Save(key, null, user, Parse(data));
-                        Reply(context, 200, new JObject { ["_modified"] = stored["_modified"], ["_version"] = stored["_version"] });
+                        // The stored object, which CloudObject.Save takes as its last-known server copy.
+                        Reply(context, 200, Save(key, null, user, Parse(data)));
                         return;
                 }
             }

@@ -289,6 +289,50 @@ show NGUIRootUI/TopAnchor
         Assert.Contains("CoinNum [UILabel text=\"2037\"]", second.ShownAfter("frames 60"));
     }
 
+    // J26: the developer panel's clear of the server save reaches another device, also for the values that go
+    // back to where the save began after an upload (the update reply is the server copy that the next one diffs).
+    [Fact]
+    public void ClearedServerSaveReachesAnotherDevice()
+    {
+        PlayerRun first = PlayerRun.Start(PlayerRun.ToMap.Replace("Kitty", PlayerRun.Developer) + @"click NGUIRootUI/CenterAnchor/UIHud/TestBtn
+click NGUIRootUI/CenterAnchor/UITest/TestAddStar10Btn
+type NGUIRootUI/CenterAnchor/UITest/LevelInput 2
+click NGUIRootUI/CenterAnchor/UITest/TestJumpBtn
+click NGUIRootUI/CenterAnchor/UITest/TestSyncServerDataBtn
+wait 1
+click NGUIRootUI/CenterAnchor/UITest/TestClearServerDataBtn
+frames 5
+click NGUIRootUI/CenterAnchor/UIMessageBox/LeftBtn
+wait 1
+");
+        PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
+            PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), Path.Combine(first.DataDir, "cloud.json"));
+        string hud = second.ShownAfter("frames 60");
+        Assert.Contains("StarNum [UILabel text=\"0\"]", hud);
+        Assert.Contains("StageNum [UILabel text=\"1\"]", hud);
+    }
+
+    // J26: a device signed in as a named player keeps the name for a start without the server: no name
+    // window, and the settings' name window holds it.
+    [Fact]
+    public void SignedInDeviceKeepsTheNameWithoutTheServer()
+    {
+        PlayerRun first = PlayerRun.Start(PlayerRun.ToMap.Replace("Kitty", "Tabby"));
+        PlayerRun second = PlayerRun.Start(PlayerRun.Login, PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"),
+            Path.Combine(first.DataDir, "cloud.json"));
+        FreshGame.Run(typeof(EconomyTests), nameof(StartWithoutTheServer), second.Prefs.ToString());
+    }
+
+    private static void StartWithoutTheServer(string prefsJson)
+    {
+        FreshGame.Start(prefsJson);
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/SettingBtn");
+        Player.Frames(10);
+        Player.Click("NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn");
+        Player.Frames(10);
+        Assert.Contains("NameTxt [UIInput value=\"Tabby\"]", Player.Show("NGUIRootUI/CenterAnchor/UIChangeName"));
+    }
+
     // J28: with the server down the indicator offers a reconnect, and a purchase keeps its coins as an
     // unsent change for the next upload.
     [Fact]

@@ -118,21 +118,22 @@ internal static class FreshGame
         get { return s_output.ToString(); }
     }
 
-    // Gives back the run's data folder, so that a test may start the player again on what was saved.
-    public static string Run(Type testClass, string method)
+    // Gives back the run's data folder, so that a test may start the player again on what was saved;
+    // args are the method's (strings, as they cross into the fresh load).
+    public static string Run(Type testClass, string method, params string[] args)
     {
         Assembly tests = new FreshLoad().LoadFromAssemblyPath(typeof(FreshGame).Assembly.Location);
-        return (string)Call(tests.GetType(nameof(FreshGame)).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static), testClass.FullName, method);
+        return (string)Call(tests.GetType(nameof(FreshGame)).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static), testClass.FullName, method, args);
     }
 
-    private static string RunHere(string testClass, string method)
+    private static string RunHere(string testClass, string method, string[] args)
     {
         TextWriter console = Console.Out;
         s_output = new StringWriter();
         Console.SetOut(s_output);
         try
         {
-            Call(typeof(FreshGame).Assembly.GetType(testClass).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static));
+            Call(typeof(FreshGame).Assembly.GetType(testClass).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static), args);
         }
         finally
         {

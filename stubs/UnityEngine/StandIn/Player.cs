@@ -233,7 +233,7 @@ namespace UnityEngine.StandIn
                     continue;
                 }
                 string part = c.GetType().Name;
-                foreach (string prop in new[] { "text", "spriteName" })
+                foreach (string prop in new[] { "text", "spriteName", "value" })
                 {
                     PropertyInfo pi = c.GetType().GetProperty(prop, BindingFlags.Public | BindingFlags.Instance);
                     if (pi != null && pi.PropertyType == typeof(string) && pi.CanRead && pi.GetIndexParameters().Length == 0)
