@@ -282,9 +282,7 @@ show NGUIRootUI/TopAnchor
     {
         PlayerRun first = PlayerRun.Start(PlayerRun.ToMap + BoardTests.Start + BoardTests.Moves(BoardTests.WinLevel1)
             + "frames 400\n" + BoardTests.Rated + "click NGUIRootUI/CenterAnchor/UIStageWin/CloseBtn\nframes 300\n");
-        string cloud = Path.Combine(first.DataDir, "cloud.json");
-        PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
-            PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), cloud);
+        PlayerRun second = first.OnAnotherDevice(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n");
         Assert.Contains("StageNum [UILabel text=\"2\"]", second.ShownAfter("frames 60"));
         Assert.Contains("CoinNum [UILabel text=\"2037\"]", second.ShownAfter("frames 60"));
     }
@@ -305,8 +303,7 @@ frames 5
 click NGUIRootUI/CenterAnchor/UIMessageBox/LeftBtn
 wait 1
 ");
-        PlayerRun second = PlayerRun.Start(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n",
-            PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"), Path.Combine(first.DataDir, "cloud.json"));
+        PlayerRun second = first.OnAnotherDevice(PlayerRun.Login + "show NGUIRootUI/CenterAnchor/UIHud\n");
         string hud = second.ShownAfter("frames 60");
         Assert.Contains("StarNum [UILabel text=\"0\"]", hud);
         Assert.Contains("StageNum [UILabel text=\"1\"]", hud);
@@ -318,8 +315,7 @@ wait 1
     public void SignedInDeviceKeepsTheNameWithoutTheServer()
     {
         PlayerRun first = PlayerRun.Start(PlayerRun.ToMap.Replace("Kitty", "Tabby"));
-        PlayerRun second = PlayerRun.Start(PlayerRun.Login, PlayerRun.Data("{\"kiitoken\":\"" + first.Prefs["kiitoken"] + "\"}"),
-            Path.Combine(first.DataDir, "cloud.json"));
+        PlayerRun second = first.OnAnotherDevice(PlayerRun.Login);
         FreshGame.Run(typeof(EconomyTests), nameof(StartWithoutTheServer), second.Prefs.ToString());
     }
 

@@ -88,6 +88,12 @@ internal sealed class PlayerRun
         return run;
     }
 
+    // The player on another device signed in with this run's token, on this run's cloud saves.
+    public PlayerRun OnAnotherDevice(string script)
+    {
+        return Start(script, Data("{\"kiitoken\":\"" + Prefs["kiitoken"] + "\"}"), Path.Combine(DataDir, "cloud.json"));
+    }
+
     // The printed hierarchy that the `show` command right after the given command printed.
     public string ShownAfter(string command)
     {
