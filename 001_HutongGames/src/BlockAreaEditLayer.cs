@@ -171,8 +171,12 @@ public class BlockAreaEditLayer
 		portal.flag = (int)flag;
 		portal.from = m_portalEditingPoint;
 		portal.to = p;
-		// Dictionary.Add throws if either end already holds a portal, so a cell can be the start
-		// of one portal and the end of one portal at most.
+		// A cell can be the start of one portal and the end of one portal at most; a pair whose
+		// start or end is already taken is refused before either map changes, and the edit restarts.
+		if (stageData.PortalToMap.ContainsKey (portal.to.ToInt ()) || stageData.PortalFromMap.ContainsKey (portal.from.ToInt ())) {
+			ResetPortalEdit();
+			return false;
+		}
 		stageData.PortalToMap.Add (portal.to.ToInt (), portal);
 		stageData.PortalFromMap.Add (portal.from.ToInt (), portal);
 		

@@ -196,11 +196,11 @@ public class GameTransporter
 
                     Portal portalRecord;
                     // The record whose target is this belt cell gives the cell that feeds it, kept
-                    // here as corner. If no such record exists, the whole loop ends, and no later
-                    // belt cell gets visuals or sets m_hasAutoPortal.
+                    // here as corner. A cell with no such record is skipped; later belt cells still
+                    // get their visuals.
                     if (data.TransporterToMap.TryGetValue(begin.ToInt(), out portalRecord) == false)
                     {
-                        break;
+                        continue;
                     }
 
                     Position corner = portalRecord.from;
