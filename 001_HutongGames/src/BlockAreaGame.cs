@@ -300,8 +300,8 @@ public class BlockAreaGame : BlockArea, IBlockAreaGame{
 				// bottom-left pivot, so its width and height take the swapped ranges. The y offset
 				// shifts it down by Range.y - 1 cells plus half a cell.
 				if (data.Range.x > data.Range.y) {
-					fish.width = (int)CurBlockWidth * data.Range.y;
-					fish.height = (int)CurBlockHeight * data.Range.x;
+					fish.width = (int)(CurBlockWidth * data.Range.y);
+					fish.height = (int)(CurBlockHeight * data.Range.x);
 					fish.spriteName = "FishOnGround";
 					fish.pivot = UIWidget.Pivot.BottomLeft;
 					fish.transform.localEulerAngles = new Vector3 (0, 0, 90);
@@ -309,8 +309,8 @@ public class BlockAreaGame : BlockArea, IBlockAreaGame{
 						, -GetYPos (data.StartPos.x, data.StartPos.y) - (data.Range.y * 2 - 1) * (CurBlockHeight / 2)
 						, 0);
 				} else {
-					fish.width = (int)CurBlockWidth * data.Range.x;
-					fish.height = (int)CurBlockHeight * data.Range.y;
+					fish.width = (int)(CurBlockWidth * data.Range.x);
+					fish.height = (int)(CurBlockHeight * data.Range.y);
 					fish.spriteName = "FishOnGround";
 					fish.pivot = UIWidget.Pivot.BottomLeft;
 					fish.transform.localPosition = new Vector3 (GetXPos (data.StartPos.x) - CurBlockWidth / 2

@@ -344,6 +344,7 @@ public class BlockInGame : LogicBlock
         m_anim.Stop();
         m_bodySprite.color = new Color(1f, 1f, 1f, 1f);
         m_bodySprite.spriteName = string.Empty;
+        SetCut(1f, Position.UnAvailablePos);
 
         this.EatProgressAdded = false;
         this.transform.localScale = Vector3.one;

@@ -249,13 +249,17 @@ public class GridSprites
 	}
 
 	public void Refresh() {
-		// Ice, flash, base and layer1 are destroyed first so the null checks below always rebuild
-		// them. Box, cage, ropes and multicolour are not destroyed here, so calling Refresh twice
-		// creates new ones while the old objects are still present.
+		// Ice, flash, base, layer1, box, cage and ropes are destroyed first so the code below always
+		// rebuilds them; the multicolour layer is kept and reused by UpdateMultiColor.
 		DestroyGridSpriteLayer (ref layer0);
 		DestroyGridSpriteLayer (ref layer1);
 		DestroySprite (ref layerFlash);
 		DestroyGridSpriteLayer (ref layerIce);
+		DestroySprite (ref layerBox);
+		DestroySprite (ref layerCage);
+		for (int i = 0 ; i < ropes.Length ; i++){
+			DestroySprite(ref this.ropes[i]);
+		}
 
 		GameObject go = null;
 		if( layer0 == null ) {
@@ -516,9 +520,9 @@ public class GridSprites
 			return;
 		IsHighLight = false;
 		
-		// Only depths above 10000 are lowered, so layers created after highlighting keep their
-		// normal depth; a depth of exactly 10000 is left unchanged.
-		if( this.layer0 != null && this.layer0.depth > 10000 )
+		// Only depths of 10000 and above are lowered, so layers created after highlighting keep
+		// their normal depth; the base grid at depth 0 is raised to exactly 10000 and comes back.
+		if( this.layer0 != null && this.layer0.depth >= 10000 )
 			this.layer0.depth -= 10000;
 		
 		if( this.layer1 != null && this.layer1.depth > 10000 )

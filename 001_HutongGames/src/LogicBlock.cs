@@ -158,6 +158,7 @@ public class LogicBlock
 		special = TSpecialBlock.Normal;
 
 		m_curState = BlockState.None;
+		m_isAutoMoveEnd = false;
 		m_eatStartTime = 0;
 		isBombExplode = false;
 		Exploded = false;
