@@ -785,6 +785,7 @@ public class StageData
 			byte[] bytes = new byte[fileStream.Length];
 
 			fileStream.Read(bytes, 0, bytes.Length);
+			fileStream.Close();
 
 			// 去掉EF,BB,BF
 			if (bytes.Length >= 3 && bytes[0] == 0xef && bytes[1] == 0xbb && bytes[2] == 0xbf)
@@ -999,8 +1000,8 @@ public class StageData
 	public void AddCream(Position p, int hp)
 	{
 		AddLayerData(Cream, CreamMap, p, hp);
-		// Incremented even when the cell already had cream.
-		CreamCount++;
+		// Recounted, so a cell that already had cream is not counted twice.
+		CalcSelfGrownCount();
 	}
 
 	public void AddDynamicCageIce(Position p, int hp)

@@ -239,6 +239,17 @@ public class StatisticsData
         }
     }
 
+    public List<StageStatistics> RiddleStages
+    {
+        get{
+            return m_riddleStageDatas;
+        }
+
+        set{
+            m_riddleStageDatas = value;
+        }
+    }
+
     public List<int> ChallengeStageFinished
     {
         get{
