@@ -220,6 +220,7 @@ public class UIGameEnd : UIWindow
         // path runs.
         if (m_needToBuyItemPack == PurchasedItemPack.None && GameUserItemManager.Instance.UseItem(PurchasedItem.ItemAfterGame_PlusStep, 1))
         {
+            GameLogic.Singleton.AddStep(5);
             Add5StepAndResumeGame();
         }
         else
@@ -257,15 +258,15 @@ public class UIGameEnd : UIWindow
                             break;
                     }
                     LocalUser.Current.GameStatistics.GetStageStatistics().UserItem(itemId);
+                }
 
-                    //统计关卡、道具的购买量
-                    if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
-                    {
-                        string curStage = string.Format("{0}Stage", GlobalVars.CurStageNum);
-                        GA_Wrapper.AddDesignEvent("BuyItemByItem:" + m_needToBuyItemPack.ToString(), (float)itemPack.Coin);
-                        GA_Wrapper.AddDesignEvent("BuyItemByStage:" + curStage, (float)itemPack.Coin);
-                        GA_Wrapper.AddResourceEvent(GAResourceFlowType.Sink, "Coins", (float)itemPack.Coin, "InGame", m_needToBuyItemPack.ToString());
-                    }
+                //统计关卡、道具的购买量
+                if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal)
+                {
+                    string curStage = string.Format("{0}Stage", GlobalVars.CurStageNum);
+                    GA_Wrapper.AddDesignEvent("BuyItemByItem:" + m_needToBuyItemPack.ToString(), (float)itemPack.Coin);
+                    GA_Wrapper.AddDesignEvent("BuyItemByStage:" + curStage, (float)itemPack.Coin);
+                    GA_Wrapper.AddResourceEvent(GAResourceFlowType.Sink, "Coins", (float)itemPack.Coin, "InGame", m_needToBuyItemPack.ToString());
                 }
                 Add5StepAndResumeGame();
 			}

@@ -118,8 +118,10 @@ public class UIGameMenu : UIWindow
 
 	public void CloseMenu ()
 	{
-		if (m_open)
+		if (m_open) {
 			_CloseMenu ();
+			m_open = false;
+		}
 	}
 
 	void _CloseMenu ()

@@ -56,10 +56,10 @@ public class UIStageTarget : UIWindow
                 m_targetBoards[i].gameObject.SetActive(false);
             }
             List<CollectData> target_list = GlobalVars.CurStageData.CollectTargets;
-            // With no targets every board stays hidden, and the timer reset below is skipped for
-            // this show.
+            // With no targets every board stays hidden; the timer still restarts.
             if (target_list.Count == 0)
             {
+                m_time = 0.0f;
                 return;
             }
             // The board index is the target count minus one; more than four targets would index
