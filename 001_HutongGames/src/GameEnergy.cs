@@ -170,10 +170,9 @@ public class GameEnergy {
             {
                 int failPlus;
                 int i = 0;
-                // Finds the first tier whose failTime is at least m_failTime, or the last tier if
-                // there is none; for example, with tiers at 3 and 5 and 4 failures, the tier at 5
-                // is chosen.
-                for (; i < failPluses.Length && failPluses[i].failTime < m_failTime; i++){}
+                // Finds the last tier whose failTime has been reached; for example, with tiers at 3
+                // and 5 and 4 failures, the tier at 3 is chosen.
+                for (; i + 1 < failPluses.Length && failPluses[i + 1].failTime <= m_failTime; i++){}
                 if (i >= failPluses.Length)
                 {
                     i = failPluses.Length - 1;
@@ -246,12 +245,13 @@ public class GameEnergy {
                 again = GameLogic.Singleton.GetEnergyFullPosition();
             }
 
-            // 100 energy is spent per piece; leftover energy carries over, and the callback
-            // repeats the check so several pieces can follow one another.
-            m_curEnergy -= 100;
-            reAddEnergy = true;
+            // 100 energy is spent per piece placed; leftover energy carries over, and the callback
+            // repeats the check so several pieces can follow one another. With no cell for the
+            // piece the meter stays full.
 		    if (again.IsAvailable())
 		    {
+                m_curEnergy -= 100;
+                reAddEnergy = true;
 			    GameEffect.Instance.EnergyFullEffect(again.x, again.y,
 			                         m_gameHead, () => { 
 				    if (!CheckEnergy())
