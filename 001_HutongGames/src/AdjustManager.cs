@@ -182,8 +182,8 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 	
 	private void ClearLastDayData()
 	{
-		// Removing the date lets the next SaveDailyRecord stamp the new day.
-		DB.DeleteKey("AdjustDailyDate");
+		// Stamping today lets a restart on the same day keep the daily counts.
+		DB.SetString("AdjustDailyDate", Now().ToShortDateString());
 		DB.DeleteKey("AdjustDailyRecord");
 		m_dailyRecord.Clear();
 		
@@ -238,7 +238,7 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		}
 		DB.SetString("AdjustDailyRecord", sb.ToString());
 		
-		// The date is written once per day, when the first record is saved after a clear.
+		// ClearLastDayData stamps the day; this only covers a record saved before any stamp.
 		if(!DB.HasKey("AdjustDailyDate"))
 		{
 			DB.SetString("AdjustDailyDate", Now().ToShortDateString());
@@ -395,7 +395,7 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		if(!m_enable){
 			return;
 		}
-		for(int i = 0; i < m_times.Count; ++i){
+		for(int i = m_times.Count - 1; i >= 0; --i){
 			if(m_times[i].type == type){
 				m_times.RemoveAt(i);
 			}
@@ -423,9 +423,10 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 			string now = Now().ToShortDateString();
 			if(now != dateString){
 				ClearLastDayData();
-				RefreshTodayRestTime();
 			}
 		}
+		// No frame counted the pause down, so the time to midnight is measured again.
+		RefreshTodayRestTime();
 		sdk.OnResume();
 	}
 

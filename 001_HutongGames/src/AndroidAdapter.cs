@@ -154,7 +154,7 @@ public class AndroidAdapter : IAdsAdapter
 		{
 			return false;
 		}
-		SDKAgent.CallStatic("showInterstitialGift", id);
+		SDKAgent.CallStatic("showInterstitial", id);
 		return true;
     }
 
@@ -163,7 +163,7 @@ public class AndroidAdapter : IAdsAdapter
 		{
 			return false;
 		}
-		SDKAgent.CallStatic("showInterstitialGift", id);
+		SDKAgent.CallStatic("showInterstitial", id);
 		return true;
 	}
 

@@ -207,7 +207,53 @@ frames 10
 show NGUIRootUI/RightAnchor/UIGameMenu
 ", PlayerRun.Data("{\"AdsRemoved\":1}"));
         Assert.Contains("CloseBtn", run.ShownAfter("click NGUIRootUI/RightAnchor/UIGameMenu/PauseBtn"));
-        Assert.DoesNotContain("showInterstitialGift", run.Output);
+        Assert.DoesNotContain("showInterstitial", run.Output);
+    }
+
+    // J33: an interstitial is asked of the ad SDK as the regular interstitial of its placement, the one
+    // IsInsertADReady checks, by either overload.
+    [Fact]
+    public void InterstitialAsksForTheRegularInterstitial() => FreshGame.Run(typeof(EconomyTests), nameof(AskForInterstitials));
+
+    private static void AskForInterstitials()
+    {
+        IAdsAdapter ads = new AndroidAdapter();
+        Assert.True(ads.ShowInsertAD("success"));
+        Assert.True(ads.ShowInsertAD(true, "pause"));
+        Assert.Contains("SDKAgent.showInterstitial(success)", FreshGame.Output);
+        Assert.Contains("SDKAgent.showInterstitial(pause)", FreshGame.Output);
+    }
+
+    // J32: ending a timed count stops every timer of its type: the shop's watch time, started twice, reaches
+    // no 3-second event after its end.
+    [Fact]
+    public void TimedCountEndsEveryTimerOfItsType() => FreshGame.Run(typeof(EconomyTests), nameof(EndTimedCount));
+
+    private static void EndTimedCount()
+    {
+        FreshGame.Start(null);
+        AdjustManager.Singleton.TimeStart("watch_time");
+        AdjustManager.Singleton.TimeStart("watch_time");
+        AdjustManager.Singleton.TimeEnd("watch_time");
+        Player.Wait(4);
+        Assert.DoesNotContain("adjust TrackEvent j9vdol", FreshGame.Output);
+    }
+
+    // J32: after a pause of hours on the same day, which no frame counted down, the daily counts still
+    // reset at midnight: resume measures the time to midnight again.
+    [Fact]
+    public void ResumeMeasuresTheTimeToMidnightAgain() => FreshGame.Run(typeof(EconomyTests), nameof(ResumeAfterHours));
+
+    private static void ResumeAfterHours()
+    {
+        FreshGame.Start(null);
+        System.Reflection.FieldInfo rest = typeof(AdjustManager).GetField("todayRestTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        // Five hours paused: the countdown stands five hours behind the clock.
+        rest.SetValue(AdjustManager.Singleton, (float)rest.GetValue(AdjustManager.Singleton) + 5 * 3600);
+        Player.Pause();
+        Player.Resume();
+        double toMidnight = (DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds;
+        Assert.InRange((float)rest.GetValue(AdjustManager.Singleton), toMidnight - 60, toMidnight + 1);
     }
 
     // J32: counters are kept and saved, and the event for the exact count reached is sent: a third
@@ -410,12 +456,12 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("GA: design Comment:Star5", five.Output);
         Assert.Contains("MessageLabel [UILabel text=\"GoToCommentText\"]", five.Output.Substring(five.Output.LastIndexOf("> show")));
         Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.example.game", five.Output);
-        Assert.DoesNotContain("showInterstitialGift(success)", five.Output);
+        Assert.DoesNotContain("SDKAgent.showInterstitial(success)", five.Output);
         Assert.Equal(1, (int)five.Prefs["UICommentHasGoToStore"]);
         Assert.Null(five.Prefs["UICommentGoToStore"]);
 
         PlayerRun three = PlayerRun.Start(script.Replace("StarN", "Star3"));
         Assert.DoesNotContain("GoToCommentText", three.Output);
-        Assert.Contains("showInterstitialGift(success)", three.Output);
+        Assert.Contains("SDKAgent.showInterstitial(success)", three.Output);
     }
 }
