@@ -45,6 +45,7 @@ public class UserData : SingletonClass<UserData> {
         m_starLocalChange=0;
         m_coinLocalChange=0;
         m_localItemsChange=new int[0];
+        DB.DeleteKey(ITEM_LOCAL_CHANGE_KEY);
         LocalUser.Current.Coins=0;
         SaveData();
     }

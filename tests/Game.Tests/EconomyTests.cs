@@ -322,6 +322,18 @@ show NGUIRootUI/TopAnchor
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
+    // J28: clearing the user data (a sign-out) also drops the stored unsent item changes, so a restart
+    // does not bring them back into the next merge.
+    [Fact]
+    public void ClearedUserDataDropsTheUnsentItemChanges() => FreshGame.Run(typeof(EconomyTests), nameof(ClearUserData));
+
+    private static void ClearUserData()
+    {
+        FreshGame.Start("{\"UserDataItem_LocalChange\":\"0|-2\"}");
+        UserData.Singleton.ClearData();
+        Assert.Equal(string.Empty, DB.GetString("UserDataItem_LocalChange"));
+    }
+
     // J26: the cloud keeps the save between runs: another device signed in with the same token gets the level won on the first.
     [Fact]
     public void ProgressOfOneDeviceIsMergedOnAnother()
