@@ -166,12 +166,15 @@ public class CloudObject
                 if (state.State == HTTPRequestStates.Finished && state.ResponseSuccess)
                 {
                     JObject value = JObject.Parse(resp.DataAsText);
-                    // A create response carries objectID, createdAt and modifiedAt. They are
-                    // stored under the underscored keys that Id, CreateTime and ModifyTime read.
+                    // A create response carries objectID and createdAt, and on LandeTro modifiedAt.
+                    // They are stored under the underscored keys that Id, CreateTime and ModifyTime read.
                     if (string.IsNullOrEmpty(Id))
                     {
                         m_clientdata["_id"] = value["objectID"].ToString();
-                        m_clientdata["_modified"] = value["modifiedAt"].ToString();
+                        if (BelongBucket.HeadPars.ServerType == CloudServerType.LandeTro)
+                        {
+                            m_clientdata["_modified"] = value["modifiedAt"].ToString();
+                        }
                         m_clientdata["_created"] = value["createdAt"].ToString();
                     }
                     else

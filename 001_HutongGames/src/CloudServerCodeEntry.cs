@@ -33,10 +33,18 @@ public class CloudServerCodeEntry
                 CloudRequestState state = new CloudRequestState(req, resp);
 
                 // No response also gives ResponseSuccess false. A reply that is not a JSON object
-                // throws here and the callback is skipped.
+                // reaches the callback as null data, as a failure does.
                 if (state.ResponseSuccess)
                 {
-                    JObject data = JObject.Parse(resp.DataAsText);
+                    JObject data = null;
+                    try
+                    {
+                        data = JObject.Parse(resp.DataAsText);
+                    }
+                    catch (Newtonsoft.Json.JsonReaderException ex)
+                    {
+                        CloudLog.LogError(ex);
+                    }
                     if (callback != null)
                         callback(data, state);
                 }

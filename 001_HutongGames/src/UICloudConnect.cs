@@ -47,6 +47,7 @@ public class UICloudConnect : UIWindow
 
         if (state == KiiLoginState.LoginSuccess)
         {
+            m_hasBeenSucceed = true;
             m_connecting.PlayReverse();
 
             m_connected.gameObject.SetActive(true);
