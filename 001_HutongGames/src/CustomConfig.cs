@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Static tuning values read from configuration by Init; the fields keep their inline defaults
@@ -96,9 +97,8 @@ public class CustomConfig {
             string[] mapAreaEndPosZ = mapAreaEndPosZValue.Split(',');
             CapsConfig.MapAreaEndPoszArray = new float[mapAreaEndPosZ.Length];
             for (int i = 0; i < CapsConfig.MapAreaEndPoszArray.Length; i++) {
-                // Convert.ToSingle follows the current culture, so a locale with a comma decimal
-                // separator parses differently than float.Parse with the same data.
-                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(mapAreaEndPosZ[i]);
+                // The config's numbers use dot decimals whatever the device's culture.
+                CapsConfig.MapAreaEndPoszArray[i] = Convert.ToSingle(mapAreaEndPosZ[i], CultureInfo.InvariantCulture);
             }
         }
 
@@ -127,7 +127,7 @@ public class CustomConfig {
             string[] arrx = arr[i].Split(',');
             BombEffectParam[i] = new float[arrx.Length];
             for (int j = 0; j < arrx.Length; j++) {
-                BombEffectParam[i][j] = float.Parse(arrx[j]);
+                BombEffectParam[i][j] = float.Parse(arrx[j], CultureInfo.InvariantCulture);
             }
         }
     }

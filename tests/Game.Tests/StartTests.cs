@@ -53,6 +53,26 @@ show MapRoot/MapTerrain
         Assert.Contains("StarNum [UILabel text=\"12\"]", PlayerRun.Start(script, first.DataDir).ShownAfter("frames 60"));
     }
 
+    // J1: on a device whose culture writes decimals with a comma, the config's dot decimals read the same.
+    [Fact]
+    public void ConfigReadsTheSameInACommaDecimalCulture() => FreshGame.Run(typeof(StartTests), nameof(StartInGerman));
+
+    private static void StartInGerman()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            FreshGame.Start(null);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(new[] { 1f, 0.1f, 0.2f }, CustomConfig.BombEffectParam[0]);
+        Assert.Equal(new[] { 1.5f, 0.15f, 0.3f }, CustomConfig.BombEffectParam[1]);
+    }
+
     // J3: after the last stage the HUD's play button is hidden, and no other one takes its place.
     [Fact]
     public void PlayButtonIsHiddenAfterTheLastStage()
