@@ -82,6 +82,7 @@ public class FeedbackManager : SingletonClass<FeedbackManager> {
         var feedback = GameObject.Instantiate(prefab);
         var fsm = feedback.GetComponent<PlayMakerFSM>();
         if (fsm == null) {
+            GameObject.Destroy(feedback);
             return null;
         }
 
@@ -187,6 +188,8 @@ public class FeedbackManager : SingletonClass<FeedbackManager> {
     }
 
     private void NextFeedback() {
+        // The timer is spent; a feedback that still can't load waits for a fresh one from Update.
+        nextFeedbackTimer = null;
         OnFeedback(nextFeedbackId);
     }
 }

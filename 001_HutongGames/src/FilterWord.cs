@@ -8,8 +8,7 @@ public class FilterWord
     private string[] m_words = { "admin", "moderator", "fuck", "shit" };
 
     /// <summary>
-    /// True when the name may be used: it contains no forbidden word, in any letter case. Despite the
-    /// name, this is what its caller expects (UIChangeName refuses a name when this is false).
+    /// True when the name contains a forbidden word, in any letter case.
     /// </summary>
     public bool IsIllegal(string name)
     {
@@ -18,9 +17,9 @@ public class FilterWord
         {
             if (lower.Contains(word))
             {
-                return false;
+                return true;
             }
         }
-        return true;
+        return false;
     }
 }

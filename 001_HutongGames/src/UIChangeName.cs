@@ -130,7 +130,9 @@ public class UIChangeName : UIWindow
 		bool canChange = false;
 		m_okBt.isEnabled = true;
 		// The window is closed before the name is applied, so message boxes raised below appear on
-		// top.
+		// top; its callback waits until the name is stored.
+		System.Action cb = m_cb;
+		m_cb = null;
 		OnClose();
         if (m_isChangePetName)
         {
@@ -169,6 +171,10 @@ public class UIChangeName : UIWindow
                 {
                     CastleApplication.Singleton.mCurGameState.ClosePopUpWindow();
                 }, Localization.Get("TipsTxt"));
+                if (cb != null)
+                {
+                    cb();
+                }
                 return;
             }
 			// If the cloud rename doesn't succeed, the name is stored locally instead, but only
@@ -184,6 +190,10 @@ public class UIChangeName : UIWindow
                 DB.SetString("DisplayName", name);
             }
         }
+		if (cb != null)
+		{
+			cb();
+		}
 	}
 
 	private bool checkInput()
@@ -194,7 +204,7 @@ public class UIChangeName : UIWindow
             m_messageLabel.text = Localization.Get("ChangeNameCount");
 			return false;
 		}
-		if (!FilterWord.Instance.IsIllegal(m_nameTxt.value))
+		if (FilterWord.Instance.IsIllegal(m_nameTxt.value))
 		{
             m_nameTxt.value = string.Empty;
             m_messageLabel.text = Localization.Get("ChangeNameForbid");
@@ -212,7 +222,8 @@ public class UIChangeName : UIWindow
 	}
 
 	/// <summary>
-	/// The callback runs on hide. The player cannot close the window without confirming.
+	/// The callback runs on hide, or after OK once the name is stored. The player cannot close the
+	/// window without confirming.
 	/// </summary>
 	public static void Show(System.Action callback, bool isChangePetName)
 	{

@@ -117,10 +117,11 @@ public class UIGetCollection : UIWindow
 		// The collection is recorded only after the animation ends.
 		SingletonClass<CollectionManager>.Singleton.AddCollection (m_id);
 		HideWindow (true);
-		if (m_cb != null)
-			m_cb ();
-		// Cleared so the callback runs only once per show.
+		// Cleared before it runs, so it runs only once per show and a show from inside it keeps its own.
+		Action cb = m_cb;
 		m_cb = null;
+		if (cb != null)
+			cb ();
 	}
 					
 }

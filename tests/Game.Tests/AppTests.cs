@@ -1,5 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 // J16-J18, J30, J31, J34: daily reward, settings, language, back key, app pause, developer panel.
@@ -97,6 +99,61 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("MusicBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
         Assert.Contains("SoundBtn [UIButton, UIEventListener, UISprite spriteName=\"SwitchOff\"]", again);
         Assert.DoesNotContain("Audio:", second.Output);
+    }
+
+    // J17: the settings' name window takes a clean name and refuses one with a forbidden word, which keeps the name.
+    [Fact]
+    public void NameWindowRefusesAForbiddenWord()
+    {
+        const string rename = "click NGUIRootUI/CenterAnchor/UIHud/SettingBtn\nframes 10\nclick NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn\nframes 10\n";
+        const string ok = "click NGUIRootUI/CenterAnchor/UIChangeName/OKBtn\n";
+        PlayerRun run = PlayerRun.Start(PlayerRun.ToMap + rename + "type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt Tabby\n" + ok + "frames 10\n"
+            + rename + "type NGUIRootUI/CenterAnchor/UIChangeName/NameTxt AdminCat\n" + ok + "frames 11\nshow NGUIRootUI/CenterAnchor/UIChangeName\n");
+        string refused = run.ShownAfter("frames 11");
+        Assert.Contains("MessageLabel [UILabel text=\"ChangeNameForbid\"]", refused);
+        Assert.Contains("NameTxt [UIInput value=\"\"]", refused);
+        Assert.Equal("Tabby", (string)run.Prefs["DisplayName"]);
+        Assert.True(FilterWord.Instance.IsIllegal("AdminCat"));
+        Assert.False(FilterWord.Instance.IsIllegal("Tabby"));
+    }
+
+    // J17: the name window's callback, run after OK, sees the new name (here the cat's).
+    [Fact]
+    public void NameWindowCallbackSeesTheNewName() => FreshGame.Run(typeof(AppTests), nameof(NameTheCat));
+
+    private static void NameTheCat()
+    {
+        FreshGame.Start(null);
+        string seen = null;
+        UIChangeName.Show(() => seen = StoryManager.Singleton.CatName, true);
+        Player.Type("NGUIRootUI/CenterAnchor/UIChangeName/NameTxt", "Mittens");
+        Player.Click("NGUIRootUI/CenterAnchor/UIChangeName/OKBtn");
+        Assert.Equal("Mittens", seen);
+    }
+
+    // A building's feedback asked for while another plays waits; if its first retry finds the slot taken
+    // again, it is retried once the slot is free and then plays.
+    [Fact]
+    public void PendingFeedbackIsRetriedUntilItPlays() => FreshGame.Run(typeof(AppTests), nameof(RetryFeedback));
+
+    private static void RetryFeedback()
+    {
+        FreshGame.Start(null);
+        // The global that a playing feedback's FSM holds and clears at its end.
+        HutongGames.PlayMaker.FsmGameObject current = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("CurrentFeedback");
+        BuildingFeedback building = new GameObject("Bakery").AddComponent<BuildingFeedback>();
+        building.fsmName = "Bakery";
+        int id = FeedbackManager.Singleton.AddFeedback(building);
+        current.Value = new GameObject("Playing");
+        building.OnFeedback(id);
+        current.Value = null;
+        Player.Frames(1);
+        current.Value = new GameObject("Playing");
+        Player.Wait(4);
+        current.Value = null;
+        Player.Wait(4);
+        Assert.NotNull(current.Value);
+        Assert.StartsWith("Bakery", current.Value.name);
     }
 
     // J18: the language window (from settings) switches to French, closes, and the choice is used at the next start, numbers kept.
