@@ -131,10 +131,11 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
                 pos = new Vector2(data.trans.localPosition.x, data.trans.localPosition.y);
 
                 // The flight ends when the effect passes the target's x on the far side from
-                // fromPos. If attractorPos.x equals fromPos.x, neither test can be true, and the
-                // effect stays in the list until RemoveAll.
+                // fromPos. If attractorPos.x equals fromPos.x, it ends when it passes the target's
+                // y on the far side from fromPos instead.
                 if (data.attractor.attractorPos.x < data.attractor.fromPos.x && pos.x < data.attractor.attractorPos.x ||
-                    data.attractor.attractorPos.x > data.attractor.fromPos.x && pos.x > data.attractor.attractorPos.x) {
+                    data.attractor.attractorPos.x > data.attractor.fromPos.x && pos.x > data.attractor.attractorPos.x ||
+                    data.attractor.attractorPos.x == data.attractor.fromPos.x && (data.attractor.attractorPos.y < data.attractor.fromPos.y) == (pos.y < data.attractor.attractorPos.y)) {
                     // Particles are parked at the target with emission off, so live particles can
                     // fade out. Sprites are recycled at once.
                     if (data.effectCase == EffectSprite.Particle) {

@@ -25,6 +25,7 @@ public class FishEffect : MonoBehaviour {
     TweenScale ts;
     TweenRotation tr;
     bool m_readyToMove = false;
+    bool m_flying = false;
     private PrivateTimer m_timer;
 
     public static bool flyEffectWait = false;
@@ -46,6 +47,11 @@ public class FishEffect : MonoBehaviour {
         if (m_timer != null)
         {
             m_timer.NotifyDestroy();
+        }
+        // An effect destroyed mid-flight lets the next one fly.
+        if (m_flying)
+        {
+            flyEffectWait = false;
         }
     }
     // Update is called once per frame
@@ -72,6 +78,11 @@ public class FishEffect : MonoBehaviour {
     void StartRotate()
     {
         Vector3 angle = transform.localRotation.eulerAngles;
+        // A slight clockwise tilt reads near 360; turning from its negative takes the short way.
+        if (angle.z > 180)
+        {
+            angle.z -= 360;
+        }
         if (Mathf.Abs(angle.z) > 0.001f)
         {
             tr.from = angle;
@@ -105,6 +116,7 @@ public class FishEffect : MonoBehaviour {
     void StartMove()
     {
         flyEffectWait = true;
+        m_flying = true;
         tp.ResetToBeginning();
         tp.PlayForward();
 
@@ -127,6 +139,7 @@ public class FishEffect : MonoBehaviour {
     void FlyEnd()
     {
         flyEffectWait = false;
+        m_flying = false;
         anim.SetInteger("state", 2);
         // OnFlyEnd runs after Destroy is called, but Unity removes the object only at the end of
         // the frame, so the callback still runs.

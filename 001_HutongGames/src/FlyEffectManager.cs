@@ -1005,9 +1005,8 @@ public class FlyEffectManager
         data.curSpeed = attractor.startSpeed;
         data.action = action;
         data.effectCase = EffectCase.AttractorReverse;
-        // For reverse particles this 0.3 is a nonzero wait value. Update treats it as an absolute
-        // time that is already past, so the record is removed on the first frame.
-        data.effectWaitTime = 0.3f;
+        // 0 until the particle passes the target; Update then sets the absolute time to remove it.
+        data.effectWaitTime = 0;
         this.m_effectList.Add(data);
         NeedWaitFlyingToCheckStageFinish = false;
     }
@@ -2094,9 +2093,9 @@ public class FlyEffectManager
             data.startTime = Timer.GetGameTimeSinceStartUp();
         }
         // Uses the TweenerFly path with no callbackTime set. The callback only runs from
-        // RemoveData when lifeTime ends.
+        // RemoveData when lifeTime, the delay and the tween, ends.
         data.effectCase = EffectCase.TweenerFly;
-        data.lifeTime = duration;
+        data.lifeTime = startDelay + duration;
         data.attractor = null;
         this.m_effectList.Add(data);
     }
@@ -2192,6 +2191,8 @@ public class FlyEffectManager
         float offset = offSetBefore / flyCount;
         for (int i = 0; i < flyCount; i++)
         {
+            // Each callback keeps its own flyer's index.
+            int index = i + 1;
             FlyAttractor attractor = new FlyAttractor();
             if (moveCase == EffectCase.Attractor)
             {
@@ -2205,10 +2206,7 @@ public class FlyEffectManager
                 {
                     if (callback != null)
                     {
-                        // The lambda captures the loop variable i, which is shared across
-                        // iterations. By the time a callback runs, the loop has finished, so it
-                        // reports i + 1 as flyCount + 1 rather than each flyer's own index.
-                        callback(flyCount, i + 1);
+                        callback(flyCount, index);
                     }
                     if (effectTarget == null)
                     {
@@ -2241,7 +2239,7 @@ public class FlyEffectManager
                 {
                     if (callback != null)
                     {
-                        callback(flyCount, i + 1);
+                        callback(flyCount, index);
                     }
                     if (effectTarget == null)
                     {

@@ -18,7 +18,7 @@ public class FramedSprite : MonoBehaviour {
         m_sprite = GetComponent<UISprite>();
         m_lastFrameTime = Timer.GetSysTimeSinceStartUp();
         // A random start phase from 0 to 7 keeps several copies from animating in step.
-        curFrame = Random.Range(0, 8);
+        randFrameStart = Random.Range(0, 8);
         defaultSprite = prefix + 4;
 	}
 	

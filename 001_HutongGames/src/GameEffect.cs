@@ -105,7 +105,7 @@ public class GameEffect
 				
 				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergypink", m_transform, 4, false);
 				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergypinkabsorb", m_transform, 4, false);
-				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergypinkabsorb", m_transform, 4, false);
+				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergypinkshrink", m_transform, 4, false);
 				
 				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergyred", m_transform, 4, false);
 				FlyEffectManager.Singleton.AddParticleToFreeList("PetEnergyredabsorb", m_transform, 4, false);

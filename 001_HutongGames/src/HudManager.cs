@@ -451,6 +451,7 @@ public class HudManager : SingletonClass<HudManager> {
                 break;
             case HudFlyEffect.Heart:
                 toPos = GameUtil.GetUIObjectScreenPos(m_heartImage.transform, cam);
+                flyArray[0] = m_heartImage.spriteName;
                 count = addnum;
                 break;
             case HudFlyEffect.Star:
@@ -509,9 +510,11 @@ public class HudManager : SingletonClass<HudManager> {
                 }
                 if (!String.IsNullOrEmpty(spriteParam[4]))
                     Util.PlaySound(spriteParam[4]);
-                effectTarget[spriteParam[5]].time = 0;
-                effectTarget.Sample();
-                effectTarget.Play();
+                if (!String.IsNullOrEmpty(spriteParam[5])) {
+                    effectTarget[spriteParam[5]].time = 0;
+                    effectTarget.Sample();
+                    effectTarget.Play();
+                }
             }
            );
             if (!String.IsNullOrEmpty(spriteParam[1]))

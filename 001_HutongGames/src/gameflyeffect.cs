@@ -73,8 +73,7 @@ public class GameFlyEffect
 
     public void Clear()
     {
-        // Clearing the pool does not reset FishEffect.flyEffectWait if an effect was destroyed
-        // mid-flight.
+        // An effect destroyed here mid-flight resets FishEffect.flyEffectWait in its OnDestroy.
         NGUITools.DestroyChildren(m_fishEffectPool);
     }
 }
