@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using Xunit;
 
 // J8, J16, J20, J23: the fly effects of the board (energy, belts, fish), of the mission stars and of the HUD
-// rewards, each driven in-process on the map.
+// rewards, each driven in-process.
 public class EffectTests
 {
     private const string SavedPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\"}";
