@@ -170,6 +170,8 @@ public class FeedbackManager : SingletonClass<FeedbackManager> {
 
     public void ClearRandomFeedback() {
         feedbacks.Clear();
+        // A pending id indexes the cleared list.
+        RemoveNextFeedback();
 
 
 
