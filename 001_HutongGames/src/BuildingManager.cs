@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Linq;
 
@@ -392,9 +393,9 @@ public class BuildingManager : SingletonClass<BuildingManager>
 			sb.Append(',');
 			sb.Append(item.Value.missionId);
 			sb.Append(',');
-			// Uses the current-culture DateTime format, and _AnalyseBuildingGroupData parses it
-			// back with the same culture.
-			sb.Append(item.Value.endTime.ToString());
+			// The round-trip format reads the same under every culture; _AnalyseBuildingGroupData
+			// still reads entries saved before in the device's own format.
+			sb.Append(item.Value.endTime.ToString("o", CultureInfo.InvariantCulture));
 		}
 		LocalUser.Current.BuildingUnlockingBuildingGroup_Server = sb.ToString();
 		DB.SetString("BuildingUnlockingBuildingGroup", LocalUser.Current.BuildingUnlockingBuildingGroup_Server);
@@ -410,7 +411,8 @@ public class BuildingManager : SingletonClass<BuildingManager>
 			{
 				Building b = BuildingGroups[item.Key].buidingComponent;
 
-				GroupSelect[item.Key] = 0;
+				// Unlocks the group and its first building, as the untimed unlock does, and selects it.
+				ChangeBuilding((EBuildingGroup)item.Key, 0);
 				BuildingGroups[item.Key].buidingComponent.Unlock();
 
 				m_unlockingBuildingGroup.Remove(item.Key);
@@ -438,10 +440,15 @@ public class BuildingManager : SingletonClass<BuildingManager>
 			int key = int.Parse(group[0]);
 			int val1 = int.Parse(group[1]);
 			int val2 = int.Parse(group[2]);
+			DateTime endTime;
+			if (!DateTime.TryParseExact(group[3], "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out endTime))
+			{
+				endTime = DateTime.Parse(group[3]);
+			}
 			UnlockingBuildingGroup value = new UnlockingBuildingGroup(
 				val1,
 				val2,
-				DateTime.Parse(group[3]));
+				endTime);
 
 			data.Add(key, value);
 		}
