@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -162,6 +163,13 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
     {
         int chapter = LocalUser.Current.CastleMissionProgress / 1000;
         int majorProgress = LocalUser.Current.CastleMissionProgress % 1000;
+        // No progress on the server yet stands for the first step of the first chapter, as a stored
+        // 0 does locally.
+        if (chapter == 0)
+        {
+            chapter = 1;
+            majorProgress = 1;
+        }
 
         // A value of exactly 3020 with 80 or fewer finished stages is treated as bad data, and the
         // flag is kept so the reset happens on every later sync too.
@@ -182,9 +190,18 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         if (m_currentChapter < chapter || (m_currentChapter == chapter && m_majorProgress < majorProgress))
         {
             isChanged = true;
+            // Finished ids of another chapter are not this chapter's missions.
+            if (m_currentChapter != chapter)
+            {
+                m_finishedMissions.Clear();
+                DB.SetIntArray("CastleMissionFinished", m_finishedMissions.ToArray());
+            }
             m_currentChapter = chapter;
             SingletonClass<MapMaskManager>.Singleton.Update();
             m_majorProgress = majorProgress;
+            // Timed missions of another chapter or step are stale, as on loading.
+            m_unlockingMissions.RemoveAll(m => m.chapter != m_currentChapter || m.id / 100 != m_majorProgress);
+            m_unlockedMissions.RemoveAll(m => m.chapter != m_currentChapter || m.id / 100 != m_majorProgress);
             DB.SetInt("CastleMissionChapter", m_currentChapter);
             DB.SetInt("CastleMissionMajorProgress", m_majorProgress);
             DB.SetString("MemoryMissionFinished", LocalUser.Current.MemoryMissionFinished);
@@ -346,7 +363,9 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
     {
         int[] finisheds = LocalUser.Current.CastleMissionFinished_Server.StringToIntArray();
         bool finishNeedChange = false;
-        for (int i = 0; finisheds != null && i < finisheds.Length; ++i)
+        // The server's list is of the server's chapter; ids are only unique within a chapter.
+        bool sameChapter = LocalUser.Current.CastleMissionProgress / 1000 == m_currentChapter;
+        for (int i = 0; sameChapter && finisheds != null && i < finisheds.Length; ++i)
         {
             int id = finisheds[i];
             int chapterId = id / 100;
@@ -387,9 +406,13 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
             for (int i = 0; i < arr.Length; ++i)
             {
                 string[] segments = arr[i].Split(',');
-                // Parsing uses the current culture, the same one ToString used when the entry was
-                // saved.
-                DateTime time = DateTime.Parse(segments[2]);
+                // Entries are saved in the round-trip format; earlier saves used the device's own
+                // format, which the current culture reads.
+                DateTime time;
+                if (!DateTime.TryParseExact(segments[2], "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out time))
+                {
+                    time = DateTime.Parse(segments[2]);
+                }
                 UnlockingMission mission = new UnlockingMission(time);
                 mission.chapter = int.Parse(segments[0]);
                 mission.id = int.Parse(segments[1]);
@@ -705,6 +728,8 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
     /// </summary>
     public bool FinishTimedMission(int id)
     {
+        // Looked up first: finishing the chapter's last mission moves to the next chapter.
+        Mission m = m_chapters[m_currentChapter - 1].missions[id];
         _FinishMission(id);
         for (int i = 0; i < m_unlockingMissions.Count; ++i)
         {
@@ -725,7 +750,6 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
 
         bool result = false;
 
-        Mission m = m_chapters[m_currentChapter - 1].missions[id];
         if (SingletonClass<StoryManager>.Singleton.TimedFinishStory(m.chapter, m.id, 
             SaveAndUpload))
         {
@@ -782,7 +806,7 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
             s.Append(',');
             s.Append(m_unlockingMissions[i].id);
             s.Append(',');
-            s.Append(m_unlockingMissions[i].startTime.ToString());
+            s.Append(m_unlockingMissions[i].startTime.ToString("o", CultureInfo.InvariantCulture));
         }
         for (int i = 0; i < m_unlockedMissions.Count; ++i)
         {
@@ -794,7 +818,7 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
             s.Append(',');
             s.Append(m_unlockedMissions[i].id);
             s.Append(',');
-            s.Append(m_unlockedMissions[i].startTime.ToString());
+            s.Append(m_unlockedMissions[i].startTime.ToString("o", CultureInfo.InvariantCulture));
         }
         return s.ToString();
     }
