@@ -108,6 +108,8 @@ public class CatMover : RoleMover
         // No path, usually because the main role's route blocks it; the timer in Update retries.
         if(result.Count == 0)
         {
+            // Kept for the retry, which restores it again.
+            moveEndCallbackRerouting = moveEndCallback;
             waitRerouting = true;
             waitTime = 0;
             return false;

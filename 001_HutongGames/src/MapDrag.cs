@@ -178,7 +178,7 @@ public partial class MapDrag : MonoBehaviour
 
     public void UpdateZoom()
     {
-        transform.localScale = new Vector3(zoom, zoom);
+        transform.localScale = new Vector3(zoom, zoom, 1);
         // Edges must be recomputed after every zoom, otherwise the clamp uses the old scale's
         // bounds.
         UpdateEdge();

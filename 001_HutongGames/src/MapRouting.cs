@@ -390,6 +390,11 @@ public class MapRouting
                     // alternative straight runs open.
                     if (value3 == 0 || value3 >= v + dirValue + dirCost)
                     {
+                        // A cheaper arrival replaces the directions of the costlier ones.
+                        if (value3 != v + dirValue + dirCost)
+                        {
+                            dirs[next.x, next.y] = 0;
+                        }
                         _map[next.x, next.y] = v + dirValue + dirCost;
                         dirs[next.x, next.y] |= dirMask[j];
                         breakCount = false;

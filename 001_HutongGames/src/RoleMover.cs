@@ -112,6 +112,8 @@ public class RoleMover : MonoBehaviour
         else
         {
 		    directTarget = target;
+            // A route still being walked ends here.
+            routing.Clear();
             _StartDirectMove();
         }
     }

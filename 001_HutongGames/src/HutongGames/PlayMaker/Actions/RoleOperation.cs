@@ -244,6 +244,7 @@ namespace HutongGames.PlayMaker.Actions
             }
             m_role = obj.GetComponent<RoleMover>();
             m_roleController = obj.GetComponent<RoleController>();
+            originSpeed = m_role.SPEED;
             // If the role is already within 0.01 of the target, the move ends at once, with no
             // callback and no speed change.
             if ((m_roleController.pos - target.Value).magnitude < 0.01f)
@@ -255,7 +256,6 @@ namespace HutongGames.PlayMaker.Actions
             m_role.signalStartMove = true;
             m_role.moveEndCallback = OnMoveEnd;
             m_role.isRouting = isRouting.Value;
-            originSpeed = m_role.SPEED;
             m_role.SPEED = speed;
             m_roleController.ChangeAnimState(m_roleController.CommonToSpecifyAnimationValue(moveAnim));
             if (m_roleController.m_animator != null)
@@ -285,8 +285,7 @@ namespace HutongGames.PlayMaker.Actions
         }
         void OnMoveEnd()
         {
-            // Restores the speed saved on entry. On the early-exit path nothing was changed, so
-            // originSpeed is still 0 and the mover's speed ends up at 0.
+            // Restores the speed saved on entry; on the early-exit path it is the speed unchanged.
             m_role.SPEED = originSpeed;
             Finish();
             m_roleController.ChangeAnimState(m_roleController.CommonToSpecifyAnimationValue(ERoleAnimCommon.idle));
