@@ -87,9 +87,13 @@ public class SelectMission : SingletonClass<SelectMission> {
             string line=reader.ReadLine();
 
             while(line!=null) {
-                // Splits only at the first '=' so values may contain '='. A line without '='
-                // leaves arr one element long and arr[1] throws.
+                // Splits only at the first '=' so values may contain '='. A blank line or one
+                // without '=' holds no value and is skipped.
                 string[] arr=line.Split(new string[] { "=" },2,StringSplitOptions.RemoveEmptyEntries);
+                if(arr.Length<2) {
+                    line=reader.ReadLine();
+                    continue;
+                }
                 string key=arr[0].Trim();
                 string text2=arr[1].Trim();
 

@@ -92,9 +92,7 @@ public class StoryManager : SingletonClass<StoryManager> {
         m_curFsm=GameObject.Instantiate<GameObject>(go);
         PlayMakerFSM fsm=m_curFsm.GetComponent<PlayMakerFSM>();
         FsmGameObject mainrole=fsm.FsmVariables.FindFsmGameObject("MainRole");
-        if(mainrole!=null) {
-            // Needs MapGlobal.MainRole when the prefab declares MainRole, even though the null
-            // check above is skipped here.
+        if(mainrole!=null&&MapGlobal.MainRole!=null) {
             mainrole.Value=MapGlobal.MainRole.gameObject;
         }
         FsmGameObject mapRoot=fsm.FsmVariables.FindFsmGameObject("MapRoot");
@@ -109,14 +107,16 @@ public class StoryManager : SingletonClass<StoryManager> {
     }
 
     /// <summary>
-    /// The callback is cleared after it runs, so it fires once. Any pending building data is saved
+    /// The callback is cleared before it runs, so it fires once. Any pending building data is saved
     /// before the mission save and upload.
     /// </summary>
     public void NotifyStoryFinish() {
-        if(m_curCallback!=null) {
-            m_curCallback();
-        }
+        Action callback=m_curCallback;
+        GameObject fsm=m_curFsm;
         m_curCallback=null;
+        if(callback!=null) {
+            callback();
+        }
         if(saveBuildingData) {
             BuildingManager.Singleton.SaveData();
             saveBuildingData=false;
@@ -125,6 +125,11 @@ public class StoryManager : SingletonClass<StoryManager> {
 
         CastleMissionManager.Singleton.SaveAndUpload();
 
+        // A callback that started the next story leaves that story its feedback slot, chapter, id
+        // and name.
+        if(m_curFsm!=fsm) {
+            return;
+        }
         FeedbackManager.Singleton.DestroyCurrent();
 
         CurrentChapter=-1;

@@ -112,9 +112,10 @@ public class UIBuildingUncount : UIWindow
     {
         if (m_building.FinishMissionAndUnlockBuilding())
         {
-            // Cleared before closing so that OnUpdate stops polling the group.
-            m_building = null;
+            // Cleared after closing, whose hide still needs it for the statue tutorial, so that
+            // OnUpdate stops polling the group.
             LoginState.Instance.ClosePopUpWindow(true, false);
+            m_building = null;
         }
         else
         {
