@@ -61,6 +61,8 @@ public class MapTests
         Player.Pinch(-10000);
         Assert.Equal(0.55f, drag.zoom);
         Assert.Equal(0.55f, terrain.localScale.x);
+        // Depth keeps its scale, so the map's transform stays invertible.
+        Assert.Equal(1f, terrain.localScale.z);
         Assert.Equal(1500 * 0.55f - 568, terrain.localPosition.x, 1);
         Player.Pinch(10000);
         Assert.Equal(1f, drag.zoom);
@@ -95,6 +97,8 @@ public class MapTests
             new Vector2(10, 11), new Vector2(11, 9), new Vector2(11, 10), new Vector2(11, 11) };
         PlayMakerFSM fsm = new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>();
         AddStates(fsm,
+            // A walk to where the role stands ends at once and keeps the mover's speed.
+            ("Stay", new FsmStateAction[] { Walk(role.gameObject, new Vector2(0, 0)) }),
             // No way in: the walk ends where it starts.
             ("Yard", new FsmStateAction[] { Walk(role.gameObject, new Vector2(10, 10)) }),
             ("Walk", new FsmStateAction[] { Walk(role.gameObject, new Vector2(6, 0)) }),
@@ -142,6 +146,57 @@ public class MapTests
         }
         Player.Wait(6);
         Assert.Equal(new Vector2(3, -3), MapGlobal.Cat.pos);
+    }
+
+    // J5: a direct move given while the role walks a route takes it to the direct target, where it stays.
+    [Fact]
+    public void DirectMoveDuringARouteEndsAtItsTarget() => FreshGame.Run(typeof(MapTests), nameof(DirectMoveDuringARoute));
+
+    private static void DirectMoveDuringARoute()
+    {
+        FreshGame.Start(SavedPlayer);
+        GameObject role = MapGlobal.MainRole.gameObject;
+        MapGlobal.MainRole.pos = new Vector2(0, 0);
+        AddStates(new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>(), ("Walk", new FsmStateAction[] { Walk(role, new Vector2(6, 0)) }));
+        Player.Frames(10);
+        RoleMove direct = Walk(role, new Vector2(0, 3));
+        direct.isRouting = false;
+        AddStates(new GameObject("Direct").AddComponent<PlayMakerFSM>(), ("Go", new FsmStateAction[] { direct }));
+        Player.Wait(4);
+        Assert.Equal(new Vector2(0, 3), MapGlobal.MainRole.pos);
+    }
+
+    // J5: when the main role stands in the one gap of a wall, the cat's reroute finds no way and retries every
+    // two seconds; once the role walks on the cat arrives and its walk ends, so its idle behaviour goes on.
+    [Fact]
+    public void CatWaitingForAWayStillEndsItsWalk() => FreshGame.Run(typeof(MapTests), nameof(CatWaitsForTheGap));
+
+    private static void CatWaitsForTheGap()
+    {
+        FreshGame.Start(CatChapterPlayer);
+        RoutingChange wall = new GameObject("Wall").AddComponent<RoutingChange>();
+        wall.disableRouting = new Vector2[79];
+        for (int x = -40, i = 0; x < 40; x++)
+        {
+            if (x != 0)
+            {
+                wall.disableRouting[i++] = new Vector2(x, 0);
+            }
+        }
+        GameObject role = MapGlobal.MainRole.gameObject;
+        MapGlobal.MainRole.pos = new Vector2(0, -4);
+        MapGlobal.Cat.pos = new Vector2(0, 6);
+        Player.Frames(1);
+        PlayMakerFSM cat = new GameObject("FSMCatIdle").AddComponent<PlayMakerFSM>();
+        AddStates(cat, ("Walk", new FsmStateAction[] { Walk(MapGlobal.Cat.gameObject, new Vector2(0, -6)) }), ("Rest", new FsmStateAction[0]));
+        Player.Frames(3);
+        AddStates(new GameObject("FSMMainRoleIdle").AddComponent<PlayMakerFSM>(),
+            ("Walk", new FsmStateAction[] { Walk(role, new Vector2(0, 0)) }),
+            ("Wait", new FsmStateAction[] { new RoleAnimation { roleObject = role, anim = EMainRoleAnimation.greeting, waitTime = 3f } }),
+            ("Away", new FsmStateAction[] { Walk(role, new Vector2(5, -5)) }));
+        Player.Wait(12);
+        Assert.Equal(new Vector2(0, -6), MapGlobal.Cat.pos);
+        Assert.Equal("Rest", cat.Fsm.ActiveState.Name);
     }
 
     // J5: from chapter 2's fourth mission the cat lives on the map beside the main role, each with its idle behaviour; the map greets the player once.
@@ -232,6 +287,27 @@ show Login(Clone)
 
         Assert.Equal(1, called);
         Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
+    }
+
+    // J6: a story's finish callback may start the next story, which then plays as its own: its finish is reported too.
+    [Fact]
+    public void StoryStartedFromAFinishReportsItsOwnFinish() => FreshGame.Run(typeof(MapTests), nameof(StoryFromAFinish));
+
+    private static void StoryFromAFinish()
+    {
+        FreshGame.Start(SavedPlayer);
+        StoryManager stories = SingletonClass<StoryManager>.Singleton;
+        string second = null;
+        int called = 0;
+        stories.StartStory(1, 101, () =>
+        {
+            stories.StartStory(1, 102, () => called++);
+            second = stories.CurrentStory;
+        });
+        Player.Frames(6);
+        Assert.Equal("1-1-2", second);
+        Assert.Equal(1, called);
+        Assert.Equal("", stories.CurrentStory);
     }
 
     // J7: the new player's story asks for a name and can't be left without one; the name tops the coins up
