@@ -1,4 +1,8 @@
+using System;
+using System.Globalization;
+using System.IO;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -303,7 +307,68 @@ public class MissionTests
         Assert.True(light.gameObject.activeSelf);
         Assert.Null(light.buildAnim);
         Assert.False(BuildingManager.Singleton.IsUnlocking(EBuildingGroup.Light));
+        Assert.True(BuildingManager.Singleton.IsBuildingGroupUnlock(EBuildingGroup.Light));
         Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
+    }
+
+    // J14: the statue's timed unlock shows its tutorial over the countdown; the speed-up closes both.
+    [Fact]
+    public void StatueSpeedUpClosesItsTutorial() => FreshGame.Run(typeof(MissionTests), nameof(StatueSpeedUp));
+
+    private static void StatueSpeedUp()
+    {
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5, \"Coins\": 500, \"UserDataCoin_LocalChange\": 500, \"NewPlayerCoin\": 1}");
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        StoryForm("1-4-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Statue, delayUnlock = true }, new FsmStoryFinish());
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#1/ActionBtn");
+        Player.Wait(3);
+        Assert.Contains("UIFTUENew", Player.Show());
+        Player.Click("NGUIRootUI/CenterAnchor/UIBuildingUncount/SpeedUpBtn");
+        Player.Frames(30);
+        string shown = Player.Show();
+        Assert.DoesNotContain("UIBuildingUncount", shown);
+        Assert.DoesNotContain("UIFTUENew", shown);
+    }
+
+    // J14: a timed unlock saved where one date format is used still counts down where another is.
+    [Fact]
+    public void TimedUnlockCountsDownUnderAnotherDateFormat()
+    {
+        JObject saved = JObject.Parse(File.ReadAllText(Path.Combine(FreshGame.Run(typeof(MissionTests), nameof(UnlockInCulture), "en-US", ""), "PlayerPrefs.json")));
+        JObject prefs = JObject.Parse("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 4, \"UserDataStar_LocalChange\": 4}");
+        prefs["BuildingUnlockingBuildingGroup"] = saved["BuildingUnlockingBuildingGroup"];
+        prefs["CastleMissionUnlockingData"] = saved["CastleMissionUnlockingData"];
+        FreshGame.Run(typeof(MissionTests), nameof(UnlockInCulture), "de-DE", prefs.ToString());
+    }
+
+    // Without saved prefs: a story's timed unlock of the lights; with them: the countdown they hold.
+    private static void UnlockInCulture(string name, string prefs)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try
+        {
+            FreshGame.Start(prefs != "" ? prefs : "{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
+            Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+            Player.Frames(30);
+            if (prefs == "")
+            {
+                StoryForm("1-4-1", new FsmUnlockBuilding { buildingGroup = EBuildingGroup.Light, delayUnlock = true }, new FsmStoryFinish());
+                Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#1/ActionBtn");
+                Player.Wait(3);
+            }
+            else
+            {
+                // About the minute of the unlock (the game clock of the first run ran ahead of the wall clock).
+                Assert.Matches("Time \\[UILabel text=\"00:0(0:[3-5][0-9]|1:[0-1][0-9])\"\\]", Center());
+                Assert.InRange(BuildingManager.Singleton.GetUnlokingRestTime(EBuildingGroup.Light), 30, 80);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // J14: a timed unlock without a price offers a free speed-up, and the countdown closes itself when the time is up.
@@ -358,5 +423,87 @@ public class MissionTests
         Assert.Contains("Continue", chapter);
         Assert.Contains("Photo [UISprite spriteName=\"MissionChapter1\"]", chapter);
         Assert.Equal(2100, PlayerPrefs.GetInt("Coins"));
+    }
+
+    // J8: the chapter's last mission as a timed one: its finish, once the time is up, moves on to the next chapter.
+    [Fact]
+    public void TimedLastMissionOfTheChapterFinishes() => FreshGame.Run(typeof(MissionTests), nameof(TimedChapterEnd));
+
+    private static void TimedChapterEnd()
+    {
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 5, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
+        CastleMissionManager.Singleton.GetMission(1, 501).cd = 2;
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        Player.Wait(3);
+        Player.Click("NGUIRootUI/CenterAnchor/UIGetReward/CloseBtn");
+        Player.Wait(5);
+        Thread.Sleep(2100);
+        Player.Frames(2);
+        Assert.Contains("ActionTxt2 [UILabel text=\"Finish\"]", Center());
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn");
+        Player.Wait(3);
+        Assert.Equal(2, CastleMissionManager.Singleton.CurrentChapter);
+        Assert.Equal(2001, PlayerPrefs.GetInt("ServerMissionProgress"));
+    }
+
+    // Cloud sync: a server a chapter ahead takes over while a timed mission of the old chapter counts down.
+    [Fact]
+    public void ServerChapterAheadDropsTheOldTimedMission() => FreshGame.Run(typeof(MissionTests), nameof(ServerAheadOfATimedMission));
+
+    private static void ServerAheadOfATimedMission()
+    {
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 4, \"UserDataStar\": 5, \"UserDataStar_LocalChange\": 5}");
+        Player.Click("NGUIRootUI/CenterAnchor/UIHud/MissionBtn");
+        Player.Frames(30);
+        Player.Click("NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item#1/ActionBtn");
+        Player.Wait(3);
+        Assert.True(CastleMissionManager.Singleton.IsMissionUnlocking(401));
+        LocalUser.Current.CastleMissionProgress = 2001;
+        bool changed = false;
+        CastleMissionManager.Singleton.SyncDataFromServer(ref changed);
+        Player.Frames(5);
+        Assert.True(changed);
+        Assert.Equal(2, CastleMissionManager.Singleton.CurrentChapter);
+        Assert.False(CastleMissionManager.Singleton.IsMissionUnlocking(401));
+    }
+
+    // Cloud sync after a sign-out: a server with no mission progress yet starts the player at chapter 1's first mission.
+    [Fact]
+    public void SyncAfterClearingWithNoServerProgressStartsAtTheFirstMission() => FreshGame.Run(typeof(MissionTests), nameof(ClearThenSyncNothing));
+
+    private static void ClearThenSyncNothing()
+    {
+        FreshGame.Start("{\"CastleMissionMajorProgress\": 3}");
+        CastleMissionManager.Singleton.ClearData();
+        LocalUser.Current.CastleMissionProgress = 0;
+        bool changed = false;
+        CastleMissionManager.Singleton.SyncDataFromServer(ref changed);
+        Assert.Equal(1, CastleMissionManager.Singleton.CurrentChapter);
+        Assert.Equal(1, CastleMissionManager.Singleton.MajorProgress);
+        Assert.Equal(101, CastleMissionManager.Singleton.CurrentMissions[0].id);
+    }
+
+    // J12: an answer file with a blank line loads its question.
+    [Fact]
+    public void AnswerFileWithABlankLineLoads() => FreshGame.Run(typeof(MissionTests), nameof(BlankLineInAnswers));
+
+    private static void BlankLineInAnswers()
+    {
+        FreshGame.Start("{}");
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", "QA1-9-1.txt");
+        File.WriteAllText(file, "correctId=2\ntitle=QA1-9-1Title\n\nanswer1=QA1-9-1Answer1\nanswer2=QA1-9-1Answer2\n");
+        try
+        {
+            SelectMission.Data data = SelectMission.Singleton.Get(901);
+            Assert.Equal(1, data.correctId);
+            Assert.Equal("QA1-9-1Title", data.title);
+            Assert.Equal("QA1-9-1Answer2", data.answers[1]);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 }
