@@ -447,12 +447,18 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 	/// </summary>
 	public void OnLogin()
 	{
-		string date = Now().ToShortDateString();
-		DateTime now = DateTime.Parse(date);
+		// Written and read in the invariant culture, so a change of the device's language keeps the run.
+		string date = Now().ToString("d", System.Globalization.CultureInfo.InvariantCulture);
+		DateTime now = DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture);
 		if(DB.HasKey("AdjustLoginInfo")){
 			string[] datas = DB.GetString("AdjustLoginInfo").Split('|');
-			DateTime first = DateTime.Parse(datas[0]);
-			DateTime last = DateTime.Parse(datas[1]); 
+			DateTime first;
+			DateTime last;
+			// An entry that does not read so (an earlier device format) restarts the run.
+			if(!DateTime.TryParse(datas[0], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out first)
+				| !DateTime.TryParse(datas[1], System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out last)){
+				last = DateTime.MinValue;
+			}
 			TimeSpan ts = now - last;
 			if(ts.Days == 0){
 				return;

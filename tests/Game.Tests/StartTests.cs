@@ -53,7 +53,8 @@ show MapRoot/MapTerrain
         Assert.Contains("StarNum [UILabel text=\"12\"]", PlayerRun.Start(script, first.DataDir).ShownAfter("frames 60"));
     }
 
-    // J1: on a device whose culture writes decimals with a comma, the config's dot decimals read the same.
+    // J1: on a device whose culture writes decimals with a comma, the config's dot decimals read the same,
+    // and a login run saved under another language's date format still reads.
     [Fact]
     public void ConfigReadsTheSameInACommaDecimalCulture() => FreshGame.Run(typeof(StartTests), nameof(StartInGerman));
 
@@ -63,12 +64,13 @@ show MapRoot/MapTerrain
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
-            FreshGame.Start(null);
+            FreshGame.Start("{\"AdjustLoginInfo\":\"1/25/2020|1/25/2020\"}");
         }
         finally
         {
             CultureInfo.CurrentCulture = culture;
         }
+        Assert.Equal(DateTime.Now.ToString("d", CultureInfo.InvariantCulture) + "|" + DateTime.Now.ToString("d", CultureInfo.InvariantCulture), DB.GetString("AdjustLoginInfo"));
         Assert.Equal(new[] { 1f, 0.1f, 0.2f }, CustomConfig.BombEffectParam[0]);
         Assert.Equal(new[] { 1.5f, 0.15f, 0.3f }, CustomConfig.BombEffectParam[1]);
     }
