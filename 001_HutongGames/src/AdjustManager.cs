@@ -157,7 +157,7 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		}
 		
 		// The daily record is restored only if the saved date string equals today's. Both use the
-		// current culture's short-date format. Otherwise the daily counts reset.
+		// current culture's short-date format. On another day the daily counts reset.
 		string date = DB.GetString("AdjustDailyDate");
 		if(!string.IsNullOrEmpty(date)){
 			string now = Now().ToShortDateString();
@@ -167,7 +167,7 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 			        m_dailyRecord.Add(strArray[i]);
 			    }
 			}
-			else {
+			else if(now != date){
 				ClearLastDayData();
 			}
 		}
