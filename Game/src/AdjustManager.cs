@@ -139,20 +139,20 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		if(!m_enable){
 			return;
 		}
-		string[] strArray;
+		string[] entries;
 		// The format is "name|count,name|count". An unregistered name throws KeyNotFoundException.
 		if(DB.HasKey("AdjustCount")){
-			strArray = DB.GetString("AdjustCount").Split(',');
-			for(int i = 0; i < strArray.Length; ++i){
-				string[] temp = strArray[i].Split('|');
-			    m_data[temp[0]].count = int.Parse(temp[1]);
+			entries = DB.GetString("AdjustCount").Split(',');
+			for(int i = 0; i < entries.Length; ++i){
+				string[] nameAndCount = entries[i].Split('|');
+			    m_data[nameAndCount[0]].count = int.Parse(nameAndCount[1]);
 			}
 		}
 		
 		if(DB.HasKey("AdjustUniqueData")){
-			strArray = DB.GetString("AdjustUniqueData").Split(',');
-			for(int i = 0; i < strArray.Length; ++i){
-			    m_uniqueData.Add(strArray[i]);
+			entries = DB.GetString("AdjustUniqueData").Split(',');
+			for(int i = 0; i < entries.Length; ++i){
+			    m_uniqueData.Add(entries[i]);
 			}
 		}
 		
@@ -162,9 +162,9 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		if(!string.IsNullOrEmpty(date)){
 			string now = Now().ToShortDateString();
 			if(now == date && DB.HasKey("AdjustDailyRecord")){
-				strArray = DB.GetString("AdjustDailyRecord").Split(',');
-			    for(int i = 0; i < strArray.Length; ++i){
-			        m_dailyRecord.Add(strArray[i]);
+				entries = DB.GetString("AdjustDailyRecord").Split(',');
+			    for(int i = 0; i < entries.Length; ++i){
+			        m_dailyRecord.Add(entries[i]);
 			    }
 			}
 			else if(now != date){
@@ -227,14 +227,14 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 	{
 		StringBuilder sb = new StringBuilder();
 		bool first = true;
-		foreach(var pair in m_dailyRecord){
+		foreach(var record in m_dailyRecord){
 			if(first){
 				first = false;
 			}
 			else {
 				sb.Append(',');
 			}
-			sb.Append(pair);
+			sb.Append(record);
 		}
 		DB.SetString("AdjustDailyRecord", sb.ToString());
 		
@@ -249,14 +249,14 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 	{
 		bool first = true;
 		StringBuilder sb = new StringBuilder();
-		foreach(var pair in m_uniqueData){
+		foreach(var record in m_uniqueData){
 			if(first){
 				first = false;
 			}
 			else {
 				sb.Append(',');
 			}
-			sb.Append(pair);
+			sb.Append(record);
 		}
 		DB.SetString("AdjustUniqueData", sb.ToString());
 	}
@@ -273,10 +273,10 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		// are not saved.
 		if(m_times.Count > 0){
 			for(int i = 0; i < m_times.Count; ++i){
-				TimeStruct ts = m_times[i];
-				ts.time += dt;
-				int sec = (int)ts.time;
-				TypeData data = m_data[ts.type];
+				TimeStruct timer = m_times[i];
+				timer.time += dt;
+				int sec = (int)timer.time;
+				TypeData data = m_data[timer.type];
 				if(data.count != sec){
 					data.count = sec;
 					data.CheckCount();
@@ -384,10 +384,10 @@ public class AdjustManager : SingletonClass<AdjustManager> {
 		}
 		// Each call adds a fresh timer starting at zero. Two timers on one type both write the
 		// same count.
-		TimeStruct s = new TimeStruct();
-		s.time = 0;
-		s.type = type;
-		m_times.Add(s);
+		TimeStruct timer = new TimeStruct();
+		timer.time = 0;
+		timer.type = type;
+		m_times.Add(timer);
 	}
 	
 	public void TimeEnd(string type)
