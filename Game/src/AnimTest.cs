@@ -31,13 +31,13 @@ public abstract class AnimTest : MonoBehaviour {
         // match a key in bones.
         string type = prefab.name.Substring(6);
 
-        var ret = GameObject.Instantiate(prefab) as GameObject;
-        ret.transform.parent = bones[type].transform;
-        ret.transform.localPosition = Vector3.zero;
-        ret.transform.localScale = Vector3.one;
-        ret.transform.localRotation = Quaternion.Euler(0, 0.0f, 0);
-        m_items.Add(ret);
-        return ret;
+        var item = GameObject.Instantiate(prefab);
+        item.transform.parent = bones[type].transform;
+        item.transform.localPosition = Vector3.zero;
+        item.transform.localScale = Vector3.one;
+        item.transform.localRotation = Quaternion.Euler(0, 0.0f, 0);
+        m_items.Add(item);
+        return item;
     }
 
     public void DestroyAllItems()
