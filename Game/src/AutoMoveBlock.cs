@@ -45,13 +45,13 @@ public struct AutoMoveBlock
   /// </summary>
   public bool MoveEnd()
   {
-    bool flag = false;
+    bool putInMovingEnd = false;
     if (this.block != null)
     {
       if (!this.block.IsDroping() && this.block.CurState != BlockState.Locked)
       {
         this.block.CurState = BlockState.MovingEnd;
-        flag = true;
+        putInMovingEnd = true;
       }
       // Offsets and scale are reset even for dropping or locked blocks.
       this.block.IsAutoMoveEnd = true;
@@ -63,13 +63,12 @@ public struct AutoMoveBlock
       this.block.SetScale(Vector3.one);
     if (this.gridSprite != null)
       this.gridSprite.SetScaleTransporter(Vector3.one);
-    return flag;
+    return putInMovingEnd;
   }
 
   public void ResetScale(Transform trans)
   {
-    Vector3 vector3 = new Vector3(this.m_blockArea.BlockScaleX, this.m_blockArea.BlockScaleY, 0.0f);
-    trans.localScale = vector3;
+    trans.localScale = new Vector3(this.m_blockArea.BlockScaleX, this.m_blockArea.BlockScaleY, 0.0f);
   }
 
   /// <summary>
@@ -95,17 +94,17 @@ public struct AutoMoveBlock
         // Second half grows from 0 to 1 at the destination, e.g. lerp 0.75 gives 0.5.
         Vector3 localScale = new Vector3((lerp - 0.5f) * 2f, (lerp - 0.5f) * 2f, 1f);
         // Offset uses CurBlockWidth for both axes, so cells are treated as square.
-        float num1 = (float) (this.to.x - this.from.x) * this.m_blockArea.CurBlockWidth;
-        float num2 = (float) (this.to.y - this.from.y) * this.m_blockArea.CurBlockWidth;
+        float offsetX = (float) (this.to.x - this.from.x) * this.m_blockArea.CurBlockWidth;
+        float offsetY = (float) (this.to.y - this.from.y) * this.m_blockArea.CurBlockWidth;
         if (this.block != null)
         {
-          this.block.x_move = (int) num1;
-          this.block.y_move = (int) num2;
+          this.block.x_move = (int) offsetX;
+          this.block.y_move = (int) offsetY;
           this.block.SetScale(localScale);
         }
         if (this.gridSprite == null)
           return;
-        this.SetGridSpritePos(this.from, num1, num2);
+        this.SetGridSpritePos(this.from, offsetX, offsetY);
         this.gridSprite.SetScaleTransporter(localScale);
       }
     }
@@ -115,21 +114,21 @@ public struct AutoMoveBlock
       // replaces the x offset.
       if (this.from.x != this.to.x)
       {
-        float num = Mathf.Lerp(0.0f, this.m_blockArea.GetXPosF(this.to.x) - this.m_blockArea.GetXPosF(this.from.x), lerp);
+        float offsetX = Mathf.Lerp(0.0f, this.m_blockArea.GetXPosF(this.to.x) - this.m_blockArea.GetXPosF(this.from.x), lerp);
         if (this.block != null)
-          this.block.x_move = (int) num;
+          this.block.x_move = (int) offsetX;
         if (this.gridSprite != null)
-          this.SetGridSpritePos(this.from, num, 0.0f);
+          this.SetGridSpritePos(this.from, offsetX, 0.0f);
       }
       if (this.from.y == this.to.y)
         return;
       // y position depends on the column too, so both coordinates are passed.
-      float num3 = Mathf.Lerp(0.0f, this.m_blockArea.GetYPosF(this.to.x, this.to.y) - this.m_blockArea.GetYPosF(this.from.x, this.from.y), lerp);
+      float offsetY = Mathf.Lerp(0.0f, this.m_blockArea.GetYPosF(this.to.x, this.to.y) - this.m_blockArea.GetYPosF(this.from.x, this.from.y), lerp);
       if (this.block != null)
-        this.block.y_move = (int) num3;
+        this.block.y_move = (int) offsetY;
       if (this.gridSprite == null)
         return;
-      this.SetGridSpritePos(this.from, 0.0f, num3);
+      this.SetGridSpritePos(this.from, 0.0f, offsetY);
     }
   }
 
