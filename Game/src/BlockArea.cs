@@ -485,13 +485,13 @@ public class BlockArea
             genColor = TBlockColor.Bomb4;
 
         sameColorCount = countLargeThan3;
-        LogicBlock b = m_blocks[position.x, position.y];
-        if (genColor != TBlockColor.None && b != null)
+        LogicBlock block = m_blocks[position.x, position.y];
+        if (genColor != TBlockColor.None && block != null)
         {
             // The bomb goes on the origin if it is unlocked and its block allows it; otherwise it
             // goes on the first eaten cell, in stored order, that does.
             if (PlayingStageData.IsLocked(position.x, position.y) == false
-                && b.CanGenerateBomb())
+                && block.CanGenerateBomb())
             {//如果位置可以用
                 posToGenSpecial = position;
             }
@@ -499,9 +499,9 @@ public class BlockArea
             {//否则尝试换一个位置
                 for (int i = 0; i < sameColorCount; i++)
                 {
-                    b = m_blocks[allEatBlockPos[i].x, allEatBlockPos[i].y];
+                    block = m_blocks[allEatBlockPos[i].x, allEatBlockPos[i].y];
                     if (PlayingStageData.IsLocked(allEatBlockPos[i].x, allEatBlockPos[i].y) == false
-                        && b.CanGenerateBomb())
+                        && block.CanGenerateBomb())
                     {
                         posToGenSpecial = allEatBlockPos[i];
                         break;
@@ -594,13 +594,13 @@ public class BlockArea
         return false;
     }
 
-    public void SetBlockBoxOrCreamState(int x, int y, bool b)
+    public void SetBlockBoxOrCreamState(int x, int y, bool active)
     {
         if (m_blocks[x, y] != null)
         {
             // Hiding or showing the piece is followed by a resync of its locked state from the
             // stage data.
-            m_blocks[x, y].transform.gameObject.SetActive(b);
+            m_blocks[x, y].transform.gameObject.SetActive(active);
             RefreshBlockLockedState(x, y);
         }
     }
