@@ -62,9 +62,9 @@ public class BlockAreaEditLayer
 	}
 
 
-	public void SetVisible(bool b)
+	public void SetVisible(bool visible)
 	{
-		editLayer.gameObject.SetActive(b);
+		editLayer.gameObject.SetActive(visible);
 	}
 	
 	public void RefreshStaticState()
@@ -88,31 +88,30 @@ public class BlockAreaEditLayer
 	/* helper for all block-based edit layer things */
 	private UILabel CreateLabel(int i, int j)
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(baseLabel) as GameObject;
-		obj.transform.parent = baseLabel.transform.parent;
-		obj.transform.localScale = 
+		GameObject labelObject = UnityEngine.Object.Instantiate(baseLabel);
+		labelObject.transform.parent = baseLabel.transform.parent;
+		labelObject.transform.localScale = 
 		(Vector3.one);
-		obj.transform.localPosition = Vector3.zero;
-		obj.SetActive (true);
+		labelObject.transform.localPosition = Vector3.zero;
+		labelObject.SetActive (true);
 		// Y is negated because board rows grow downward while local Y grows upward.
-		obj.transform.localPosition = new Vector3(m_blockArea.GetXPos(i), -m_blockArea.GetYPos(j));
+		labelObject.transform.localPosition = new Vector3(m_blockArea.GetXPos(i), -m_blockArea.GetYPos(j));
 		
-		UILabel label = obj.GetComponent<UILabel>();
-		return label;
+		return labelObject.GetComponent<UILabel>();
 	}
 
 	/* For static */
-	public void SetStatic(int i, int j, bool b)
+	public void SetStatic(int i, int j, bool isStatic)
 	{
 		// A label is created only when none exists and destroyed only when one does, so repeated
 		// calls with the same value do nothing.
-		if (b && m_staticState[i, j] == null) {
+		if (isStatic && m_staticState[i, j] == null) {
 			
 			m_staticState[i, j] = CreateLabel(i, j);
 			m_staticState[i, j].name = string.Format ("StaticFlag({0},{1})", i, j);
 			m_staticState[i, j].text = "静";
 		}
-		if (!b && m_staticState[i, j] != null) {
+		if (!isStatic && m_staticState[i, j] != null) {
 			UnityEngine.Object.Destroy (m_staticState[i, j].gameObject);
 			m_staticState[i, j] = null;
 		}
@@ -398,13 +397,13 @@ public class BlockAreaEditLayer
 	/// Old preview sprites are always destroyed first, so calling this again never leaves
 	/// duplicates; passing false only hides them.
 	/// </summary>
-	public void ShowFish(bool b)
+	public void ShowFish(bool show)
 	{
 		for (int i = 0; i < m_fishObjects.Count; i++) {
 			UnityEngine.Object.Destroy (m_fishObjects [i]);
 		}
 		m_fishObjects.Clear ();
-		if (!b) {
+		if (!show) {
 			return;
 		}
 		StageData data = m_blockArea.PlayingStageData;
