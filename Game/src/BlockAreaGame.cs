@@ -454,8 +454,7 @@ public class BlockAreaGame : BlockArea, IBlockAreaGame{
 			ox = (int)position.x * BaseApplication.BaseSingleton.Height / Screen.height;
 			oy = (int)(Screen.height - position.y) * BaseApplication.BaseSingleton.Height / Screen.height;
 		}
-		var p = GetBlockByTouch(ox, oy);
-		return p;
+		return GetBlockByTouch(ox, oy);
 	}
 
 	public CapBlock GetBlock(Position p)
