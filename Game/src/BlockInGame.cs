@@ -293,12 +293,12 @@ public class BlockInGame : LogicBlock
         m_bodySprite.fillAmount = percent;
         if (shadowPos.IsAvailable())
         {
-            float num2 = 1f - percent;
-            var num1 = (BlockAreaGame)this.m_myArea;
+            float shadowFill = 1f - percent;
+            var gameArea = (BlockAreaGame)this.m_myArea;
             // The shadow sits one row below shadowPos, offset by y_move, with y negated into local
             // space.
-            this.m_shadowObj.transform.localPosition = new Vector3(num1.GetXPosF(shadowPos), -(y_move + num1.GetYPosF(shadowPos.y + 1)));
-            this.m_shadowObj.body.fillAmount = num2;
+            this.m_shadowObj.transform.localPosition = new Vector3(gameArea.GetXPosF(shadowPos), -(y_move + gameArea.GetYPosF(shadowPos.y + 1)));
+            this.m_shadowObj.body.fillAmount = shadowFill;
         }
         this.m_cut = percent;
 
