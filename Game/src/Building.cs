@@ -88,9 +88,9 @@ public class Building : MonoBehaviour
         TiledMap.MapObjectSort.Singleton.AddObject(transform, MapUtil.GetDepthByTransform(transform, 0));
     }
 
-    public void SetActive(bool b)
+    public void SetActive(bool active)
     {
-        gameObject.SetActive(b);
+        gameObject.SetActive(active);
     }
 
     public void Destroy()
