@@ -191,8 +191,8 @@ public class BuildingManager : SingletonClass<BuildingManager>
 	/// <returns>解锁状态是否发生改变</returns>
 	public bool ChangeBuilding(EBuildingGroup group, int index)
 	{
-		bool temp = false;
-		return ChangeBuilding(group, index, ref temp);
+		bool notEnoughCoin = false;
+		return ChangeBuilding(group, index, ref notEnoughCoin);
 	}
 	public void SaveData()
 	{
@@ -314,14 +314,14 @@ public class BuildingManager : SingletonClass<BuildingManager>
 		return m_unlockingBuildingGroup.ContainsKey((int)group);
 	}
 
-	public int GetUnlokingRestTime(EBuildingGroup id)
+	public int GetUnlokingRestTime(EBuildingGroup group)
 	{
 		// Throws KeyNotFoundException if the group is not unlocking; check IsUnlocking first.
-		UnlockingBuildingGroup data = m_unlockingBuildingGroup[(int)id];
+		UnlockingBuildingGroup data = m_unlockingBuildingGroup[(int)group];
 		// Uses the TickCount deadline, so the result is lost after a restart and recomputed from
 		// endTime. It is negative once the time has passed.
-		int tick = data.endTick - Environment.TickCount;
-		return tick / 1000;
+		int restTicks = data.endTick - Environment.TickCount;
+		return restTicks / 1000;
 	}
 	public void AddUnlockingBuildingGroup(int groupId, int chapter, int missionId, int cd)
 	{
@@ -409,7 +409,7 @@ public class BuildingManager : SingletonClass<BuildingManager>
 		{
 			if (item.Value.chapter == chapterId && item.Value.missionId == missionId)
 			{
-				Building b = BuildingGroups[item.Key].buidingComponent;
+				Building building = BuildingGroups[item.Key].buidingComponent;
 
 				// Unlocks the group and its first building, as the untimed unlock does, and selects it.
 				ChangeBuilding((EBuildingGroup)item.Key, 0);
@@ -418,10 +418,10 @@ public class BuildingManager : SingletonClass<BuildingManager>
 				m_unlockingBuildingGroup.Remove(item.Key);
 				SaveData();
 
-				if (b.buildAnim != null)
+				if (building.buildAnim != null)
 				{
-					UnityEngine.Object.Destroy(b.buildAnim.gameObject);
-					b.buildAnim = null;
+					UnityEngine.Object.Destroy(building.buildAnim.gameObject);
+					building.buildAnim = null;
 				}
 				break;
 			}
@@ -433,21 +433,21 @@ public class BuildingManager : SingletonClass<BuildingManager>
 		Dictionary<int, UnlockingBuildingGroup> data = new Dictionary<int, UnlockingBuildingGroup>();
 		// Format is key,chapter,mission,endTime separated by '|'. A malformed entry or a duplicate
 		// key throws.
-		string[] parsedStrs = str.Split('|');
-		for (int i = 0; i < parsedStrs.Length; ++i)
+		string[] entries = str.Split('|');
+		for (int i = 0; i < entries.Length; ++i)
 		{
-			string[] group = parsedStrs[i].Split(',');
-			int key = int.Parse(group[0]);
-			int val1 = int.Parse(group[1]);
-			int val2 = int.Parse(group[2]);
+			string[] fields = entries[i].Split(',');
+			int key = int.Parse(fields[0]);
+			int chapter = int.Parse(fields[1]);
+			int missionId = int.Parse(fields[2]);
 			DateTime endTime;
-			if (!DateTime.TryParseExact(group[3], "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out endTime))
+			if (!DateTime.TryParseExact(fields[3], "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out endTime))
 			{
-				endTime = DateTime.Parse(group[3]);
+				endTime = DateTime.Parse(fields[3]);
 			}
 			UnlockingBuildingGroup value = new UnlockingBuildingGroup(
-				val1,
-				val2,
+				chapter,
+				missionId,
 				endTime);
 
 			data.Add(key, value);
