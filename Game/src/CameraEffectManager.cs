@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Drives every screen-space effect from one per-frame Update call. Timed effects treat a startTime
-/// above 0.1 as running and 0 as idle, so the same small constant doubles as an "is active"
-/// threshold.
+/// above 0.1 as running and 0 as idle.
 /// </summary>
 public class CameraEffectManager
 {
@@ -233,14 +232,14 @@ public class CameraEffectManager
         m_frameEffect.effect.enabled = true;
         CameraFilterPack_TV_WideScreenHorizontal effect = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
         // Bars begin at size 0.8 and Update narrows them to 0.55 over 0.3 seconds.
-        effect.Size = FocusTime;
+        effect.Size = 0.8f;
 
     }
 
     public void EndFrameEffect()
     {
         // Does nothing unless the frame effect is currently opening or open.
-        if(m_frameEffect == null || m_frameEffect.startTime < ShpereSize)
+        if(m_frameEffect == null || m_frameEffect.startTime < 0.1f)
         {
             return;
         }
@@ -260,9 +259,9 @@ public class CameraEffectManager
         m_focusEffect.startTime = Timer.GetSysTimeSinceStartUp();
         // A start time near zero would read as idle, so it is bumped to 0.2 to keep the effect
         // marked active.
-        if (m_focusEffect.startTime < ShpereSize)
+        if (m_focusEffect.startTime < 0.1f)
         {
-            m_focusEffect.startTime = FrameEffectEndTime;
+            m_focusEffect.startTime = 0.2f;
         }
 
         m_focusEffect.effect.enabled = true;
@@ -302,9 +301,9 @@ public class CameraEffectManager
         effect.shader = Shader.Find("Hidden/Twirt Effect Shader");
 
         spherEffect.startTime = Timer.GetSysTimeSinceStartUp();
-        if (spherEffect.startTime < ShpereSize)
+        if (spherEffect.startTime < 0.1f)
         {
-            spherEffect.startTime = FrameEffectEndTime;
+            spherEffect.startTime = 0.2f;
         }
 
         m_sphereComponents.Add(spherEffect);
@@ -330,9 +329,9 @@ public class CameraEffectManager
         effect.TimeX = 0;
 
         shockWavesEffect.startTime = Timer.GetSysTimeSinceStartUp();
-        if (shockWavesEffect.startTime < ShpereSize)
+        if (shockWavesEffect.startTime < 0.1f)
         {
-            shockWavesEffect.startTime = FrameEffectEndTime;
+            shockWavesEffect.startTime = 0.2f;
         }
 
         m_shockWavesComponents.Add(shockWavesEffect);
@@ -373,32 +372,32 @@ public class CameraEffectManager
 				// Blur strength steps with the ramp value: 1 iteration below 0.1, 2 below 0.2, 3
 				// from there on, and spread grows only from 0.3. At full blur the spread is (1 -
 				// 0.2) / 0.8 * 0.5 = 0.5.
-				if(m_curBlurEffectVal < ShpereSize)
+				if(m_curBlurEffectVal < 0.1f)
 				{
 					m_blurEffect.iterations = 1;
-				} else if(m_curBlurEffectVal < FrameEffectEndTime)
+				} else if(m_curBlurEffectVal < 0.2f)
 				{
 					m_blurEffect.iterations = 2;
-				} else if(m_curBlurEffectVal < FrameEffectStartTime)
+				} else if(m_curBlurEffectVal < 0.3f)
 				{
 					m_blurEffect.iterations = 3;
 				} else {
 					m_blurEffect.iterations = 3;
-					m_blurEffect.blurSpread = ((m_curBlurEffectVal - FrameEffectEndTime)/ FocusTime) * 0.5f;
+					m_blurEffect.blurSpread = ((m_curBlurEffectVal - 0.2f)/ 0.8f) * 0.5f;
 				}
 			} else {
-				if(m_curBlurEffectVal < ShpereSize)
+				if(m_curBlurEffectVal < 0.1f)
 				{
 					m_blurEffect.iterations = 1;
-				} else if(m_curBlurEffectVal < FrameEffectEndTime)
+				} else if(m_curBlurEffectVal < 0.2f)
 				{
 					m_blurEffect.iterations = 2;
-				} else if(m_curBlurEffectVal < FrameEffectStartTime)
+				} else if(m_curBlurEffectVal < 0.3f)
 				{
 					m_blurEffect.iterations = 3;
 				} else {
 					m_blurEffect.iterations = 3;
-					m_blurEffect.blurSpread = ((m_curBlurEffectVal - FrameEffectEndTime)/FocusTime) * 0.5f;
+					m_blurEffect.blurSpread = ((m_curBlurEffectVal - 0.2f)/0.8f) * 0.5f;
 				}
 			}
 
@@ -431,7 +430,7 @@ public class CameraEffectManager
             for (int i = 0; i < m_sphereComponents.Count; ++i)
             {
                 CustomCameraEffect spherEffect = m_sphereComponents[i];
-                if (spherEffect.startTime > ShpereSize)
+                if (spherEffect.startTime > 0.1f)
                 {
                     float curTime = Timer.GetSysTimeSinceStartUp();
                     float time = curTime - spherEffect.startTime;
@@ -458,7 +457,7 @@ public class CameraEffectManager
             {
                 CustomCameraEffect spherEffect = m_sphereComponents[i];
 
-                if (spherEffect.startTime < ShpereSize)
+                if (spherEffect.startTime < 0.1f)
                 {
                     m_freeSphereComponents.Add(spherEffect);
                     m_sphereComponents.RemoveAt(i);
@@ -473,7 +472,7 @@ public class CameraEffectManager
             for (int i = 0; i < m_shockWavesComponents.Count; ++i)
             {
                 CustomCameraEffect shockWavesEffect = m_shockWavesComponents[i];
-                if (shockWavesEffect.startTime > ShpereSize)
+                if (shockWavesEffect.startTime > 0.1f)
                 {
                     float curTime = Timer.GetSysTimeSinceStartUp();
                     float time = curTime - shockWavesEffect.startTime;
@@ -488,7 +487,7 @@ public class CameraEffectManager
             {
                 CustomCameraEffect shockWavesEffect = m_shockWavesComponents[i];
 
-                if (shockWavesEffect.startTime < ShpereSize)
+                if (shockWavesEffect.startTime < 0.1f)
                 {
                     m_freeShockWavesComponents.Add(shockWavesEffect);
                     m_shockWavesComponents.RemoveAt(i);
@@ -498,7 +497,7 @@ public class CameraEffectManager
         }
 
         // 聚焦
-        if (m_focusEffect.startTime > ShpereSize)
+        if (m_focusEffect.startTime > 0.1f)
         {
             float curTime = Timer.GetSysTimeSinceStartUp();
             float time = curTime - m_focusEffect.startTime;
@@ -530,7 +529,7 @@ public class CameraEffectManager
         }
 
         // 两边挡
-        if (m_frameEffect.startTime > ShpereSize)
+        if (m_frameEffect.startTime > 0.1f)
         {
             float curTime = Timer.GetSysTimeSinceStartUp();
             float time = curTime - m_frameEffect.startTime;
@@ -543,12 +542,12 @@ public class CameraEffectManager
 			{
 				CameraFilterPack_TV_WideScreenHorizontal effect = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
 				// Over 0.3 seconds size goes from 0.8 to 0.55, then holds at 0.55.
-				effect.Size = FocusTime - (time / FrameEffectStartTime) * 0.25f;
+				effect.Size = 0.8f - (time / FrameEffectStartTime) * 0.25f;
 			}
         }
 
         // 蒙版终止状态
-        if(m_frameEffect.endStateStartTime > ShpereSize)
+        if(m_frameEffect.endStateStartTime > 0.1f)
         {
             float curTime = Timer.GetSysTimeSinceStartUp();
             float time = curTime - m_frameEffect.endStateStartTime;
@@ -557,7 +556,7 @@ public class CameraEffectManager
             {
                 m_frameEffect.endStateStartTime = 0;
                 CameraFilterPack_TV_WideScreenHorizontal effect = m_frameEffect.effect as CameraFilterPack_TV_WideScreenHorizontal;
-                effect.Size = FocusTime;
+                effect.Size = 0.8f;
                 effect.enabled = false;
             }
             else
@@ -571,7 +570,7 @@ public class CameraEffectManager
         }
 
         // 震动
-        if (m_shakeCameraEffect.startTime > ShpereSize)
+        if (m_shakeCameraEffect.startTime > 0.1f)
         {
             float curTime = Timer.GetSysTimeSinceStartUp();
             float time = curTime - m_shakeCameraEffect.startTime;
