@@ -28,8 +28,7 @@ public class CapBlock : BlockInGame
         // Any shadow held before is returned to the pool first, so a block never owns two shadows.
         this.m_shadowObj = this.m_blockArea.m_gamePool.GetFreeShadowObj();
         this.m_shadowObj.SetActive(true);
-        ShadowBird obj2 = this.m_shadowObj;
-        obj2.body.spriteName = m_bodySprite.spriteName;
+        this.m_shadowObj.body.spriteName = m_bodySprite.spriteName;
     }
 
     public override void SetScale(Vector3 scale)
