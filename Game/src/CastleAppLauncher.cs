@@ -12,40 +12,40 @@ public class CastleAppLauncher : BaseAppLauncher
     GameEnviromentPlugin.GA_SecretKey = GameEnviroment.Instance.GA_SecretKey;
     GameEnviromentPlugin.GAVersion = BuildVersion.GAVersion;
     // A saved choice in DB wins; the system language is used only when none is stored.
-    string str = DB.GetString("MultiLanguageConfig");
-    if (string.IsNullOrEmpty(str))
+    string languageName = DB.GetString("MultiLanguageConfig");
+    if (string.IsNullOrEmpty(languageName))
     {
       // Simplified Chinese maps to "Chinese", the enum name the check below expects.
       if (Application.systemLanguage == SystemLanguage.ChineseSimplified)
       {
-        str = "Chinese";
+        languageName = "Chinese";
       }
       else
       {
-        str = Application.systemLanguage.ToString();
+        languageName = Application.systemLanguage.ToString();
       }
     }
-    HashSet<string> hashSet = new HashSet<string>();
+    HashSet<string> supportedLanguages = new HashSet<string>();
     // Relies on Chinese..Turkish being a contiguous enum range; Thailand is excluded and falls
     // back to English.
     for (Language language = Language.Chinese; language <= Language.Turkish; language++)
     {
       if (!(language == Language.Thailand))
       {
-        hashSet.Add(language.ToString());
+        supportedLanguages.Add(language.ToString());
       }
     }
-    if (hashSet.Contains(str))
+    if (supportedLanguages.Contains(languageName))
     {
-      Localization.language = str;
-      Debug.Log((object)("set systemLanguge " + str));
+      Localization.language = languageName;
+      Debug.Log("set systemLanguge " + languageName);
     }
     else
     {
       // Any language outside the set, including an unmatched saved value, falls back to English.
       Localization.language = "English";
-      Debug.Log((object)("systemLanguge not support, set " + Localization.language));
+      Debug.Log("systemLanguge not support, set " + Localization.language);
     }
-    return (BaseApplication) new CastleApplication();
+    return new CastleApplication();
   }
 }
