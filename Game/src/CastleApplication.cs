@@ -24,9 +24,9 @@ public class CastleApplication : Match3Application
     this.Width = 640 * Screen.width / Screen.height + 1;
     this.IsWideMode = true;
     this.Factor3D = 1f;
-    float num = (float) this.Height / (float) Screen.height;
+    float heightScale = (float) this.Height / (float) Screen.height;
     // Overwrites the earlier integer estimate with a float-based one.
-    this.Width = (int) ((double) num * (double) Screen.width);
+    this.Width = (int) ((double) heightScale * (double) Screen.width);
     // Below 1000 virtual pixels wide (narrower than about 1.56:1) the screen counts as narrow.
     if (this.Width >= 1000)
       return;
@@ -38,26 +38,26 @@ public class CastleApplication : Match3Application
     LocalUser.Current.ContinuousLoginCount = DB.GetInt("ContinuousLoginCount");
     // Set before base.Init so anything it triggers can reach Singleton.
     CastleApplication.Singleton = this;
-    GameObject gameObject = GameObject.Find("NGUIRootUI");
+    GameObject uiRoot = GameObject.Find("NGUIRootUI");
     string name = "LoadingPanel";
     // Loading panel is created before base.Init so it shows while loading steps run.
     GameObject instance = UnityEngine.Object.Instantiate(Resources.Load("StartObjects/" + name)) as GameObject;
-    instance.transform.parent = gameObject.transform;
+    instance.transform.parent = uiRoot.transform;
     instance.transform.localPosition = Vector3.zero;
     instance.transform.localScale = Vector3.one;
     instance.name = name;
     base.Init();
-    UITexture child = UI_Extensions.FindChild<UITexture>(instance.transform, "Texture");
+    UITexture loadingTexture = UI_Extensions.FindChild<UITexture>(instance.transform, "Texture");
     // Two extra pixels so the texture covers rounding gaps at the edges.
-    child.width = this.Width + 2;
-    child.height = this.Height + 2;
+    loadingTexture.width = this.Width + 2;
+    loadingTexture.height = this.Height + 2;
     this.cameraRect = new Rect(0f, 0f, 1f, 1f);
     if (this.isNarrowScreen)
     {
-      child.height = this.Height + 2;
+      loadingTexture.height = this.Height + 2;
       // On narrow screens the texture keeps a 16:9 ratio, e.g. height 642 gives width 1141, wider
       // than the screen.
-      child.width = (int) ((double) child.height * 1.77777779102325);
+      loadingTexture.width = (int) ((double) loadingTexture.height * 1.77777779102325);
     }
     SingletonClass<UserData>.Singleton.CheckDataUpdate();
   }
@@ -69,10 +69,10 @@ public class CastleApplication : Match3Application
       case 1:
         // Reading each Singleton forces the manager to be created in this step; the locals are
         // unused.
-        CastleMissionManager singleton1 = CastleMissionManager.Singleton;
-        CollectionManager singleton2 = CollectionManager.Singleton;
-        CastleFlyEffectManager singleton3 = CastleFlyEffectManager.Singleton;
-        StoryManager singleton4 = StoryManager.Singleton;
+        CastleMissionManager missionManager = CastleMissionManager.Singleton;
+        CollectionManager collectionManager = CollectionManager.Singleton;
+        CastleFlyEffectManager flyEffectManager = CastleFlyEffectManager.Singleton;
+        StoryManager storyManager = StoryManager.Singleton;
         // Created only for its constructor side effects.
         NotificationManager notificationManager = new NotificationManager();
         CapsConfig.Instance.LoadHardScores();
@@ -95,8 +95,7 @@ public class CastleApplication : Match3Application
         FtueManager ftueManager = new FtueManager();
         break;
       case 6:
-        HudManager singleton5 = HudManager.Singleton;
-        singleton5.RefreshMenu();
+        HudManager.Singleton.RefreshMenu();
         AdjustInit.Init();
         SingletonClass<AdjustManager>.Singleton.TimeStart("time");
         SingletonClass<AdjustManager>.Singleton.OnLogin();
@@ -107,16 +106,16 @@ public class CastleApplication : Match3Application
     }
   }
 
-  protected override State DoCreateState(int statEnum)
+  protected override State DoCreateState(int stateEnum)
   {
-    switch ((StateEnum) statEnum)
+    switch ((StateEnum) stateEnum)
     {
       case StateEnum.Login:
-        return (State) new LoginStateImpl();
+        return new LoginStateImpl();
       case StateEnum.Game:
-        return (State) new GameStateImpl();
+        return new GameStateImpl();
       default:
-        return (State) null;
+        return null;
     }
   }
 
@@ -154,15 +153,15 @@ public class CastleApplication : Match3Application
 
   public override void EnterLoading()
   {
-    GameObject gameObject1 = GameObject.Find("NGUIRootUI/CenterAnchor");
-    GameObject original = Resources.Load("StartObjects/ColorMaskSprite") as GameObject;
-    GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(original);
-    gameObject2.transform.parent = gameObject1.transform;
-    gameObject2.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-    gameObject2.transform.localScale = new Vector3(1f, 1f, 1f);
-    gameObject2.name = "ColorMaskSprite";
-    CameraEffectManager.Singleton.SetColorMask(gameObject2.GetComponent<UISprite>());
-    gameObject2.gameObject.SetActive(false);
+    GameObject centerAnchor = GameObject.Find("NGUIRootUI/CenterAnchor");
+    GameObject colorMaskPrefab = Resources.Load("StartObjects/ColorMaskSprite") as GameObject;
+    GameObject colorMask = UnityEngine.Object.Instantiate<GameObject>(colorMaskPrefab);
+    colorMask.transform.parent = centerAnchor.transform;
+    colorMask.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+    colorMask.transform.localScale = new Vector3(1f, 1f, 1f);
+    colorMask.name = "ColorMaskSprite";
+    CameraEffectManager.Singleton.SetColorMask(colorMask.GetComponent<UISprite>());
+    colorMask.gameObject.SetActive(false);
   }
 
   public override void OnApplicationQuit()
@@ -221,7 +220,7 @@ public class CastleApplication : Match3Application
   protected override void InitAdsAdapter()
   {
     // The live adapter; TestAdsAdapter is not used here.
-    GlobalVars.Ads = (IAdsAdapter) new AndroidAdapter();
+    GlobalVars.Ads = new AndroidAdapter();
   }
 
   private class LoadRequest
