@@ -17,22 +17,22 @@ public class CastleCameraEffectManager : SingletonClass<CastleCameraEffectManage
 			m_shockWavesComponent.effect = GlobalVars.cameraGame.AddComponent<CameraFilterPack_Castle_ShockWave> ();
 		}
 		effect = m_shockWavesComponent;
-		CameraFilterPack_Castle_ShockWave Component = effect.effect as CameraFilterPack_Castle_ShockWave;
-		Component.enabled = true;
-		Component.PosX = xPos / (float)BaseApplication.BaseSingleton.Width;
+		CameraFilterPack_Castle_ShockWave shockWave = effect.effect as CameraFilterPack_Castle_ShockWave;
+		shockWave.enabled = true;
+		shockWave.PosX = xPos / (float)BaseApplication.BaseSingleton.Width;
 		if(Application.platform == RuntimePlatform.Android)
 		{
 			// Both axes are divided by Width, and Android flips Y. For example, yPos = Height/2
 			// gives 0.5.
-			Component.PosY = (-(yPos - BaseApplication.BaseSingleton.Height / 2)) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
+			shockWave.PosY = (-(yPos - BaseApplication.BaseSingleton.Height / 2)) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
 		}
 		else{
-			Component.PosY = (yPos - BaseApplication.BaseSingleton.Height / 2) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
+			shockWave.PosY = (yPos - BaseApplication.BaseSingleton.Height / 2) / (float)BaseApplication.BaseSingleton.Width + 0.5f;
 		}
-		Component.TimeX = 0;
-		Component.Speed = CustomConfig.BombEffectParam[stage][0];
-		Component.param1 = CustomConfig.BombEffectParam[stage][1];
-		Component.param2 = CustomConfig.BombEffectParam[stage][2];
+		shockWave.TimeX = 0;
+		shockWave.Speed = CustomConfig.BombEffectParam[stage][0];
+		shockWave.param1 = CustomConfig.BombEffectParam[stage][1];
+		shockWave.param2 = CustomConfig.BombEffectParam[stage][2];
 		effect.startTime = Timer.GetSysTimeSinceStartUp ();
 		// A startTime of 0.1 or less means inactive in Update, so an early start is pushed to 0.2.
 		if (effect.startTime < 0.1f) {
@@ -43,14 +43,14 @@ public class CastleCameraEffectManager : SingletonClass<CastleCameraEffectManage
 	public void Update()
 	{
 		if (m_shockWavesComponent != null) {
-			CustomCameraEffect obj = m_shockWavesComponent;
-			if (obj.startTime > 0.1f) {
-				float timeGone = Timer.GetSysTimeSinceStartUp () - obj.startTime;
+			CustomCameraEffect effect = m_shockWavesComponent;
+			if (effect.startTime > 0.1f) {
+				float timeGone = Timer.GetSysTimeSinceStartUp () - effect.startTime;
 				if (timeGone > ShockWaveTime) {
 					// Resetting startTime to 0 marks the effect inactive until the next
 					// AddShockWavesEffect.
-					obj.startTime = 0;
-					obj.effect.enabled = false;
+					effect.startTime = 0;
+					effect.effect.enabled = false;
 				}
 			}
 		}
