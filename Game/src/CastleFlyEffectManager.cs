@@ -162,11 +162,11 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
         }
 
         for (int i = m_particleListNoBuffer.Count - 1; i >= 0; i--) {
-            DelayParticle par = m_particleListNoBuffer[i];
+            DelayParticle delayPar = m_particleListNoBuffer[i];
             // Unpooled particles are destroyed once they stop on their own. A looping system that
             // never stops stays in this list.
-            if (par.par.isStopped) {
-                UnityEngine.Object.Destroy(par.par.gameObject);
+            if (delayPar.par.isStopped) {
+                UnityEngine.Object.Destroy(delayPar.par.gameObject);
                 m_particleListNoBuffer.RemoveAt(i);
             }
         }
@@ -223,7 +223,7 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
     }
 
     public ParticleSystem AddPartileNoBuffer(string name, int x, int y, Transform trans) {
-        GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("Effects/" + name) as GameObject) as GameObject;
+        GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("Effects/" + name) as GameObject);
         ParticleSystem par = obj.GetComponent<ParticleSystem>();
         if (par == null) {
             return null;
@@ -296,20 +296,20 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
             m_freeParticleMap.Add(name, new List<ParticleSystem>());
         }
         List<ParticleSystem> list = m_freeParticleMap[name];
-        int num = 0;
+        int addCount = 0;
         // This only tops the pool up to count, so calling it repeatedly with the same count adds
         // nothing.
         if (list.Count < count) {
-            num = count - list.Count;
+            addCount = count - list.Count;
         }
-        if (num == 0) {
+        if (addCount == 0) {
             return;
         }
         GameObject obj = null;
         ParticleSystem par = null;
-        UnityEngine.Object o = Resources.Load("Effects/" + name);
-        for (int i = 0; i < num; ++i) {
-            obj = UnityEngine.Object.Instantiate(o) as GameObject;
+        UnityEngine.Object prefab = Resources.Load("Effects/" + name);
+        for (int i = 0; i < addCount; ++i) {
+            obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
             obj.transform.parent = trans;
             if (resetScale) {
                 obj.transform.localScale = Vector3.one;
@@ -403,13 +403,13 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
             newObj.transform.parent = m_overlayWindow;
             list.RemoveAt(0);
         } else {
-            UnityEngine.Object o = Resources.Load("Effects/" + name);
+            UnityEngine.Object prefab = Resources.Load("Effects/" + name);
             Debug.Log("Load Effect " + name + " In Runtime, will case lag!!!!!");
-            if(o == null) {
+            if(prefab == null) {
                 Debug.LogError("缺少效果:" + name);
                 return null;
             }
-            newObj = UnityEngine.Object.Instantiate(o) as GameObject;
+            newObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
             newObj.transform.parent = m_overlayWindow;
             par = newObj.GetComponent<ParticleSystem>();
             ParticleSystem[] childs = newObj.GetComponentsInChildren<ParticleSystem>();
@@ -433,27 +433,27 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
         // When the pool already holds num or more entries, addNums is zero or negative and nothing
         // is added.
         int addNums = num - list.Count;
-        GameObject obj = null;
+        GameObject firstInstance = null;
         for (int i = 0; i < addNums; ++i) {
-            GameObject tmp = null;
+            GameObject instance = null;
             if (i == 0) {
-                obj =  Util.LoadPrefabAtParent("Effects/" + name, parent);
-                obj.SetActive(false);
-                tmp = obj;
+                firstInstance =  Util.LoadPrefabAtParent("Effects/" + name, parent);
+                firstInstance.SetActive(false);
+                instance = firstInstance;
             } else {
                 // Only the first instance is loaded from Resources. The rest are cloned from it,
                 // which avoids repeated loads, and get a numeric suffix on their names.
-                tmp = UnityEngine.Object.Instantiate(obj) as GameObject;
-                tmp.name = obj.name + i;
-                tmp.transform.parent = obj.transform.parent;
-                tmp.transform.localPosition = UnityEngine.Vector3.zero;
-                tmp.transform.localScale = Vector3.one;
+                instance = UnityEngine.Object.Instantiate(firstInstance);
+                instance.name = firstInstance.name + i;
+                instance.transform.parent = firstInstance.transform.parent;
+                instance.transform.localPosition = UnityEngine.Vector3.zero;
+                instance.transform.localScale = Vector3.one;
             }
 
-            tmp.SetActive(false);
+            instance.SetActive(false);
             NewEffect newEffect = new NewEffect();
             newEffect.name = name;
-            newEffect.obj = tmp;
+            newEffect.obj = instance;
             list.Add(newEffect);
         }
     }
@@ -465,25 +465,25 @@ public class CastleFlyEffectManager : SingletonClass<CastleFlyEffectManager> {
         }
         List<NewEffect> list = m_freeNewEffects[name];
         // Effects in m_newEffectList never return to the pool. RemoveAll destroys them.
-        NewEffect re = list[0];
+        NewEffect effect = list[0];
         list.RemoveAt(0);
 
-        re.obj.SetActive(true);
-        re.obj.transform.localPosition = new Vector3(x, y);
-        m_newEffectList.Add(re);
-        return re;
+        effect.obj.SetActive(true);
+        effect.obj.transform.localPosition = new Vector3(x, y);
+        m_newEffectList.Add(effect);
+        return effect;
     }
 
-    private void SetEmission(ParticleSystem ps, bool b) {
+    private void SetEmission(ParticleSystem ps, bool enabled) {
         if (ps == null) return;
         ParticleSystem.EmissionModule module = ps.emission;
-        module.enabled = b;
+        module.enabled = enabled;
         // Only direct children that have a ParticleSystem are visited. A child without one stops
         // the recursion along that branch, because GetComponent returns null and SetEmission exits
         // early.
         for (int i = 0; i < ps.transform.childCount; ++i) {
             ParticleSystem childPar = ps.transform.GetChild(i).GetComponent<ParticleSystem>();
-            SetEmission(childPar, b);
+            SetEmission(childPar, enabled);
         }
     }
 
