@@ -130,8 +130,8 @@ public class GameEffect
 				{
 					// The egg enum values must be consecutive from Nest1, so the difference
 					// is an index from 0 to 5 into isEgg.
-					int blockType = powerDown - PowerDownEnum.Nest1;
-					isEgg[blockType] = true;
+					int eggIndex = powerDown - PowerDownEnum.Nest1;
+					isEgg[eggIndex] = true;
 				}
 			}
 		}
@@ -174,18 +174,18 @@ public class GameEffect
 		{
 			// The weight list can repeat a colour, and the set keeps each one only once; a HashSet
 			// gives no order guarantee, which is fine here because the order only affects loading.
-			HashSet<TBlockColor> temp = new HashSet<TBlockColor>();
+			HashSet<TBlockColor> uniqueColors = new HashSet<TBlockColor>();
 			for(int i = 0; i < weightValues.Count; i++)
 			{
-				if(!temp.Contains(weightValues[i]))
+				if(!uniqueColors.Contains(weightValues[i]))
 				{
-					temp.Add(weightValues[i]);
+					uniqueColors.Add(weightValues[i]);
 				}
 			}
 			
-			foreach(var i in temp)
+			foreach(var color in uniqueColors)
 			{
-				colors.Add((int)i);
+				colors.Add((int)color);
 			}
 		}
 		return colors;
@@ -242,16 +242,16 @@ public class GameEffect
 		var effect_name = "PetEnergy" + color.ToString().ToLower();
 
 		// The screen Y is negated to place the particle in the effects pool's space.
-		ParticleSystem par1 = FlyEffectManager.Singleton.AddPartile(effect_name + "absorb", string.Empty, (int)fromPos.x, -(int)fromPos.y, m_effectsPool, 0f, 0);
-		Timer.AddDelayFunc(1f, () => { par1.Stop(); });
+		ParticleSystem absorbParticle = FlyEffectManager.Singleton.AddPartile(effect_name + "absorb", string.Empty, (int)fromPos.x, -(int)fromPos.y, m_effectsPool, 0f, 0);
+		Timer.AddDelayFunc(1f, () => { absorbParticle.Stop(); });
 
 
 		FlyEffectManager.Singleton.AddFlyPartile(effect_name, fromPos, toPos, 1f, m_effectsPool, ()=>
 		                                                                       {
 			// The callback runs when the fly effect arrives, before the shrink particle starts.
 			callback();
-			ParticleSystem par2 = FlyEffectManager.Singleton.AddPartile(effect_name + "shrink", string.Empty, (int)toPos.x, -(int)toPos.y, m_effectsPool, 0f, 0);
-			Timer.AddDelayFunc(1f, () => { par2.Stop(); });
+			ParticleSystem shrinkParticle = FlyEffectManager.Singleton.AddPartile(effect_name + "shrink", string.Empty, (int)toPos.x, -(int)toPos.y, m_effectsPool, 0f, 0);
+			Timer.AddDelayFunc(1f, () => { shrinkParticle.Stop(); });
 		});
 	}
 
@@ -317,11 +317,10 @@ public class GameEffect
 				                                    m_effectsPool, 0f, 0, Vector3.one);
 			}
         }
-        // Bomb ids are assumed to start at 13, so Bomb1 gives 13 - 13 + 1 = 1 and loads the Bomb1
-        // particle.
+        // Bomb1 to Bomb4 give 1 to 4 and load the Bomb1 to Bomb4 particles.
         if (block.color >= TBlockColor.Bomb1 && block.color <= TBlockColor.Bomb4)
         {
-			int color =  (int)block.color - 13 + 1;
+			int color =  (int)block.color - (int)TBlockColor.Bomb1 + 1;
             FlyEffectManager.Singleton.AddPartile("Bomb" + color, string.Empty, m_blockArea.GetXPos(i), m_blockArea.GetYPos(i, j),
                                        m_effectsPool, 0, 0);
         }
@@ -358,8 +357,8 @@ public class GameEffect
 		var blockSize = block.GetSize();
 		// Scales the flying piece to the target block, taking 110 as the reference block width: a
 		// block 55 wide at scale 1 gives 0.5.
-		var scaleNum = blockSize.x / 110f * block.transform.localScale.x;
-		Vector3 plusScale = new Vector3(scaleNum, scaleNum, 1);
+		var scale = blockSize.x / 110f * block.transform.localScale.x;
+		Vector3 plusScale = new Vector3(scale, scale, 1);
 
                  
         var attractor = CastleFlyEffectManager.Singleton.GetEnergyFullAttractor();
