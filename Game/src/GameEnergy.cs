@@ -168,7 +168,6 @@ public class GameEnergy {
             var failPluses = m_failPlus[GlobalVars.CurStageNum];
             if (m_failTime >= failPluses[0].failTime)
             {
-                int failPlus;
                 int i = 0;
                 // Finds the last tier whose failTime has been reached; for example, with tiers at 3
                 // and 5 and 4 failures, the tier at 3 is chosen.
@@ -177,8 +176,7 @@ public class GameEnergy {
                 {
                     i = failPluses.Length - 1;
                 }
-                failPlus = failPluses[i].plus;
-                m_multiBombEnergyPlus += failPlus;
+                m_multiBombEnergyPlus += failPluses[i].plus;
             }
         }
         
@@ -232,27 +230,27 @@ public class GameEnergy {
         bool reAddEnergy = false;
 		if (m_curEnergy >= 100)
 		{
-            Position again;
+            Position target;
             if (GlobalVars.CurStageNum == 4 && !m_level4FirstEnergyFull)
             {
                 m_level4FirstEnergyFull = true;
 
                 // The first full meter on stage 4 always places the piece at a fixed cell.
-                again = new Position(5, 8);
+                target = new Position(5, 8);
             }
             else
             {
-                again = GameLogic.Singleton.GetEnergyFullPosition();
+                target = GameLogic.Singleton.GetEnergyFullPosition();
             }
 
             // 100 energy is spent per piece placed; leftover energy carries over, and the callback
             // repeats the check so several pieces can follow one another. With no cell for the
             // piece the meter stays full.
-		    if (again.IsAvailable())
+		    if (target.IsAvailable())
 		    {
                 m_curEnergy -= 100;
                 reAddEnergy = true;
-			    GameEffect.Instance.EnergyFullEffect(again.x, again.y,
+			    GameEffect.Instance.EnergyFullEffect(target.x, target.y,
 			                         m_gameHead, () => { 
 				    if (!CheckEnergy())
                     {
