@@ -55,7 +55,7 @@ public class GameFlyEffect
     /// </summary>
     public void PlayFishOrGiftEffect(UISprite orginSprite, Vector3 posfrom, Transform destTrans, Camera camera, System.Action flyEndCallback = null, System.Action beforeFlyCallback = null)
     {
-        GameObject obj = GameObject.Instantiate(m_fishObj) as GameObject;
+        GameObject obj = GameObject.Instantiate(m_fishObj);
         FishEffect flyEffect = obj.GetComponent<FishEffect>();
 
         
