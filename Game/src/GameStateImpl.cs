@@ -87,17 +87,17 @@ public class GameStateImpl : GameState {
         }
         pWindow.SetShowWindowCallback(() => {
             if (FtueManager.Instance != null && FtueManager.Instance.HasFtue()) {
-                List<FtueItem> l = FtueManager.Instance.CurrentFtue.GetWindowFtue(pWindow.prefabName, FtueType.MsgBox_Open);
-                if (l.Count > 0) {
+                List<FtueItem> hints = FtueManager.Instance.CurrentFtue.GetWindowFtue(pWindow.prefabName, FtueType.MsgBox_Open);
+                if (hints.Count > 0) {
                     FtueManager.Instance.ChangeUIParent(true);
-                    UIFTUENew uifl = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
-                    uifl.LoadFtueData(l);
-                    uifl.SetShowWindowCallback(() => {
+                    UIFTUENew ftueWindow = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
+                    ftueWindow.LoadFtueData(hints);
+                    ftueWindow.SetShowWindowCallback(() => {
                         // ftuemask is null when HasPopWindowFtue was false, and this line would
                         // then throw.
                         ftuemask.HideWindow(true);
                     });
-                    uifl.ShowFTUE(null);
+                    ftueWindow.ShowFTUE(null);
                 }
             }
         });
@@ -125,15 +125,15 @@ public class GameStateImpl : GameState {
 
             // Captured because m_popUpWindow may be cleared or replaced before the hide callback
             // fires.
-            UIWindow tmpwindow = m_popUpWindow;
+            UIWindow closingWindow = m_popUpWindow;
             m_popUpWindow.SetHideWindowCallback(() => {
                 if (FtueManager.Instance != null && FtueManager.Instance.HasFtue()) {
-                    List<FtueItem> l = FtueManager.Instance.CurrentFtue.GetWindowFtue(tmpwindow.prefabName, FtueType.MsgBox_Close);
-                    if (l.Count > 0) {
+                    List<FtueItem> hints = FtueManager.Instance.CurrentFtue.GetWindowFtue(closingWindow.prefabName, FtueType.MsgBox_Close);
+                    if (hints.Count > 0) {
                         FtueManager.Instance.ChangeUIParent(false);
-                        UIFTUENew uifl = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
-                        uifl.LoadFtueData(l);
-                        uifl.ShowFTUE(null);
+                        UIFTUENew ftueWindow = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
+                        ftueWindow.LoadFtueData(hints);
+                        ftueWindow.ShowFTUE(null);
 
 
                     }
@@ -241,7 +241,7 @@ public class GameStateImpl : GameState {
         CastleFlyEffectManager.Singleton.RemoveAll();
         // The state change is deferred to the next frame, while the Map scene loads additively,
         // keeping the current scene.
-        BaseApplication.BaseSingleton.ChangeStateNextFrame(0);
+        BaseApplication.BaseSingleton.ChangeStateNextFrame((int)StateEnum.Login);
         HudManager.Instance.ShowMapItems();
         SceneManager.LoadScene("Map", LoadSceneMode.Additive);
     }
