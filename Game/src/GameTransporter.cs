@@ -187,33 +187,32 @@ public class GameTransporter
                 }
             }
 
-            foreach (var bb in data.TransporterFromMap)
+            foreach (var kv in data.TransporterFromMap)
             {
-                if(bb.Value.flag > 1)
+                if(kv.Value.flag > 1)
                 {
-                    Position begin = bb.Value.from;
-                    Position end = bb.Value.to;
+                    Position begin = kv.Value.from;
+                    Position end = kv.Value.to;
 
                     Portal portalRecord;
-                    // The record whose target is this belt cell gives the cell that feeds it, kept
-                    // here as corner. A cell with no such record is skipped; later belt cells still
-                    // get their visuals.
+                    // The record whose target is this belt cell gives the cell that feeds it. A cell
+                    // with no such record is skipped; later belt cells still get their visuals.
                     if (data.TransporterToMap.TryGetValue(begin.ToInt(), out portalRecord) == false)
                     {
                         continue;
                     }
 
-                    Position corner = portalRecord.from;
+                    Position previous = portalRecord.from;
                     // A cell whose feeding cell and next cell differ in both row and column gets
                     // the corner piece; every other cell gets the straight piece. Example: begin
                     // (4,4), fed from (4,5) and leading to (5,4), is a turn.
-                    if(corner.x != end.x && corner.y != end.y)
+                    if(previous.x != end.x && previous.y != end.y)
                     {
-                        GeneratePortalCorner(begin, corner, end);
+                        GeneratePortalCorner(begin, previous, end);
                     }
                     else
                     {
-                        GeneratePortalLine(begin, corner, end);
+                        GeneratePortalLine(begin, previous, end);
                     }
 
                     GridSprites gridSprite = m_gridBackImage[begin.x, begin.y];
@@ -221,9 +220,8 @@ public class GameTransporter
                     gridSprite.layerTranspoterGrid.transform.parent = m_transporterGrid.transform.parent;
                     gridSprite.layerTranspoterGrid.transform.localScale = new Vector3(m_blockArea.BlockScaleX, m_blockArea.BlockScaleY);
                     gridSprite.layerTranspoterGrid.transform.localPosition = new Vector3(m_blockArea.GetXPos(begin.x), -m_blockArea.GetYPos(begin.x, begin.y), 0);
-                    // Depth 3 places this background above the belt animation pieces, which use
-                    // depth 2.
-                    gridSprite.layerTranspoterGrid.depth = 3;
+                    // This background is drawn above the belt animation pieces.
+                    gridSprite.layerTranspoterGrid.depth = GameBGDepth.TranporterGrid;
 
                     PowerDownEnum powerDown = data.GetPowerDown(begin.x, begin.y);
                     if (powerDown == PowerDownEnum.Empty)
@@ -236,40 +234,40 @@ public class GameTransporter
                     }
 
                     // 传送带箭头
-                    if (IsNearByBottom(begin, end) && IsNearBy(begin, corner) == false)
+                    if (IsNearByBottom(begin, end) && IsNearBy(begin, previous) == false)
                     {
                         GeneratePortalSideTop(begin, true);
                     }
-                    if (IsNearByBottom(begin, corner) && IsNearBy(begin, end) == false)
+                    if (IsNearByBottom(begin, previous) && IsNearBy(begin, end) == false)
                     {
                         GeneratePortalSideTop(begin, false);
                     }
 
-                    if (IsNearByTop(begin, end) && IsNearBy(begin, corner) == false)
+                    if (IsNearByTop(begin, end) && IsNearBy(begin, previous) == false)
                     {
                         GeneratePortalSideBottom(begin, true);
                     }
-                    if (IsNearByTop(begin, corner) && IsNearBy(begin, end) == false)
+                    if (IsNearByTop(begin, previous) && IsNearBy(begin, end) == false)
                     {
                         GeneratePortalSideBottom(begin, false);
                     }
 
                     // Unlike the top and bottom caps, the flag here is false for the cap where the
                     // belt starts and true for the cap where it leaves.
-                    if (IsNearByRight(begin, end) && IsNearBy(begin, corner) == false)
+                    if (IsNearByRight(begin, end) && IsNearBy(begin, previous) == false)
                     {
                         GeneratePortalSideLeft(begin, false);
                     }
-                    if (IsNearByRight(begin, corner) && IsNearBy(begin, end) == false)
+                    if (IsNearByRight(begin, previous) && IsNearBy(begin, end) == false)
                     {
                         GeneratePortalSideLeft(begin, true);
                     }
 
-                    if (IsNearByLeft(begin, end) && IsNearBy(begin, corner) == false)
+                    if (IsNearByLeft(begin, end) && IsNearBy(begin, previous) == false)
                     {
                         GeneratePortalSideRight(begin, false);
                     }
-                    if (IsNearByLeft(begin, corner) && IsNearBy(begin, end) == false)
+                    if (IsNearByLeft(begin, previous) && IsNearBy(begin, end) == false)
                     {
                         GeneratePortalSideRight(begin, true);
                     }
@@ -474,7 +472,7 @@ public class GameTransporter
         layerTranspoter.transform.parent = m_TransPorterAni2.transform.parent; ;
         layerTranspoter.transform.localScale = m_TransPorterAni2.transform.localScale;
         layerTranspoter.transform.localPosition = new Vector3(m_blockArea.GetXPos(currPos.x), -m_blockArea.GetYPos(currPos.x, currPos.y), 0);
-        layerTranspoter.depth = 2;
+        layerTranspoter.depth = GameBGDepth.Tranporter;
         FramedSprite framedSprite = layerTranspoter.GetComponent<FramedSprite>();
         gridSprite.transpoterFramedSprite = framedSprite;
         framedSprite.prefix = "Transportation2_";
@@ -577,7 +575,7 @@ public class GameTransporter
         gridSprite.layerTranspoter.transform.parent = m_TransPorterAni1.transform.parent; ;
         gridSprite.layerTranspoter.transform.localScale = m_TransPorterAni1.transform.localScale;
         gridSprite.layerTranspoter.transform.localPosition = new Vector3(m_blockArea.GetXPos(currPos.x), -m_blockArea.GetYPos(currPos.x, currPos.y), 0);
-        gridSprite.layerTranspoter.depth = 2;
+        gridSprite.layerTranspoter.depth = GameBGDepth.Tranporter;
         FramedSprite framedSprite = gridSprite.layerTranspoter.GetComponent<FramedSprite>();
         gridSprite.transpoterFramedSprite = framedSprite;
         m_transporterFramed.Add(framedSprite);
