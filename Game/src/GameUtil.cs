@@ -178,7 +178,7 @@ public class GameUtil
 
         int x = pos.x;
         int y = pos.y;
-        Position t1 = new Position();
+        Position next = new Position();
         switch (direction)
         {
             case TDirection.EDir_Up:
@@ -210,15 +210,14 @@ public class GameUtil
                 y++;
                 break;
         }
-        t1.x = x;
-        t1.y = y;
+        next.x = x;
+        next.y = y;
         // Recurses once per remaining step, so the recursion depth equals step.
         if (step - 1 > 0)
         {
-            Position t2 = GoTo(t1, direction, step - 1);
-            return t2;
+            return GoTo(next, direction, step - 1);
         }
-        return t1;
+        return next;
     }
 
     /// <summary>
@@ -544,29 +543,29 @@ public class GameUtil
     {
         float dX = x - beginPos.x;
         float dY = y - beginPos.y;
-        TDirection denDir;
+        TDirection dir;
         if (Mathf.Abs(dX) > Mathf.Abs(dY))
         {
             if (dX > 0)
             {
-                denDir = TDirection.EDir_Right;
+                dir = TDirection.EDir_Right;
             }
             else
             {
-                denDir = TDirection.EDir_Left;
+                dir = TDirection.EDir_Left;
             }
         }
         else
         {
             if (dY > 0)
             {
-                denDir = TDirection.EDir_Down;
+                dir = TDirection.EDir_Down;
             }
             else
             {
-                denDir = TDirection.EDir_Up;
+                dir = TDirection.EDir_Up;
             }
         }
-        return denDir;
+        return dir;
     }
 }
