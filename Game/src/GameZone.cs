@@ -41,13 +41,13 @@ public class GameZone
 	{
 		BlockArea = blockArea;
 		
-		Transform ga = GameState.Instance.GameArea.transform;
+		Transform gameArea = GameState.Instance.GameArea.transform;
 		
-		Transform gp = ga.FindChild("GridPool");
+		Transform gridPool = gameArea.FindChild("GridPool");
 
-		mGridBgPanel = UI_Extensions.FindChild<UIPanel>(ga, "GridBgPanel");
-		angleImg = UI_Extensions.FindChild<UISprite>(gp, "GameZoneAngle");
-		angleImg = UI_Extensions.FindChild<UISprite>(gp, "AnglesAndGrid/GameZoneAngle");
+		mGridBgPanel = UI_Extensions.FindChild<UIPanel>(gameArea, "GridBgPanel");
+		angleImg = UI_Extensions.FindChild<UISprite>(gridPool, "GameZoneAngle");
+		angleImg = UI_Extensions.FindChild<UISprite>(gridPool, "AnglesAndGrid/GameZoneAngle");
 		angleImg.gameObject.SetActive(false);
 
 		// The same condition as PrepareBackground. When baking is possible, pieces go under the
@@ -64,11 +64,11 @@ public class GameZone
 
 		if (CastleApplication.Singleton.isIphoneX == true)
 		{
-			RenderTex tt = UI_Extensions.FindChild<RenderTex>(Match3Application.Singleton.ClipRoot.transform, "Camera");
-			tt.atlas.replacement.spriteMaterial.shader = Shader.Find("Unlit/Transparent Colored");
+			RenderTex renderTex = UI_Extensions.FindChild<RenderTex>(Match3Application.Singleton.ClipRoot.transform, "Camera");
+			renderTex.atlas.replacement.spriteMaterial.shader = Shader.Find("Unlit/Transparent Colored");
 		}
 
-		mZoneClipPanel = ga.FindChild("GameZoneClipPanel");
+		mZoneClipPanel = gameArea.FindChild("GameZoneClipPanel");
 		mZoneClipAnim = UI_Extensions.FindChild<TweenAlpha>(mZoneClipPanel, "ZoneClip");
 	}
 	
@@ -177,12 +177,12 @@ public class GameZone
 		
 		// Quadrant centre is a quarter block from the cell centre. With CurBlockWidth 80, m=0 sits
 		// at -20 and m=1 at +20 from GetXPosF(i).
-		float xx = BlockArea.GetXPosF(i) - BlockArea.CurBlockWidth / 4f + BlockArea.CurBlockWidth / 2f * m;
+		float centerX = BlockArea.GetXPosF(i) - BlockArea.CurBlockWidth / 4f + BlockArea.CurBlockWidth / 2f * m;
 		// Board rows grow downward while local Y grows upward, so the row position is negated. n=0
 		// is the upper quadrant, a quarter block above the cell centre.
-		float yy = -BlockArea.GetYPosF(i, j) + BlockArea.CurBlockHeight / 4f - BlockArea.CurBlockHeight / 2f * n;
+		float centerY = -BlockArea.GetYPosF(i, j) + BlockArea.CurBlockHeight / 4f - BlockArea.CurBlockHeight / 2f * n;
 		
-		newObj.transform.localPosition = new Vector3(xx, yy);
+		newObj.transform.localPosition = new Vector3(centerX, centerY);
 		
 		// The name holds cell and quadrant, so each piece can be identified in the hierarchy.
 		newObj.name = string.Format("ZoneGrid({0},{1},{2},{3})", i, j, m, n);
@@ -866,25 +866,25 @@ public class GameZone
 	/// Every call makes a new copy of the template. The caller owns it until InitSpriteObject
 	/// records it.
 	/// </summary>
-	private UISprite GetLineSprite(LineSpriteType rot)
+	private UISprite GetLineSprite(LineSpriteType type)
 	{
-		UISprite newBlock = UnityEngine.Object.Instantiate(angleImg);
-		switch (rot)
+		UISprite line = UnityEngine.Object.Instantiate(angleImg);
+		switch (type)
 		{
 		case LineSpriteType.TOP:
-			newBlock.spriteName = "ZoneLineTop";
+			line.spriteName = "ZoneLineTop";
 			break;
 		case LineSpriteType.LEFT:
-			newBlock.spriteName = "ZoneLineLeft";
+			line.spriteName = "ZoneLineLeft";
 			break;
 		case LineSpriteType.BOTTOM:
-			newBlock.spriteName = "ZoneLineBottom";
+			line.spriteName = "ZoneLineBottom";
 			break;
 		case LineSpriteType.RIGHT:
-			newBlock.spriteName = "ZoneLineRight";
+			line.spriteName = "ZoneLineRight";
 			break;
 		}
-		return newBlock;
+		return line;
 	}
 
 	/// <summary>
