@@ -106,11 +106,11 @@ public class GameTransporter
         m_hasAutoPortal = false;
     }
 
-    public void SetFramedLoop(bool b)
+    public void SetFramedLoop(bool loop)
     {
         for (int i = 0; i < m_transporterFramed.Count; ++i)
         {
-            m_transporterFramed[i].bLoop = b;
+            m_transporterFramed[i].bLoop = loop;
         }
     }
 
