@@ -120,15 +120,15 @@ public class RoleController3D : RoleController
         m_animator = m_roleTransform.GetChild(0).gameObject.GetComponent<Animator>();
         renderTargetParent = transform.FindChild("RenderTargetParent");
 
-        RoleBonesRef rbfs = m_roleTransform.gameObject.GetComponent<RoleBonesRef>();
-        if (rbfs != null)
+        RoleBonesRef bones = m_roleTransform.gameObject.GetComponent<RoleBonesRef>();
+        if (bones != null)
         {
-            for(int i = 0; i < rbfs.bonesRef.Length; i ++)
+            for(int i = 0; i < bones.bonesRef.Length; i ++)
             {
                 // Bone keys drop the first six characters of the bone name; two bones with the
                 // same remainder throw on Add.
-                string name = rbfs.bonesRef[i].name.Substring(6);
-                roleBonesRef.Add(name, rbfs.bonesRef[i].gameObject);
+                string boneKey = bones.bonesRef[i].name.Substring(6);
+                roleBonesRef.Add(boneKey, bones.bonesRef[i].gameObject);
             }
         }
     }
@@ -139,40 +139,40 @@ public class RoleController3D : RoleController
 
         // The 2D direction is mapped with x and y swapped onto world z and x, then offset from the
         // model so LookAt gets a point rather than a direction.
-        Vector3 v3Direct = new Vector3(lookDir.y, 0, lookDir.x);
-        v3Direct += m_roleTransform.position;
+        Vector3 lookTarget = new Vector3(lookDir.y, 0, lookDir.x);
+        lookTarget += m_roleTransform.position;
         if (m_rotation != null)
         {
             // The model is snapped to face the target only to read the end angle; it is put back
             // to the old angle before the tween plays.
             Vector3 oldAngle = m_roleTransform.localRotation.eulerAngles;
-            m_roleTransform.LookAt(v3Direct);
+            m_roleTransform.LookAt(lookTarget);
             Vector3 newAngle = m_roleTransform.localRotation.eulerAngles;
 
-            float f1 = oldAngle.y;
-            float f2 = newAngle.y;
-            while (f1 < 0) f1 += 360;
-            while (f2 < 0) f2 += 360;
-            while (f1 > 360) f1 -= 360;
-            while (f2 > 360) f2 -= 360;
+            float oldYaw = oldAngle.y;
+            float newYaw = newAngle.y;
+            while (oldYaw < 0) oldYaw += 360;
+            while (newYaw < 0) newYaw += 360;
+            while (oldYaw > 360) oldYaw -= 360;
+            while (newYaw > 360) newYaw -= 360;
             // Picks the shorter way round: 350 to 10 becomes 350 to 370, a 20 degree turn instead
             // of 340.
-            if (f2 - f1 > 0 && f2 - f1 > 180)
+            if (newYaw - oldYaw > 0 && newYaw - oldYaw > 180)
             {
-                f2 -= 360;
+                newYaw -= 360;
             }
-            if (f2 - f1 < 0 && f2 - f1 < -180)
+            if (newYaw - oldYaw < 0 && newYaw - oldYaw < -180)
             {
-                f2 += 360;
+                newYaw += 360;
             }
             if (Mathf.Abs(newAngle.y - oldAngle.y) > 180)
             {
-                // This result is overwritten just below by the f2 value.
+                // This result is overwritten just below by the newYaw value.
                 newAngle = new Vector3(0, newAngle.y - 360, 0);
             }
 
-            oldAngle = new Vector3(0, f1, 0);
-            newAngle = new Vector3(0, f2, 0);
+            oldAngle = new Vector3(0, oldYaw, 0);
+            newAngle = new Vector3(0, newYaw, 0);
 
             m_roleTransform.localRotation = Quaternion.Euler(oldAngle);
             // Turns at 45 degrees per 0.1 s, so a 90 degree turn lasts 0.2 s; a zero turn gives
@@ -201,7 +201,7 @@ public class RoleController3D : RoleController
         }
         else
         {
-            m_roleTransform.LookAt(v3Direct);
+            m_roleTransform.LookAt(lookTarget);
         }
     }
 
@@ -210,21 +210,21 @@ public class RoleController3D : RoleController
         // The bone key is the prefab name without its first six characters; an unknown key throws
         // here after the clone already exists.
         string attachName = prefab.name.Substring(6);
-        GameObject g = GameObject.Instantiate(prefab) as GameObject;
+        GameObject item = GameObject.Instantiate(prefab);
         if (attachName == "minigangqin")
         {
             // This item mounts on a different bone with its own fixed rotation.
-            g.transform.parent = roleBonesRef["mimaxiang"].transform;
-            g.transform.localPosition = Vector3.zero;
-            g.transform.localScale = Vector3.one;
-            g.transform.localRotation = Quaternion.Euler(0, -90, -90);
-            return g;
+            item.transform.parent = roleBonesRef["mimaxiang"].transform;
+            item.transform.localPosition = Vector3.zero;
+            item.transform.localScale = Vector3.one;
+            item.transform.localRotation = Quaternion.Euler(0, -90, -90);
+            return item;
         }
-        g.transform.parent = roleBonesRef[attachName].transform;
-        g.transform.localPosition = Vector3.zero;
-        g.transform.localScale = Vector3.one;
-        g.transform.localRotation = Quaternion.Euler(0, 0, 0);
-        return g;
+        item.transform.parent = roleBonesRef[attachName].transform;
+        item.transform.localPosition = Vector3.zero;
+        item.transform.localScale = Vector3.one;
+        item.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        return item;
     }
 
     public GameObject LoadEffect(GameObject prefab)
@@ -232,22 +232,22 @@ public class RoleController3D : RoleController
         // Effects drop seven leading characters; without a matching bone they sit on the model
         // root, rotated like the animated model.
         string attachName = prefab.name.Substring(7);
-        GameObject g = GameObject.Instantiate(prefab) as GameObject;
+        GameObject effect = GameObject.Instantiate(prefab);
         if (roleBonesRef.ContainsKey(attachName))
         {
-            g.transform.parent = roleBonesRef[attachName].transform;
-            g.transform.localPosition = Vector3.zero;
-            g.transform.localScale = Vector3.one;
-            g.transform.localRotation = Quaternion.Euler(0, 0, 0);
+            effect.transform.parent = roleBonesRef[attachName].transform;
+            effect.transform.localPosition = Vector3.zero;
+            effect.transform.localScale = Vector3.one;
+            effect.transform.localRotation = Quaternion.Euler(0, 0, 0);
         }
         else
         {
-            g.transform.parent = m_roleTransform;
-            g.transform.localPosition = Vector3.zero;
-            g.transform.localScale = Vector3.one;
-            g.transform.localRotation = m_animator.transform.localRotation;
+            effect.transform.parent = m_roleTransform;
+            effect.transform.localPosition = Vector3.zero;
+            effect.transform.localScale = Vector3.one;
+            effect.transform.localRotation = m_animator.transform.localRotation;
         }
-        return g;
+        return effect;
     }
 
     public void DestroyAllItems()
@@ -258,12 +258,12 @@ public class RoleController3D : RoleController
             {
                 for (int i = 0; i < root.transform.childCount; i++)
                 {
-                    GameObject t = root.transform.GetChild(i).gameObject;
+                    GameObject child = root.transform.GetChild(i).gameObject;
                     // Children named "Point_" are mount points on the bones, not loaded items, so
                     // they are kept.
-                    if (!t.name.StartsWith("Point_"))
+                    if (!child.name.StartsWith("Point_"))
                     {
-                        GameObject.Destroy(t);
+                        GameObject.Destroy(child);
                     }
                 }
             }
