@@ -78,19 +78,19 @@ public class RoleMover : MonoBehaviour
         if (isRouting)
         {
             // Positions are truncated to whole tiles before routing.
-            Position p1 = new Position((int)lr.pos.x, (int)lr.pos.y);
-            Position p2 = new Position((int)target.x, (int)target.y);
-            MapRouting r = new MapRouting();
-            List<Position> p = r.Routing(MapGlobal.MainMap, GetRouting(), p1, p2);
+            Position start = new Position((int)lr.pos.x, (int)lr.pos.y);
+            Position end = new Position((int)target.x, (int)target.y);
+            MapRouting router = new MapRouting();
+            List<Position> path = router.Routing(MapGlobal.MainMap, GetRouting(), start, end);
 
-            SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, string.Format("role routing({0},{1}),({2},{3}) count = {4}", p1.x, p1.y, p2.x, p2.y, p.Count));
+            SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, string.Format("role routing({0},{1}),({2},{3}) count = {4}", start.x, start.y, end.x, end.y, path.Count));
 
             routing = new List<Position>();
-            for(int i = 0; i < p.Count; i ++)
+            for(int i = 0; i < path.Count; i ++)
             {
                 // The path comes back in grid indices and is moved to centre-relative coordinates,
                 // the same ones lr.pos uses.
-                routing.Add(new Position(p[i].x - MapGlobal.MainMap.centerX, p[i].y - MapGlobal.MainMap.centerY));
+                routing.Add(new Position(path[i].x - MapGlobal.MainMap.centerX, path[i].y - MapGlobal.MainMap.centerY));
             }
             // An empty path ends at once: the callback fires and the role does not move.
             if (routing.Count == 0)
@@ -125,10 +125,10 @@ public class RoleMover : MonoBehaviour
         signalStartMove = false;
         m_isMoving = true;
         m_moveTime = 0;
-        Vector2 minus = directTarget - lr.pos;
-        m_movingSpeed = minus.normalized * SPEED;
-        m_moveTotalTime = minus.magnitude / SPEED;
-        lr.LookAt(minus);
+        Vector2 offset = directTarget - lr.pos;
+        m_movingSpeed = offset.normalized * SPEED;
+        m_moveTotalTime = offset.magnitude / SPEED;
+        lr.LookAt(offset);
     }
 
     public bool IsMoving()
