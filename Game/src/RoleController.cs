@@ -137,11 +137,10 @@ public class RoleController : MonoBehaviour
     protected PlayMakerFSM LoadFsm(string path)
     {
         GameObject fsmPrefab = Resources.Load<GameObject>(path);
-        GameObject fsm = UnityEngine.Object.Instantiate(fsmPrefab) as GameObject;
+        GameObject fsm = UnityEngine.Object.Instantiate(fsmPrefab);
         fsm.name = fsmPrefab.name;
         fsm.transform.parent = transform;
-        PlayMakerFSM fsmCom = fsm.GetComponent<PlayMakerFSM>();
-        return fsmCom;
+        return fsm.GetComponent<PlayMakerFSM>();
     }
 
 
