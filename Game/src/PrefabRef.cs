@@ -21,8 +21,7 @@ public class PrefabRef : MonoBehaviour
     public GameObject LoadAtRoot()
     {
         GameObject prefab = Resources.Load<GameObject>(prefabPath);
-        GameObject bFx = UnityEngine.Object.Instantiate(prefab) as GameObject;
-        return bFx;
+        return UnityEngine.Object.Instantiate(prefab);
     }
 
     /// <summary>
@@ -30,9 +29,9 @@ public class PrefabRef : MonoBehaviour
     /// </summary>
     public GameObject LoadAtRenderTarget()
     {
-        GameObject prefab = LoadAtRoot();
-        prefab.transform.parent = MapGlobal.renderTargetParent;
-        return prefab;
+        GameObject obj = LoadAtRoot();
+        obj.transform.parent = MapGlobal.renderTargetParent;
+        return obj;
     }
 
 	public virtual string GetPrefabRefEditName()
