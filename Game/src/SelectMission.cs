@@ -28,12 +28,12 @@ public class SelectMission : SingletonClass<SelectMission> {
     public SelectMission() {
         if(DB.HasKey("SelectMission")) {
             // Each row is "missionId,answer,answer..."; the first value is the key.
-            int[][] array=Util.StringToIntArray2(DB.GetString("SelectMission"));
-            for(int i=0;i<array.Length;i++) {
-                int key=array[i][0];
+            int[][] rows=Util.StringToIntArray2(DB.GetString("SelectMission"));
+            for(int i=0;i<rows.Length;i++) {
+                int key=rows[i][0];
                 HashSet<int> set=new HashSet<int>();
-                for(int j=1;j<array[i].Length;j++) {
-                    set.Add(array[i][j]);
+                for(int j=1;j<rows[i].Length;j++) {
+                    set.Add(rows[i][j]);
                 }
                 m_selected.Add(key,set);
             }
@@ -78,7 +78,7 @@ public class SelectMission : SingletonClass<SelectMission> {
             return m_datas[id];
         }
 
-        Data d=new Data();
+        Data data=new Data();
         // The file name uses the current chapter, e.g. id 305 in chapter 2 loads "QA2-3-5". The
         // cache is keyed by id alone, so a later chapter with the same id gets the earlier entry.
         string filename=string.Format("QA{0}-{1}-{2}",CastleMissionManager.Singleton.CurrentChapter,id/100,id%100);
@@ -89,40 +89,40 @@ public class SelectMission : SingletonClass<SelectMission> {
             while(line!=null) {
                 // Splits only at the first '=' so values may contain '='. A blank line or one
                 // without '=' holds no value and is skipped.
-                string[] arr=line.Split(new string[] { "=" },2,StringSplitOptions.RemoveEmptyEntries);
-                if(arr.Length<2) {
+                string[] parts=line.Split(new string[] { "=" },2,StringSplitOptions.RemoveEmptyEntries);
+                if(parts.Length<2) {
                     line=reader.ReadLine();
                     continue;
                 }
-                string key=arr[0].Trim();
-                string text2=arr[1].Trim();
+                string key=parts[0].Trim();
+                string value=parts[1].Trim();
 
                 if(key=="correctId") {
                     // Stored 0-based, to match the answerId passed to Select.
-                    d.correctId=int.Parse(text2)-1;
+                    data.correctId=int.Parse(value)-1;
                 } else if(key=="head") {
-                    d.head=text2;
+                    data.head=value;
                 } else if(key=="dialog") {
-                    d.dialog=text2;
+                    data.dialog=value;
                 } else if(key=="title") {
-                    d.title=text2;
+                    data.title=value;
                 } else if(key=="image") {
-                    d.image=text2;
+                    data.image=value;
                 } else if(key.StartsWith("answer")) {
                     // "answerN" is 1-based; the list is padded with empty strings so answers can
                     // appear in any order.
-                    int numIndex=int.Parse(key.Substring(6));
-                    while(d.answers.Count<numIndex) {
-                        d.answers.Add(string.Empty);
+                    int answerNumber=int.Parse(key.Substring(6));
+                    while(data.answers.Count<answerNumber) {
+                        data.answers.Add(string.Empty);
                     }
-                    d.answers[numIndex-1]=text2;
+                    data.answers[answerNumber-1]=value;
                 }
                 line=reader.ReadLine();
             }
         }
 
-        m_datas.Add(id,d);
-        return d;
+        m_datas.Add(id,data);
+        return data;
     }
 
     public bool IsSelected(int missionId,int answerId) {
@@ -138,8 +138,8 @@ public class SelectMission : SingletonClass<SelectMission> {
             GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent(curEvent);
         }
         // Get(missionId) must run first, or the lookup throws.
-        Data d=m_datas[missionId];
-        if(d.correctId==answerId) {
+        Data data=m_datas[missionId];
+        if(data.correctId==answerId) {
             if(m_selected.ContainsKey(missionId)) {
                 // A correct answer clears the wrong picks for that mission.
                 m_selected.Remove(missionId);
