@@ -32,7 +32,7 @@ public class UIDailyRewards : UIWindow
 
 		for(int i = 1; i < 6; i++)
 		{
-			GameObject dayBoard = (GameObject)Object.Instantiate(m_dailyRewardsTrans[0].gameObject);
+			GameObject dayBoard = Object.Instantiate(m_dailyRewardsTrans[0].gameObject);
 			dayBoard.transform.parent = m_dailyRewardsTrans[0].parent;
 			var boardTagTrans = GetChildComponent<Transform>("DayBoardTag" + (i+1));
 			dayBoard.transform.localPosition = boardTagTrans.localPosition;
@@ -44,38 +44,38 @@ public class UIDailyRewards : UIWindow
 		m_okBtnLabel = GetChildComponent<UILabel>("OKText");
 		AddChildComponentMouseClick("OKBtn", OnOk);
 
-		string s = ResourceManager.Singleton.LoadTextFile("DailyRewards");
-		if(s != string.Empty)
+		string text = ResourceManager.Singleton.LoadTextFile("DailyRewards");
+		if(text != string.Empty)
 		{
-			System.IO.StringReader reader = new System.IO.StringReader(s);
-			string str = reader.ReadLine();
-			while(str != null)
+			System.IO.StringReader reader = new System.IO.StringReader(text);
+			string line = reader.ReadLine();
+			while(line != null)
 			{
-				if(str.StartsWith("//"))
+				if(line.StartsWith("//"))
 				{
-					str = reader.ReadLine();
+					line = reader.ReadLine();
 					continue;
 				}
-				else if(string.IsNullOrEmpty(str))
+				else if(string.IsNullOrEmpty(line))
 				{
-					str = reader.ReadLine();
+					line = reader.ReadLine();
 					continue;
 				}
 				// Columns may be split by tabs or spaces; the first is the day number (1 to 7) and
 				// the second is the reward string.
-				string[] ss = str.Split(new string[]{"	", " "}, System.StringSplitOptions.RemoveEmptyEntries);
-				if(ss.Length > 0)
+				string[] columns = line.Split(new string[]{"	", " "}, System.StringSplitOptions.RemoveEmptyEntries);
+				if(columns.Length > 0)
 				{
 					RewardData data;
 					data = new RewardData();
-					int n = System.Convert.ToInt32(ss[0]);
-					data.day = n;
-					data.Rewards = CapsConfig.TranslateStrToRewards(ss[1]);
+					int dayNumber = System.Convert.ToInt32(columns[0]);
+					data.day = dayNumber;
+					data.Rewards = CapsConfig.TranslateStrToRewards(columns[1]);
 					// A day outside 1 to 7 throws here, and a line with a single column fails on
-					// ss[1].
-					m_dailyRewards[n-1] = data;
+					// columns[1].
+					m_dailyRewards[dayNumber-1] = data;
 				}
-				str = reader.ReadLine();
+				line = reader.ReadLine();
 			}
 			reader.Close();
 		}
@@ -186,11 +186,11 @@ public class UIDailyRewards : UIWindow
 		}
 
 		int day = 0;
-		bool can = LocalUser.Current.CanGetDailyReward(out day);
+		bool canClaim = LocalUser.Current.CanGetDailyReward(out day);
 		// index is the board for the reward being claimed now; the unreduced day is what gets
 		// stored.
 		int index = day % 7;
-		if(can)
+		if(canClaim)
 		{
 			RefreshReward(m_dailyRewardsTrans[index],m_dailyRewards[index].Rewards.Items[0],false);
 			SingletonClass<HudManager>.Instance.SubmitRewards("DailyRewards","Day"+(index+1));
