@@ -576,11 +576,11 @@ public class StageData
                 // For ChangToPowerDown, entries 3 to 9 are power-down codes; zeros are skipped.
                 for (int i = 3; i < 10; i++)
                 {
-                   var ops= (PowerDownEnum)efArray[i].ToInt();
+                   var powerDown= (PowerDownEnum)efArray[i].ToInt();
 
-                    if ((int)ops != 0)
+                    if (powerDown != PowerDownEnum.None)
                     {
-                      Boss.ChangToPowerDown.Add(ops);
+                      Boss.ChangToPowerDown.Add(powerDown);
                     }
                 }
             }
@@ -611,10 +611,10 @@ public class StageData
         //重置地图上小熊的状态
         foreach (int i in BearSourceMap.Keys)
         {
-            var ls = BearSourceMap[i];
-            for (int j = 0; j < ls.Count; j++)
+            var bears = BearSourceMap[i];
+            for (int j = 0; j < bears.Count; j++)
             {
-                ls[j].IsUse = false;
+                bears[j].IsUse = false;
             }
         }
         //默认去10种情况
@@ -629,7 +629,7 @@ public class StageData
     /// candidate that overlaps an already placed bear is dropped and the slot is tried again; if
     /// the pool runs out, an error is logged and fewer bears are placed.
     /// </summary>
-    private void CreateRandomBear(System.Random seed)
+    private void CreateRandomBear(System.Random random)
     {
         var fishList = new List<BearData>();
         foreach (int i in BearSourceMap.Keys)
@@ -651,7 +651,7 @@ public class StageData
           List<BearData> maxBearSizeFish = fishList.Where(p => p.BearSize == maxSize).ToList();
         
           //随机取出一只
-            var currentFish=maxBearSizeFish[seed.Next(0,maxBearSizeFish.Count)];
+            var currentFish=maxBearSizeFish[random.Next(0,maxBearSizeFish.Count)];
             if (BearGameList.Count ==0)
             {
                 currentFish.IsUse = true;
@@ -661,19 +661,19 @@ public class StageData
             else
             {
                 //说明有来源了 只有StartPos和Range的判断
-                for(int temp = 0; temp < BearGameList.Count;temp++)
+                for(int j = 0; j < BearGameList.Count;j++)
                 {
-                    var godFish = BearGameList[temp];
+                    var placedFish = BearGameList[j];
 
-                    List<int> godFishList = new List<int>();
-                    List<int> currentFishList = new List<int>();
+                    List<int> placedFishCells = new List<int>();
+                    List<int> currentFishCells = new List<int>();
                     // Range.x steps StartPos.x and Range.y steps StartPos.y; the footprint is
                     // packed with Position.ToInt for comparison.
-                    for (int y = 0; y < godFish.Range.x; y++)
+                    for (int y = 0; y < placedFish.Range.x; y++)
                     {
-                        for (int x = 0; x < godFish.Range.y; x++)
+                        for (int x = 0; x < placedFish.Range.y; x++)
                         {
-                            godFishList.Add(Position.ToInt(godFish.StartPos.x + y, godFish.StartPos.y + x));
+                            placedFishCells.Add(Position.ToInt(placedFish.StartPos.x + y, placedFish.StartPos.y + x));
                         }
                     }
 
@@ -681,16 +681,16 @@ public class StageData
                     {
                         for (int x = 0; x < currentFish.Range.y; x++)
                         {
-                            currentFishList.Add(Position.ToInt(currentFish.StartPos.x + y, currentFish.StartPos.y + x));
+                            currentFishCells.Add(Position.ToInt(currentFish.StartPos.x + y, currentFish.StartPos.y + x));
                         }
                     }
-                    bool breakIndex=false;
-                    for (int t = 0; t < currentFishList.Count; t++)
+                    bool overlaps=false;
+                    for (int t = 0; t < currentFishCells.Count; t++)
                     {                     
-                        if (godFishList.Contains(currentFishList[t]))
+                        if (placedFishCells.Contains(currentFishCells[t]))
                         {
                             currentFish.IsUse = false;
-                            breakIndex = true;
+                            overlaps = true;
                             break;
                         }
                         else
@@ -699,7 +699,7 @@ public class StageData
                         }
                     }
                     //说明已经不能出现位置相同的小熊了
-                    if (breakIndex)
+                    if (overlaps)
                     {
                         break;
                     }
@@ -838,8 +838,7 @@ public class StageData
 		}
 
 		content = content.Substring(beginBrk, endBrk - beginBrk + 1);
-		List<CollectData> collectTargets = JsonConvert.DeserializeObject<List<CollectData>>(content);
-		return collectTargets;
+		return JsonConvert.DeserializeObject<List<CollectData>>(content);
 	}
 
 	public static StageData LoadStageData(int levelNum)
@@ -882,9 +881,9 @@ public class StageData
 		stageData.Copy.Init(levelNum);
         if (stageData.Copy.IsFishStage())
         {
-            System.Random seed = new System.Random();
+            System.Random random = new System.Random();
             // Only Copy gets a bear layout, seeded from one of the ten seeds CheckFish uses.
-            stageData.Copy.CreateRandomBear(new System.Random(seed.Next(1, 11)));
+            stageData.Copy.CreateRandomBear(new System.Random(random.Next(1, 11)));
         }        
 		return stageData;
 	}
@@ -906,7 +905,7 @@ public class StageData
 		RopeMap[(int)dir][pos.x, pos.y] = true;
 
 		int index = pos.ToInt();
-		bool find = false;
+		bool found = false;
 		for (int i = 0; i < Ropes.Count / 2; i++)
 		{
 			if (index == Ropes[i * 2])
@@ -925,12 +924,12 @@ public class StageData
 				}
 
 				Ropes[i * 2 + 1] = dirs;
-				find = true;
+				found = true;
 				break;
 			}
 		}
 
-		if (!find)
+		if (!found)
 		{
 			Ropes.Add(index);
 			int dirs = 0;
@@ -1079,7 +1078,7 @@ public class StageData
 			return false;
 		}
 
-		if (PowerDownData[x, y] != 0)
+		if (PowerDownData[x, y] != (int)PowerDownEnum.None)
 		{
 			return false;
 		}
