@@ -101,8 +101,8 @@ public class StoryManager : SingletonClass<StoryManager> {
         }
 
         m_curCallback=finishCallback;
-        FsmBool var=PlayMakerGlobals.Instance.Variables.FindFsmBool("FastStory");
-        var.Value=FastStory;
+        FsmBool fastStory=PlayMakerGlobals.Instance.Variables.FindFsmBool("FastStory");
+        fastStory.Value=FastStory;
         return true;
     }
 
