@@ -35,8 +35,8 @@ public class UIBuildingUncount : UIWindow
         if (m_building != null && m_building.buildingGroup == EBuildingGroup.Statue)
         {
             FtueManager.Instance.ClearFtue();
-            UIFTUENew ue = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
-            ue.HideWindow(true);
+            UIFTUENew ftue = UIWindowManager.Singleton.GetUIWindow<UIFTUENew>();
+            ftue.HideWindow(true);
         }
     }
 
