@@ -72,11 +72,11 @@ public class UIChangeBuilding : UIWindow
 
         // Rows sit 100 units apart, centred on zero. With 4 styles: -4*100/2+50 = -150, so the
         // rows land at -150, -50, 50 and 150.
-        int pos = -buildingGroupData.buildingCount * 100 / 2 + 50;
+        int firstX = -buildingGroupData.buildingCount * 100 / 2 + 50;
 
         for (int i = 0; i < buildingGroupData.buildingCount; i++)
         {
-            m_items[i].LocalPositionX(pos + i * 100);
+            m_items[i].LocalPositionX(firstX + i * 100);
             m_sel[i].gameObject.SetActive(false);
         }
 
@@ -95,8 +95,8 @@ public class UIChangeBuilding : UIWindow
         {
             if (m_buildingGroup[i] == null)
             {
-                var building = Util.LoadBuildingPrefab(m_buildingComponent.buildingGroup, i, m_buildingComponent.gameObject);
-                m_buildingGroup[i] = building.GetComponent<Building>();
+                var buildingObject = Util.LoadBuildingPrefab(m_buildingComponent.buildingGroup, i, m_buildingComponent.gameObject);
+                m_buildingGroup[i] = buildingObject.GetComponent<Building>();
                 m_buildingGroup[i].SortImmediately();
                 m_buildingGroup[i].SetActive(false);
             }
