@@ -78,7 +78,7 @@ public class PreGameItem: SingletonClass<PreGameItem>{
 			root = GameState.Instance.GameArea.transform.FindChild("CapsPool/GameEffectPool");
 		}
 
-		BlockAreaGame bag = GameLogic.Singleton;
+		BlockAreaGame board = GameLogic.Singleton;
 		for (int i=0;i<useList.Length;i++) {
 			if (!useList[i]) {
 				continue;
@@ -91,29 +91,29 @@ public class PreGameItem: SingletonClass<PreGameItem>{
 					if (pos.IsAvailable()) {
 						blocks[pos.x, pos.y].ChangeColor(TBlockColor.Bomb2);
 					}
-					FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos.x), bag.GetYPos(pos.x,pos.y), root, 0, 1, Vector3.one);
+					FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, board.GetXPos(pos.x), board.GetYPos(pos.x,pos.y), root, 0, 1, Vector3.one);
 				}
 				break;
 			case PurchasedItem.ItemPreGame_AddEatColor:
-				Position pos2 = GameLogic.Singleton.FindPregameItemRandPos();
-				if (pos2.IsAvailable()) {
-					blocks[pos2.x, pos2.y].ChangeColor(TBlockColor.EatAColor);
+				Position eatColorPos = GameLogic.Singleton.FindPregameItemRandPos();
+				if (eatColorPos.IsAvailable()) {
+					blocks[eatColorPos.x, eatColorPos.y].ChangeColor(TBlockColor.EatAColor);
 				}
-				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos2.x), bag.GetYPos(pos2.x,pos2.y), root, 0, 1, Vector3.one);
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, board.GetXPos(eatColorPos.x), board.GetYPos(eatColorPos.x,eatColorPos.y), root, 0, 1, Vector3.one);
 				break;
 			// Extra score places one Bomb3 and one EatAColor, each on its own random cell.
 			case PurchasedItem.ItemPreGame_ExtraScore:
-				Position pos3 = GameLogic.Singleton.FindPregameItemRandPos();
-				if (pos3.IsAvailable()) {
-					blocks[pos3.x, pos3.y].ChangeColor(TBlockColor.Bomb3);
+				Position extraPos = GameLogic.Singleton.FindPregameItemRandPos();
+				if (extraPos.IsAvailable()) {
+					blocks[extraPos.x, extraPos.y].ChangeColor(TBlockColor.Bomb3);
 				}
-				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos3.x), bag.GetYPos(pos3.x,pos3.y), root, 0, 1, Vector3.one);
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, board.GetXPos(extraPos.x), board.GetYPos(extraPos.x,extraPos.y), root, 0, 1, Vector3.one);
 
-				pos3 = GameLogic.Singleton.FindPregameItemRandPos();
-				if (pos3.IsAvailable()) {
-					blocks[pos3.x, pos3.y].ChangeColor(TBlockColor.EatAColor);
+				extraPos = GameLogic.Singleton.FindPregameItemRandPos();
+				if (extraPos.IsAvailable()) {
+					blocks[extraPos.x, extraPos.y].ChangeColor(TBlockColor.EatAColor);
 				}
-				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, bag.GetXPos(pos3.x), bag.GetYPos(pos3.x,pos3.y), root, 0, 1, Vector3.one);
+				FlyEffectManager.Singleton.AddPartileWithScale("PreGameItemEffect", null, board.GetXPos(extraPos.x), board.GetYPos(extraPos.x,extraPos.y), root, 0, 1, Vector3.one);
 				break;
 			}
 		}
