@@ -28,8 +28,8 @@ public class PreGameItem: SingletonClass<PreGameItem>{
 	/// <summary>
 	/// index follows the order of Items.
 	/// </summary>
-	public void SetUse(int index, bool b) {
-		useList[index] = b;
+	public void SetUse(int index, bool use) {
+		useList[index] = use;
 		isClear = false;
 	}
 
