@@ -16,9 +16,7 @@ public class MapUI {
     public static MapUI Create() {
 
 
-        MapUI newmap = new MapUI();
-
-        return newmap;
+        return new MapUI();
     }
 
     public void ShowMapStory() {
