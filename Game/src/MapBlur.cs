@@ -11,14 +11,14 @@ public class MapBlur : MonoBehaviour
   /// <summary>
   /// Static, so all MapBlur instances share one material built from the first instance's shader.
   /// </summary>
-  private static Material m_Material = (Material) null;
+  private static Material m_Material = null;
   public Shader blurShader;
 
   protected Material material
   {
     get
     {
-      if ((Object) MapBlur.m_Material == (Object) null)
+      if (MapBlur.m_Material == null)
       {
         MapBlur.m_Material = new Material(this.blurShader);
         MapBlur.m_Material.hideFlags = HideFlags.DontSave;
@@ -30,9 +30,9 @@ public class MapBlur : MonoBehaviour
   protected void OnDisable()
   {
     // Disabling any instance destroys the shared material; the getter rebuilds it on next use.
-    if (!(bool) ((Object) MapBlur.m_Material))
+    if (!(bool) MapBlur.m_Material)
       return;
-    Object.DestroyImmediate((Object) MapBlur.m_Material);
+    Object.DestroyImmediate(MapBlur.m_Material);
   }
 
   protected void Start()
@@ -40,12 +40,12 @@ public class MapBlur : MonoBehaviour
     // The effect turns itself off when image effects or the shader are unsupported.
     if (!SystemInfo.supportsImageEffects)
       this.enabled = false;
-    else if (!(bool) ((Object) this.blurShader) || !this.material.shader.isSupported)
+    else if (!(bool) this.blurShader || !this.material.shader.isSupported)
       this.enabled = false;
   }
 
   private void OnRenderImage(RenderTexture source, RenderTexture destination)
   {
-    Graphics.Blit((Texture) source, destination, this.material);
+    Graphics.Blit(source, destination, this.material);
   }
 }
