@@ -30,7 +30,7 @@ public partial class MapDrag
         }
         speed = m_swipeVelocity.magnitude;
         speedVec = m_swipeVelocity.normalized;
-        acceleration = A;
+        acceleration = GlideDeceleration;
         isAcceleration = speed > 0;
         m_swipeVelocity = Vector2.zero;
     }

@@ -19,9 +19,9 @@ public partial class MapDrag : MonoBehaviour
     private float speed;
     private float acceleration;
     /// <summary>
-    /// A is unused here; acceleration comes from the swipe code.
+    /// Deceleration of the glide after a swipe; the swipe code sets acceleration to it.
     /// </summary>
-    private const float A = 5000;
+    private const float GlideDeceleration = 5000;
     // zoom
     public float zoom;
 
@@ -143,8 +143,8 @@ public partial class MapDrag : MonoBehaviour
         }
         // Scaled by frame time and divided by 40, so the zoom speed follows how fast the pinch
         // moves.
-        float f = ((float)ges.deltaPinch * Time.deltaTime) / 40;
-        zoom -= f;
+        float zoomStep = (ges.deltaPinch * Time.deltaTime) / 40;
+        zoom -= zoomStep;
         if(zoom < zoomMin)
         {
             zoom = zoomMin;
@@ -163,8 +163,8 @@ public partial class MapDrag : MonoBehaviour
             return;
         }
 
-        float f = ((float)ges.deltaPinch * Time.deltaTime) / 40;
-        zoom += f;
+        float zoomStep = (ges.deltaPinch * Time.deltaTime) / 40;
+        zoom += zoomStep;
         if(zoom < zoomMin)
         {
             zoom = zoomMin;
