@@ -16,10 +16,10 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
             HudManager.Instance.HideAllItem();
-            MapDrag mp = MapGlobal.MapTerrain.GetComponent<MapDrag>();
+            MapDrag mapDrag = MapGlobal.MapTerrain.GetComponent<MapDrag>();
             
-            mp.zoom = cameraZoom.Value;
-            mp.UpdateZoom();
+            mapDrag.zoom = cameraZoom.Value;
+            mapDrag.UpdateZoom();
             LoginState.Instance.CloseAllPopUpWindow();
             MapGlobal.MapEnable = false;
 
