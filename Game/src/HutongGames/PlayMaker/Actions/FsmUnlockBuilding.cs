@@ -22,15 +22,15 @@ namespace HutongGames.PlayMaker.Actions
             BuildingManager.BuildingGroupData data = SingletonClass<BuildingManager>.Singleton.BuildingGroups[(int)buildingGroup];
             if (delayUnlock.Value)
             {
-                int t = SingletonClass<CastleMissionManager>.Singleton.GetUnlockingMissionRestTime(SingletonClass<StoryManager>.Singleton.CurrentChapter, SingletonClass<StoryManager>.Singleton.CurrentId);
-                data.buidingComponent.LoadUnlockAnim(t);
-                CastleMissionManager.Mission m = SingletonClass<CastleMissionManager>.Singleton.GetMission(SingletonClass<StoryManager>.Singleton.CurrentChapter, SingletonClass<StoryManager>.Singleton.CurrentId);
+                int restTime = SingletonClass<CastleMissionManager>.Singleton.GetUnlockingMissionRestTime(SingletonClass<StoryManager>.Singleton.CurrentChapter, SingletonClass<StoryManager>.Singleton.CurrentId);
+                data.buidingComponent.LoadUnlockAnim(restTime);
+                CastleMissionManager.Mission mission = SingletonClass<CastleMissionManager>.Singleton.GetMission(SingletonClass<StoryManager>.Singleton.CurrentChapter, SingletonClass<StoryManager>.Singleton.CurrentId);
                 // A timed unlock is only registered when the current mission has a positive cd;
                 // otherwise just the unlock animation is loaded.
-                if (m != null && m.cd > 0)
+                if (mission != null && mission.cd > 0)
                 {
 
-                    SingletonClass<BuildingManager>.Singleton.AddUnlockingBuildingGroup(data.id, m.chapter, m.id, m.cd);
+                    SingletonClass<BuildingManager>.Singleton.AddUnlockingBuildingGroup(data.id, mission.chapter, mission.id, mission.cd);
                     SingletonClass<StoryManager>.Singleton.saveBuildingData = true;
                     UIBuildingUncount.ShowInStoryFinish(data.buidingComponent);
                 }
@@ -53,8 +53,7 @@ namespace HutongGames.PlayMaker.Actions
             // when the choice window calls Finish.
             if(data.buildingCount>1)
             {
-                Building building = data.buidingComponent;
-                UIChangeBuilding.Show(building, Finish);
+                UIChangeBuilding.Show(data.buidingComponent, Finish);
                 SingletonClass<StoryManager>.Singleton.saveBuildingData = true;
             } else
             {
