@@ -178,17 +178,17 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnterImpl()
         {
-            GameObject o = base.Owner;
+            GameObject roleGameObject = base.Owner;
             // Uses the FSM owner unless a specific GameObject is chosen; that object needs a
             // RoleController3D.
             if(roleObject.OwnerOption == OwnerDefaultOption.SpecifyGameObject)
             {
-                o = roleObject.GameObject.Value;
+                roleGameObject = roleObject.GameObject.Value;
             }
 
-            RoleController3D rc = o.GetComponent<RoleController3D>();
+            RoleController3D role = roleGameObject.GetComponent<RoleController3D>();
 
-            rc.ChangeDepth(change.Value);
+            role.ChangeDepth(change.Value);
             Finish();
         }
     }
