@@ -49,9 +49,9 @@ namespace HutongGames.PlayMaker.Actions
             var catRole = prefab.GetComponent<CatController>();
             if (catRole != null)
             {
-                UnityEngine.GameObject preV = UnityEngine.Resources.Load(catRole.prefabRef.prefabPath) as UnityEngine.GameObject;
+                UnityEngine.GameObject renderTargetPrefab = UnityEngine.Resources.Load(catRole.prefabRef.prefabPath) as UnityEngine.GameObject;
                 yield return 0;
-                var catPreCube = UnityEngine.GameObject.Instantiate(preV);
+                var catPreCube = UnityEngine.GameObject.Instantiate(renderTargetPrefab);
                 catPreCube.transform.parent = MapGlobal.renderTargetParent;
                 // Stored statically so that CatController can pick up the preloaded render target
                 // object.
@@ -63,7 +63,7 @@ namespace HutongGames.PlayMaker.Actions
 
         void _OnLoadFinished(UnityEngine.GameObject prefab)
         { 
-            var role = UnityEngine.GameObject.Instantiate(prefab) as UnityEngine.GameObject;
+            var role = UnityEngine.GameObject.Instantiate(prefab);
             role.name = prefab.name;
             role.transform.parent = MapGlobal.MainMap.transform;
             // This is only a placeholder. When a RoleController3D is present, UpdateTransform
@@ -133,10 +133,10 @@ namespace HutongGames.PlayMaker.Actions
             if (prefab.Value != null)
             {
                 RoleController3D role = roleObject.Value.GetComponent<RoleController3D>();
-                var ret = role.LoadEffect(prefab.Value);
+                var effect = role.LoadEffect(prefab.Value);
                 if (storeResult != null)
                 {
-                    storeResult.Value = ret;
+                    storeResult.Value = effect;
                 }
             }
             Finish();
@@ -163,10 +163,10 @@ namespace HutongGames.PlayMaker.Actions
             if (prefab.Value != null)
             {
                 RoleController3D role = roleObject.Value.GetComponent<RoleController3D>();
-                var ret = role.LoadItem(prefab.Value);
+                var item = role.LoadItem(prefab.Value);
                 if (storeResult != null)
                 {
-                    storeResult.Value = ret;
+                    storeResult.Value = item;
                 }
             }
             Finish();
@@ -237,13 +237,13 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnterImpl()
         {
-            UnityEngine.GameObject obj = Owner;
+            UnityEngine.GameObject roleGameObject = Owner;
             if (roleObject.OwnerOption == OwnerDefaultOption.UseGameObject)
             {
-                obj = roleObject.GameObject.Value;
+                roleGameObject = roleObject.GameObject.Value;
             }
-            m_role = obj.GetComponent<RoleMover>();
-            m_roleController = obj.GetComponent<RoleController>();
+            m_role = roleGameObject.GetComponent<RoleMover>();
+            m_roleController = roleGameObject.GetComponent<RoleController>();
             originSpeed = m_role.SPEED;
             // If the role is already within 0.01 of the target, the move ends at once, with no
             // callback and no speed change.
@@ -315,12 +315,12 @@ namespace HutongGames.PlayMaker.Actions
         {
             base.OnEnter();
 
-            UnityEngine.GameObject obj = Owner;
+            UnityEngine.GameObject roleGameObject = Owner;
             if (roleObject.OwnerOption == OwnerDefaultOption.UseGameObject)
             {
-                obj = roleObject.GameObject.Value;
+                roleGameObject = roleObject.GameObject.Value;
             }
-            RoleController role = obj.GetComponent<RoleController>();
+            RoleController role = roleGameObject.GetComponent<RoleController>();
 
 
             role.pos = pos.Value;
