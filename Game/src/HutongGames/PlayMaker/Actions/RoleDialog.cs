@@ -33,19 +33,19 @@ namespace HutongGames.PlayMaker.Actions
             // Each yield waits one frame: the first before instantiating, the second before
             // setting the text, and the third before finishing.
             yield return 0;
-            GameObject obj = GameObject.Instantiate<GameObject>(prefab);
-            obj.name = prefab.name;
-            obj.transform.parent = roleObject.Value.transform;
-            obj.transform.localScale = Vector3.one;
+            GameObject bubble = GameObject.Instantiate<GameObject>(prefab);
+            bubble.name = prefab.name;
+            bubble.transform.parent = roleObject.Value.transform;
+            bubble.transform.localScale = Vector3.one;
             RoleController role = roleObject.Value.GetComponent<RoleController>();
             // Keeping the bubble on the role means later dialogs reuse it rather than loading it
             // again.
-            role.dialogTrans = obj.transform;
-            obj.GetComponent<MainRoleDialog>().roleTransform = role.transform;
-            obj.transform.position = role.transform.position;
+            role.dialogTrans = bubble.transform;
+            bubble.GetComponent<MainRoleDialog>().roleTransform = role.transform;
+            bubble.transform.position = role.transform.position;
 
             yield return 0;
-            SetDialog(obj.transform);
+            SetDialog(bubble.transform);
             yield return 0;
             Finish();
         }
@@ -86,11 +86,11 @@ namespace HutongGames.PlayMaker.Actions
             dialogTrans.GetComponent<MainRoleDialog>().SetDialog(Localization.Get(dialog.Value));
         }
 
-        public static void SetDialogVisible(Transform dialogTrans, bool b)
+        public static void SetDialogVisible(Transform dialogTrans, bool visible)
         {
             if(dialogTrans != null)
             {
-                dialogTrans.gameObject.SetActive(b);
+                dialogTrans.gameObject.SetActive(visible);
             }
         }
 
