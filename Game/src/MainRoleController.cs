@@ -18,10 +18,10 @@ public class MainRoleController : RoleController3D
 
     protected override void LoadIdleFsm()
     {
-        GameObject obj1 = Resources.Load("Map/FSM/FSMMainRoleIdle") as GameObject;
-        GameObject obj = Instantiate(obj1) as GameObject;
-        obj.transform.parent = transform;
-        idleFsm = obj.GetComponent<PlayMakerFSM>();
+        GameObject fsmPrefab = Resources.Load("Map/FSM/FSMMainRoleIdle") as GameObject;
+        GameObject fsmObject = Instantiate(fsmPrefab);
+        fsmObject.transform.parent = transform;
+        idleFsm = fsmObject.GetComponent<PlayMakerFSM>();
 
         HutongGames.PlayMaker.FsmGameObject gameObjectRef = idleFsm.FsmVariables.FindFsmGameObject("MainRoleAnimator");
         gameObjectRef.Value = m_animator.gameObject;
