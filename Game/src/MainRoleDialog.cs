@@ -107,28 +107,28 @@ public class MainRoleDialog : MonoBehaviour
         float y = absolutePos.y;
         // Half the screen size divided by the map scale gives bounds in map units, e.g. width 1280
         // at scale 0.5 gives 1280.
-        float screenWideth = CastleApplication.Singleton.Width / 2 / mapScale;
-        float screenHeight = CastleApplication.Singleton.Height / 2 / mapScale;
+        float halfScreenWidth = CastleApplication.Singleton.Width / 2 / mapScale;
+        float halfScreenHeight = CastleApplication.Singleton.Height / 2 / mapScale;
         // The full bubble width is used as the right margin; the left edge is clamped on the
         // anchor only.
-        float dialogHalfWideth = curDialogLength;
-        if (x < -screenWideth)
+        float dialogWidth = curDialogLength;
+        if (x < -halfScreenWidth)
         {
-            x = -screenWideth;
+            x = -halfScreenWidth;
         }
-        if(x + dialogHalfWideth > screenWideth)
+        if(x + dialogWidth > halfScreenWidth)
         {
-            x = -dialogHalfWideth + screenWideth;
+            x = -dialogWidth + halfScreenWidth;
         }
 
-        float dialogHeigth = bgHalfHeight;
-        if(y + yOffset - dialogHeigth < -screenHeight)
+        float dialogHalfHeight = bgHalfHeight;
+        if(y + yOffset - dialogHalfHeight < -halfScreenHeight)
         {
-            y = -yOffset + dialogHeigth - screenHeight;
+            y = -yOffset + dialogHalfHeight - halfScreenHeight;
         }
-        if (y + yOffset + dialogHeigth > screenHeight)
+        if (y + yOffset + dialogHalfHeight > halfScreenHeight)
         {
-            y = -yOffset - dialogHeigth + screenHeight;
+            y = -yOffset - dialogHalfHeight + halfScreenHeight;
 
         }
         // Converts back by removing the map offset, so the bubble stays inside the screen on both
