@@ -99,7 +99,7 @@ public class MapGlobal : MonoBehaviour
 
 		StaticTerrainLayer = mapTrans.transform.FindChild("StaticTerrainLayer");
 
-		GameObject roleNode = UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Map/Role/MainRole")) as GameObject;
+		GameObject roleNode = UnityEngine.GameObject.Instantiate(Resources.Load<GameObject>("Map/Role/MainRole"));
 		roleNode.transform.parent = mapTrans.transform;
 		roleNode.transform.localScale = Vector3.one;
 
@@ -108,7 +108,7 @@ public class MapGlobal : MonoBehaviour
 		MapObjectSort.Singleton.SortedPanel = mapTrans.FindChild<SortedPanel>("SortedPanel");
 		MapObjectSort.Singleton.Init();
 
-		GameObject obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/FSM/PatrolManager")) as GameObject;
+		GameObject obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/FSM/PatrolManager"));
 		patrolManager = obj.GetComponent<PlayMakerFSM>();
 		MapEnable = true;
 		MapTerrain = mapTrans;
@@ -141,8 +141,8 @@ public class MapGlobal : MonoBehaviour
 
 		// Publishes the new role to PlayMaker globals so FSMs created afterwards bind to this
 		// instance, not one from an earlier load.
-		FsmGameObject FoMainRole = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("MainRole");
-		FoMainRole.Value = MainRole.gameObject;
+		FsmGameObject mainRoleRef = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("MainRole");
+		mainRoleRef.Value = MainRole.gameObject;
 	}
 
 	/// <summary>
@@ -218,11 +218,11 @@ public class MapGlobal : MonoBehaviour
 
 	public static void DestroyIdleFsm()
 	{
-		FsmGameObject fo = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("CurrentIdle");
-		if (fo.Value != null)
+		FsmGameObject currentIdleRef = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("CurrentIdle");
+		if (currentIdleRef.Value != null)
 		{
-			Object.Destroy(fo.Value);
-			fo.Value = null;
+			Object.Destroy(currentIdleRef.Value);
+			currentIdleRef.Value = null;
 		}
 	}
 
@@ -243,7 +243,7 @@ public class MapGlobal : MonoBehaviour
 		{
 			if (chapter > catAvailableChapter || (chapter == catAvailableChapter && mission >= catAvailableMission))
 			{
-				GameObject catObj = GameObject.Instantiate(UnityEngine.Resources.Load<GameObject>("Map/Role/Cat")) as GameObject;
+				GameObject catObj = GameObject.Instantiate(UnityEngine.Resources.Load<GameObject>("Map/Role/Cat"));
 				catObj.transform.parent = MapTerrain.transform;
 				catObj.transform.localScale = Vector3.one;
 				Cat = catObj.GetComponent<CatController>();
@@ -263,8 +263,8 @@ public class MapGlobal : MonoBehaviour
 		// with the scene still find it.
 		if (Cat != null)
 		{
-			FsmGameObject fo = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("Cat");
-			fo.Value = Cat.gameObject;
+			FsmGameObject catRef = PlayMakerGlobals.Instance.Variables.FindFsmGameObject("Cat");
+			catRef.Value = Cat.gameObject;
 		}
 	}
 
@@ -272,26 +272,26 @@ public class MapGlobal : MonoBehaviour
 	/// Static entry point; the per-instance fade runs only while a MapGlobal is alive, while the
 	/// game-area blur and the MapBlur toggle always apply.
 	/// </summary>
-	public static void Blur(bool b)
+	public static void Blur(bool on)
 	{
-		CameraEffectManager.Singleton.BlurGameArea(false, false, b);
+		CameraEffectManager.Singleton.BlurGameArea(false, false, on);
 
 		if (Instance != null)
 		{
-			Instance.SetBlur(b);
+			Instance.SetBlur(on);
 		}
 
 		if (CastleEnviroment.Instance.ExperimentalEffect)
 		{
-			mapBlur.enabled = !b;
+			mapBlur.enabled = !on;
 		}
 	}
 
-	private void SetBlur(bool b)
+	private void SetBlur(bool on)
 	{
-		isBlur = b;
+		isBlur = on;
 
-		if (b)
+		if (on)
 		{
 			// Restart the fade from zero iterations only if the blur is not already on, so a
 			// repeated call does not reset a fade in progress.
@@ -302,7 +302,7 @@ public class MapGlobal : MonoBehaviour
 			}
 		}
 
-		if (!b)
+		if (!on)
 		{
 			// Clamps a large curBlur down to 3.5 so fading out starts from a small value, about
 			// 0.35 seconds at 10 per second.
