@@ -39,9 +39,9 @@ public class MemoryMission:SingletonClass<MemoryMission> {
             data.image=values[3];
             // Column 4 holds "group,correctId" pairs separated by '|'; correctId is 1-based while
             // GroupSelect is 0-based.
-            string[] split=values[4].Split('|');
-            for(int i=0;i<split.Length;i++) {
-                string[] pair=split[i].Split(',');
+            string[] pairs=values[4].Split('|');
+            for(int i=0;i<pairs.Length;i++) {
+                string[] pair=pairs[i].Split(',');
                 MemoryGroup g=new MemoryGroup();
                 g.group=(EBuildingGroup)int.Parse(pair[0]);
                 g.correctId=int.Parse(pair[1]);
@@ -79,9 +79,9 @@ public class MemoryMission:SingletonClass<MemoryMission> {
         string finished=DB.GetString("MemoryMissionFinished");
         if(!string.IsNullOrEmpty(finished)) {
             // An empty or missing value leaves the set empty.
-            int[] array=Util.ParseStringToIntArray(finished,new string[] { "|" });
-            for(int i=0;i<array.Length;i++) {
-                m_finished.Add(array[i]);
+            int[] ids=Util.ParseStringToIntArray(finished,new string[] { "|" });
+            for(int i=0;i<ids.Length;i++) {
+                m_finished.Add(ids[i]);
             }
         }
     }
@@ -113,9 +113,9 @@ public class MemoryMission:SingletonClass<MemoryMission> {
         // Memory 0 counts as finished once the player picks something other than the stored choice
         // for its second group.
         if(id==0) {
-            int cur=BuildingManager.Singleton.GroupSelect[(int)Datas[id].memoryGroup[1].group];
+            int selected=BuildingManager.Singleton.GroupSelect[(int)Datas[id].memoryGroup[1].group];
             // correctId is 1-based, so subtract 1 to compare with the 0-based selection.
-            if(cur!=Datas[id].memoryGroup[1].correctId-1) {
+            if(selected!=Datas[id].memoryGroup[1].correctId-1) {
                 m_finished.Add(id);
                 return true;
             }
@@ -123,8 +123,8 @@ public class MemoryMission:SingletonClass<MemoryMission> {
         } else {
             bool allCorrect=true;
             for(int i=0;i<Datas[id].memoryGroup.Count;i++) {
-                int cur=BuildingManager.Singleton.GroupSelect[(int)Datas[id].memoryGroup[i].group];
-                if(cur!=Datas[id].memoryGroup[i].correctId-1) {
+                int selected=BuildingManager.Singleton.GroupSelect[(int)Datas[id].memoryGroup[i].group];
+                if(selected!=Datas[id].memoryGroup[i].correctId-1) {
                     allCorrect=false;
                     break;
                 }
@@ -143,8 +143,8 @@ public class MemoryMission:SingletonClass<MemoryMission> {
             return true;
         } else {
             MemoryGroup g=Datas[id-1].memoryGroup[index];
-            int cur=BuildingManager.Singleton.GroupSelect[(int)g.group];
-            if(cur==g.correctId-1) {
+            int selected=BuildingManager.Singleton.GroupSelect[(int)g.group];
+            if(selected==g.correctId-1) {
                 return true;
             } else {
                 return false;
@@ -155,8 +155,8 @@ public class MemoryMission:SingletonClass<MemoryMission> {
         if(m_finished.Count==0) {
             DB.DeleteKey("MemoryMissionFinished");
         } else {
-            int[] array=m_finished.ToArray();
-            DB.SetIntArray("MemoryMissionFinished",array);
+            int[] ids=m_finished.ToArray();
+            DB.SetIntArray("MemoryMissionFinished",ids);
             // Mirrors the stored string into the cloud user record; the delete branch does not
             // touch it.
             LocalUser.Current.MemoryMissionFinished=DB.GetString("MemoryMissionFinished");
@@ -195,12 +195,12 @@ public class MemoryMission:SingletonClass<MemoryMission> {
     public void CheckFirstMemoryMission() {
         if(!DB.HasKey("FirstMemoryMission")) {
             Data d=Datas[0];
-            int[] arr=new int[3];
+            int[] choices=new int[3];
             for(int i=0;i<3;i++) {
                 // Needs at least three groups in Datas[0].
-                arr[i]=BuildingManager.Singleton.GroupSelect[(int)d.memoryGroup[i].group]+1;
+                choices[i]=BuildingManager.Singleton.GroupSelect[(int)d.memoryGroup[i].group]+1;
             }
-            DB.SetIntArray("FirstMemoryMission",arr);
+            DB.SetIntArray("FirstMemoryMission",choices);
             LoadFirstMemoryMission();
         }
     }
@@ -210,11 +210,11 @@ public class MemoryMission:SingletonClass<MemoryMission> {
     /// </summary>
     private void LoadFirstMemoryMission() {
         if(DB.HasKey("FirstMemoryMission")) {
-            int[] arr=DB.GetIntArray("FirstMemoryMission");
+            int[] choices=DB.GetIntArray("FirstMemoryMission");
             Data d=Datas[0];
-            d.memoryGroup[0].correctId=arr[0];
-            d.memoryGroup[1].correctId=arr[1];
-            d.memoryGroup[2].correctId=arr[2];
+            d.memoryGroup[0].correctId=choices[0];
+            d.memoryGroup[1].correctId=choices[1];
+            d.memoryGroup[2].correctId=choices[2];
         }
     }
 }
