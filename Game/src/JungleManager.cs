@@ -51,37 +51,37 @@ public class JungleManager : SingletonClass<JungleManager>
     /// </summary>
     public void SyncDataFromServer(ref bool isChanged)
     {
-        bool ifChanged = false;
+        bool anyAdded = false;
 
-        int[] ls_ids = Util.StringToIntArray(LocalUser.Current.JungleClear_Server);
-        if (ls_ids != null && ls_ids.Length > 0)
+        int[] ids = Util.StringToIntArray(LocalUser.Current.JungleClear_Server);
+        if (ids != null && ids.Length > 0)
         {
-            for (int i = 0; i < ls_ids.Length; i++)
+            for (int i = 0; i < ids.Length; i++)
             {
-                if (!m_clear.Contains(ls_ids[i]))
+                if (!m_clear.Contains(ids[i]))
                 {
-                    m_clear.Add(ls_ids[i]);
-                    ifChanged = true;
+                    m_clear.Add(ids[i]);
+                    anyAdded = true;
                     isChanged = true;
                 }
             }
         }
 
-        ls_ids = Util.StringToIntArray(LocalUser.Current.JungleShow_Server);
-        if (ls_ids != null && ls_ids.Length > 0)
+        ids = Util.StringToIntArray(LocalUser.Current.JungleShow_Server);
+        if (ids != null && ids.Length > 0)
         {
-            for (int i = 0; i < ls_ids.Length; i++)
+            for (int i = 0; i < ids.Length; i++)
             {
-                if (!m_show.Contains(ls_ids[i]))
+                if (!m_show.Contains(ids[i]))
                 {
-                    m_show.Add(ls_ids[i]);
-                    ifChanged = true;
+                    m_show.Add(ids[i]);
+                    anyAdded = true;
                     isChanged = true;
                 }
             }
         }
 
-        if (ifChanged)
+        if (anyAdded)
         {
             SaveData();
         }
@@ -90,9 +90,9 @@ public class JungleManager : SingletonClass<JungleManager>
     /// <summary>
     /// The first component registered for an id wins, and later duplicates are ignored.
     /// </summary>
-    public void AddJungleComponent( int id, Jungle j ){
+    public void AddJungleComponent( int id, Jungle jungle ){
         if( !m_jungles.ContainsKey( id ) ){
-            m_jungles.Add( id, j );
+            m_jungles.Add( id, jungle );
         }
     }
 
@@ -141,12 +141,12 @@ public class JungleManager : SingletonClass<JungleManager>
     /// identical.
     /// </summary>
     public void SaveData(){
-        int[] ls_ids = m_clear.ToArray();
-        DB.SetIntArray( "JungleClear", ls_ids );
-        LocalUser.Current.JungleClear_Server = Util.IntArrayToString(ls_ids);
+        int[] ids = m_clear.ToArray();
+        DB.SetIntArray( "JungleClear", ids );
+        LocalUser.Current.JungleClear_Server = Util.IntArrayToString(ids);
 
-        ls_ids = m_show.ToArray();
-        DB.SetIntArray( "JungleShow", ls_ids );
-        LocalUser.Current.JungleShow_Server = Util.IntArrayToString(ls_ids);
+        ids = m_show.ToArray();
+        DB.SetIntArray( "JungleShow", ids );
+        LocalUser.Current.JungleShow_Server = Util.IntArrayToString(ids);
     }
 }
