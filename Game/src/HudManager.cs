@@ -197,33 +197,33 @@ public class HudManager : SingletonClass<HudManager> {
     /// Convenience overload that flies every reward item from the same source transform.
     /// </summary>
     public void PlayFlyRewards(GameRewards rewards, Transform trans, Action endCb = null, float goldDelayTime = 0.6f) {
-        var arr = new Transform[rewards.Items.Count];
-        for (int i = 0; i < arr.Length;i++) {
-            arr[i] = trans;
+        var sources = new Transform[rewards.Items.Count];
+        for (int i = 0; i < sources.Length;i++) {
+            sources[i] = trans;
         }
-        this.PlayFlyRewards(rewards, arr, endCb, goldDelayTime);
+        this.PlayFlyRewards(rewards, sources, endCb, goldDelayTime);
     }
 
     /// <summary>
     /// Gold flies into the coin counter. Items are granted at once, then fly to the play button
-    /// after 0.3 s. endCb runs only after both groups finish. end1 and end2 are shared by the
-    /// closures, so whichever side finishes last fires the callback. trans must hold at least one
-    /// entry per reward item, indexed the same way.
+    /// after 0.3 s. endCb runs only after both groups finish. goldDone and itemsDone are shared by
+    /// the closures, so whichever side finishes last fires the callback. trans must hold at least
+    /// one entry per reward item, indexed the same way.
     /// </summary>
     public void PlayFlyRewards(GameRewards rewards, Transform[] trans, Action endCb = null, float goldDelayTime = 0.6f) {
         var items = new List<PurchasedItem>();
         var froms = new List<Transform>();
         var nums = new List<int>();
-        var end1 = true;
-        var end2 = false;
+        var goldDone = true;
+        var itemsDone = false;
         // 金币特效后，飞道具特效
         for (int i = 0; i < rewards.Items.Count; i++) {
             switch (rewards.Items[i].Type) {
                 case GameRewardType.Gold:
-                    end1 = false;
+                    goldDone = false;
                     HudManager.Instance.PlayFlyEffect(HudFlyEffect.Coin, trans[i], rewards.Items[i].Value, () => {
-                        end1 = true;
-                        if (end2) {
+                        goldDone = true;
+                        if (itemsDone) {
                             if (endCb != null) endCb();
                         }
                     });
@@ -239,15 +239,15 @@ public class HudManager : SingletonClass<HudManager> {
         if (items.Count > 0) {
             m_bottomRight.PlayForward();
             Timer.AddDelayFunc(0.3f, () => { this.PlayFlyItems(items, froms, nums, () => {
-                end2 = true;
-                if (end1) {
+                itemsDone = true;
+                if (goldDone) {
                     if (endCb != null) endCb();
                 }
             }); });
         } else {
             // With no items the item side counts as done, so the gold callback alone can finish.
             // With no gold either, endCb is never called.
-            end2 = true;
+            itemsDone = true;
         }
     }
 
@@ -323,9 +323,9 @@ public class HudManager : SingletonClass<HudManager> {
         if (HeartManager.HeartCount >= HeartManager.MaxHeartCount) {
             m_heartTime.text = Localization.Get("UIHudHeartMax");
         } else {
-            int max = HeartManager.GetHeartInterval();
+            int interval = HeartManager.GetHeartInterval();
             TimeSpan elapsed = GlobalVars.TimeUtcNow - HeartManager.GetHeartTime;
-            int remain = max - (int)elapsed.TotalSeconds;
+            int remain = interval - (int)elapsed.TotalSeconds;
             m_heartTime.text = Util.GetTimeStrMS(remain);
         }
     }
@@ -427,7 +427,7 @@ public class HudManager : SingletonClass<HudManager> {
         var count = 0;
         Animation target = null;
         var toPos = Vector2.zero;
-        Action otherCb = null;
+        Action onFirstLanding = null;
 
         string[] flyArray = new string[6];
         switch (effect) {
@@ -436,7 +436,7 @@ public class HudManager : SingletonClass<HudManager> {
                 target = m_coinImage;
                 flyArray[0] = "Coin";
                 count = Math.Max((int)Mathf.Sqrt(addnum), 1);
-                otherCb = () => {
+                onFirstLanding = () => {
                     PaymentManager.GetInstance().AddCoins(addnum, true);
                     this.RefreshMenu();
                     if (GameEnviroment.Instance.EnableGA) {
@@ -459,7 +459,7 @@ public class HudManager : SingletonClass<HudManager> {
                 target = m_starImage;
                 flyArray[0] = "Star";
                 count = addnum;
-                otherCb = () => {
+                onFirstLanding = () => {
                     SingletonClass<UserData>.Singleton.Star += addnum;
                     this.RefreshMenu();
                 };
@@ -470,7 +470,7 @@ public class HudManager : SingletonClass<HudManager> {
                 flyArray[5] = "UIStarFall";
                 break;
         }
-        PlayFlyEffect(flyArray, target, fromPos, toPos, count, otherCb, cb);
+        PlayFlyEffect(flyArray, target, fromPos, toPos, count, onFirstLanding, cb);
     }
 
     /// <summary>
@@ -479,13 +479,13 @@ public class HudManager : SingletonClass<HudManager> {
     /// 30 px/s of horizontal speed in total, biased toward the target side.
     /// </summary>
     public void PlayFlyEffect(string[] spriteParam, Animation effectTarget, Vector2 frompos, Vector2 topos, int flyCount, Action firstCb, Action endCb) {
-        float nextx = 0;
+        float spreadX = 0;
         if (frompos.x > topos.x) { // 从右往左
-            nextx = -30;
+            spreadX = -30;
         } else {
-            nextx = 30;
+            spreadX = 30;
         }
-        float offsetx = nextx / flyCount;
+        float stepX = spreadX / flyCount;
         var endCount = 0;
         if (!String.IsNullOrEmpty(spriteParam[3]))
             Util.PlaySound(spriteParam[3]);
@@ -496,7 +496,7 @@ public class HudManager : SingletonClass<HudManager> {
             if (frompos.x > topos.x) {
                 attr.startSpeed = new Vector2(-attr.startSpeed.x, attr.startSpeed.y);
             }
-            attr.startSpeed = attr.startSpeed + new Vector2(i * offsetx, 0);
+            attr.startSpeed = attr.startSpeed + new Vector2(i * stepX, 0);
             FlyEffectManager.Singleton.AddFlyEffectWithAttractor(attr, EffectSprite.UIBoardSpriteOnUI, spriteParam[0], frompos,
             () => {
                 // firstCb runs on the first landing and endCb on the landing that reaches
