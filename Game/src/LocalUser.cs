@@ -431,14 +431,14 @@ public class LocalUser
 
         // Accounts are kept as one comma-joined string, so an account name containing a comma
         // would split into separate entries.
-        string[] strArray = data.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] accounts = data.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-        if (strArray.Length < 1)
+        if (accounts.Length < 1)
         {
             return true;
         }
 
-        if (strArray.Contains(otherUserAccount))
+        if (accounts.Contains(otherUserAccount))
         {
             return false;
         }
@@ -471,50 +471,50 @@ public class LocalUser
 
     public bool CanGetDailyReward(out int rewardIndex)
     {
-        bool ret = false;
+        bool canGet = false;
         rewardIndex = 1;
 
         try
         {
-            DateTime dt;
+            DateTime yesterday;
 
             if (GameEnviroment.Instance.OffLineMode)
             {
                 // Compares against yesterday's date in YYMMDD form, from device time offline and
                 // server time online.
-                dt = GlobalVars.TimeNow.AddDays(-1);
+                yesterday = GlobalVars.TimeNow.AddDays(-1);
             }
             else
             {
-                dt = GlobalVars.ServerTime.AddDays(-1);
+                yesterday = GlobalVars.ServerTime.AddDays(-1);
             }
-            int day = dt.Year % 100 * 10000 + dt.Month * 100 + dt.Day;
+            int day = yesterday.Year % 100 * 10000 + yesterday.Month * 100 + yesterday.Day;
 
             // Claimed yesterday: streak continues at the next day.
             if (DailyGetRewardDay == day)
             {
                 rewardIndex = DailyRewardedDay + 1;
-                ret = true;
+                canGet = true;
             }
             else if (day > DailyGetRewardDay)
             {
                 // A gap rounds the index up to the next multiple of 7; e.g. 10 gives 10 + (7 - 3)
                 // = 14, and 7 gives 14, not 7.
                 rewardIndex = (DailyRewardedDay) + (7 - DailyRewardedDay % 7);
-                ret = true;
+                canGet = true;
             }
             else
             {
                 // Claimed today already (stored day is later than yesterday): no reward, and the
                 // day is not advanced.
                 rewardIndex = (DailyRewardedDay);
-                ret = false;
+                canGet = false;
             }
         }
         catch (System.Exception)
         { }
 
-        return ret;//当天已领取不再加天数
+        return canGet;//当天已领取不再加天数
     }
 
     //设置一次好感度后，只能与新朋友互相设置
@@ -531,15 +531,15 @@ public class LocalUser
         //存储帐号
         string data = DB.GetString("HasSetSentiment");
 
-        string[] strArray = data.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] accounts = data.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
-        if (strArray.Length < 1)
+        if (accounts.Length < 1)
         {
             DB.SetString("HasSetSentiment", otherUserAccount);
             return true;
         }
 
-        if (strArray.Contains(otherUserAccount))
+        if (accounts.Contains(otherUserAccount))
         {
             return false;
         }
