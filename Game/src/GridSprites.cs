@@ -123,10 +123,10 @@ public class GridSprites
 		}
 	}
 
-	private void DestroyGridSpriteLayer( ref GridSpriteLayer sprite ){
-		if (sprite != null) {
-			GridSpriteLayer.Destroy(sprite);
-			sprite = null;
+	private void DestroyGridSpriteLayer( ref GridSpriteLayer layer ){
+		if (layer != null) {
+			GridSpriteLayer.Destroy(layer);
+			layer = null;
 		}
 	}
 
@@ -139,7 +139,7 @@ public class GridSprites
 
 	public void UpdateMultiColor() {
 		if( layerMultiColor == null ) {
-			GameObject go = GameObject.Instantiate(m_gridSpriteInstance.multiColorInstance.gameObject) as GameObject;
+			GameObject go = GameObject.Instantiate(m_gridSpriteInstance.multiColorInstance.gameObject);
 			go.transform.parent = m_blockAreaGame.GetCapInstance().parent;
 			Vector3 scale = new Vector3(m_blockArea.BlockScaleX, m_blockArea.BlockScaleY);
 			go.transform.localScale = scale;
@@ -383,37 +383,37 @@ public class GridSprites
 
             if (stageData.RopeMap[(int)d][m_x, m_y])
             {
-                UISprite r = UIToolkits.Instantiate(m_gridSpriteInstance.rope.gameObject).transform.GetComponent<UISprite>();
-                r.gameObject.SetActive(true);
-                r.transform.parent = m_blockAreaGame.GetCapInstance().transform.parent;
-                r.transform.localPosition = new Vector3(m_blockAreaGame.GetXPosF(m_x), -m_blockAreaGame.GetYPosF(m_y));
-                r.transform.localScale = m_blockAreaGame.GetCapInstance().transform.localScale;
-                r.transform.localEulerAngles = Vector3.zero;
-                r.name = "Rope(" + m_x + "," + m_y + ")" + d.ToString();
+                UISprite rope = UIToolkits.Instantiate(m_gridSpriteInstance.rope.gameObject).transform.GetComponent<UISprite>();
+                rope.gameObject.SetActive(true);
+                rope.transform.parent = m_blockAreaGame.GetCapInstance().transform.parent;
+                rope.transform.localPosition = new Vector3(m_blockAreaGame.GetXPosF(m_x), -m_blockAreaGame.GetYPosF(m_y));
+                rope.transform.localScale = m_blockAreaGame.GetCapInstance().transform.localScale;
+                rope.transform.localEulerAngles = Vector3.zero;
+                rope.name = "Rope(" + m_x + "," + m_y + ")" + d.ToString();
 
                 if (d == TDirection.EDir_Up)
                 {
                     // Moves the rope half a block to sit on the cell edge instead of its centre.
-                    r.transform.LocalPositionY(r.transform.localPosition.y + m_blockArea.CurBlockHeight / 2);
+                    rope.transform.LocalPositionY(rope.transform.localPosition.y + m_blockArea.CurBlockHeight / 2);
                 }
                 else if (d == TDirection.EDir_Down)
                 {
-                    r.transform.LocalPositionY(r.transform.localPosition.y - m_blockArea.CurBlockHeight / 2);
+                    rope.transform.LocalPositionY(rope.transform.localPosition.y - m_blockArea.CurBlockHeight / 2);
                 }
                 else if (d == TDirection.EDir_Left)
                 {
                     // Left ropes are turned 90 degrees so they run along the vertical edge.
-                    r.transform.localEulerAngles = new Vector3(0, 0, 90);
-                    r.transform.LocalPositionX(r.transform.localPosition.x - m_blockArea.CurBlockWidth / 2);
+                    rope.transform.localEulerAngles = new Vector3(0, 0, 90);
+                    rope.transform.LocalPositionX(rope.transform.localPosition.x - m_blockArea.CurBlockWidth / 2);
 
                 }
                 else if (d == TDirection.EDir_Right)
                 {
-                    r.transform.localEulerAngles = new Vector3(0, 0, 90);
-                    r.transform.LocalPositionX(r.transform.localPosition.x + m_blockArea.CurBlockWidth / 2);
+                    rope.transform.localEulerAngles = new Vector3(0, 0, 90);
+                    rope.transform.LocalPositionX(rope.transform.localPosition.x + m_blockArea.CurBlockWidth / 2);
                 }
 
-                ropes[(int)d] = r;
+                ropes[(int)d] = rope;
             }
         }
     }
@@ -586,7 +586,7 @@ public class GridSprites
 	}
 
 	public void CreateFruitExit(GameObject fruitObj) {
-		fruitExit = GameObject.Instantiate (fruitObj) as GameObject;
+		fruitExit = GameObject.Instantiate (fruitObj);
 		fruitExit.transform.parent = m_gridParent;
 		fruitExit.transform.localPosition = new Vector3(m_blockAreaGame.GetXPosF(m_x), -m_blockAreaGame.GetYPosF(m_y), 0);
 		fruitExit.transform.localScale = new Vector3(1,1,1);
