@@ -19,7 +19,7 @@ public class GridSpriteLayer
         m_obj.transform.localScale = Vector3.one;
         m_obj.name = name;
 
-        m_instance = (GameObject)GameObject.Instantiate(instance);
+        m_instance = GameObject.Instantiate(instance);
         m_instance.transform.parent = m_obj.transform;
         m_instance.transform.localPosition = Vector3.zero;
         m_instance.transform.localScale = Vector3.one;
