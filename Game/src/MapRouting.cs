@@ -54,14 +54,14 @@ public class MapRouting
         /// </summary>
         public Path Seperate(Position p, int dir)
         {
-            Path _newPath = new Path();
-            _newPath.currentDir = dir;
+            Path copy = new Path();
+            copy.currentDir = dir;
             for (int i = 0; i < list.Count; i++)
             {
-                _newPath.list.Add(list[i]);
+                copy.list.Add(list[i]);
             }
-            _newPath.list.Add(p);
-            return _newPath;
+            copy.list.Add(p);
+            return copy;
         }
     }
 
@@ -159,11 +159,11 @@ public class MapRouting
             int removeIndex = -1;
             for (int i = 0; i < pass.Count; i++)
             {
-                Path _path = pass[i];
-                Position p = _path.list[_path.list.Count - 1];
+                Path path = pass[i];
+                Position p = path.list[path.list.Count - 1];
                 if (p == to)
                 {
-                    dest.Add(_path);
+                    dest.Add(path);
                     removeIndex = i;
                     break;
                 }
@@ -180,16 +180,16 @@ public class MapRouting
                     {
                         continue;
                     }
-                    int value2 = map[next.x, next.y];
-                    int diff = value2 - value;
+                    int nextValue = map[next.x, next.y];
+                    int diff = nextValue - value;
                     bool add = false;
                     // The first step from the start has no direction yet, so every non-empty
                     // neighbour qualifies.
-                    if (_path.currentDir == -1 && value != 0)
+                    if (path.currentDir == -1 && value != 0)
                     {
                         add = true;
                     }
-                    if (j == _path.currentDir)
+                    if (j == path.currentDir)
                     {
                         if (diff == STEP || diff == STEP_SQRT2)
                         {
@@ -221,8 +221,8 @@ public class MapRouting
                         {
                             continue;
                         }
-                        int value2 = map[next.x, next.y];
-                        int diff = value2 - value;
+                        int nextValue = map[next.x, next.y];
+                        int diff = nextValue - value;
                         if (diff == STEP || diff == STEP + DIR_COST 
                             || diff == STEP_SQRT2 || diff == STEP_SQRT2 + DIR_COST)
                         {
@@ -240,8 +240,8 @@ public class MapRouting
                 }
                 else if (tmpList.Count == 1)
                 {
-                    _path.list.Add(tmpList[0]);
-                    _path.currentDir = tmpDir[0];
+                    path.list.Add(tmpList[0]);
+                    path.currentDir = tmpDir[0];
                 }
                 else
                 {//遇到岔路
@@ -249,11 +249,11 @@ public class MapRouting
                     // break ends this round after the fork.
                     for (int k = 1; k < tmpList.Count; k++)
                     {
-                        Path _newPath = _path.Seperate(tmpList[k], tmpDir[k]);
-                        pass.Add(_newPath);
+                        Path branch = path.Seperate(tmpList[k], tmpDir[k]);
+                        pass.Add(branch);
                     }
-                    _path.list.Add(tmpList[0]);
-                    _path.currentDir = tmpDir[0];
+                    path.list.Add(tmpList[0]);
+                    path.currentDir = tmpDir[0];
                     break;
                 }
             }
@@ -302,17 +302,17 @@ public class MapRouting
             for (int i = 0; i < list.Count; i++)
             {
                 Position p = list[i];
-                int v = map[p.x, p.y];
+                int cost = map[p.x, p.y];
                 for (int j = 0; j < dir.Length; j++)
                 {
-                    Position _next = p + dir[j];
-                    if (_next.x < 0 || _next.y < 0 || _next.x >= w || _next.y >= h
-                        || map[_next.x, _next.y] == 0)
+                    Position neighbour = p + dir[j];
+                    if (neighbour.x < 0 || neighbour.y < 0 || neighbour.x >= w || neighbour.y >= h
+                        || map[neighbour.x, neighbour.y] == 0)
                     {
                         continue;
                     }
 
-                    switch (v - map[_next.x, _next.y])
+                    switch (cost - map[neighbour.x, neighbour.y])
                     {
                         case STEP:
                         case STEP + DIR_COST:
@@ -323,10 +323,10 @@ public class MapRouting
                             continue;
                     }
 
-                    if (result[_next.x, _next.y] == 0)
+                    if (result[neighbour.x, neighbour.y] == 0)
                     {
-                        next.Add(_next);
-                        result[_next.x, _next.y] = map[_next.x, _next.y];
+                        next.Add(neighbour);
+                        result[neighbour.x, neighbour.y] = map[neighbour.x, neighbour.y];
                     }
                 }
             }
@@ -348,10 +348,10 @@ public class MapRouting
         findDest = false;
         List<Position> list = new List<Position>();
         list.Add(from);
-        int[,] _map = new int[w, h];
+        int[,] costs = new int[w, h];
         bool[,] mask = new bool[w, h];
         int[,] dirs = new int[w, h];
-        _map[from.x, from.y] = 1;
+        costs[from.x, from.y] = 1;
         mask[from.x, from.y] = true;
         for (int i = 0; i < dirMask.Length; i++)
         {
@@ -367,7 +367,7 @@ public class MapRouting
             {
                 Position p = list[i];
                 int curDir = dirs[p.x, p.y];
-                int v = _map[p.x, p.y];
+                int cost = costs[p.x, p.y];
                 for (int j = 0; j < dir.Length; j++)
                 {
                     Position next = p + dir[j];
@@ -381,21 +381,21 @@ public class MapRouting
                     // cell; otherwise 200 is added. For example, a straight then a diagonal step
                     // costs 1+100+141+200=442.
                     int dirCost = ((curDir & dirMask[j]) == dirMask[j]) ? 0 : DIR_COST;
-                    if (v + dirValue + dirCost > maxFGoal)
+                    if (cost + dirValue + dirCost > maxFGoal)
                     {
                         continue;
                     }
-                    int value3 = _map[next.x, next.y];
+                    int nextCost = costs[next.x, next.y];
                     // The >= lets equal-cost arrivals record their direction too, keeping
                     // alternative straight runs open.
-                    if (value3 == 0 || value3 >= v + dirValue + dirCost)
+                    if (nextCost == 0 || nextCost >= cost + dirValue + dirCost)
                     {
                         // A cheaper arrival replaces the directions of the costlier ones.
-                        if (value3 != v + dirValue + dirCost)
+                        if (nextCost != cost + dirValue + dirCost)
                         {
                             dirs[next.x, next.y] = 0;
                         }
-                        _map[next.x, next.y] = v + dirValue + dirCost;
+                        costs[next.x, next.y] = cost + dirValue + dirCost;
                         dirs[next.x, next.y] |= dirMask[j];
                         breakCount = false;
                         if (!mask[next.x, next.y])
@@ -432,6 +432,6 @@ public class MapRouting
                 return null;
             }
         }
-        return _map;
+        return costs;
     }
 }
