@@ -37,11 +37,11 @@ public class NumberEffect
 		{
 			for (int i = 0; i < 5; i++)
 			{
-				ShowingNumberEffect nshow;
-				nshow = new ShowingNumberEffect();
-				nshow.Init(m_numInstance);
-				nshow.SetFree();
-				m_freeNumberList.AddLast(nshow);
+				ShowingNumberEffect effect;
+				effect = new ShowingNumberEffect();
+				effect.Init(m_numInstance);
+				effect.SetFree();
+				m_freeNumberList.AddLast(effect);
 			}
 		}
 	}
@@ -88,15 +88,15 @@ public class NumberEffect
 			LinkedListNode<ShowingNumberEffect> last = m_showingNumberEffectList.Last;
 			while (current != last)
 			{
-				LinkedListNode<ShowingNumberEffect> now;
+				LinkedListNode<ShowingNumberEffect> next;
 				if (current.Value.IsEnd())
 				{
 					// Next is read before the node is removed.
-					now = current.Next;
+					next = current.Next;
 					current.Value.SetFree();
 					m_freeNumberList.AddLast(current.Value);
 					m_showingNumberEffectList.Remove(current.Value);
-					current = now;
+					current = next;
 				}
 				else
 				{
