@@ -52,7 +52,7 @@ public class LoginStateImpl : LoginState
             {
                 // Index 0 selects hints for when the window opens, index 1 (on close) those for
                 // after it hides.
-                List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(pWindow.prefabName, 0);
+                List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(pWindow.prefabName, FtueType.MsgBox_Open);
                 if (ftueitems.Count > 0)
                 {
                     FtueManager.Instance.ChangeUIParent(true);
@@ -83,12 +83,12 @@ public class LoginStateImpl : LoginState
 
             // Kept in a local because m_popUpWindow is changed by the base close before the hide
             // callback runs.
-            UIWindow tmpwindow = m_popUpWindow;
+            UIWindow closingWindow = m_popUpWindow;
             m_popUpWindow.SetHideWindowCallback(() =>
             {
                 if (FtueManager.Instance != null && FtueManager.Instance.HasFtue())
                 {
-                    List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(tmpwindow.prefabName, FtueType.MsgBox_Close);
+                    List<FtueItem> ftueitems = FtueManager.Instance.CurrentFtue.GetWindowFtue(closingWindow.prefabName, FtueType.MsgBox_Close);
                     if (ftueitems.Count > 0)
                     {
                         FtueManager.Instance.ChangeUIParent(true);
@@ -303,7 +303,7 @@ public class LoginStateImpl : LoginState
         SingletonClass<FeedbackManager>.Singleton.DestroyCurrent();
         MapGlobal.UnloadMap();
         UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("Map");
-        CastleApplication.Singleton.ChangeState(1);
+        CastleApplication.Singleton.ChangeState((int)StateEnum.Game);
     }
 
     float LastCheckPopTime = 0;
