@@ -257,8 +257,7 @@ public class LogicBlock
 	}
 
 	/// <summary>
-	/// Relies on enum order: every special colour lies in the range from SpecialColorStart to
-	/// SpecialColorEnd.
+	/// Relies on enum order: every bomb colour lies in the range from Bomb1 to Bomb4.
 	/// </summary>
 	public bool IsBomb()
 	{
