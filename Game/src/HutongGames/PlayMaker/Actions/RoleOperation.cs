@@ -221,7 +221,7 @@ namespace HutongGames.PlayMaker.Actions
         [RequiredField()]
         public FsmBool isRouting;
 
-        RoleMover m_role;
+        RoleMover m_mover;
         RoleController m_roleController;
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace HutongGames.PlayMaker.Actions
         public override void Reset()
         {
             base.Reset();
-            m_role = null;
+            m_mover = null;
         }
 
         public override void OnEnterImpl()
@@ -242,9 +242,9 @@ namespace HutongGames.PlayMaker.Actions
             {
                 roleGameObject = roleObject.GameObject.Value;
             }
-            m_role = roleGameObject.GetComponent<RoleMover>();
+            m_mover = roleGameObject.GetComponent<RoleMover>();
             m_roleController = roleGameObject.GetComponent<RoleController>();
-            originSpeed = m_role.SPEED;
+            originSpeed = m_mover.SPEED;
             // If the role is already within 0.01 of the target, the move ends at once, with no
             // callback and no speed change.
             if ((m_roleController.pos - target.Value).magnitude < 0.01f)
@@ -252,11 +252,11 @@ namespace HutongGames.PlayMaker.Actions
                 OnMoveEnd();
                 return;
             }
-            m_role.target = target.Value;
-            m_role.signalStartMove = true;
-            m_role.moveEndCallback = OnMoveEnd;
-            m_role.isRouting = isRouting.Value;
-            m_role.SPEED = speed;
+            m_mover.target = target.Value;
+            m_mover.signalStartMove = true;
+            m_mover.moveEndCallback = OnMoveEnd;
+            m_mover.isRouting = isRouting.Value;
+            m_mover.SPEED = speed;
             m_roleController.ChangeAnimState(m_roleController.CommonToSpecifyAnimationValue(moveAnim));
             if (m_roleController.m_animator != null)
             {
@@ -286,7 +286,7 @@ namespace HutongGames.PlayMaker.Actions
         void OnMoveEnd()
         {
             // Restores the speed saved on entry; on the early-exit path it is the speed unchanged.
-            m_role.SPEED = originSpeed;
+            m_mover.SPEED = originSpeed;
             Finish();
             m_roleController.ChangeAnimState(m_roleController.CommonToSpecifyAnimationValue(ERoleAnimCommon.idle));
             if (m_roleController.m_animator != null)
