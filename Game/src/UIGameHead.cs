@@ -16,7 +16,7 @@ public class UIGameHead : UIWindow
     private Transform[][] m_collects = new Transform[4][];
     private Animation[][] m_collectAnim = new Animation[4][];
     private List<UITweener> m_collectGoldAnim = new List<UITweener>();
-    private Transform m_trans;
+    private Transform m_bgTrans;
     private Transform[] m_curTargets;
     private Animation[] m_curCollectAnim;
     private Transform m_collectGoldTrans;
@@ -67,7 +67,7 @@ public class UIGameHead : UIWindow
     {
         base.OnCreate();
 
-        m_trans = GetChildComponent<Transform>("BG");
+        m_bgTrans = GetChildComponent<Transform>("BG");
 
         m_engergyProgress = GetChildComponent<UISprite>("EnergyProgress");
 
@@ -249,15 +249,15 @@ public class UIGameHead : UIWindow
             SetCollectTargetInfo(m_curTargets[i], targets[i]);
         }
 
-        // target2 and the trimmed targets list are local and are not used after this method
+        // removedTargets and the trimmed targets list are local and are not used after this method
         // returns.
-        List<CollectData> target2 = new List<CollectData>();
+        List<CollectData> removedTargets = new List<CollectData>();
         if (GameLogic.Singleton.PlayingStageData.GetStageType() == StageType.Normal)
         {
             for (int i = 0; i < targets.Count; i++)
             {
                 if (targets[i].State == CollectState.Collected)
-                    target2.Add(targets[i]);
+                    removedTargets.Add(targets[i]);
             }
             for (int i = targets.Count - 1; i >= 0; i--)
             {
@@ -270,7 +270,7 @@ public class UIGameHead : UIWindow
         {
             for (int i = 0; i < targets.Count; i++)
             {
-                target2.Add(targets[i]);
+                removedTargets.Add(targets[i]);
             }
             targets.Clear();
 
@@ -368,7 +368,7 @@ public class UIGameHead : UIWindow
 
     public Transform GetBossTrans()
     {
-        return m_trans;
+        return m_bgTrans;
     }
 
     public Transform GetBossSkillTrans()
@@ -382,10 +382,10 @@ public class UIGameHead : UIWindow
     }
 
     // 直接设置
-    public void ForceSetEnergy(int e)
+    public void ForceSetEnergy(int energy)
     {
-        currentEnergy = e;
-        m_showingEnergy = e;
+        currentEnergy = energy;
+        m_showingEnergy = energy;
         RefreshEnergy();
     }
 
@@ -551,8 +551,8 @@ public class UIGameHead : UIWindow
 
     private void AddEffect(string name, Position pos)
     {
-        UnityEngine.Object hammerObject = Resources.Load(name);
-        GameObject go = UnityEngine.Object.Instantiate(hammerObject) as GameObject;
+        UnityEngine.Object effectPrefab = Resources.Load(name);
+        GameObject go = UnityEngine.Object.Instantiate(effectPrefab) as GameObject;
         go.transform.parent = m_itemBoard;
         go.transform.localScale = Vector3.one;
         // Y is negated as board Y grows downwards while local Y grows upwards.
