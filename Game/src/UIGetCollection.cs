@@ -21,8 +21,8 @@ public class UIGetCollection : UIWindow
 	/// Two tween pairs: scale and rotation on the second image, then position and alpha on
 	/// "CollectAnim".
 	/// </summary>
-	UITweener[] m_anim1 = new UITweener[2];
-	UITweener[] m_anim2 = new UITweener[2];
+	UITweener[] m_popAnim = new UITweener[2];
+	UITweener[] m_flyAnim = new UITweener[2];
 	public UIGetCollection ()
 	{
 
@@ -37,11 +37,11 @@ public class UIGetCollection : UIWindow
 		m_title = GetChildComponent<UILabel> ("Title");
 		m_body = GetChildComponent<Transform> ("Body");
 
-		m_anim1 [0] = m_collectImg2.GetComponent<TweenScale> ();
-		m_anim1 [1] = m_collectImg2.GetComponent<TweenRotation> ();
+		m_popAnim [0] = m_collectImg2.GetComponent<TweenScale> ();
+		m_popAnim [1] = m_collectImg2.GetComponent<TweenRotation> ();
 
-		m_anim2 [0] = GetChildComponent<TweenPosition> ("CollectAnim");
-		m_anim2 [1] = m_anim2 [0].GetComponent<TweenAlpha> ();
+		m_flyAnim [0] = GetChildComponent<TweenPosition> ("CollectAnim");
+		m_flyAnim [1] = m_flyAnim [0].GetComponent<TweenAlpha> ();
 		
 
 		m_getBtn = AddButtonClick ("GetBtn", OnGetBtn);
@@ -52,22 +52,22 @@ public class UIGetCollection : UIWindow
 	public override void OnShow ()
 	{
 		base.OnShow ();
-		var colleciton = SingletonClass<CollectionManager>.Singleton.GetCollectionData(m_id);
+		var collection = SingletonClass<CollectionManager>.Singleton.GetCollectionData(m_id);
 		m_desc.text = Localization.Get (string.Format ("CollectionDesc{0}", m_id));
 		m_title.text = Localization.Get (string.Format ("CollectionName{0}", m_id));
-		m_collectImg.spriteName = colleciton.spriteName;
-		m_collectImg2.spriteName = colleciton.spriteName;
+		m_collectImg.spriteName = collection.spriteName;
+		m_collectImg2.spriteName = collection.spriteName;
 		// Every tween is rewound and disabled so nothing plays until the collect button is
 		// pressed.
-		m_anim1 [0].ResetToBeginning ();
-		m_anim1 [1].ResetToBeginning ();
-		m_anim2 [0].ResetToBeginning ();
-		m_anim2 [1].ResetToBeginning ();
-		m_anim1 [0].enabled = false;
-		m_anim1 [1].enabled = false;
+		m_popAnim [0].ResetToBeginning ();
+		m_popAnim [1].ResetToBeginning ();
+		m_flyAnim [0].ResetToBeginning ();
+		m_flyAnim [1].ResetToBeginning ();
+		m_popAnim [0].enabled = false;
+		m_popAnim [1].enabled = false;
 		
-		m_anim2 [0].enabled = false;
-		m_anim2 [1].enabled = false;
+		m_flyAnim [0].enabled = false;
+		m_flyAnim [1].enabled = false;
 
 		m_body.gameObject.SetActive (true);
 		m_getBtn.isEnabled = true;
@@ -97,14 +97,14 @@ public class UIGetCollection : UIWindow
 		Util.PlaySound ("35GetCollection");
 		m_getBtn.isEnabled = false;
 		SingletonClass<HudManager>.Instance.ShowMissionBtn ();
-		m_anim1 [0].enabled = true;
-		m_anim1 [1].enabled = true;
-		EventDelegate.Set (m_anim1[0].onFinished, delegate {
-			m_anim2 [0].enabled = true;
-			m_anim2 [1].enabled = true;
+		m_popAnim [0].enabled = true;
+		m_popAnim [1].enabled = true;
+		EventDelegate.Set (m_popAnim[0].onFinished, delegate {
+			m_flyAnim [0].enabled = true;
+			m_flyAnim [1].enabled = true;
 			
 		});
-		EventDelegate.Set (m_anim2[0].onFinished, delegate {
+		EventDelegate.Set (m_flyAnim[0].onFinished, delegate {
 			Timer.AddDelayFunc (0.5f, GetAnimEnd);
 			
 		});
