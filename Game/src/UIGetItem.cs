@@ -33,20 +33,20 @@ public class UIGetItem : UIWindow
 
     public static void Show(PurchasedItem buyItem, String purchaseCartType, Boolean isSub)
     {
-        UIGetItem get = SingletonClass<UIWindowManager>.Singleton.GetUIWindow<UIGetItem>();
+        UIGetItem window = SingletonClass<UIWindowManager>.Singleton.GetUIWindow<UIGetItem>();
 
-        get.buyItem = buyItem;
-        get.m_purchaseCartType = purchaseCartType;
+        window.buyItem = buyItem;
+        window.m_purchaseCartType = purchaseCartType;
 
         // isSub decides whether this opens as a sub-window over the current pop-up or as the main
         // pop-up.
         if (isSub)
         {
-            CastleApplication.Singleton.mCurGameState.PopUpSubWindow(get);
+            CastleApplication.Singleton.mCurGameState.PopUpSubWindow(window);
         }
         else
         {
-            CastleApplication.Singleton.mCurGameState.PopUpWindow(get);
+            CastleApplication.Singleton.mCurGameState.PopUpWindow(window);
         }
     }
 
