@@ -6,11 +6,11 @@ public class UIGetReward : UIWindow
 	Transform m_item;
 	Transform m_starL;
 	Transform m_starR;
-	UISprite m_tileSprite;
+	UISprite m_titleSprite;
 	Transform m_body;
 
 	GameRewards m_rewards;
-	string m_tileSpriteName;
+	string m_titleSpriteName;
 
 	List<GameObject> m_items = new List<GameObject> ();
 
@@ -21,7 +21,7 @@ public class UIGetReward : UIWindow
 	public override void OnCreate ()
 	{
 		base.OnCreate ();
-		m_tileSprite = GetChildComponent <UISprite>("Title");
+		m_titleSprite = GetChildComponent <UISprite>("Title");
 		m_starL = GetChildComponent<Transform>("StarL");
 		m_starR = GetChildComponent<Transform>("StarR");
 		m_body = GetChildComponent<Transform> ("Body");
@@ -46,12 +46,12 @@ public class UIGetReward : UIWindow
 		m_flying = false;
 		SingletonClass<HudManager>.Instance.ShowRes ();
 		SingletonClass<HudManager>.Instance.ShowStageBtn ();
-		m_tileSprite.spriteName = m_tileSpriteName;
+		m_titleSprite.spriteName = m_titleSpriteName;
 		// MakePixelPerfect sets the title width from the sprite, and the stars are then placed at
 		// its two edges.
-		m_tileSprite.MakePixelPerfect ();
-		m_starL.transform.localPosition = new Vector3 (-m_tileSprite.width/2,0);
-		m_starR.transform.localPosition = new Vector3 (m_tileSprite.width/2,0);
+		m_titleSprite.MakePixelPerfect ();
+		m_starL.transform.localPosition = new Vector3 (-m_titleSprite.width/2,0);
+		m_starR.transform.localPosition = new Vector3 (m_titleSprite.width/2,0);
 		// Item slots are 110 apart and centred on 0. For 4 items: x = -3*110/2 = -165, giving
 		// -165, -55, 55, 165. For 3 items: x = -(2/2)*110 = -110, giving -110, 0, 110.
 		int width = 110;
@@ -80,16 +80,16 @@ public class UIGetReward : UIWindow
 
 	public static void RefreshItem (Transform trans, GameRewards.RewardValue reward)
 	{
-		UISprite m_itemIcon = trans.FindChild<UISprite>("Icon");
+		UISprite itemIcon = trans.FindChild<UISprite>("Icon");
 		if (reward.Type == GameRewardType.Gold) {
-			m_itemIcon.spriteName = "ItemCoin";
+			itemIcon.spriteName = "ItemCoin";
 		} else {
-			m_itemIcon.spriteName = reward.ItemId.ToString();
+			itemIcon.spriteName = reward.ItemId.ToString();
 		}
-		UILabel m_itemNum = trans.FindChild<UILabel>("Num");
+		UILabel itemNum = trans.FindChild<UILabel>("Num");
 		// The count label shows only for values above 1.
-		m_itemNum.gameObject.SetActive (reward.Value > 1);
-		m_itemNum.text = reward.Value.ToString ();
+		itemNum.gameObject.SetActive (reward.Value > 1);
+		itemNum.text = reward.Value.ToString ();
 
 	}
 	public override void OnHideEffectPlayOver ()
@@ -109,8 +109,8 @@ public class UIGetReward : UIWindow
 	{
 		UIGetReward win = UIWindowManager.Singleton.GetUIWindow<UIGetReward>();
 		win.m_rewards = rewards;
-		win.m_tileSpriteName = titleSprite;
-		LoginState.Instance.PopUpWindow (win as UIWindow);
+		win.m_titleSpriteName = titleSprite;
+		LoginState.Instance.PopUpWindow (win);
 		
 	}
 
