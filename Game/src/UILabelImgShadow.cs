@@ -8,7 +8,7 @@ using UnityEngine;
     public class UILabelImgShadow : MonoBehaviour
     {
         private UILabel m_label;
-        private UILabel m_shadowFont;
+        private UILabel m_shadowLabel;
 
         void Start()
         {
@@ -28,7 +28,7 @@ using UnityEngine;
 
             this.name = m_label.name + "_shadow";
 
-            m_shadowFont = gameObject.GetComponent<UILabel>();
+            m_shadowLabel = gameObject.GetComponent<UILabel>();
 
             SetShadow();
              
@@ -36,22 +36,22 @@ using UnityEngine;
 
         private void SetShadow()
         {
-            m_shadowFont.fontSize = m_label.fontSize;
-            m_shadowFont.overflowMethod = m_label.overflowMethod;
-            m_shadowFont.alignment = m_label.alignment;
-            m_shadowFont.width = m_label.width;
-            m_shadowFont.height = m_label.height;
+            m_shadowLabel.fontSize = m_label.fontSize;
+            m_shadowLabel.overflowMethod = m_label.overflowMethod;
+            m_shadowLabel.alignment = m_label.alignment;
+            m_shadowLabel.width = m_label.width;
+            m_shadowLabel.height = m_label.height;
             // Two below the label so the shadow draws behind it.
-            m_shadowFont.depth = m_label.depth - 2;
-            m_shadowFont.pivot = m_label.pivot;
-            m_shadowFont.applyGradient = false;
+            m_shadowLabel.depth = m_label.depth - 2;
+            m_shadowLabel.pivot = m_label.pivot;
+            m_shadowLabel.applyGradient = false;
 
             //这里必须这样写
-            m_shadowFont.transform.localPosition = Vector3.zero;
+            m_shadowLabel.transform.localPosition = Vector3.zero;
         }
         void Update()
         {
             // Only the text is copied every frame. The other properties are copied once, in Init.
-            m_shadowFont.text = m_label.text;
+            m_shadowLabel.text = m_label.text;
         }
     }
