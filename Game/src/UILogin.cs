@@ -23,8 +23,8 @@ public class UILogin : UIWindow
         this.AddChildComponentMouseClick("LoginBtn", this.OnLoginBtn);
 		this.AddChildComponentMouseClick("FacebookBtn", OnFacebookLoginBtn);
 		
-		Transform test = GetChildComponent<Transform>("TestMode");
-		test.gameObject.SetActive(GameEnviroment.Instance.OpenDevModeOnMobile);
+		Transform testMode = GetChildComponent<Transform>("TestMode");
+		testMode.gameObject.SetActive(GameEnviroment.Instance.OpenDevModeOnMobile);
 
         float sx = CastleApplication.Singleton.Width / 1136.0f;
         // Unlike the loading screen, this also scales down, e.g. width 852 gives 0.75.
