@@ -30,11 +30,11 @@ public class UIMessageBoxConfirm : UIWindow
 	public override void OnBackKey ()
 	{
 		HideWindow (true);
-		var temp = m_cancleCb;
+		var callback = m_cancleCb;
 		m_cancleCb = null;
-		if (temp!=null)
+		if (callback!=null)
 		{
-			temp ();
+			callback ();
 		}
 	}
 
@@ -62,11 +62,11 @@ public class UIMessageBoxConfirm : UIWindow
 	void OnMidButton()
 	{
 		HideWindow (true);
-		var temp = m_confirmCb;
+		var callback = m_confirmCb;
 		m_confirmCb = null;
-		if (temp!=null)
+		if (callback!=null)
 		{
-			temp ();
+			callback ();
 		}
 	}
 }
