@@ -35,9 +35,9 @@ public class UIMissionCollectionBoard
 		m_datas = SingletonClass<CollectionManager>.Singleton.GetCollectionDatas ();
 	}
 
-	public void SetActive(bool b)
+	public void SetActive(bool active)
 	{
-		m_trans.gameObject.SetActive (b);
+		m_trans.gameObject.SetActive (active);
 	}
 
 	public void Refresh()
