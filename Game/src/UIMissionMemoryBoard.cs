@@ -42,9 +42,9 @@ public class UIMissionMemoryBoard
 		trans.AddChildComponentMouseClick ("RightBtn", OnRightBtn);
 	}
 
-	public void SetActive(bool b)
+	public void SetActive(bool active)
 	{
-		m_trans.gameObject.SetActive (b);
+		m_trans.gameObject.SetActive (active);
 	}
 
 	public void SetMission(CastleMissionManager.Mission mission)
@@ -144,7 +144,7 @@ public class UIMissionMemoryBoard
 
 	bool RefreshItem(int index,MemoryMission.Data data,bool allFinished)
 	{
-		bool flag = false;
+		bool isRight = false;
 		Transform right = m_items [index].FindChild ("Right");
 		Transform wrong = m_items [index].FindChild ("Wrong");
 		var icon = m_items [index].FindChild<UISprite> ("Icon");
@@ -163,7 +163,7 @@ public class UIMissionMemoryBoard
 			right.gameObject.SetActive (true);
 			wrong.gameObject.SetActive (false);
 			btn.enabled = false;
-			flag = true;
+			isRight = true;
 		}
 		else
 		{
@@ -177,7 +177,7 @@ public class UIMissionMemoryBoard
 				});
 		}
 
-		return flag;
+		return isRight;
 	}
 
 	void OnItemClick(int index, MemoryMission.Data data)
