@@ -55,8 +55,8 @@ public class UIMissionMissionBoard {
     private float m_curProgress = 0f, m_nextProgress = 0f;
 
     Camera camera;
-    public UIMissionMissionBoard(Transform trans, Camera c) {
-        camera = c;
+    public UIMissionMissionBoard(Transform trans, Camera uiCamera) {
+        camera = uiCamera;
         m_trans = trans;
         m_item = trans.FindChild("List/Item");
         m_progress = trans.FindChild<UISprite>("Progress");
@@ -149,9 +149,9 @@ public class UIMissionMissionBoard {
     /// <summary>
     /// 设置可见性
     /// </summary>
-    public void SetActive(bool b) {
-        m_trans.gameObject.SetActive(b);
-        Visible = b;
+    public void SetActive(bool active) {
+        m_trans.gameObject.SetActive(active);
+        Visible = active;
     }
 
     /// <summary>
@@ -320,8 +320,8 @@ public class UIMissionMissionBoard {
         if (DB.HasKey("WatchVideoDate")) {
             string date = Util.Now().ToShortDateString();
             if (date == DB.GetString("WatchVideoDate")) {
-                int c = DB.GetInt("WatchVideoCount");
-                if (c >= 5) {
+                int watchCount = DB.GetInt("WatchVideoCount");
+                if (watchCount >= 5) {
                     m_adsItem.trans.gameObject.SetActive(false);
                     return;
                 }
@@ -347,8 +347,8 @@ public class UIMissionMissionBoard {
         // that is closed early still uses up one of the day's slots and starts the 30 minute
         // cooldown.
         DB.SetString("WatchVideoDate", Util.Now().ToShortDateString());
-        int c = DB.GetInt("WatchVideoCount");
-        DB.SetInt("WatchVideoCount", ++c);
+        int watchCount = DB.GetInt("WatchVideoCount");
+        DB.SetInt("WatchVideoCount", ++watchCount);
         DB.SetString("WatchVideoTime", Util.Now().AddMinutes(30).ToString());
         RefreshAdItem();
         GlobalVars.Ads.ShowVideo(WatchVideoEnd, string.Empty);
@@ -407,9 +407,9 @@ public class UIMissionMissionBoard {
         /// Each item is a copy of the hidden template, placed under the same parent. It stays in
         /// the scene until it is destroyed.
         /// </summary>
-        public MissionItem(UIMissionMissionBoard missionBoard,Transform t, CastleMissionManager.Mission data) {
+        public MissionItem(UIMissionMissionBoard missionBoard,Transform template, CastleMissionManager.Mission data) {
             m_missionBoard = missionBoard;
-            trans = Util.CopyObject(t.gameObject, t.parent).transform;
+            trans = Util.CopyObject(template.gameObject, template.parent).transform;
             m_missionData = data;
             Init();
             Refresh();
@@ -433,9 +433,9 @@ public class UIMissionMissionBoard {
         private void Refresh() {
             // The description key splits the mission id into hundreds and a remainder. For
             // example, id 1203 in chapter 2 gives MissionDesc2-12-3.
-            string desc = string.Format("MissionDesc{0}-{1}-{2}", m_missionData.chapter, m_missionData.id / 100, m_missionData.id % 100);
+            string descKey = string.Format("MissionDesc{0}-{1}-{2}", m_missionData.chapter, m_missionData.id / 100, m_missionData.id % 100);
             missionIcon.spriteName = "MissionIcon_" + m_missionData.icon;
-            this.desc.text = Util.GetLocalizeReplaceKey(desc);
+            this.desc.text = Util.GetLocalizeReplaceKey(descKey);
             num.text = m_missionData.star.ToString();
             time.gameObject.SetActive(false);
             typeIcon.gameObject.SetActive(true);
@@ -538,7 +538,7 @@ public class UIMissionMissionBoard {
                     SingletonClass<HudManager>.Instance.ShowReduceStarNum(m_missionData.star);
 
                     Vector2 startPos = GameUtil.GetUIObjectScreenPos(SingletonClass<HudManager>.Instance.GetStarTrans(), m_missionBoard.camera);
-                    Vector2 decPos = GameUtil.GetUIObjectScreenPos(typeIcon.transform, m_missionBoard.camera);
+                    Vector2 destPos = GameUtil.GetUIObjectScreenPos(typeIcon.transform, m_missionBoard.camera);
 
                     // Clicks are blocked while the stars fly. _SelectItem turns input back on only
                     // when finishing fails, and Show turns it back on the next time the board is
@@ -548,13 +548,13 @@ public class UIMissionMissionBoard {
                         FlyAttractor attractor = SingletonClass<CastleFlyEffectManager>.Singleton.GetMissionStarAttractor();
                         attractor.startAttractWaitTime += i * 0.1f;
                         attractor.startSpeed -= new Vector2(-10 * i, 0);
-                        attractor.attractor = decPos;
-                        int n = i;
+                        attractor.attractor = destPos;
+                        int starIndex = i;
                         Util.PlaySound("29StarFly");
                         FlyEffectData data = FlyEffectManager.Singleton.AddFlyEffectWithAttractorReverse(attractor, EffectSprite.UIBoardSpriteOnUI, "Star", startPos, () => {
                             // Only the last star's callback continues the flow, after a further
                             // 1.2 seconds. A mission with stars spawns one flying star per star.
-                            if (n == m_missionData.star - 1) {
+                            if (starIndex == m_missionData.star - 1) {
                                 Timer.AddDelayFunc(1.2f, _SelectItem);
                             }
                             SingletonClass<CastleFlyEffectManager>.Singleton.AddPartileNoBuffer("StarsFall", 0, 0, typeIcon.transform);
@@ -630,9 +630,9 @@ public class UIMissionMissionBoard {
         private UILabel freeRewardDesc;
         private bool isShowUncount;
 
-        public AdsItem(UIMissionMissionBoard missionBoard, Transform t) {
+        public AdsItem(UIMissionMissionBoard missionBoard, Transform itemTrans) {
             m_missionBoard = missionBoard;
-            trans = t;
+            trans = itemTrans;
             tp = trans.GetComponent<TweenPosition>();
             time = trans.FindChild<UILabel>("Time");
             freeRewardDesc = trans.FindChild<UILabel>("FreeRewadDesc");
@@ -643,12 +643,12 @@ public class UIMissionMissionBoard {
         /// Turns on the countdown only when the stored cooldown end is still in the future.
         /// Otherwise the button is available again.
         /// </summary>
-        public void ShowUncount(bool b) {
+        public void ShowUncount(bool checkCooldown) {
             isShowUncount = false;
             time.gameObject.SetActive(false);
             freeRewardDesc.gameObject.SetActive(true);
             watchBtn.isEnabled = true;
-            if (b) {
+            if (checkCooldown) {
                 if ((watchVideoTime - Util.Now()).TotalSeconds > 0) {
                     time.gameObject.SetActive(true);
                     freeRewardDesc.gameObject.SetActive(false);
@@ -661,11 +661,11 @@ public class UIMissionMissionBoard {
 
         public void Update() {
             if (isShowUncount) {
-                TimeSpan c = watchVideoTime - Util.Now();
-                if (c.TotalSeconds > 0) {
+                TimeSpan remaining = watchVideoTime - Util.Now();
+                if (remaining.TotalSeconds > 0) {
                     // Only minutes and seconds are shown, which fits the 30 minute cooldown. Any
                     // whole hours would be left out of the display.
-                    time.text = string.Format("{0:D2}:{1:D2}", c.Minutes, c.Seconds);
+                    time.text = string.Format("{0:D2}:{1:D2}", remaining.Minutes, remaining.Seconds);
                 }
                 else
                     ShowUncount(false);
