@@ -27,9 +27,9 @@ public class UIMissionSelect : UIDialogScale
         m_questionImg = GetChildComponent<UISprite>( "QuestionImg" );
         m_title = GetChildComponent<UILabel>( "Title" );
 
-        Transform a = GetChildComponent<Transform>( "Answer" );
-        m_answers3 = a.FindChild( "3A" );
-        m_answers4 = a.FindChild( "4A" );
+        Transform answers = GetChildComponent<Transform>( "Answer" );
+        m_answers3 = answers.FindChild( "3A" );
+        m_answers4 = answers.FindChild( "4A" );
 
         // 选项
         for ( int i = 0; i < 3; i++ )
