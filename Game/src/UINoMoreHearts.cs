@@ -47,9 +47,9 @@ public class UINoMoreHearts : UIWindow
         CameraEffectManager.Singleton.BlurGameArea(true, false, true);
         MapGlobal.Blur(true);
 
-        // The refill price is read from game item index 10; the purchase handler charges the same
+        // The refill price is read from the Item_Hearts game item; the purchase handler charges the same
         // entry, so label and charge stay in step.
-        m_coinNum.text = CapsConfig.GameItems[10].Price.ToString();
+        m_coinNum.text = CapsConfig.GameItems[(int)PurchasedItem.Item_Hearts].Price.ToString();
         // Each show starts on the purchase board, since a previous purchase may have left the full
         // board active.
         m_noMoreHeartBoard.gameObject.SetActive(true);
@@ -82,13 +82,13 @@ public class UINoMoreHearts : UIWindow
             {
                 m_heartTime.gameObject.SetActive(true);
             }
-            int RecoveryInterval = CapsConfig.Instance.GetHeartInterval;
+            int recoveryInterval = CapsConfig.Instance.GetHeartInterval;
             // Time left until the next heart, counted from the last heart time plus one recovery
             // interval.
-            System.TimeSpan UsedTime = HeartManager.GetHeartTime.AddSeconds(RecoveryInterval) - GlobalVars.TimeUtcNow;
+            System.TimeSpan timeLeft = HeartManager.GetHeartTime.AddSeconds(recoveryInterval) - GlobalVars.TimeUtcNow;
             // The cast truncates toward zero, so a fractional second left shows as the lower whole
             // second.
-            m_heartTime.text = Localization.Get("UINoMoreHeartsHint2") + " " + Util.GetTimeStrMS((int)UsedTime.TotalSeconds); //增加一颗心
+            m_heartTime.text = Localization.Get("UINoMoreHeartsHint2") + " " + Util.GetTimeStrMS((int)timeLeft.TotalSeconds); //增加一颗心
         }
         else
         {
@@ -105,11 +105,10 @@ public class UINoMoreHearts : UIWindow
 
     void OnFullHeartBtn()
     {
-        // The variable holds the coin price, not a heart count.
-        int hearts = CapsConfig.GameItems[10].Price;
+        int price = CapsConfig.GameItems[(int)PurchasedItem.Item_Hearts].Price;
 
         // Hearts are added only when the coin charge succeeds; otherwise the store opens.
-        if (PaymentManager.GetInstance().ConsumeCoins(hearts))
+        if (PaymentManager.GetInstance().ConsumeCoins(price))
         {
             // 购买成功
             int bought = HeartManager.MaxHeartCount - HeartManager.HeartCount;
