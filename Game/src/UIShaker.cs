@@ -12,7 +12,7 @@ public class UIShaker : MonoBehaviour {
     private float m_lastShakeTime;
     private Vector2 m_lastShakePos;
     private int m_lastShakeDir; // 1 or -1
-    private bool m_bStart;
+    private bool m_isShaking;
 
 
     void Start()
@@ -24,7 +24,7 @@ public class UIShaker : MonoBehaviour {
     public void AddAShake(float level, float time, float frequency)
     {
         // A shake in progress ignores new requests until it ends.
-        if (m_bStart)
+        if (m_isShaking)
             return;
 
         m_shakeStartTime = Timer.GetSysTimeSinceStartUp();
@@ -32,7 +32,7 @@ public class UIShaker : MonoBehaviour {
         m_shakeTime = time;
         m_lastShakeTime = 0.0f;
 
-        m_bStart = true;
+        m_isShaking = true;
 
         m_lastShakeDir = 1;
         // A frequency of 4 gives a step every 0.25 s. Zero gives an infinite interval, so nothing
@@ -44,7 +44,7 @@ public class UIShaker : MonoBehaviour {
 
     public void Update()
     {
-        if (m_bStart)
+        if (m_isShaking)
         {
             if ((Timer.GetSysTimeSinceStartUp() - m_shakeStartTime) < m_shakeTime)
             {
@@ -65,11 +65,11 @@ public class UIShaker : MonoBehaviour {
                     else
                         m_lastShakeDir = 1;
 
-                    // Integer Range excludes the max, so tmpX is only -1 or 0.
-                    int tmpX = UnityEngine.Random.Range(-1, 1);
+                    // Integer Range excludes the max, so dirX is only -1 or 0.
+                    int dirX = UnityEngine.Random.Range(-1, 1);
 
                     // Level 0.5 gives an x of -5 or 0, and a y alternating -10 and +10.
-                    m_lastShakePos = new Vector2(tmpX * m_shakeLevel * 10.0f, (m_lastShakeDir * m_shakeLevel * 20.0f));
+                    m_lastShakePos = new Vector2(dirX * m_shakeLevel * 10.0f, (m_lastShakeDir * m_shakeLevel * 20.0f));
 
                     foreach (Transform transform in ShakeTransforms)
                     {
@@ -89,7 +89,7 @@ public class UIShaker : MonoBehaviour {
                                                           transform.localPosition.z);
                 }
 
-                m_bStart = false;
+                m_isShaking = false;
                 m_lastShakePos = Vector2.zero;
             }
         }
