@@ -48,7 +48,7 @@ public class UISocialLoginConnect : UIWindow
 
 		this.AddChildComponentMouseClick ("OKBtn", OnOk);
 		
-		// The handler is added once at creation and never removed in the code shown.
+		// The handler is added once at creation and never removed.
 		if (CloudLoginManager.Instance != null)
 		{
 			CloudLoginManager.Instance.OnLoginStateChange += Instance_OnLoginStateChange;
