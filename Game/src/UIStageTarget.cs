@@ -30,10 +30,10 @@ public class UIStageTarget : UIWindow
         base.OnCreate();
         m_targetBoard = GetChildComponent<Transform>("TargetBoard");
         m_autoResortBoard = GetChildComponent<Transform>("AutoResortBoard");
-        Transform target_item = GetChildComponent<Transform>("TargetItem");
+        Transform targetItems = GetChildComponent<Transform>("TargetItem");
         for (int i = 0; i < 4; ++i)
         {
-            m_targetBoards[i] = target_item.GetChild(i);
+            m_targetBoards[i] = targetItems.GetChild(i);
             // Board i has exactly i + 1 item children named Item1..Item(i+1), so only those are
             // looked up.
             for (int j = 0; j < i + 1; ++j)
@@ -55,20 +55,20 @@ public class UIStageTarget : UIWindow
             {
                 m_targetBoards[i].gameObject.SetActive(false);
             }
-            List<CollectData> target_list = GlobalVars.CurStageData.CollectTargets;
+            List<CollectData> targets = GlobalVars.CurStageData.CollectTargets;
             // With no targets every board stays hidden; the timer still restarts.
-            if (target_list.Count == 0)
+            if (targets.Count == 0)
             {
                 m_time = 0.0f;
                 return;
             }
             // The board index is the target count minus one; more than four targets would index
             // past the arrays.
-            int measure = target_list.Count - 1;
-            m_targetBoards[measure].gameObject.SetActive(true);
-            for (int i = 0; i < target_list.Count; i++)
+            int index = targets.Count - 1;
+            m_targetBoards[index].gameObject.SetActive(true);
+            for (int i = 0; i < targets.Count; i++)
             {
-                UIStageInfo.RefreshTargetItem(m_targetItems[measure, i], target_list[i]);
+                UIStageInfo.RefreshTargetItem(m_targetItems[index, i], targets[i]);
             }
         }
         if (m_mode == TargetMode.AutoResort)
