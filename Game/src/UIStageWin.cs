@@ -101,13 +101,13 @@ public class UIStageWin : UIWindow
             }
         }
 
-        // record stage play time
-        int used_time = DB.GetInt("StageTryTime");
+        // record how many tries the stage took
+        int tryCount = DB.GetInt("StageTryTime");
         DB.DeleteKey("StageTryTime");
         if (GlobalVars.CurAppFlow == TAppFlow.GameMode_Normal && GameEnviroment.Instance.EnableGA)
         {
             GA_Wrapper.AddDesignEvent(string.Format("Stage{0}Win", GlobalVars.CurStageNum));
-            GA_Wrapper.AddDesignEvent(string.Format("Stage{0}Win,TryTime:{1}", GlobalVars.CurStageNum, used_time));
+            GA_Wrapper.AddDesignEvent(string.Format("Stage{0}Win,TryTime:{1}", GlobalVars.CurStageNum, tryCount));
             GameStat.GALevelProgressEvent(GAProgressionStatus.Complete);
         }
 
@@ -190,14 +190,14 @@ public class UIStageWin : UIWindow
 		{
 			m_isEffect = true;
 
-			bool end1 = false;
-			bool end2 = false;
+			bool starFlyEnded = false;
+			bool coinFlyEnded = false;
 
 			// Whichever fly effect finishes second schedules FlyEnd, so the map loads only after
 			// both end.
 			HudManager.Instance.PlayFlyEffect(HudFlyEffect.Star, m_star, 1, delegate {
-			    end1 = true;
-                if (end2)
+			    starFlyEnded = true;
+                if (coinFlyEnded)
                 {
                     Timer.AddDelayFunc(1, FlyEnd);
                 }
@@ -205,8 +205,8 @@ public class UIStageWin : UIWindow
             // The coin effect uses m_nextGoldNum, so a doubled reward is granted in full even if
             // the count-up has not caught up.
             HudManager.Instance.PlayFlyEffect(HudFlyEffect.Coin, m_coin, m_nextGoldNum, delegate {
-			    end2 = true;
-                if (end1)
+			    coinFlyEnded = true;
+                if (starFlyEnded)
                 {
                     Timer.AddDelayFunc(1, FlyEnd);
                 }
