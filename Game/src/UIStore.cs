@@ -30,9 +30,9 @@ public class UIStore : UIWindow
             // Packs with no payment item or no sub-items get no cell and do not use a grid slot.
             if (item != null && item.SubItems.Count > 0)
             {
-                GameObject trans = MapUtil.CopyObject(m_coinItem.gameObject, m_coinItem.parent);
+                GameObject cell = MapUtil.CopyObject(m_coinItem.gameObject, m_coinItem.parent);
 
-                RefreshStoreItem(trans.transform, item);
+                RefreshStoreItem(cell.transform, item);
 
                 int width = 205;
                 int height = 190;
@@ -40,7 +40,7 @@ public class UIStore : UIWindow
                 float posy = m_coinItem.localPosition.y;
                 // Cells fill three per row from the template's position; index 4 sits at column 1,
                 // row 1, that is 205 right and 190 down.
-                trans.transform.localPosition = new Vector3(posx + (index % 3) * width, posy - (index / 3) * height, 0);
+                cell.transform.localPosition = new Vector3(posx + (index % 3) * width, posy - (index / 3) * height, 0);
 
                 index++;
             }
