@@ -47,9 +47,7 @@ public class UITest : UINarrowWindow
 		AddChildComponentMouseClick("TestClearServerDataBtn", OnTestClearServerDataBtn);
 		AddChildComponentMouseClick("TestSyncServerDataBtn", OnTestSyncServerDataBtn);
 		AddChildComponentMouseClick("TestStoryBtn", OnTestStoryBtn);
-				// Assumes the TreeTest toggle exists; OnCreate reads m_missionTest without a null
-				// check.
-				AddChildComponentMouseClick("JumpChapterBtn", OnJumpChapterBtn);
+		AddChildComponentMouseClick("JumpChapterBtn", OnJumpChapterBtn);
 		AddChildComponentMouseClick("TestUnlockBuildingBtn", OnTestUnlockBuildingBtn);
 		AddChildComponentMouseClick("TestAddCoinBtn", OnTestAddCoinBtn);
 
@@ -63,6 +61,8 @@ public class UITest : UINarrowWindow
 			HideWindow();
 		});
 
+		// Assumes the TreeTest toggle exists; OnCreate reads m_missionTest without a null
+		// check.
 		m_missionTest = GetChildComponent<UIToggle>("TreeTest");
 		// The toggle drives StoryManager.FastStory, so the flag and the checkbox change together.
 		EventDelegate.Set(m_missionTest.onChange, ()=>{
@@ -150,7 +150,7 @@ public class UITest : UINarrowWindow
 		CastleMissionManager.Singleton.NextChapter();
 		CastleMissionManager.Singleton.SaveData();
 
-		UIMission UIMissionWindow = UIWindowManager.Singleton.GetUIWindow<UIMission>();
+		UIMission missionWindow = UIWindowManager.Singleton.GetUIWindow<UIMission>();
 		// Popups and map items are handled only when the mission window is showing, but it is
 		// destroyed in either case.
 		if (UIWindowManager.Singleton.IsVisible<UIMission>())
@@ -158,7 +158,7 @@ public class UITest : UINarrowWindow
 			CastleApplication.Singleton.mCurGameState.CloseAllPopUpWindow();
 			HudManager.Instance.ShowMapItems();
 		}
-		UIWindowManager.Singleton.DestroyWindow(UIMissionWindow);
+		UIWindowManager.Singleton.DestroyWindow(missionWindow);
 	}
 
 	void OnTestUnlockBuildingBtn()
