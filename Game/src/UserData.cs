@@ -94,13 +94,12 @@ public class UserData : SingletonClass<UserData> {
     }
 
     public void SyncDataFromServer() {
-        bool musicChanged=false;
+        bool menuChanged=false;
         // Local value should equal server plus pending delta; otherwise the server value wins and
         // the pending change is discarded.
         if(m_star!=LocalUser.Current.Star_Server+m_starLocalChange) {
             Debug.Log(string.Format("sync star:{0},{1},{2}",LocalUser.Current.Star_Server,m_star,m_starLocalChange));
-            // Despite its name this flag only tells the menu to refresh.
-            musicChanged=true;
+            menuChanged=true;
             m_star=LocalUser.Current.Star_Server;
             m_starLocalChange=0;
 
@@ -110,7 +109,7 @@ public class UserData : SingletonClass<UserData> {
 
         if(LocalUser.Current.Coins!=LocalUser.Current.Coins_Server+m_coinLocalChange) {
             Debug.Log(string.Format("sync coin:{0},{1},{2}",LocalUser.Current.Coins_Server,LocalUser.Current.Coins,m_coinLocalChange));
-            musicChanged=true;
+            menuChanged=true;
             LocalUser.Current.Coins=LocalUser.Current.Coins_Server;
             m_coinLocalChange=0;
 
@@ -139,7 +138,7 @@ public class UserData : SingletonClass<UserData> {
             GameUserItemManager.Instance.ReloadItemData();
         }
 
-        if(musicChanged) {
+        if(menuChanged) {
             HudManager.Instance.RefreshMenu();
         }
     }
@@ -199,17 +198,17 @@ public class UserData : SingletonClass<UserData> {
                 GameAnalyticsSDK.Wrapper.GA_Wrapper.AddDesignEvent(curEvent+item.ToString());
             }
         }
-        int[] arr=new int[30];
+        int[] itemDelta=new int[30];
         // Arrays are sized 30, so a PurchasedItem value of 30 or more throws.
-        arr[(int)item]=count;
-        m_localItemsChange=Util.ArrayAdd(m_localItemsChange,arr);
+        itemDelta[(int)item]=count;
+        m_localItemsChange=Util.ArrayAdd(m_localItemsChange,itemDelta);
         DB.SetString(ITEM_LOCAL_CHANGE_KEY,Util.ParseIntArrayToString(m_localItemsChange,'|'));
     }
 
     public void AddItem(PurchasedItem item,int count) {
-        int[] arr=new int[30];
-        arr[(int)item]=-(count);
-        m_localItemsChange=Util.ArrayAdd(m_localItemsChange,arr);
+        int[] itemDelta=new int[30];
+        itemDelta[(int)item]=-(count);
+        m_localItemsChange=Util.ArrayAdd(m_localItemsChange,itemDelta);
         DB.SetString(ITEM_LOCAL_CHANGE_KEY,Util.ParseIntArrayToString(m_localItemsChange,'|'));
     }
 }
