@@ -197,7 +197,7 @@ public class UIGameEnd : UIWindow
     /// Clears the fail reason and closes the popup so play resumes; the count rises for every
     /// continue, so the next offer changes.
     /// </summary>
-    private void Add5StepAndResumeGame()
+    private void ResumeGameAfterContinue()
     {
         m_useItemTime++;
         m_failedAnim.HideWindow(true);
@@ -221,7 +221,7 @@ public class UIGameEnd : UIWindow
         if (m_needToBuyItemPack == PurchasedItemPack.None && GameUserItemManager.Instance.UseItem(PurchasedItem.ItemAfterGame_PlusStep, 1))
         {
             GameLogic.Singleton.AddStep(5);
-            Add5StepAndResumeGame();
+            ResumeGameAfterContinue();
         }
         else
         {
@@ -268,7 +268,7 @@ public class UIGameEnd : UIWindow
                     GA_Wrapper.AddDesignEvent("BuyItemByStage:" + curStage, (float)itemPack.Coin);
                     GA_Wrapper.AddResourceEvent(GAResourceFlowType.Sink, "Coins", (float)itemPack.Coin, "InGame", m_needToBuyItemPack.ToString());
                 }
-                Add5StepAndResumeGame();
+                ResumeGameAfterContinue();
 			}
 			else
 			{
