@@ -47,9 +47,9 @@ public class UINoMoreHearts : UIWindow
         CameraEffectManager.Singleton.BlurGameArea(true, false, true);
         MapGlobal.Blur(true);
 
-        // The refill price is read from the Item_Hearts game item; the purchase handler charges the same
+        // The refill price is read from game item index 10; the purchase handler charges the same
         // entry, so label and charge stay in step.
-        m_coinNum.text = CapsConfig.GameItems[(int)PurchasedItem.Item_Hearts].Price.ToString();
+        m_coinNum.text = CapsConfig.GameItems[10].Price.ToString();
         // Each show starts on the purchase board, since a previous purchase may have left the full
         // board active.
         m_noMoreHeartBoard.gameObject.SetActive(true);
@@ -105,10 +105,11 @@ public class UINoMoreHearts : UIWindow
 
     void OnFullHeartBtn()
     {
-        int price = CapsConfig.GameItems[(int)PurchasedItem.Item_Hearts].Price;
+        // The variable holds the coin price, not a heart count.
+        int hearts = CapsConfig.GameItems[10].Price;
 
         // Hearts are added only when the coin charge succeeds; otherwise the store opens.
-        if (PaymentManager.GetInstance().ConsumeCoins(price))
+        if (PaymentManager.GetInstance().ConsumeCoins(hearts))
         {
             // 购买成功
             int bought = HeartManager.MaxHeartCount - HeartManager.HeartCount;
