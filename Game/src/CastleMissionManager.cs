@@ -301,11 +301,11 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         for (int i = 0; i < unlockingMissions.Count; ++i)
         {
             UnlockingMission m = unlockingMissions[i];
-            DateTime timeCp = m.startTime.AddSeconds(m_chapters[m.chapter - 1].missions[m.id].cd);
+            DateTime unlockTime = m.startTime.AddSeconds(m_chapters[m.chapter - 1].missions[m.id].cd);
             // Entries from another chapter or major step are stale and are dropped.
             if (m.chapter != m_currentChapter || m.id / 100 != m_majorProgress)
                 continue;
-            if ((timeCp - now).TotalSeconds > 0)
+            if ((unlockTime - now).TotalSeconds > 0)
             {
                 m_unlockingMissions.Add(m);
             }
@@ -337,8 +337,8 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
             }
             if (idSet.Contains(mission.id))
                 continue;
-            DateTime timeCp = mission.startTime.AddSeconds(m_chapters[mission.chapter - 1].missions[mission.id].cd);
-            if ((timeCp - now).TotalSeconds > 0)
+            DateTime unlockTime = mission.startTime.AddSeconds(m_chapters[mission.chapter - 1].missions[mission.id].cd);
+            if ((unlockTime - now).TotalSeconds > 0)
             {
                 isChanged = true;
                 m_unlockingMissions.Add(mission);
@@ -368,8 +368,8 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         for (int i = 0; sameChapter && finisheds != null && i < finisheds.Length; ++i)
         {
             int id = finisheds[i];
-            int chapterId = id / 100;
-            if (chapterId != m_majorProgress)
+            int majorStep = id / 100;
+            if (majorStep != m_majorProgress)
             {
                 continue;
             }
@@ -402,10 +402,10 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         List<UnlockingMission> result = new List<UnlockingMission>();
         if (!string.IsNullOrEmpty(dataStr))
         {
-            string[] arr = dataStr.Split('|');
-            for (int i = 0; i < arr.Length; ++i)
+            string[] entries = dataStr.Split('|');
+            for (int i = 0; i < entries.Length; ++i)
             {
-                string[] segments = arr[i].Split(',');
+                string[] segments = entries[i].Split(',');
                 // Entries are saved in the round-trip format; earlier saves used the device's own
                 // format, which the current culture reads.
                 DateTime time;
@@ -613,10 +613,10 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
                 current += currentChapter.missionTree[i].Count;
             }
         }
-        foreach (int m in m_finishedMissions)
+        foreach (int finishedId in m_finishedMissions)
         {
-            int id = m / 100;
-            if (id == m_majorProgress)
+            int majorStep = finishedId / 100;
+            if (majorStep == m_majorProgress)
             {
                 current++;
             }
@@ -640,11 +640,11 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         }
 
         CurrentMissions = new Mission[missionSet.Count];
-        int j_ = 0;
+        int index = 0;
         foreach (int m in missionSet)
         {
-            CurrentMissions[j_] = m_chapters[m_currentChapter - 1].missions[m];
-            j_++;
+            CurrentMissions[index] = m_chapters[m_currentChapter - 1].missions[m];
+            index++;
         }
     }
 
@@ -777,9 +777,9 @@ public class CastleMissionManager : SingletonClass<CastleMissionManager>
         DB.SetInt("CastleMissionChapter", m_currentChapter);
         LocalUser.Current.CastleMissionUnlockingData = _GetUnlockingMissionDataString();
         DB.SetString("CastleMissionUnlockingData", LocalUser.Current.CastleMissionUnlockingData);
-        int[] requests = m_finishedMissions.ToArray();
-        LocalUser.Current.CastleMissionFinished_Server = requests.IntArrayToString();
-        DB.SetIntArray("CastleMissionFinished", requests);
+        int[] finishedIds = m_finishedMissions.ToArray();
+        LocalUser.Current.CastleMissionFinished_Server = finishedIds.IntArrayToString();
+        DB.SetIntArray("CastleMissionFinished", finishedIds);
         SingletonClass<JungleManager>.Singleton.SaveData();
     }
 
