@@ -110,10 +110,10 @@ public class DropLogic
 	private void ProcessDropOffSet(Position from, Position to)
 	{
 		LogicBlock block = m_blockArea.GetBlock(to.x, to.y);
-		float GameTimeSinceStart = m_blockArea.GetGameTimeSinceStartUp() - block.DropingStartTime;
+		float dropElapsed = m_blockArea.GetGameTimeSinceStartUp() - block.DropingStartTime;
 		// Spawned pieces get a start time in the future to stagger their entry, so they stay
 		// parked until that time arrives.
-		if (GameTimeSinceStart < 0)
+		if (dropElapsed < 0)
 		{
 			return;
 		}
@@ -123,18 +123,18 @@ public class DropLogic
 			// Slides measure progress in whole cells: x_move runs from -(to.x-from.x)*width at t=0
 			// toward 0 at t=1/SlideSpeed, so a piece one column right starts a full cell width to
 			// the left.
-			block.x_move = (int)((to.x - from.x) * ((CapsConfig.Instance.SlideSpeed * GameTimeSinceStart) * m_blockArea.CurBlockWidth - m_blockArea.CurBlockWidth));
+			block.x_move = (int)((to.x - from.x) * ((CapsConfig.Instance.SlideSpeed * dropElapsed) * m_blockArea.CurBlockWidth - m_blockArea.CurBlockWidth));
 		}
 		if (from.x - to.x == 0)
 		{
 			// Straight drop offset grows as v*t + a*t^2 in cell heights, minus the drop distance;
 			// e.g. a 3-row fall starts at -3 heights and lands when speed and acceleration have
 			// covered 3 cells.
-			block.y_move = (int)(CapsConfig.Instance.DropSpeed * GameTimeSinceStart * m_blockArea.CurBlockHeight + GameTimeSinceStart * GameTimeSinceStart * CapsConfig.Instance.DropAcc * m_blockArea.CurBlockHeight - (to.y - from.y) * m_blockArea.CurBlockHeight);
+			block.y_move = (int)(CapsConfig.Instance.DropSpeed * dropElapsed * m_blockArea.CurBlockHeight + dropElapsed * dropElapsed * CapsConfig.Instance.DropAcc * m_blockArea.CurBlockHeight - (to.y - from.y) * m_blockArea.CurBlockHeight);
 		}
 		else
 		{
-			block.y_move = (int)(CapsConfig.Instance.SlideSpeed * GameTimeSinceStart * m_blockArea.CurBlockHeight - m_blockArea.CurBlockHeight);
+			block.y_move = (int)(CapsConfig.Instance.SlideSpeed * dropElapsed * m_blockArea.CurBlockHeight - m_blockArea.CurBlockHeight);
 		}
 		// Landing is detected when the offset reaches zero or overshoots; the offset is then
 		// clamped to 0 so the piece never draws below its cell.
@@ -400,7 +400,7 @@ public class DropLogic
 		for (int j = GameUtil.BlockCountY - 1; j >= 0; j--)
 		{
 			if (m_blockArea.PlayingStageData.CheckGridFlag(x, j, GridFlag.Birth)
-			    && (int)m_blockArea.PlayingStageData.GetPowerDown(x, j) == 0
+			    && m_blockArea.PlayingStageData.GetPowerDown(x, j) == PowerDownEnum.None
 			    && m_blockArea.GetBlock(x, j) == null)
 			{
 				m_blockArea.createYPoint = j;
