@@ -37,13 +37,13 @@ public class CatController : RoleController3D
     {
         LoadIdlePrefab();
         // The FSM object is a child of the cat, so it is destroyed with it.
-        GameObject obj = Instantiate(idlePrefab) as GameObject;
-        obj.transform.parent = transform;
-        idleFsm = obj.GetComponent<PlayMakerFSM>();
+        GameObject fsmObject = Instantiate(idlePrefab);
+        fsmObject.transform.parent = transform;
+        idleFsm = fsmObject.GetComponent<PlayMakerFSM>();
 
         // The FSM drives the cat through its "Cat" variable, which must be set before it runs.
-        HutongGames.PlayMaker.FsmGameObject gameObjectRef = idleFsm.FsmVariables.FindFsmGameObject("Cat");
-        gameObjectRef.Value = gameObject;
+        HutongGames.PlayMaker.FsmGameObject catVariable = idleFsm.FsmVariables.FindFsmGameObject("Cat");
+        catVariable.Value = gameObject;
         RefreshPatrolParam();
     }
 
@@ -168,18 +168,18 @@ public class CatController : RoleController3D
 
     protected override void InitRenderTarget()
     {
-        GameObject t = null;
+        GameObject renderTarget = null;
         // Use preload rendertarget when has.
         if (preloadRenderTarget != null)
         {
-            t = preloadRenderTarget;
+            renderTarget = preloadRenderTarget;
             // The preloaded target is taken once and cleared, so a second cat loads its own.
             preloadRenderTarget = null;
         }
         else
         {
-            t = prefabRef.LoadAtRenderTarget();
+            renderTarget = prefabRef.LoadAtRenderTarget();
         }
-        _InitRenderTarget(t);
+        _InitRenderTarget(renderTarget);
     }
 }
