@@ -121,13 +121,13 @@ public class CustomConfig {
         // Rows split on '|', columns on ','; "1,2|3" gives {{1,2},{3}}. Rows may differ in length
         // and a null value throws here.
         string data = config.GetStringValue("BombEffectParam");
-        string[] arr = data.Split('|');
-        BombEffectParam = new float[arr.Length][];
-        for (int i = 0; i < arr.Length; i++) {
-            string[] arrx = arr[i].Split(',');
-            BombEffectParam[i] = new float[arrx.Length];
-            for (int j = 0; j < arrx.Length; j++) {
-                BombEffectParam[i][j] = float.Parse(arrx[j], CultureInfo.InvariantCulture);
+        string[] rows = data.Split('|');
+        BombEffectParam = new float[rows.Length][];
+        for (int i = 0; i < rows.Length; i++) {
+            string[] cells = rows[i].Split(',');
+            BombEffectParam[i] = new float[cells.Length];
+            for (int j = 0; j < cells.Length; j++) {
+                BombEffectParam[i][j] = float.Parse(cells[j], CultureInfo.InvariantCulture);
             }
         }
     }
@@ -137,11 +137,11 @@ public class CustomConfig {
     /// "".
     /// </summary>
     private static GameRewards[] LoadRewards(ConfigOperator config, string key) {
-        string[] data = config.GetStringValue(key).Split('|');
+        string[] entries = config.GetStringValue(key).Split('|');
 
-        GameRewards[] rewards = new GameRewards[data.Length];
-        for (int i = 0; i < data.Length; ++i) {
-            rewards[i] = CapsConfig.TranslateStrToRewards(data[i]);
+        GameRewards[] rewards = new GameRewards[entries.Length];
+        for (int i = 0; i < entries.Length; ++i) {
+            rewards[i] = CapsConfig.TranslateStrToRewards(entries[i]);
 
         }
         return rewards;
@@ -152,12 +152,12 @@ public class CustomConfig {
     /// </summary>
     private static int[][] LoadIntArray2(ConfigOperator config, string key) {
         string data = config.GetStringValue(key);
-        string[] arr = data.Split('|');
-        int[][] arrint = new int[arr.Length][];
-        for (int i = 0; i < arr.Length; ++i) {
-            arrint[i] = CapsConfig.ParseStringToIntArray(arr[i]);
+        string[] rows = data.Split('|');
+        int[][] values = new int[rows.Length][];
+        for (int i = 0; i < rows.Length; ++i) {
+            values[i] = CapsConfig.ParseStringToIntArray(rows[i]);
         }
-        return arrint;
+        return values;
 
     }
 
