@@ -35,10 +35,10 @@ public class CollectionManager : SingletonClass<CollectionManager>
     {
         if (DB.HasKey("CollectionCollected"))
         {
-            int[] data = DB.GetIntArray("CollectionCollected");
-            for (int i = 0; i < data.Length; ++i)
+            int[] storedIds = DB.GetIntArray("CollectionCollected");
+            for (int i = 0; i < storedIds.Length; ++i)
             {
-                m_collected.Add(data[i]);
+                m_collected.Add(storedIds[i]);
             }
         }
         CapsConfig.LoadConfigFile("Collection", v => {
@@ -62,14 +62,14 @@ public class CollectionManager : SingletonClass<CollectionManager>
     public void SyncDataFromServer(ref bool isChanged)
     {
         bool writedb = false;
-        int[] arr = LocalUser.Current.CollectionCollected_Server.StringToIntArray();
-        if (arr != null && arr.Length > 0)
+        int[] serverIds = LocalUser.Current.CollectionCollected_Server.StringToIntArray();
+        if (serverIds != null && serverIds.Length > 0)
         {
-            for (int i = 0; i < arr.Length; ++i)
+            for (int i = 0; i < serverIds.Length; ++i)
             {
-                if (!m_collected.Contains(arr[i]))
+                if (!m_collected.Contains(serverIds[i]))
                 {
-                    m_collected.Add(arr[i]);
+                    m_collected.Add(serverIds[i]);
                     writedb = true;
                     isChanged = true;
                 }
@@ -118,9 +118,9 @@ public class CollectionManager : SingletonClass<CollectionManager>
     /// </summary>
     private void SaveCollection()
     {
-        int[] requests = m_collected.ToArray();
-        LocalUser.Current.CollectionCollected_Server = requests.IntArrayToString();
-        DB.SetIntArray("CollectionCollected", requests);
+        int[] ids = m_collected.ToArray();
+        LocalUser.Current.CollectionCollected_Server = ids.IntArrayToString();
+        DB.SetIntArray("CollectionCollected", ids);
     }
 
     public bool HasAnyCollection()
