@@ -336,8 +336,8 @@ public class CloudObject
 				// Values are compared by their JSON text. An int 1 and a string "1" both give "1",
 				// count as equal, and are not sent.
 				if (m_serverdata.Has (kv.Key)) {
-					string v = m_serverdata [kv.Key].ToString ();
-					if (!v.Equals (kv.Value.ToString ())) {
+					string serverText = m_serverdata [kv.Key].ToString ();
+					if (!serverText.Equals (kv.Value.ToString ())) {
 						body [kv.Key] = kv.Value;
 					}
 				}
