@@ -82,7 +82,7 @@ public class FlyEffectManager
     public ParticleSystem GetAPartile(string name, Transform trans)
     {
         GameObject go = null;
-        ParticleSystem res = null;
+        ParticleSystem particle = null;
         var isFirstInstance = false;
         if (!GameObjectPool.Instance.IsCacheResource("Effects/" + name))
         {
@@ -90,11 +90,11 @@ public class FlyEffectManager
         }
         go = GameObjectPool.Instance.InstantiateResource("Effects/" + name, GameObjectPool.CacheLevel.NoRelease);
         go.transform.parent = trans;
-        res = go.GetComponent<ParticleSystem>();
-        var res2 = go.GetComponentsInChildren<ParticleSystem>();
+        particle = go.GetComponent<ParticleSystem>();
+        var childParticles = go.GetComponentsInChildren<ParticleSystem>();
         if (isFirstInstance)
         {
-            foreach (var item in res2)
+            foreach (var item in childParticles)
             {
                 item.Stop();
                 item.startSize *= BaseApplication.BaseSingleton.Factor3D;
@@ -102,7 +102,7 @@ public class FlyEffectManager
             }
         }
         go.SetActive(false);
-        return res;
+        return particle;
     }
 
     public ParticleSystem AddPartile(string name, string audio, int x, int y, Transform trans, float delay = 0, int layer = 1)
@@ -240,12 +240,12 @@ public class FlyEffectManager
                             // shrinks: 1.5 beyond 1500 units, and (1500 - d) / 300 inside that,
                             // e.g. 4.0 at d = 300.
                             data.curSpeed *= (1 - Time.deltaTime * 2);
-                            var tempA = 1.5f;
+                            var pull = 1.5f;
                             if ((data.attractor.attractor - curPos).magnitude < 1500)
                             {
-                                tempA = (1500 - (data.attractor.attractor - curPos).magnitude) / 300;
+                                pull = (1500 - (data.attractor.attractor - curPos).magnitude) / 300;
                             }
-                            data.curSpeed = data.curSpeed + (data.attractor.attractor - curPos).normalized * tempA * data.attractor.attractorAcc * Time.deltaTime * 2;
+                            data.curSpeed = data.curSpeed + (data.attractor.attractor - curPos).normalized * pull * data.attractor.attractorAcc * Time.deltaTime * 2;
                         }
                         else
                         {
@@ -300,12 +300,12 @@ public class FlyEffectManager
                         if (Time.realtimeSinceStartup > data.attractor.startTime + data.attractor.startAttractWaitTime)
                         {
                             data.curSpeed *= (1 - Time.deltaTime * 2);
-                            var temp = 1.5f;
+                            var pull = 1.5f;
                             if ((data.attractor.attractor - curPos).magnitude < 1500)
                             {
-                                temp = (1500 - (data.attractor.attractor - curPos).magnitude) / 300;
+                                pull = (1500 - (data.attractor.attractor - curPos).magnitude) / 300;
                             }
-                            data.curSpeed = data.curSpeed + (data.attractor.attractor - curPos).normalized * temp * data.attractor.attractorAcc * Time.deltaTime * 2;
+                            data.curSpeed = data.curSpeed + (data.attractor.attractor - curPos).normalized * pull * data.attractor.attractorAcc * Time.deltaTime * 2;
                         }
                         else
                         {
@@ -428,9 +428,9 @@ public class FlyEffectManager
                             }
                             if (data.trailing != null && data.playingTrailing && data.finishedTweenerLifeTime>0)
                             {
-                                List<ParticleSystem> res2 = new List<ParticleSystem>();
-                                UIToolkits.FindComponents(data.trailing, res2);
-                                foreach (var item in res2)
+                                List<ParticleSystem> particles = new List<ParticleSystem>();
+                                UIToolkits.FindComponents(data.trailing, particles);
+                                foreach (var item in particles)
                                 {
                                     var tempEmissionModule = item.emission;
                                     tempEmissionModule.enabled = false;
@@ -445,17 +445,17 @@ public class FlyEffectManager
                             // callbackTime stops this branch from repeating.
                             if (time > data.startTime + lifeTime + data.finishedTweenerLifeTime)
                             {
-                                List<UISprite> reses = new List<UISprite>();
-                                UIToolkits.FindComponents(data.trans, reses);
-                                foreach (var item in reses)
+                                List<UISprite> sprites = new List<UISprite>();
+                                UIToolkits.FindComponents(data.trans, sprites);
+                                foreach (var item in sprites)
                                 {
                                     item.enabled = false;
                                 }
                                 if (data.effectWaitTime > 0)
                                 {
-                                    List<ParticleSystem> res2 = new List<ParticleSystem>();
-                                    UIToolkits.FindComponents(data.trans, res2);
-                                    foreach (var item in res2)
+                                    List<ParticleSystem> particles = new List<ParticleSystem>();
+                                    UIToolkits.FindComponents(data.trans, particles);
+                                    foreach (var item in particles)
                                     {
                                         var tempEmissionModule = item.emission;
                                         tempEmissionModule.enabled = false;
@@ -519,15 +519,15 @@ public class FlyEffectManager
                             data.action = null;
                             if (data.effectWaitTime > 0)
                             {
-                                List<UISprite> reses = new List<UISprite>();
-                                UIToolkits.FindComponents(data.trans, reses);
-                                List<ParticleSystem> res2 = new List<ParticleSystem>();
-                                UIToolkits.FindComponents(data.trans, res2);
-                                foreach (var item in reses)
+                                List<UISprite> sprites = new List<UISprite>();
+                                UIToolkits.FindComponents(data.trans, sprites);
+                                List<ParticleSystem> particles = new List<ParticleSystem>();
+                                UIToolkits.FindComponents(data.trans, particles);
+                                foreach (var item in sprites)
                                 {
                                     item.enabled = false;
                                 }
-                                foreach (var item in res2)
+                                foreach (var item in particles)
                                 {
                                     var tempEmissionModule = item.emission;
                                     tempEmissionModule.enabled = false;
@@ -542,15 +542,15 @@ public class FlyEffectManager
                                 data.action();
                                 data.action = null;
                             }
-                            List<UISprite> reses = new List<UISprite>();
-                            UIToolkits.FindComponents(data.trans, reses);
-                            List<ParticleSystem> res2 = new List<ParticleSystem>();
-                            UIToolkits.FindComponents(data.trans, res2);
-                            foreach (var item in reses)
+                            List<UISprite> sprites = new List<UISprite>();
+                            UIToolkits.FindComponents(data.trans, sprites);
+                            List<ParticleSystem> particles = new List<ParticleSystem>();
+                            UIToolkits.FindComponents(data.trans, particles);
+                            foreach (var item in sprites)
                             {
                                 item.enabled = false;
                             }
-                            foreach (var item in res2)
+                            foreach (var item in particles)
                             {
                                 var tempEmissionModule = item.emission;
                                 tempEmissionModule.enabled = false;
@@ -674,9 +674,9 @@ public class FlyEffectManager
         {
             // The action is cleared before it is invoked, so a callback that re-enters this
             // manager cannot fire twice.
-            var temp = data.action;
+            var action = data.action;
             data.action = null;
-            temp();
+            action();
         }
         if (data.trailing != null)
         {
@@ -771,7 +771,7 @@ public class FlyEffectManager
         for (int i = 0; i < num; i++)
         {
             FlyEffectData data = new FlyEffectData();
-            GameObject go = GameObject.Instantiate(m_flyImgOnGameCamera) as GameObject;
+            GameObject go = GameObject.Instantiate(m_flyImgOnGameCamera);
             go.transform.parent = m_flyImgOnGameCamera.transform.parent;
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = Vector3.zero;
@@ -825,8 +825,8 @@ public class FlyEffectManager
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = Vector3.zero;
             go.transform.localEulerAngles = Vector3.zero;
-            var trans = go.GetComponentsInChildren<Transform>();
-            foreach (var item in trans)
+            var children = go.GetComponentsInChildren<Transform>();
+            foreach (var item in children)
             {
                 item.gameObject.SetActive(false);
             }
@@ -1190,12 +1190,12 @@ public class FlyEffectManager
         data.action = pars.callback;
         if (attach.particle != null)
         {
-            var res = GameObjectPool.Instance.Instantiate(attach.particle, GameObjectPool.CacheLevel.Cache5min);
-            if (GameObjectPool.Instance.IsCacheObject(res))
+            var particleObj = GameObjectPool.Instance.Instantiate(attach.particle, GameObjectPool.CacheLevel.Cache5min);
+            if (GameObjectPool.Instance.IsCacheObject(particleObj))
             {
-                List<ParticleSystem> res2 = new List<ParticleSystem>();
-                UIToolkits.FindComponents(res.transform, res2);
-                foreach (var item in res2)
+                List<ParticleSystem> particles = new List<ParticleSystem>();
+                UIToolkits.FindComponents(particleObj.transform, particles);
+                foreach (var item in particles)
                 {
                     var tempEmissionModule = item.emission;
                     tempEmissionModule.enabled = true;
@@ -1203,15 +1203,15 @@ public class FlyEffectManager
             }
             if (pars.justImg)
             {
-                res.transform.parent = data.sprite.transform;
+                particleObj.transform.parent = data.sprite.transform;
             }
             else
             {
-                res.transform.parent = data.trans;
+                particleObj.transform.parent = data.trans;
             }
-            res.transform.localScale = Vector3.one;
-            res.transform.localPosition = attach.particlePos;
-            data.tweenParticle = res;
+            particleObj.transform.localScale = Vector3.one;
+            particleObj.transform.localPosition = attach.particlePos;
+            data.tweenParticle = particleObj;
             data.tweenParticle.gameObject.SetActive(false);
             data.tweenParticleTime = attach.particleTime;
             // The linger time after life is capped at 1 second.
@@ -1676,22 +1676,22 @@ public class FlyEffectManager
 
             if (anim.trailing != null)
             {
-                var res = GameObjectPool.Instance.Instantiate(anim.trailing, GameObjectPool.CacheLevel.Cache5min);
-                if (GameObjectPool.Instance.IsCacheObject(res))
+                var trailingObj = GameObjectPool.Instance.Instantiate(anim.trailing, GameObjectPool.CacheLevel.Cache5min);
+                if (GameObjectPool.Instance.IsCacheObject(trailingObj))
                 {
-                    List<ParticleSystem> res2 = new List<ParticleSystem>();
-                    UIToolkits.FindComponents(res.transform, res2);
-                    foreach (var item in res2)
+                    List<ParticleSystem> particles = new List<ParticleSystem>();
+                    UIToolkits.FindComponents(trailingObj.transform, particles);
+                    foreach (var item in particles)
                     {
                         var tempEmissionModule = item.emission;
                         tempEmissionModule.enabled = true;
                     }
                 }
-                res.transform.parent = data.sprite.transform;
-                res.transform.localScale = Vector3.one;
-                res.transform.localPosition = Vector3.zero;
-                res.name = "trailing";
-                res.gameObject.SetActive(true);
+                trailingObj.transform.parent = data.sprite.transform;
+                trailingObj.transform.localScale = Vector3.one;
+                trailingObj.transform.localPosition = Vector3.zero;
+                trailingObj.name = "trailing";
+                trailingObj.gameObject.SetActive(true);
                 if (anim.trailingDuration == 0)
                 {
                     // A trailing effect lingers 1 s by default, so its particles can die out
@@ -1702,7 +1702,7 @@ public class FlyEffectManager
                 {
                     data.effectWaitTime = anim.trailingDuration;
                 }
-                data.trailing = res.transform;
+                data.trailing = trailingObj.transform;
                 data.playingTrailing = true;
             }
 
@@ -1856,23 +1856,23 @@ public class FlyEffectManager
                     data.alphaTweener.style = UITweener.Style.Once;
                     if (anim.arrivedEffect != null)
                     {
-                        var res = GameObjectPool.Instance.Instantiate(anim.arrivedEffect, GameObjectPool.CacheLevel.Cache5min);
-                        if (GameObjectPool.Instance.IsCacheObject(res))
+                        var arrivedObj = GameObjectPool.Instance.Instantiate(anim.arrivedEffect, GameObjectPool.CacheLevel.Cache5min);
+                        if (GameObjectPool.Instance.IsCacheObject(arrivedObj))
                         {
-                            List<ParticleSystem> res2 = new List<ParticleSystem>();
-                            UIToolkits.FindComponents(res.transform, res2);
-                            foreach (var item in res2)
+                            List<ParticleSystem> particles = new List<ParticleSystem>();
+                            UIToolkits.FindComponents(arrivedObj.transform, particles);
+                            foreach (var item in particles)
                             {
                                 var tempEmissionModule = item.emission;
                                 tempEmissionModule.enabled = true;
                             }
                         }
-                        res.transform.parent = data.sprite.transform;
-                        res.transform.localScale = Vector3.one;
-                        res.transform.localPosition = Vector3.zero;
-                        res.name = "arrived";
-                        res.gameObject.SetActive(true);
-                        data.arrivedEffect = res.transform;
+                        arrivedObj.transform.parent = data.sprite.transform;
+                        arrivedObj.transform.localScale = Vector3.one;
+                        arrivedObj.transform.localPosition = Vector3.zero;
+                        arrivedObj.name = "arrived";
+                        arrivedObj.gameObject.SetActive(true);
+                        data.arrivedEffect = arrivedObj.transform;
                     }
                     if (anim.useFinishedRotation)
                     {
@@ -1956,28 +1956,28 @@ public class FlyEffectManager
             {
                 data.trans.localPosition = Vector3.zero;
                 data.sprite.gameObject.SetActive(false);
-                var res = UIToolkits.Instantiate(anim.movingObj);
-                res.transform.parent = data.trans;
-                res.transform.localScale = Vector3.one;
-                res.transform.localPosition = Vector3.zero;
-                res.transform.name = "movingObj";
-                res.gameObject.SetActive(true);
-                var tweenRep = res.GetComponent<ReplayTweener>();
+                var movingCopy = UIToolkits.Instantiate(anim.movingObj);
+                movingCopy.transform.parent = data.trans;
+                movingCopy.transform.localScale = Vector3.one;
+                movingCopy.transform.localPosition = Vector3.zero;
+                movingCopy.transform.name = "movingObj";
+                movingCopy.gameObject.SetActive(true);
+                var tweenRep = movingCopy.GetComponent<ReplayTweener>();
                 if (tweenRep == null)
                 {
-                    tweenRep = res.AddComponent<ReplayTweener>();
+                    tweenRep = movingCopy.AddComponent<ReplayTweener>();
                 }
                 tweenRep.enabled = true;
                 TweenPosition moveCell = null;
-                var child = UIToolkits.FindComponent<UISprite>(res.transform, "MoveItem");
-                if (child == null)
+                var moveItem = UIToolkits.FindComponent<UISprite>(movingCopy.transform, "MoveItem");
+                if (moveItem == null)
                 {
                     throw new Exception(anim.movingObj.name + "找不到 MoveItem!");
                 }
                 // The moving prefab must have a TweenPosition on child 0. Its name (Move-XY,
                 // Move-X or Move-Y) decides how the destination is split between it and a nested
                 // tween on the other axis.
-                moveCell = res.transform.GetChild(0).GetComponent<TweenPosition>();
+                moveCell = movingCopy.transform.GetChild(0).GetComponent<TweenPosition>();
                 if (moveCell == null)
                 {
                     throw new Exception(anim.movingObj.name + " 请保证 transform.GetChild(0) 可以获取到位移物件!");
@@ -1992,31 +1992,31 @@ public class FlyEffectManager
                 {
                     moveCell.to = new Vector3(paras.posTo.x, 0, 0);
 
-                    var moveCell2 = UI_Extensions.FindChild<TweenPosition>(moveCell.transform, "Move-Y");
-                    if (moveCell2 != null)
+                    var otherAxisCell = UI_Extensions.FindChild<TweenPosition>(moveCell.transform, "Move-Y");
+                    if (otherAxisCell != null)
                     {
-                        moveCell2.from = Vector3.zero;
-                        moveCell2.to = new Vector3(0, paras.posTo.y, 0);
+                        otherAxisCell.from = Vector3.zero;
+                        otherAxisCell.to = new Vector3(0, paras.posTo.y, 0);
                     }
                 }
                 else if (moveCell.name == "Move-Y")
                 {
                     moveCell.to = new Vector3(0, paras.posTo.y, 0);
 
-                    var moveCell2 = UI_Extensions.FindChild<TweenPosition>(moveCell.transform, "Move-X");
-                    if (moveCell2 != null)
+                    var otherAxisCell = UI_Extensions.FindChild<TweenPosition>(moveCell.transform, "Move-X");
+                    if (otherAxisCell != null)
                     {
-                        moveCell2.from = Vector3.zero;
-                        moveCell2.to = new Vector3(paras.posTo.x, 0, 0);
+                        otherAxisCell.from = Vector3.zero;
+                        otherAxisCell.to = new Vector3(paras.posTo.x, 0, 0);
                     }
                 }
-                var targetPos = UIToolkits.FindComponent<Transform>(res.transform, "Target");
-                if (targetPos != null)
+                var target = UIToolkits.FindComponent<Transform>(movingCopy.transform, "Target");
+                if (target != null)
                 {
-                    targetPos.localPosition = paras.posTo;
+                    target.localPosition = paras.posTo;
                 }
-                child.spriteName = paras.imgName;
-                child.enabled = true;
+                moveItem.spriteName = paras.imgName;
+                moveItem.enabled = true;
             }
             else
             {
@@ -2170,25 +2170,25 @@ public class FlyEffectManager
         {
             flyCount = Math.Max(1, addnum / 2);
         }
-        string effecName = effectTarget.spriteName;
+        string spriteName = effectTarget.spriteName;
         int halfWidth = BaseApplication.BaseSingleton.Width / 2;
-        float startPoint = 0;
-        float offSetBefore = 0;
+        float startSpeedX = 0;
+        float spread = 0;
         // On the right half of the screen the flyers start with positive x speed and fan leftward.
         // On the left half the sign is flipped so they fan rightward.
         if (fromPos.x > halfWidth)
         {
-            startPoint = fromPos.x;
-            offSetBefore = -500;
+            startSpeedX = fromPos.x;
+            spread = -500;
         }
         else
         {
-            startPoint = -fromPos.x;
-            offSetBefore = 500;
+            startSpeedX = -fromPos.x;
+            spread = 500;
         }
         // The 500-unit sideways spread is divided evenly across the flyers. With 4 flyers starting
         // left of centre, the start x speeds are -fromPos.x plus 0, 125, 250 and 375.
-        float offset = offSetBefore / flyCount;
+        float speedStep = spread / flyCount;
         for (int i = 0; i < flyCount; i++)
         {
             // Each callback keeps its own flyer's index.
@@ -2201,8 +2201,8 @@ public class FlyEffectManager
                 attractor.gravity = 100;
                 attractor.startTime = Time.realtimeSinceStartup;
                 attractor.startAttractWaitTime = UnityEngine.Random.Range(0.2f, 0.4f);
-                attractor.startSpeed = new Vector2(startPoint + i * offset, -100);
-                AddFlyEffectWithAttractor(attractor, flyCase, effecName, fromPos, () =>
+                attractor.startSpeed = new Vector2(startSpeedX + i * speedStep, -100);
+                AddFlyEffectWithAttractor(attractor, flyCase, spriteName, fromPos, () =>
                 {
                     if (callback != null)
                     {
@@ -2222,10 +2222,10 @@ public class FlyEffectManager
             }
             else if (moveCase == EffectCase.AttractorReverse)
             {
-                float temp = 200;
+                float startSpeedY = 200;
                 if (fromPos.x > halfWidth)
                 {
-                    temp = 300;
+                    startSpeedY = 300;
                 }
                 attractor.attractor = toPos;
                 attractor.attractorAcc = 500;
@@ -2233,9 +2233,9 @@ public class FlyEffectManager
                 attractor.startTime = Time.realtimeSinceStartup;
                 attractor.startAttractWaitTime = UnityEngine.Random.Range(0.2f, 0.4f);
                 attractor.startSpeed = new Vector2(UnityEngine.Random.Range(-150, 150),
-                                                   temp);
+                                                   startSpeedY);
 
-                AddFlyEffectWithAttractorReverse(attractor, flyCase, effecName, fromPos, () =>
+                AddFlyEffectWithAttractorReverse(attractor, flyCase, spriteName, fromPos, () =>
                 {
                     if (callback != null)
                     {
@@ -2265,21 +2265,21 @@ public class FlyEffectManager
     {
         float x = from.x - to.x;
         float y = from.y - to.y;
-        float cross = Mathf.Sqrt(Mathf.Pow(x, 2) + Mathf.Pow(y, 2));
-        float dot_x = x / cross;
-        float angle_hude = Mathf.Acos(dot_x);
-        // This is the same as angle_hude * 180 / PI, written as a division.
-        float angle_jiaodu = 180 / (Mathf.PI / angle_hude);
-        // When from equals to, cross is 0 and the result is NaN, so it falls back to 0 degrees.
-        if (Single.IsNaN(angle_jiaodu))
-            angle_jiaodu = 0;
+        float length = Mathf.Sqrt(Mathf.Pow(x, 2) + Mathf.Pow(y, 2));
+        float cos = x / length;
+        float radians = Mathf.Acos(cos);
+        // This is the same as radians * 180 / PI, written as a division.
+        float degrees = 180 / (Mathf.PI / radians);
+        // When from equals to, length is 0 and the result is NaN, so it falls back to 0 degrees.
+        if (Single.IsNaN(degrees))
+            degrees = 0;
         // Acos only covers 0 to 180, so a negative y mirrors the angle to get the full circle. y
         // == 0 with x < 0 is set to 180 explicitly.
         if (y < 0)
-            angle_jiaodu = -angle_jiaodu;
+            degrees = -degrees;
         else if (y == 0 && x < 0)
-            angle_jiaodu = 180;
-        return (angle_jiaodu + 90);
+            degrees = 180;
+        return (degrees + 90);
     }
 
 }
