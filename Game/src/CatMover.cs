@@ -32,7 +32,7 @@ public class CatMover : RoleMover
     void Start()
     {
         base.Start();
-        m_role = (CatController)lr;
+        m_role = (CatController)role;
         RefreshDirtyPos();
     }
     void Update()

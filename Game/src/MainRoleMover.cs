@@ -31,7 +31,7 @@ public class MainRoleMover : RoleMover
 
         Position catPos = Util.VectorToPosition(MapGlobal.Cat.pos);
         Position targetPos = Util.VectorToPosition(target);
-        Position curPos = Util.VectorToPosition(lr.pos);
+        Position curPos = Util.VectorToPosition(role.pos);
         if (catPos != targetPos && catPos != curPos)
         {
             result[catPos.x + offsetX, catPos.y + offsetY] = false;

@@ -27,12 +27,12 @@ public class RoleMover : MonoBehaviour
 
     private float m_moveTime;
 
-    protected RoleController lr = null;
+    protected RoleController role = null;
 
     public int routingIndex = 0;
 
 	protected void Start () {
-        lr = GetComponent<RoleController>();
+        role = GetComponent<RoleController>();
 	}
 
 	protected void Update () {
@@ -44,14 +44,14 @@ public class RoleMover : MonoBehaviour
         }
         if (m_isMoving)
         {
-            lr.pos += m_movingSpeed * Time.deltaTime;
+            role.pos += m_movingSpeed * Time.deltaTime;
 
             m_moveTime += Time.deltaTime;
             // On overshoot the position snaps to the segment end, so rounding never carries over
             // into the next segment.
             if (m_moveTime > m_moveTotalTime)
             {
-                lr.pos = directTarget;
+                role.pos = directTarget;
                 if (routingIndex + 1 < routing.Count)
                 {
                     routingIndex ++;
@@ -64,7 +64,7 @@ public class RoleMover : MonoBehaviour
 
                     if (moveEndCallback != null)
                     {
-						SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "routing finished");
+						SingletonClass<RoleLog>.Singleton.AddLog(role.gameObject.name, "routing finished");
                         moveEndCallback();
                         moveEndCallback = null;
                     }
@@ -78,18 +78,18 @@ public class RoleMover : MonoBehaviour
         if (isRouting)
         {
             // Positions are truncated to whole tiles before routing.
-            Position start = new Position((int)lr.pos.x, (int)lr.pos.y);
+            Position start = new Position((int)role.pos.x, (int)role.pos.y);
             Position end = new Position((int)target.x, (int)target.y);
             MapRouting router = new MapRouting();
             List<Position> path = router.Routing(MapGlobal.MainMap, GetRouting(), start, end);
 
-            SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, string.Format("role routing({0},{1}),({2},{3}) count = {4}", start.x, start.y, end.x, end.y, path.Count));
+            SingletonClass<RoleLog>.Singleton.AddLog(role.gameObject.name, string.Format("role routing({0},{1}),({2},{3}) count = {4}", start.x, start.y, end.x, end.y, path.Count));
 
             routing = new List<Position>();
             for(int i = 0; i < path.Count; i ++)
             {
                 // The path comes back in grid indices and is moved to centre-relative coordinates,
-                // the same ones lr.pos uses.
+                // the same ones role.pos uses.
                 routing.Add(new Position(path[i].x - MapGlobal.MainMap.centerX, path[i].y - MapGlobal.MainMap.centerY));
             }
             // An empty path ends at once: the callback fires and the role does not move.
@@ -98,7 +98,7 @@ public class RoleMover : MonoBehaviour
                 // 如果寻到路线长度为0
                 if (moveEndCallback != null)
                 {
-					SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "routing finished");
+					SingletonClass<RoleLog>.Singleton.AddLog(role.gameObject.name, "routing finished");
                     moveEndCallback();
                     moveEndCallback = null;
                 }
@@ -125,10 +125,10 @@ public class RoleMover : MonoBehaviour
         signalStartMove = false;
         m_isMoving = true;
         m_moveTime = 0;
-        Vector2 offset = directTarget - lr.pos;
+        Vector2 offset = directTarget - role.pos;
         m_movingSpeed = offset.normalized * SPEED;
         m_moveTotalTime = offset.magnitude / SPEED;
-        lr.LookAt(offset);
+        role.LookAt(offset);
     }
 
     public bool IsMoving()
@@ -146,7 +146,7 @@ public class RoleMover : MonoBehaviour
         signalStartMove = false;
         isRouting = false;
         moveEndCallback = null;
-		SingletonClass<RoleLog>.Singleton.AddLog(lr.gameObject.name, "role stop fast");
+		SingletonClass<RoleLog>.Singleton.AddLog(role.gameObject.name, "role stop fast");
     }
 
     public void Stop()
