@@ -422,7 +422,7 @@ public class GameLogic : BlockAreaGame
                 }
                 return;
             }
-            if (m_selected.IsAvailable() && Position.GetSqrtDistance(m_selected, p) == 1)
+            if (m_selected.IsAvailable() && Position.GetSquaredDistance(m_selected, p) == 1)
             {
                 TrySwap(m_selected, p);
                 m_selected = Position.UnAvailablePos;

@@ -83,9 +83,9 @@ public struct Position
     }
 
     /// <summary>
-    /// Squared distance with no root taken: (0,0) to (3,4) gives 25.
+    /// Squared distance: (0,0) to (3,4) gives 25.
     /// </summary>
-    public static int GetSqrtDistance(Position p1, Position p2)
+    public static int GetSquaredDistance(Position p1, Position p2)
     {
         return (p1.x - p2.x) * (p1.x - p2.x) + (p1.y - p2.y) * (p1.y - p2.y);
     }
