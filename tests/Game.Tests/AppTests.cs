@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J16-J18, J30, J31, J34: daily reward, settings, language, back key, app pause, developer panel.
+// Daily reward, settings, language, back key, app pause, developer panel.
 public class AppTests
 {
     private static int YyMmDd(DateTime day)
@@ -17,7 +17,7 @@ public class AppTests
         return Regex.Matches(text, Regex.Escape(part)).Count;
     }
 
-    // J16: from stage 2 the calendar pops on the map; claimed yesterday for day 6 -> the six past days show their rewards,
+    // From stage 2 the calendar pops on the map; claimed yesterday for day 6 -> the six past days show their rewards,
     // OK flies day 7's coins and two hammers to the HUD, stores the day and closes the window once.
     [Fact]
     public void DailyRewardStreakContinuesToTheSeventhDay()
@@ -42,7 +42,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Equal(1, Count(run.Output, "Audio: play 27UIOut"));
     }
 
-    // J16: no calendar when today's reward is taken, nor before stage 2 is open.
+    // No calendar when today's reward is taken, nor before stage 2 is open.
     [Fact]
     public void NoDailyRewardWhenClaimedTodayOrBeforeStageTwo()
     {
@@ -70,7 +70,7 @@ show NGUIRootUI/CenterAnchor
         Assert.False(user.CanGetDailyReward(out index));
     }
 
-    // J17: music, sound and effects switches flip their sprites, are saved, and come back after a restart.
+    // Music, sound and effects switches flip their sprites, are saved, and come back after a restart.
     [Fact]
     public void SettingsSwitchesAreSavedAndShownAfterARestart()
     {
@@ -101,7 +101,7 @@ show NGUIRootUI/CenterAnchor
         Assert.DoesNotContain("Audio:", second.Output);
     }
 
-    // J17: the settings' name window takes a clean name and refuses one with a forbidden word, which keeps the name.
+    // The settings' name window takes a clean name and refuses one with a forbidden word, which keeps the name.
     [Fact]
     public void NameWindowRefusesAForbiddenWord()
     {
@@ -117,7 +117,7 @@ show NGUIRootUI/CenterAnchor
         Assert.False(FilterWord.Instance.IsIllegal("Tabby"));
     }
 
-    // J17: the name window's callback, run after OK, sees the new name (here the cat's).
+    // The name window's callback, run after OK, sees the new name (here the cat's).
     [Fact]
     public void NameWindowCallbackSeesTheNewName() => FreshGame.Run(typeof(AppTests), nameof(NameTheCat));
 
@@ -156,7 +156,7 @@ show NGUIRootUI/CenterAnchor
         Assert.StartsWith("Bakery", current.Value.name);
     }
 
-    // J18: the language window (from settings) switches to French, closes, and the choice is used at the next start, numbers kept.
+    // The language window (from settings) switches to French, closes, and the choice is used at the next start, numbers kept.
     [Fact]
     public void ChangedLanguageIsUsedAtTheNextStart()
     {
@@ -182,7 +182,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("LevelTxt [UILabel text=\"Niveau 1\"]", second.Output);
     }
 
-    // J30: back on the title and with no pop-up hands exit to the ad SDK; with a pop-up it only closes it.
+    // Back on the title and with no pop-up hands exit to the ad SDK; with a pop-up it only closes it.
     [Fact]
     public void BackKeyClosesThePopUpElseHandsExitToTheAdSdk()
     {
@@ -203,7 +203,7 @@ back
         Assert.DoesNotContain("UISetting", run.ShownAfter("frames 2"));
     }
 
-    // J31: pause stops the music, resume brings back the map's or the level's; ignored while loading, silent with music off.
+    // Pause stops the music, resume brings back the map's or the level's; ignored while loading, silent with music off.
     [Fact]
     public void PauseStopsTheMusicAndResumeBringsItBack()
     {
@@ -237,7 +237,7 @@ resume
         Assert.Contains("Adjust.onResume()", silent.Output);
     }
 
-    // J34: a new player given the developer name gets the HUD's test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
+    // A new player given the developer name gets the HUD's test button; the panel jumps progress, adds stars and coins, clears the save and plays any level.
     [Fact]
     public void DeveloperPanelChangesProgressAndClearsTheSave()
     {

@@ -18,7 +18,7 @@ public class EconomyTests
         get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
     }
 
-    // J9: with a video ready the HUD offers it once a day; watching it gives 50 coins and the music
+    // With a video ready the HUD offers it once a day; watching it gives 50 coins and the music
     // comes back when the app resumes.
     [Fact]
     public void HudVideoGivesCoinsOnceADay() => FreshGame.Run(typeof(EconomyTests), nameof(WatchHudVideo));
@@ -41,7 +41,7 @@ resume
         Assert.Contains("Audio: music MapMusic", run.Output.Substring(run.Output.IndexOf("> resume")));
     }
 
-    // J9: the mission board's video row allows five videos a day, each followed by a 30-minute wait.
+    // The mission board's video row allows five videos a day, each followed by a 30-minute wait.
     [Fact]
     public void MissionBoardVideoLimits() => FreshGame.Run(typeof(EconomyTests), nameof(WatchMissionBoardVideo));
 
@@ -72,7 +72,7 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
         Assert.DoesNotContain("AdItem", reopened);
     }
 
-    // J9: within the 30-minute wait after a video the row counts down instead of offering one.
+    // Within the 30-minute wait after a video the row counts down instead of offering one.
     [Fact]
     public void MissionBoardVideoCountsDownTheWait() => FreshGame.Run(typeof(EconomyTests), nameof(WaitForMissionBoardVideo));
 
@@ -86,7 +86,7 @@ show NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List
         Assert.DoesNotContain("FreeRewadDesc", row);
     }
 
-    // J25: the HUD's coin button opens the shop; a paid pack credits its coins, is verified, is uploaded
+    // The HUD's coin button opens the shop; a paid pack credits its coins, is verified, is uploaded
     // to the cloud save and removes the ads.
     [Fact]
     public void CoinShopCreditsAPaidPack() => FreshGame.Run(typeof(EconomyTests), nameof(BuyPaidPack));
@@ -117,7 +117,7 @@ show NGUIRootUI/CenterAnchor/UIHud
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
-    // J25: an unpaid purchase of any of the three packs credits nothing and leaves the ads on.
+    // An unpaid purchase of any of the three packs credits nothing and leaves the ads on.
     [Fact]
     public void UnpaidPurchaseCreditsNothing()
     {
@@ -139,7 +139,7 @@ show NGUIRootUI/CenterAnchor/UIHud
         Assert.DoesNotContain("hideBanner", run.Output);
     }
 
-    // J26: with no hearts left, playing opens the hearts window with the time to the next heart;
+    // With no hearts left, playing opens the hearts window with the time to the next heart;
     // refilling for 100 coins fills all five and offers to play.
     [Fact]
     public void OutOfHeartsRefillsForCoins()
@@ -167,7 +167,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("GA: resource Source Heart 5 UseItem Add5Heart", run.Output);
     }
 
-    // J26: hearts come back one per 30 minutes of the game's clock; short of coins, the refill opens the shop instead.
+    // Hearts come back one per 30 minutes of the game's clock; short of coins, the refill opens the shop instead.
     [Fact]
     public void HeartsRecoverAndRefillNeedsCoins()
     {
@@ -193,7 +193,7 @@ show NGUIRootUI/CenterAnchor/UIHud/TopLeft
         Assert.Equal(50, (int)run.Prefs["Coins"]);
     }
 
-    // J33: pausing a level shows an interstitial (BoardTests), unless the ads were removed (saved by a purchase).
+    // Pausing a level shows an interstitial (BoardTests), unless the ads were removed (saved by a purchase).
     [Fact]
     public void PauseShowsNoInterstitialWhenAdsRemoved()
     {
@@ -210,7 +210,7 @@ show NGUIRootUI/RightAnchor/UIGameMenu
         Assert.DoesNotContain("showInterstitial", run.Output);
     }
 
-    // J33: an interstitial is asked of the ad SDK as the regular interstitial of its placement, the one
+    // An interstitial is asked of the ad SDK as the regular interstitial of its placement, the one
     // IsInsertADReady checks, by either overload.
     [Fact]
     public void InterstitialAsksForTheRegularInterstitial() => FreshGame.Run(typeof(EconomyTests), nameof(AskForInterstitials));
@@ -224,7 +224,7 @@ show NGUIRootUI/RightAnchor/UIGameMenu
         Assert.Contains("SDKAgent.showInterstitial(pause)", FreshGame.Output);
     }
 
-    // J32: ending a timed count stops every timer of its type: the shop's watch time, started twice, reaches
+    // Ending a timed count stops every timer of its type: the shop's watch time, started twice, reaches
     // no 3-second event after its end.
     [Fact]
     public void TimedCountEndsEveryTimerOfItsType() => FreshGame.Run(typeof(EconomyTests), nameof(EndTimedCount));
@@ -239,7 +239,7 @@ show NGUIRootUI/RightAnchor/UIGameMenu
         Assert.DoesNotContain("adjust TrackEvent j9vdol", FreshGame.Output);
     }
 
-    // J32: after a pause of hours on the same day, which no frame counted down, the daily counts still
+    // After a pause of hours on the same day, which no frame counted down, the daily counts still
     // reset at midnight: resume measures the time to midnight again.
     [Fact]
     public void ResumeMeasuresTheTimeToMidnightAgain() => FreshGame.Run(typeof(EconomyTests), nameof(ResumeAfterHours));
@@ -256,7 +256,7 @@ show NGUIRootUI/RightAnchor/UIGameMenu
         Assert.InRange((float)rest.GetValue(AdjustManager.Singleton), toMidnight - 60, toMidnight + 1);
     }
 
-    // J32: counters are kept and saved, and the event for the exact count reached is sent: a third
+    // Counters are kept and saved, and the event for the exact count reached is sent: a third
     // day in a row, the fifth opening of the shop (a once-only event).
     [Fact]
     public void AnalyticsCountsAndSendsEvents()
@@ -282,7 +282,7 @@ frames 10
 
     private const string ServerSave = "{\"Coins_Server\":800,\"Star_Server\":7,\"CastleMissionProgress\":1002,\"FinishedStageCount\":1}";
 
-    // J28: at start the game signs in with its stored token and merges the server's save: the server
+    // At start the game signs in with its stored token and merges the server's save: the server
     // wins for stars it disagrees on, coins that only differ by the unsent local change stay, the
     // newer mission progress and finished stages are taken (the stages saved for a start without the
     // server); a purchase then uploads with the "saving" indicator.
@@ -322,7 +322,7 @@ show NGUIRootUI/TopAnchor
         Assert.Equal(0, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
-    // J28: clearing the user data (a sign-out) also drops the stored unsent item changes, so a restart
+    // Clearing the user data (a sign-out) also drops the stored unsent item changes, so a restart
     // does not bring them back into the next merge.
     [Fact]
     public void ClearedUserDataDropsTheUnsentItemChanges() => FreshGame.Run(typeof(EconomyTests), nameof(ClearUserData));
@@ -334,7 +334,7 @@ show NGUIRootUI/TopAnchor
         Assert.Equal(string.Empty, DB.GetString("UserDataItem_LocalChange"));
     }
 
-    // J26: the cloud keeps the save between runs: another device signed in with the same token gets the level won on the first.
+    // The cloud keeps the save between runs: another device signed in with the same token gets the level won on the first.
     [Fact]
     public void ProgressOfOneDeviceIsMergedOnAnother()
     {
@@ -345,7 +345,7 @@ show NGUIRootUI/TopAnchor
         Assert.Contains("CoinNum [UILabel text=\"2037\"]", second.ShownAfter("frames 60"));
     }
 
-    // J26: the developer panel's clear of the server save reaches another device, also for the values that go
+    // The developer panel's clear of the server save reaches another device, also for the values that go
     // back to where the save began after an upload (the update reply is the server copy that the next one diffs).
     [Fact]
     public void ClearedServerSaveReachesAnotherDevice()
@@ -367,7 +367,7 @@ wait 1
         Assert.Contains("StageNum [UILabel text=\"1\"]", hud);
     }
 
-    // J26: a device signed in as a named player keeps the name for a start without the server: no name
+    // A device signed in as a named player keeps the name for a start without the server: no name
     // window, and the settings' name window holds it.
     [Fact]
     public void SignedInDeviceKeepsTheNameWithoutTheServer()
@@ -387,7 +387,7 @@ wait 1
         Assert.Contains("NameTxt [UIInput value=\"Tabby\"]", Player.Show("NGUIRootUI/CenterAnchor/UIChangeName"));
     }
 
-    // J28: with the server down the indicator offers a reconnect, and a purchase keeps its coins as an
+    // With the server down the indicator offers a reconnect, and a purchase keeps its coins as an
     // unsent change for the next upload.
     [Fact]
     public void ServerDownKeepsChangesForLater() => FreshGame.Run(typeof(EconomyTests), nameof(BuyWithServerDown));
@@ -411,7 +411,7 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
         Assert.Equal(3000, (int)run.Prefs["UserDataCoin_LocalChange"]);
     }
 
-    // J29: signing in from the settings finds the account's save on the server: the dialog tells of
+    // Signing in from the settings finds the account's save on the server: the dialog tells of
     // the downloaded progress and OK reloads the map with it.
     [Fact]
     public void SocialSignInDownloadsTheAccountsSave() => FreshGame.Run(typeof(EconomyTests), nameof(SignIn));
@@ -439,7 +439,7 @@ click NGUIRootUI/CenterAnchor/UIStore/CoinItem/BuyBtn
         Assert.Contains("Audio: music MapMusic", FreshGame.Output.Substring(ok));
     }
 
-    // J29: a refused social sign-in ends in the failure dialog and changes nothing.
+    // A refused social sign-in ends in the failure dialog and changes nothing.
     [Fact]
     public void RefusedSocialSignInShowsFailure()
     {
@@ -454,7 +454,7 @@ show NGUIRootUI/CenterAnchor
         Assert.Contains("FacebookBtn", shown);
     }
 
-    // J27: winning a comment stage (level 1) opens the rating panel, whose OK waits for a star; after five stars the next
+    // Winning a comment stage (level 1) opens the rating panel, whose OK waits for a star; after five stars the next
     // win asks for a store review instead of an interstitial, and yes opens the RateUrl setting's page. Fewer stars ask for none.
     [Fact]
     public void FiveStarRatingAsksForTheStoreReviewAtTheNextWin()

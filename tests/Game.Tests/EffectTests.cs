@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J8, J16, J20, J23: the fly effects of the board (energy, belts, fish), of the mission stars and of the HUD
+// The fly effects of the board (energy, belts, fish), of the mission stars and of the HUD
 // rewards, each driven in-process.
 public class EffectTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J4-J7, J35: the castle map, its characters, story scenes, renaming and map visuals.
+// The castle map, its characters, story scenes, renaming and map visuals.
 public class MapTests
 {
     // States of an FSM as the map's prefabs hold them, each leading to the next when its actions are done.
@@ -33,7 +33,7 @@ public class MapTests
 
     private const string SavedPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\"}";
 
-    // J4: a swipe pans the map and it glides on, clamped to the map image; a pinch zooms within 0.55-1.0.
+    // A swipe pans the map and it glides on, clamped to the map image; a pinch zooms within 0.55-1.0.
     [Fact]
     public void SwipePansAndPinchZoomsTheMap() => FreshGame.Run(typeof(MapTests), nameof(PanAndZoom));
 
@@ -78,7 +78,7 @@ public class MapTests
 
     private const string CatChapterPlayer = "{\"StageAvailableCount\": 1, \"DisplayName\": \"Alice\", \"CastleMissionChapter\": 2, \"CastleMissionMajorProgress\": 4}";
 
-    // J5: the main role walks on walkable cells around the resting cat, then plays its animation; an unreachable spot ends the walk at once.
+    // The main role walks on walkable cells around the resting cat, then plays its animation; an unreachable spot ends the walk at once.
     [Fact]
     public void MainRoleWalksAroundTheCatAndWalls() => FreshGame.Run(typeof(MapTests), nameof(WalkAroundTheCat));
 
@@ -121,7 +121,7 @@ public class MapTests
         Assert.Equal("Rest", fsm.Fsm.ActiveState.Name);
     }
 
-    // J5: the cat keeps off the cells the walking main role is about to cross.
+    // The cat keeps off the cells the walking main role is about to cross.
     [Fact]
     public void CatRoutesAroundTheWalkingRole() => FreshGame.Run(typeof(MapTests), nameof(CatAvoidsTheRole));
 
@@ -148,7 +148,7 @@ public class MapTests
         Assert.Equal(new Vector2(3, -3), MapGlobal.Cat.pos);
     }
 
-    // J5: a direct move given while the role walks a route takes it to the direct target, where it stays.
+    // A direct move given while the role walks a route takes it to the direct target, where it stays.
     [Fact]
     public void DirectMoveDuringARouteEndsAtItsTarget() => FreshGame.Run(typeof(MapTests), nameof(DirectMoveDuringARoute));
 
@@ -166,7 +166,7 @@ public class MapTests
         Assert.Equal(new Vector2(0, 3), MapGlobal.MainRole.pos);
     }
 
-    // J5: when the main role stands in the one gap of a wall, the cat's reroute finds no way and retries every
+    // When the main role stands in the one gap of a wall, the cat's reroute finds no way and retries every
     // two seconds; once the role walks on the cat arrives and its walk ends, so its idle behaviour goes on.
     [Fact]
     public void CatWaitingForAWayStillEndsItsWalk() => FreshGame.Run(typeof(MapTests), nameof(CatWaitsForTheGap));
@@ -199,7 +199,7 @@ public class MapTests
         Assert.Equal("Rest", cat.Fsm.ActiveState.Name);
     }
 
-    // J5: from chapter 2's fourth mission the cat lives on the map beside the main role, each with its idle behaviour; the map greets the player once.
+    // From chapter 2's fourth mission the cat lives on the map beside the main role, each with its idle behaviour; the map greets the player once.
     [Fact]
     public void MapShowsTheRoleAndTheCatWithTheirIdleBehaviour()
     {
@@ -210,13 +210,13 @@ show Login(Clone)
         Assert.Contains("FSMMainRoleIdle(Clone) [PlayMakerFSM]", map);
         Assert.Contains("Cat(Clone) [CatController, CatMover, Animator]", map);
         Assert.Contains("FSMCatIdle(Clone) [PlayMakerFSM]", map);
-        // J35: a device with shader level 50 draws the roles' high-quality shadows.
+        // A device with shader level 50 draws the roles' high-quality shadows.
         Assert.Contains("highPerformanceShadow", map);
         Assert.DoesNotContain("lowPerformanceShadow", map);
         Assert.Contains("Login(Clone) [PlayMakerFSM]", run.Output);
     }
 
-    // J6: a new player's "NewPlayer" story plays (HUD away, camera zoomed, the role walks, talks and acts),
+    // A new player's "NewPlayer" story plays (HUD away, camera zoomed, the role walks, talks and acts),
     // then the HUD and the role's idle behaviour return and the mission window pops.
     [Fact]
     public void NewPlayerStoryPlaysAndGivesTheMapBack() => FreshGame.Run(typeof(MapTests), nameof(PlayNewPlayerStory));
@@ -268,7 +268,7 @@ show Login(Clone)
         Assert.Contains("\n    UIMission", shown);
     }
 
-    // J6: in fast story mode (the developer panel's switch) role actions end at once instead of waiting for the walk or the animation.
+    // In fast story mode (the developer panel's switch) role actions end at once instead of waiting for the walk or the animation.
     [Fact]
     public void FastStoryDoesNotWaitForRoleActions() => FreshGame.Run(typeof(MapTests), nameof(PlayFastStory));
 
@@ -289,7 +289,7 @@ show Login(Clone)
         Assert.NotEqual(new Vector2(20, 20), MapGlobal.MainRole.pos);
     }
 
-    // J6: a story's finish callback may start the next story, which then plays as its own: its finish is reported too.
+    // A story's finish callback may start the next story, which then plays as its own: its finish is reported too.
     [Fact]
     public void StoryStartedFromAFinishReportsItsOwnFinish() => FreshGame.Run(typeof(MapTests), nameof(StoryFromAFinish));
 
@@ -310,7 +310,7 @@ show Login(Clone)
         Assert.Equal("", stories.CurrentStory);
     }
 
-    // J7: the new player's story asks for a name and can't be left without one; the name tops the coins up
+    // The new player's story asks for a name and can't be left without one; the name tops the coins up
     // to 2000, once: the next start asks for none and adds none.
     [Fact]
     public void NewPlayerStoryAsksForANameAndGivesStartingCoinsOnce()
@@ -337,7 +337,7 @@ click NGUIRootUI/CenterAnchor/UISetting/ChangeNameBtn
 frames 30
 ";
 
-    // J7: names of 3-16 characters without forbidden words or "user" are taken; outside the first story no coins are added.
+    // Names of 3-16 characters without forbidden words or "user" are taken; outside the first story no coins are added.
     [Fact]
     public void RenameRefusesBadNamesAndGivesNoCoinsLater()
     {

@@ -9,14 +9,14 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J8, J10-J15: chapter missions, collection album, memory puzzle, selection quiz, buildings, rewards.
+// Chapter missions, collection album, memory puzzle, selection quiz, buildings, rewards.
 // Stories are the host's empty story; the in-process tests give a story its own actions, which its FSM plays.
 public class MissionTests
 {
     private const string ToMissions = PlayerRun.ToMap + "click NGUIRootUI/CenterAnchor/UIHud/MissionBtn\nframes 30\n";
     private const string Row = "NGUIRootUI/CenterAnchor/UIMission/MissionBoard/List/Item/ActionBtn";
 
-    // J8: a mission's stars fly off the HUD and are spent, its story plays and ends, and the mission window comes back
+    // A mission's stars fly off the HUD and are spent, its story plays and ends, and the mission window comes back
     // with the next mission; two in turn, and the progress is still there at the next start.
     [Fact]
     public void SpendingStarsOnMissionsPlaysTheirStoriesAndKeepsTheProgress()
@@ -41,7 +41,7 @@ public class MissionTests
         Assert.Contains("StarNum [UILabel text=\"4\"]", again);
     }
 
-    // J8: with too few stars nothing is spent; the prompt's Play opens the newest stage.
+    // With too few stars nothing is spent; the prompt's Play opens the newest stage.
     [Fact]
     public void TooFewStarsOffersTheNewestStage()
     {
@@ -55,7 +55,7 @@ public class MissionTests
         Assert.DoesNotContain("Mission:Finish", run.Output);
     }
 
-    // J8: a timed mission counts down after its stars are spent; skipping it costs its coins, or opens the store when short.
+    // A timed mission counts down after its stars are spent; skipping it costs its coins, or opens the store when short.
     [Fact]
     public void TimedMissionIsSkippedForCoinsOrOpensTheStore()
     {
@@ -78,7 +78,7 @@ public class MissionTests
         Assert.Equal(50, (int)poor.Prefs["Coins"]);
     }
 
-    // J12: a wrong answer costs the mission's stars and stays greyed; the right one finishes the mission.
+    // A wrong answer costs the mission's stars and stays greyed; the right one finishes the mission.
     // Each answer's story ends and gives the mission window back, the second with the next mission.
     [Fact]
     public void SelectionQuizWrongAnswerCostsStarsRightAnswerFinishes()
@@ -102,7 +102,7 @@ public class MissionTests
         Assert.False(run.Prefs.ContainsKey("SelectMission"));
     }
 
-    // J10: the album shows two collectibles a page; the collect popup records a new one and collects again the second time it opens.
+    // The album shows two collectibles a page; the collect popup records a new one and collects again the second time it opens.
     // The developer panel (the developer's name) stands for a level's collecting.
     [Fact]
     public void CollectionAlbumPagesAndCollectPopup()
@@ -152,7 +152,7 @@ public class MissionTests
         return Player.Show("NGUIRootUI/CenterAnchor");
     }
 
-    // J11, J15: a wrong building on the memory page opens the style chooser; the right style finishes the memory, whose story ends with its reward.
+    // A wrong building on the memory page opens the style chooser; the right style finishes the memory, whose story ends with its reward.
     [Fact]
     public void MemoryPuzzleFinishesAfterRestylingAndGivesItsReward() => FreshGame.Run(typeof(MissionTests), nameof(MemoryPuzzle));
 
@@ -192,7 +192,7 @@ public class MissionTests
         Assert.Equal("1", PlayerPrefs.GetString("FreeItems").Split('|')[(int)PurchasedItem.ItemInGame_Hammer]);
     }
 
-    // J13: a story unlocks a building group with several styles: the player previews them and the chosen one is built and saved.
+    // A story unlocks a building group with several styles: the player previews them and the chosen one is built and saved.
     [Fact]
     public void StoryUnlocksABuildingInTheChosenStyle() => FreshGame.Run(typeof(MissionTests), nameof(UnlockBuilding));
 
@@ -225,7 +225,7 @@ public class MissionTests
         Assert.Equal(2000, PlayerPrefs.GetInt("Coins"));
     }
 
-    // J13, J11: restyling a built group from the memory page charges the style's coins, or opens the store when they are short;
+    // Restyling a built group from the memory page charges the style's coins, or opens the store when they are short;
     // the paid style still stands at the next start.
     [Fact]
     public void RestylingChargesCoinsOrOpensTheStore()
@@ -272,7 +272,7 @@ public class MissionTests
         Assert.Equal(1, BuildingManager.Singleton.GroupSelect[(int)EBuildingGroup.Chair]);
     }
 
-    // J14: a story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it,
+    // A story's delayed unlock leaves a construction site and shows the countdown; the speed-up pays the mission's coins and builds it,
     // which still stands at the next start.
     [Fact]
     public void TimedUnlockCountsDownAndSpeedUpBuildsIt()
@@ -311,7 +311,7 @@ public class MissionTests
         Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
     }
 
-    // J14: the statue's timed unlock shows its tutorial over the countdown; the speed-up closes both.
+    // The statue's timed unlock shows its tutorial over the countdown; the speed-up closes both.
     [Fact]
     public void StatueSpeedUpClosesItsTutorial() => FreshGame.Run(typeof(MissionTests), nameof(StatueSpeedUp));
 
@@ -331,7 +331,7 @@ public class MissionTests
         Assert.DoesNotContain("UIFTUENew", shown);
     }
 
-    // J14: a timed unlock saved where one date format is used still counts down where another is.
+    // A timed unlock saved where one date format is used still counts down where another is.
     [Fact]
     public void TimedUnlockCountsDownUnderAnotherDateFormat()
     {
@@ -371,7 +371,7 @@ public class MissionTests
         }
     }
 
-    // J14: a timed unlock without a price offers a free speed-up, and the countdown closes itself when the time is up.
+    // A timed unlock without a price offers a free speed-up, and the countdown closes itself when the time is up.
     [Fact]
     public void FreeTimedUnlockClosesWhenTheTimeIsUp() => FreshGame.Run(typeof(MissionTests), nameof(FreeUnlock));
 
@@ -397,7 +397,7 @@ public class MissionTests
         Assert.False(PlayerPrefs.HasKey("BuildingUnlockingBuildingGroup"));
     }
 
-    // J15, J8: the chapter's last story ends with the chapter reward; its close flies the coins to the HUD and reopens the finished chapter.
+    // The chapter's last story ends with the chapter reward; its close flies the coins to the HUD and reopens the finished chapter.
     [Fact]
     public void LastMissionOfTheChapterGivesTheChapterReward() => FreshGame.Run(typeof(MissionTests), nameof(ChapterReward));
 
@@ -425,7 +425,7 @@ public class MissionTests
         Assert.Equal(2100, PlayerPrefs.GetInt("Coins"));
     }
 
-    // J8: the chapter's last mission as a timed one: its finish, once the time is up, moves on to the next chapter.
+    // The chapter's last mission as a timed one: its finish, once the time is up, moves on to the next chapter.
     [Fact]
     public void TimedLastMissionOfTheChapterFinishes() => FreshGame.Run(typeof(MissionTests), nameof(TimedChapterEnd));
 
@@ -485,7 +485,7 @@ public class MissionTests
         Assert.Equal(101, CastleMissionManager.Singleton.CurrentMissions[0].id);
     }
 
-    // J12: an answer file with a blank line loads its question.
+    // An answer file with a blank line loads its question.
     [Fact]
     public void AnswerFileWithABlankLineLoads() => FreshGame.Run(typeof(MissionTests), nameof(BlankLineInAnswers));
 

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J1-J3: the launcher loads the game, the title window's LoginBtn leads to the map with the HUD.
+// The launcher loads the game, the title window's LoginBtn leads to the map with the HUD.
 public class StartTests
 {
     [Fact]
@@ -43,7 +43,7 @@ show MapRoot/MapTerrain
         Assert.False(string.IsNullOrEmpty((string)run.Prefs["kiitoken"]));
     }
 
-    // J1: an older client's save is upgraded at the first start only, so its stars stay over restarts.
+    // An older client's save is upgraded at the first start only, so its stars stay over restarts.
     [Fact]
     public void OldSaveKeepsItsStarsOverRestarts()
     {
@@ -53,7 +53,7 @@ show MapRoot/MapTerrain
         Assert.Contains("StarNum [UILabel text=\"12\"]", PlayerRun.Start(script, first.DataDir).ShownAfter("frames 60"));
     }
 
-    // J1: on a device whose culture writes decimals with a comma, the config's dot decimals read the same,
+    // On a device whose culture writes decimals with a comma, the config's dot decimals read the same,
     // and a login run saved under another language's date format still reads.
     [Fact]
     public void ConfigReadsTheSameInACommaDecimalCulture() => FreshGame.Run(typeof(StartTests), nameof(StartInGerman));
@@ -75,7 +75,7 @@ show MapRoot/MapTerrain
         Assert.Equal(new[] { 1.5f, 0.15f, 0.3f }, CustomConfig.BombEffectParam[1]);
     }
 
-    // J3: after the last stage the HUD's play button is hidden, and no other one takes its place.
+    // After the last stage the HUD's play button is hidden, and no other one takes its place.
     [Fact]
     public void PlayButtonIsHiddenAfterTheLastStage()
     {
