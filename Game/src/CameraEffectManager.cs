@@ -10,7 +10,6 @@ public class CameraEffectManager
     const float ShockWaveTime       = 0.7f;
     const float ShpereTime          = 0.45f;
     const float ShpereSize          = 0.1f;
-    const float FocusTime           = 0.8f;
     const float FrameEffectStartTime= 0.3f;
     const float FrameEffectEndTime  = 0.2f;
 
